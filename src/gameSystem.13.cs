@@ -1,17 +1,6 @@
 using UnityEngine;
-using gu_lib_csharp;
-using gu_Keyboard;
 using UnityEngine.Networking;
-using virginia.kashiwazaki;
 
-using e_map_data0;
-using e_map_data3;
-using ch_data0;
-using chr_status_tbl0;
-using p_soubi_tbl0;
-using monster_tbl0;
-using ptn_data0;
-using gra_cel_tbl0;
 
 public partial class gameSystem {
 

@@ -1,4 +1,4 @@
-public class gameSystem
+public partial class gameSystem
 {
     /// <summary>
     /// Renders one message string and runs the control codes embedded in it. put_cnt sets the pass

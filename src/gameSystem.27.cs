@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Xml.Serialization;
 
 #if UNITY_WSA_10_0 && !UNITY_EDITOR
-using UnityEngine.VR.WSA.Input;
 #endif
 
 public partial class gameSystem : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using XFs;
 
 public partial class gameSystem : MonoBehaviour
 {

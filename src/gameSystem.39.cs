@@ -1,7 +1,5 @@
 using UnityEngine;
-using TcpProject;
 using UnityEngine.UI;
-using MiniJSON;
 
 public partial class gameSystem : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Xml.Serialization;
-using Cue;
 
 public partial class gameSystem  {	
 

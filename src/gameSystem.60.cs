@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Ambit.UnityScripts;
 public partial class gameSystem
 {
 

@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using System;
 #if UNITY_EDITOR
-using UnityEditor;
 #endif
 
 using SysObject = System.Object;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 
-using PublicFunction;
 
 public partial class gameSystem : MonoBehaviour {
 

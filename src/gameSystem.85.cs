@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityStandardAssets.ImageEffects;
 
 public partial class gameSystem {
 

@@ -3,12 +3,10 @@ using sys = gameSystem;
 using System;
 
 using UnityEngine.UI;
-using UnityStandardAssets.CrossPlatformInput;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
-using snd = gameSnd;
 
 public partial class gameSystem
 {

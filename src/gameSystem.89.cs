@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using sysDialog;
 using UnityEngine.UI;
 
 public partial class gameSystem

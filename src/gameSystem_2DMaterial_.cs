@@ -1,7 +1,6 @@
 #pragma warning disable 108
 using System;
 using UnityEngine;
-using ASdef;
 
 public partial class gameSystem {
 

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Security.Cryptography;
 
-using cpp_if;
 
 public partial class gameSystem
 {
