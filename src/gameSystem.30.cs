@@ -1227,7 +1227,7 @@ public partial class gameSystem
 		if ((int)app.sys_save[72] != 0)
 		{
 			gameSystem.twitter_req_mode = mode;
-			gameSystem.twitter_req_stat = 1;
+			this.twitter_req_stat = 1;
 			gameSystem.twitter_req_time = 0;
 			gameSystem.twitter_sel_idx = 0;
 			app.not_flip_cnt = 1;

@@ -1006,7 +1006,7 @@ public partial class gameSystem
                     // value does nothing.
                     for (k = 0; k < 1; k++)
                     {
-                        switch (app.move_cmd_para[hit][app.move_pos_idx[hit]][k][0])
+                        switch ((int)app.move_cmd_para[hit][app.move_pos_idx[hit]][k][0])
                         {
                             case 'E':// エフェクト
                                 efe_set(app,

@@ -373,7 +373,7 @@ public partial class gameSystem
 			}
 		}
 		// Height is read at the final position after all overrides.
-		gchr_hig_get(app, num, (int) app.gchr_x[num], (int) app.gchr_y[num]);
+		gchr_hig_get(app, num, (short) app.gchr_x[num], (short) app.gchr_y[num]);
 	}
 
     /*************

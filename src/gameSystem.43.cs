@@ -971,9 +971,9 @@ public partial class gameSystem
 						{
 							if (app.kakin_shop_flg == 0)
 							{
-								app.scr_hensu[276] = (int)app.keep_msg_game[0];
-								app.scr_hensu[277] = (int)app.keep_msg_game[1];
-								app.scr_hensu[7] = (int)app.keep_msg_game[2];
+								app.scr_hensu[276] = (short)app.keep_msg_game[0];
+								app.scr_hensu[277] = (short)app.keep_msg_game[1];
+								app.scr_hensu[7] = (short)app.keep_msg_game[2];
 							}
 							else
 							{

@@ -592,8 +592,8 @@ public partial class gameSystem {
 		
 		wmuki = mod == 0 ? app.gchr_move_muki[num] :
 		app.gchr_muki[num];
-		tx = muki_pos_get2(app, 0, (int)app.gchr_x[num], (sbyte)wmuki, spd);
-		ty = muki_pos_get2(app, 1, (int)app.gchr_y[num], (sbyte)wmuki, spd);
+		tx = muki_pos_get2(app, 0, (short)app.gchr_x[num], (sbyte)wmuki, spd);
+		ty = muki_pos_get2(app, 1, (short)app.gchr_y[num], (sbyte)wmuki, spd);
 		if(mod == 0) {
 		// sp 歩き
 			if(wmuki == 1 || wmuki == 5 || wmuki == 4) {

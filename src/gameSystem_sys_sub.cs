@@ -1,0 +1,141 @@
+using UnityEngine;
+using System;
+using System.IO;
+using System.Collections.Generic;
+
+public partial class gameSystem
+{
+	//------------------------------------------------------*
+	//	セーブ領域の初期化									*
+	//------------------------------------------------------*
+	// Records are the files "savedata" + index under mem_path: 0 sys_save, 2 to 5 and 7 up the
+	// slots (5 is the quick save), 6 kakin_hensu.
+	void _initRecordStore(GameLib app) {
+		try {
+			mem_path = Application.persistentDataPath + "/";
+			Directory.CreateDirectory(mem_path);
+		} catch (Exception) {
+			shared_data.err_code = 1;
+		}
+	}
+
+	//------------------------------------------------------*
+	//	レコードの書き込み（byte）							*
+	//------------------------------------------------------*
+	int data_idx_save(GameLib app, sbyte[] data, int idx, int ofs, int size) {
+		sbyte[] buff = new sbyte[size];
+		data_move_byte2byte(buff, data, 0, ofs, size);
+		return setRecord(app, idx, buff, size);
+	}
+
+	//------------------------------------------------------*
+	//	レコードの読み込み（byte）							*
+	//------------------------------------------------------*
+	int data_idx_load(GameLib app, sbyte[] data, int idx, int size) {
+		return getRecord(app, idx, data, size);
+	}
+
+	//------------------------------------------------------*
+	//	レコードの書き込み（short）	size は short の数		*
+	//------------------------------------------------------*
+	int data_idx_save_short(GameLib app, short[] data, int idx, int ofs, int size) {
+		sbyte[] buff = new sbyte[size * 2];
+		data_move_short2byte(buff, data, 0, ofs, size);
+		return setRecord(app, idx, buff, size * 2);
+	}
+
+	//------------------------------------------------------*
+	//	レコードの読み込み（short）	size はバイト数			*
+	//------------------------------------------------------*
+	int data_idx_load_short(GameLib app, short[] data, int idx, int size) {
+		sbyte[] buff = new sbyte[size];
+		int len = getRecord(app, idx, buff, size);
+		if (len > 0) {
+			data_move_byte2short(data, buff, 0, 0, len / 2);
+		}
+		return len;
+	}
+
+	//------------------------------------------------------*
+	//	クイックセーブ										*
+	//------------------------------------------------------*
+	void q_save(GameLib app, int x, int y, int muki) {
+		app.scr_hensu[294] = (short)x;
+		app.scr_hensu[295] = (short)y;
+		app.scr_hensu[1110] = (short)muki;
+		game_save(app, now_get_game_time(app), 3);
+	}
+
+	//------------------------------------------------------*
+	//	データファイルのキャッシュ							*
+	//------------------------------------------------------*
+	List<string> file_cash_name = new List<string>();
+	List<sbyte[]> file_cash_buff = new List<sbyte[]>();
+
+	// Returns the cache index of the file, or -1 when it can't be read.
+	int file_cash_set(string fname) {
+		int size;
+		int idx = file_cash_name.IndexOf(fname);
+		if (idx != -1) {
+			return idx;
+		}
+		byte[] data = sysFile.fread_buff(fname, out size, japan);
+		if (size == 0) {
+			return -1;
+		}
+		sbyte[] buff = new sbyte[size];
+		Buffer.BlockCopy(data, 0, buff, 0, size);
+		file_cash_name.Add(fname);
+		file_cash_buff.Add(buff);
+		return file_cash_buff.Count - 1;
+	}
+
+	int file_cash_size_get(int idx) {
+		return file_cash_buff[idx].Length;
+	}
+
+	sbyte[] file_cash_buff_get(int idx) {
+		return file_cash_buff[idx];
+	}
+
+	//------------------------------------------------------*
+	//	サウンドＯＮ／ＯＦＦの反映							*
+	//------------------------------------------------------*
+	// A sound switched back on in the options (shared_data._soundFlg) sets the volumes again.
+	void snd_on_off_chk(GameLib app) {
+		if (shared_data._soundFlg != 0) {
+			shared_data._soundFlg = 0;
+			snd_vol_chg(app);
+		}
+	}
+
+	//------------------------------------------------------*
+	//	戦闘中のサウンドリクエスト待ち						*
+	//------------------------------------------------------*
+	void snd_req_chk(GameLib app) {
+		if (app.keep_snd_wait > 0) {
+			app.keep_snd_wait--;
+		}
+	}
+
+	//------------------------------------------------------*
+	//	システムダイアログ									*
+	//------------------------------------------------------*
+	// Requests wait here until the field is free of scripts and messages, then show as a notice.
+	Queue<string[]> sys_dialog_que = new Queue<string[]>();
+
+	void sys_dialog_req(GameLib app, string tit, string mes) {
+		sys_dialog_que.Enqueue(new string[] { tit, mes });
+	}
+
+	void sys_dialog_ctrl_init(GameLib app) {
+		sys_dialog_que.Clear();
+	}
+
+	void sys_dialog_ctrl(GameLib app) {
+		if (sys_dialog_que.Count != 0) {
+			string[] dlg = sys_dialog_que.Dequeue();
+			notify_req(dlg[0], dlg[1]);
+		}
+	}
+}
