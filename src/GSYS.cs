@@ -97,12 +97,15 @@ public partial class gameSystem {
 		static int old_x = -1, old_y = -1;		// player position at the last route request
 		static int old_hx = -1, old_hy = -1;		// last 30 px grid point the player stood on
 
-		public static void route_ctrl_init(int mode) {
+		// 1 when a route was running and is dropped.
+		public static int route_ctrl_init(int mode) {
+			int ret = route.Count != 0 ? 1 : 0;
 			route.Clear();
 			if (mode != 0) {
 				route_key_wait = 0;
 				old_x = old_y = old_hx = old_hy = -1;
 			}
+			return ret;
 		}
 
 		public static void route_ctrl_exec() {
@@ -147,7 +150,7 @@ public partial class gameSystem {
 			bool beside = false;
 
 			route.Clear();
-			if (tx < 0 || ty < 0 || gx >= w || gy >= h) {
+			if (tx < 0 || ty < 0 || gx >= w || gy >= h || sx >= w || sy >= h) {
 				return ret;
 			}
 			if (!walk_ok(app, gx, gy)) {

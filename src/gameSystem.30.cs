@@ -29,10 +29,10 @@ public partial class gameSystem
 					}
 					if (num2 < num5)
 					{
-						gameSystem.shared_data.alpha_mode = (sbyte)((int)gameSystem.top_half_area_tbl[num][4]);
+						this.shared_data.alpha_mode = (sbyte)((int)gameSystem.top_half_area_tbl[num][4]);
 						this.fillRectRGB(-this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, (int)gameSystem.top_half_area_tbl[num][2] | (int)gameSystem.top_half_area_tbl[num][3] * 255 / 100 << KEY_DIR_10, 0, 1);
 						// alpha_mode is reset so that later draws are not blended.
-						gameSystem.shared_data.alpha_mode = 0;
+						this.shared_data.alpha_mode = 0;
 						return;
 					}
 				}
@@ -103,7 +103,7 @@ public partial class gameSystem
 		int num,num2,num3,num4;
 		num4 = 10;
 		this.clip_enable_flg = false;
-		this.SprReqSubF(gameSystem.shared_data.all_img[2], -88, -40, -1, -1, -1, -1, 0, 0, 1136f / (float)this.Iget_image_width(2), 720f / (float)this.Iget_image_height(2), 0, -1, 0, 100, 100);
+		this.SprReqSubF(this.shared_data.all_img[2], -88, -40, -1, -1, -1, -1, 0, 0, 1136f / (float)this.Iget_image_width(2), 720f / (float)this.Iget_image_height(2), 0, -1, 0, 100, 100);
 		this.clip_enable_flg = true;
 		num3 = 1844;
 		// A new background sprite enters at the right edge every 1000 frames if one of the 10
@@ -132,7 +132,7 @@ public partial class gameSystem
 		{
 			if ((int)app.title_bg_use[num] != 0)
 			{
-				this.SprReqSubRGB(gameSystem.shared_data.all_img[(int)app.all_idx[461]], app.title_bg_x[num] / 65535, app.title_bg_y[num], app.all_ptn[num3], app.all_ptn[num3 + 1], app.all_ptn[num3 + 2], app.all_ptn[num3 + 3], 0, 0, 1f, 1f, 0, 0, 0, 100, 16777215);
+				this.SprReqSubRGB(this.shared_data.all_img[(int)app.all_idx[461]], app.title_bg_x[num] / 65535, app.title_bg_y[num], app.all_ptn[num3], app.all_ptn[num3 + 1], app.all_ptn[num3 + 2], app.all_ptn[num3 + 3], 0, 0, 1f, 1f, 0, 0, 0, 100, 16777215);
 				app.title_bg_x[num] -= app.title_bg_spd[num];
 				// A slot is freed once the sprite's right edge has passed the left side of the
 				// screen.
@@ -170,7 +170,7 @@ public partial class gameSystem
 						{
 							num7 = (int)app.all_ptn[num3 + 2] - num * 10;
 						}
-						this.SprReqSub(gameSystem.shared_data.all_img[(int)app.all_idx[456]], 480 - (int)app.all_ptn[num3 + 2] / 2 + num * 10, -this.screen_ofy + num4, (int)app.all_ptn[num3] + num * 10, (int)app.all_ptn[num3 + 1], num7, (int)app.all_ptn[num3 + 3], 0, 0, 100, 100, 0, -1, 0, num6, 100);
+						this.SprReqSub(this.shared_data.all_img[(int)app.all_idx[456]], 480 - (int)app.all_ptn[num3 + 2] / 2 + num * 10, -this.screen_ofy + num4, (int)app.all_ptn[num3] + num * 10, (int)app.all_ptn[num3 + 1], num7, (int)app.all_ptn[num3 + 3], 0, 0, 100, 100, 0, -1, 0, num6, 100);
 					}
 				}
 			}
@@ -179,7 +179,7 @@ public partial class gameSystem
 			// pattern is drawn.
 			if (num2 > 0)
 			{
-				this.SprReqSub(gameSystem.shared_data.all_img[(int)app.all_idx[456]], 480 - (int)app.all_ptn[num3 + 2] / 2, -this.screen_ofy + num4, (int)app.all_ptn[num3], (int)app.all_ptn[num3 + 1], num2 * 10, (int)app.all_ptn[num3 + 3], 0, 0, 100, 100, 0, -1, 0, 100, 100);
+				this.SprReqSub(this.shared_data.all_img[(int)app.all_idx[456]], 480 - (int)app.all_ptn[num3 + 2] / 2, -this.screen_ofy + num4, (int)app.all_ptn[num3], (int)app.all_ptn[num3 + 1], num2 * 10, (int)app.all_ptn[num3 + 3], 0, 0, 100, 100, 0, -1, 0, 100, 100);
 			}
 		}
 		else
@@ -282,7 +282,7 @@ public partial class gameSystem
 			if (gameSystem.kakin_point_henkou)
 			{
 				gameSystem.kakin_point_henkou = false;
-				gameSystem.kakin_point_update(app);
+				this.kakin_point_update(app);
 			}
 		}
 		else
@@ -343,7 +343,7 @@ public partial class gameSystem
 				this.data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 			}
 		}
-		if (gameSystem.shared_data.crack_flg == 0)
+		if (this.shared_data.crack_flg == 0)
 		{
 			app.scr_flg[KEY_DIR_15] = 0;
 		}
@@ -355,7 +355,7 @@ public partial class gameSystem
 		app.scr_flg[185] = 0;
 		// scr_flg[185] is 2 when crack_flg is set, otherwise 1 when sys_save[KEY_DIR_18] is set,
 		// otherwise 0.
-		if (gameSystem.shared_data.crack_flg != 0)
+		if (this.shared_data.crack_flg != 0)
 		{
 			app.scr_flg[185] = 2;
 		}
@@ -388,7 +388,7 @@ public partial class gameSystem
 		app.bk_layer_zoom = 0f;
 		app.game_load_flg = 1;
 		this.trophy_data_chk(app, -1);
-		gameSystem.monster_zukan_ctrl_all_init();
+		this.monster_zukan_ctrl_all_init();
 		gameSystem.story_notify_init(app);
 		gameSystem.exp_event_req_flg = 0;
 		return;
@@ -409,7 +409,7 @@ public partial class gameSystem
 	{
 		// No wait while a direction is held. Otherwise the wait starts at KEY_DIR_26 with full
 		// alpha.
-		if (gameSystem.shared_data.key_deg != -1 || this.icade_move_key_on())
+		if (this.shared_data.key_deg != -1 || this.icade_move_key_on())
 		{
 			app.cock_half_wait = 0;
 		}
@@ -573,7 +573,7 @@ public partial class gameSystem
 								num7 = (int)app.have_item_list[num3];
 								if (array[num13][num2] == num7)
 								{
-									array2[num4, num13, 0] = this.ace_shouhi_sp_get(app, num, (int)gameSystem.skill_data_tbl[num7][0], num7);
+									array2[num4, num13, 0] = this.ace_shouhi_sp_get(app, num, (int)this.skill_data_tbl[num7][0], num7);
 									array2[num4, num13, 1] = this.heel_hp_damage_get(app, (int)(app.scr_hensu[498 + num4] + app.scr_hensu[586 + num4] + app.scr_hensu[960 + num4]), num7, this.btl_narabi_idx_get(app, num4));
 									array2[num4, num13, 2] = num7;
 									break;
@@ -1064,7 +1064,7 @@ public partial class gameSystem
 		{
 			num3 = x + gameSystem.face_pos_tbl[bup_chr][0];
 			num4 = y + gameSystem.face_pos_tbl[bup_chr][1];
-			if ((int)gameSystem.shared_data.sprite_hanten_flg == 1)
+			if ((int)this.shared_data.sprite_hanten_flg == 1)
 			{
 				// When sprites are mirrored, the offset is measured from the base's right edge.
 				// For example, a base 300 wide, an offset of 100 and a face 50 wide give x + 150.
@@ -1080,7 +1080,7 @@ public partial class gameSystem
 		{
 			num3 = x + gameSystem.face_pos_tbl[bup_chr][2];
 			num4 = y + gameSystem.face_pos_tbl[bup_chr][3];
-			if ((int)gameSystem.shared_data.sprite_hanten_flg == 1)
+			if ((int)this.shared_data.sprite_hanten_flg == 1)
 			{
 				num3 = x + this.get_ptn_width(app, base_ptn) - gameSystem.face_pos_tbl[bup_chr][2] - this.get_ptn_width(app, num2);
 			}

@@ -373,7 +373,7 @@ public partial class gameSystem {
 			if( gchr_chk_life( app, i ) == false ) {
 				continue;
 			}
-			if( chk_scr_area( app, i, app.gchr_x[i], app.gchr_y[i], 0 ) == false ) {
+			if( chk_scr_area( app, i, app.gchr_x[i], app.gchr_y[i], 0, 0 ) == false ) {
 				continue;
 			}
 			if( (app.gchr_flg[i] & KEY_DIR_18 ) != 0 ){

@@ -1050,7 +1050,7 @@ public partial class gameSystem
 				{
 					app.movKey = 0;
 					// おしているオブジェクトチェック追加
-					int osi_chr = talk_chk(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_muki[app.plyIdx], 1);
+					int osi_chr = talk_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_muki[app.plyIdx], 1);
 					if (osi_chr != -1 && (app.gchr_flg[app.plyIdx] & 192) == 0)
 					{
 						if(app.gchr_char_type[osi_chr] == 1)

@@ -49,7 +49,7 @@ public partial class gameSystem
 		{
 			// A full scan starts at map 2, so maps 0 and 1 are never scanned.
 			num7 = 2;
-			num8 = this.map_ptn_file_tbl.GetLength(0);
+			num8 = gameSystem.map_ptn_file_tbl.GetLength(0);
 			num5 = 0;
 		}
 		else

@@ -407,8 +407,8 @@ public partial class gameSystem
 		public short mini_map_put_w;
 		public int mini_map_wait;
 		public short mini_map_zoom;
-		public int[] mov_yuka_x = new int[16];	// moving floors
-		public int[] mov_yuka_y = new int[16];
+		public short[] mov_yuka_x = new short[8];	// per moving floor of mov_yuka_ctrl_chr: movement this frame
+		public short[] mov_yuka_y = new short[8];
 		public int null_parts_map_num;
 		public int[] oldMapX = new int[2];
 		public int[] oldMapY = new int[2];

@@ -97,8 +97,8 @@ public partial class gameSystem
 		public int data_FlgHalfDrawAlphaWork;
 		public int dlgDrwFlg;
 		public int[][] draw_2d_req_efe_tbl = new int[10][];
-		public short draw_chr_line;
-		public short[] draw_chr_line_fall = new short[2];
+		public int draw_chr_line;
+		public int[] draw_chr_line_fall = new int[2];
 		public int draw_chr_zoom;
 		public int[] draw_chr_zoom_fall = new int[2];
 		public int draw_chr_zoom_idx;
@@ -132,7 +132,7 @@ public partial class gameSystem
 		public int bk_bgm;
 		public int bk_bgm2;
 		public string[] bk_scr_msg = new string[3];
-		public int bk_scr_msg_up_flg;
+		public sbyte bk_scr_msg_up_flg;
 		public int bk_scr_msg_user_x;
 		public int bk_scr_msg_user_y;
 		public int bk_selLoopMode;
@@ -512,7 +512,7 @@ public partial class gameSystem
 		public int[] btl_chr_area = new int[12];
 		public int[] btl_chr_atk2 = new int[12];
 		public int[] btl_chr_bp_write = new int[12];
-		public int[] btl_chr_cen_x = new int[12];
+		public short[] btl_chr_cen_x = new short[12];
 		public short[] btl_chr_cen_y = new short[12];
 		public float[,] btl_chr_col = new float[12, 3];
 		public int btl_chr_death;
@@ -552,7 +552,7 @@ public partial class gameSystem
 		public short[,] btl_chr_scale_req2 = new short[30, 4];
 		public Vector3[,] btl_chr_scale_req2f = new Vector3[30, 2];
 		public int[] btl_chr_size = new int[12];
-		public short[] btl_chr_skill = new short[12];
+		public int[] btl_chr_skill = new int[12];
 		public sbyte[] btl_chr_skill_tag = new sbyte[12];
 		public int[] btl_chr_sp = new int[12];
 		public int[] btl_chr_sp_max = new int[12];
@@ -563,6 +563,7 @@ public partial class gameSystem
 		public int[] btl_chr_str = new int[12];
 		public int[] btl_chr_str2 = new int[12];
 		public int[] btl_chr_str_keep = new int[12];
+		public short[] btl_chr_top_y = new short[12];
 		public short[,] btl_chr_trans_req = new short[30, 6];
 		public Vector3[,] btl_chr_trans_reqf = new Vector3[30, 2];
 		public int[] btl_chr_turn = new int[12];
@@ -582,7 +583,7 @@ public partial class gameSystem
 		public GameObject[] btl_efe_obj_id_ijou = new GameObject[8];
 		public GameObject[] btl_efe_obj_id_tag = new GameObject[8];
 		public int btl_effect;
-		public short[] btl_emy_lv = new short[4];
+		public int[] btl_emy_lv = new int[4];
 		public sbyte btl_emy_max;
 		public sbyte btl_emy_max_lv;
 		public int[] btl_emy_no = new int[4];
@@ -662,7 +663,7 @@ public partial class gameSystem
 		public short btl_tut_flg;
 		public bool btl_tw_flg_set;
 		public int[] btl_up_damage = new int[12];
-		public sbyte btlaniTime;
+		public int btlaniTime;
 		public int btlaniTime2;
 		public int btldeathTime;
 		public int btlemyTime;
@@ -743,7 +744,7 @@ public partial class gameSystem
 		public int[,] keep_act_que_tbl = new int[12, 2];
 		public sbyte keep_atk_wait;
 		public short keep_btl_field;
-		public int[] keep_chr_narabi = new int[12];
+		public short[] keep_chr_narabi = new short[12];
 		public int keep_data_chk_start;
 		public int[] keep_death_hp = new int[4];
 		public int keep_kakin_point;
@@ -776,7 +777,7 @@ public partial class gameSystem
 		public int custom_add_lv;
 		public int custom_base_exp;
 		public short custom_base_lv;
-		public int[] custom_exp_list = new int[106];	// beside shop_price_list
+		public int[] custom_exp_list = new int[1000];	// beside shop_item_list
 		public int custom_sub_exp;
 		public short equ_ace;
 		public short equ_amr;
@@ -816,7 +817,7 @@ public partial class gameSystem
 		public int gatya_renzoku_flg;
 		public int gatya_renzoku_idx;
 		public int gatya_skip_flg;
-		public short[] generate_data = new short[11];
+		public short[] generate_data = new short[11];	// gacha result, laid out by gatya_item_generate
 		public byte kakin_gatya_flg;
 		public int kakin_gatya_level;
 		public byte kakin_gatya_mode;

@@ -152,4 +152,25 @@ public partial class gameSystem
 	{
 		SYS_BUTTON_ON = SYS_KEY_BUTTON_ON,		// sys_save bytes loaded and saved
 	}
+
+	// monster_dat_tbl[][KEY_DIR_7] flag
+	enum QADATA1
+	{
+		CUSTOM = 0x0800,
+	}
+
+	// equipment effect numbers for soubi_kouka_chk
+	enum skillAcEffect
+	{
+		AniRyac = 160,
+		FlyDown = 161,
+		Investigator = 162,
+		MerAce = 163,
+	}
+
+	// analytics index
+	enum unityID
+	{
+		moveMode = 60,
+	}
 }

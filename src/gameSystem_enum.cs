@@ -22,7 +22,7 @@ public enum MODE {
 
 // FLG: scr_flg indices
 public enum FLG {
-	セーブ禁止 = 59,
+	セーブ禁止 = 141,
 	ゲームオーバー中 = 142,		// 2: the battle may be ended from the game-over screen
 }
 

@@ -963,4 +963,21 @@ public partial class gameSystem
 		return -1;
 	}
 	#endregion
+
+	//------------------------------------------------------*
+	//	当たりグループ（GSYS.char_map_hit_tbl の行）取得		*
+	//------------------------------------------------------*
+	// The block bands atrWlk[KEY_DIR_2] .. [KEY_DIR_5] are solid in one corner quarter each (as in
+	// blk_hit_chk); any other blocking tile is solid whole and gives -1.
+	int map_hit_grp_chk(GameLib app, int mtyp) {
+		int[] band = { KEY_DIR_2, KEY_DIR_3, KEY_DIR_4, KEY_DIR_5 };
+		if (mtyp > app.atrWlk[KEY_DIR_1]) {
+			for (int i = 0; i < 4; i++) {
+				if (mtyp <= app.atrWlk[band[i]] && app.atrWlkCnt[band[i]] > 0) {
+					return 1 << i;
+				}
+			}
+		}
+		return -1;
+	}
 }

@@ -14,9 +14,10 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// mode 0 reads the opcode byte. Mode 2 reads the raw word as a short, a jump address or a
-	/// work number. Mode 1 reads the word as a value: 0x8000 plus a work number below 8000 gives
-	/// that work's value, and any other word is itself (so 65535 stays 65535).
+	/// mode 0 reads the opcode byte. Mode 2 reads the raw word, a jump address or a work number,
+	/// with 65535 (no destination) as -1. Mode 1 reads the word as a value: 0x8000 plus a work
+	/// number below 8000 gives that work's value, and any other word is itself (so 65535 stays
+	/// 65535).
 	/// </summary>
 	int get_scr_code(GameLib app, int idx, int mode = 0)
 	{
@@ -26,7 +27,7 @@ public partial class gameSystem
 		}
 		w = (app.scr_data[idx] & 0xFF) | ((app.scr_data[idx + 1] & 0xFF) << 8);
 		if (mode == 2) {
-			return (short)w;
+			return w == 0xFFFF ? -1 : w;
 		}
 		if ((w & 0x8000) != 0 && (w & 0x7FFF) < 8000) {
 			w &= 0x7FFF;

@@ -12,7 +12,6 @@ public partial class gameSystem
 	// slots (5 is the quick save), 6 kakin_hensu.
 	void _initRecordStore(GameLib app) {
 		try {
-			mem_path = Application.persistentDataPath + "/";
 			Directory.CreateDirectory(mem_path);
 		} catch (Exception) {
 			shared_data.err_code = 1;

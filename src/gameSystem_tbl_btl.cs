@@ -151,13 +151,13 @@ public partial class gameSystem
 	};
 
 	// [0] kind, [1] type, [2] image, [3] level, [4] group, [5] home map
-	public int[][] monster_dat_tbl2 = new int[][]
+	public short[][] monster_dat_tbl2 = new short[][]
 	{
-		new int[] { 0, 0, 0, 1, 0, 2 },
-		new int[] { 1, 0, 1, 2, 0, 2 },
-		new int[] { 2, 0, 2, 3, 0, 2 },
-		new int[] { 3, 0, 3, 4, 0, 3 },
-		new int[] { 4, 1, 4, 6, 0, 3 },
+		new short[] { 0, 0, 0, 1, 0, 2 },
+		new short[] { 1, 0, 1, 2, 0, 2 },
+		new short[] { 2, 0, 2, 3, 0, 2 },
+		new short[] { 3, 0, 3, 4, 0, 3 },
+		new short[] { 4, 1, 4, 6, 0, 3 },
 	};
 
 	public static string[] monster_name_tbl = new string[]
@@ -379,9 +379,9 @@ public partial class gameSystem
 	};
 
 	// tag think row, then 6-value event records ended by -1
-	public static int[][] btl_mon_thk_tbl = new int[][]
+	public static short[][] btl_mon_thk_tbl = new short[][]
 	{
-		new int[] { 0, -1 }, new int[] { 0, -1 }, new int[] { 0, -1 }, new int[] { 0, -1 },
+		new short[] { 0, -1 }, new short[] { 0, -1 }, new short[] { 0, -1 }, new short[] { 0, -1 },
 	};
 
 	public static sbyte[][] btl_mon_tag_thk_tbl = new sbyte[][]
@@ -402,26 +402,29 @@ public partial class gameSystem
 		{ -1, 0 },
 	};
 
-	// battle background per map
+	// battle background per map, from map 1
 	public static int[] btl_btbg_tbl = new int[]
 	{
-		0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
+		0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
+		0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
 	};
 
-	// background, stop indices, -1
+	// background, stop indices, -1; a first -1 means none
 	public static int[][] btl_btbg_chg_tbl = new int[][]
 	{
-		new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 },
-		new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 },
+		new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 },
+		new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 },
+		new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 },
+		new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 }, new int[] { -1 },
 	};
 
 	// monster groups per difficulty
-	public static int[][][] btl_guild_tbl = new int[][][]
+	public static short[][][] btl_guild_tbl = new short[][][]
 	{
-		new int[][] { new int[] { 0 }, new int[] { 1 } },
-		new int[][] { new int[] { 1, 2 } },
-		new int[][] { new int[] { 2, 3 } },
-		new int[][] { new int[] { 3 } },
+		new short[][] { new short[] { 0 }, new short[] { 1 } },
+		new short[][] { new short[] { 1, 2 } },
+		new short[][] { new short[] { 2, 3 } },
+		new short[][] { new short[] { 3 } },
 	};
 
 	public static int[] tougijyou_btl_cnt_tbl = new int[]

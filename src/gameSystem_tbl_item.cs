@@ -1,7 +1,7 @@
 public partial class gameSystem
 {
 	// first id of each item group: items, weapons, armour, (empty), sealed, legend; last is the end
-	public static int[] item_base_tbl = new int[]
+	public int[] item_base_tbl = new int[]
 	{
 		0, 100, 260, 358, 358, 465, 538,
 	};
@@ -101,7 +101,7 @@ public partial class gameSystem
 		new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 },
 	};
 
-	public static string[] item_nam_tbl = new string[]
+	public string[] item_nam_tbl = new string[]
 	{
 		"やくそう", "上やくそう", "まほうの水", "エリクサー", "いのちの粉", "ちからの実", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
@@ -155,8 +155,8 @@ public partial class gameSystem
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
-		"", "", "", "", "", "", "", "", "", "",
-		"", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "経験値アップ", "", "コインアップ",
+		"", "武器倉庫拡張", "はずす", "", "", "", "生成チケット", "",
 	};
 
 	// two lines per item
@@ -267,9 +267,9 @@ public partial class gameSystem
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
-		"", "", "", "", "", "", "", "", "", "",
-		"", "", "", "", "", "", "", "", "", "",
-		"", "", "", "", "", "",
+		"", "", "", "", "戦闘で得る経験値が増える。", "", "", "", "コインでの売値が上がる。", "",
+		"", "", "武器を10本多く持てる。", "", "装備をはずす。", "", "", "", "", "",
+		"", "", "武器や防具の生成に使う。", "", "", "",
 	};
 
 	public static int[] item_price_tbl = new int[]
@@ -780,7 +780,7 @@ public partial class gameSystem
 		0, 1, 2, 0, 1, 2, 0, 1, 2, 0,
 	};
 
-	public static int[] recipe_narabi_tbl = new int[]
+	public static short[] recipe_narabi_tbl = new short[]
 	{
 		0, 1, 2, 3,
 	};

@@ -38,6 +38,7 @@ namespace UnityEngine
 				if (ext == ".png" || ext == ".jpg") type = typeof(Texture2D);
 				else if (ext == ".ttf" || ext == ".otf" || ext == ".fontsettings") type = typeof(Font);
 				else if (ext == ".prefab") type = typeof(GameObject);
+				else if (ext == ".wav" || ext == ".ogg" || ext == ".mp3") type = typeof(AudioClip);
 				else type = typeof(TextAsset);
 			}
 			Object o;
@@ -46,6 +47,7 @@ namespace UnityEngine
 				t.LoadImage(File.ReadAllBytes(f));
 				o = t;
 			} else if (type == typeof(Font)) o = new Font();
+			else if (type == typeof(AudioClip)) o = AudioClip.FromFile(f);
 			else if (type == typeof(GameObject)) o = new GameObject(name, false);
 			else if (type == typeof(TextAsset)) o = new TextAsset(File.ReadAllBytes(f));
 			else return null;
@@ -226,7 +228,7 @@ namespace UnityEngine
 	public class Font : Object
 	{
 		// glyph cell size: wide characters take a full cell, others half
-		public int fontSize = 31;
+		const int fontSize = 31;
 		public Material material;
 		readonly HashSet<char> requested = new HashSet<char>();
 
@@ -262,11 +264,12 @@ namespace UnityEngine
 	public class AnimationState
 	{
 		public string name;
-		public float time, length = 1, weight;
+		public float time, length = 1;
+		internal float weight;
 		public int layer;
 		public WrapMode wrapMode;
-		public bool enabled;
-		public AnimationClip clip;
+		internal bool enabled;
+		internal AnimationClip clip;
 	}
 
 	// Each state plays by Time.Step; a state not yet known is made on first use with a clip of 1 second.
@@ -319,7 +322,7 @@ namespace UnityEngine
 		public void Rewind(string name) { this[name].time = 0; }
 		public void Stop() { foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0; } queue.Clear(); }
 		public void Stop(string name) { AnimationState s = this[name]; s.enabled = false; s.time = 0; }
-		public bool IsPlaying() { foreach (AnimationState s in states.Values) if (s.enabled) return true; return false; }
+		internal bool IsPlaying() { foreach (AnimationState s in states.Values) if (s.enabled) return true; return false; }
 		public bool IsPlaying(string name) { AnimationState s; return states.TryGetValue(name, out s) && s.enabled; }
 
 		internal static void StepAll(float dt)

@@ -1,11 +1,12 @@
 // Stands in for the Unity engine core (objects, components, transforms, coroutines, time, application,
 // player prefs, log): a plain stand-in, no renderer, no audio output. The host drives it (see Time.Step,
-// MonoBehaviour.StepCoroutines, GameObject.SendMessage, Input).
+// MonoBehaviour.Broadcast and StepCoroutines, Input).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
@@ -43,7 +44,6 @@ namespace UnityEngine
 		internal readonly List<Component> comps = new List<Component>();
 		public Transform transform { get; private set; }
 		public int layer;
-		public string tag = "Untagged";
 		public bool activeSelf { get; private set; }
 
 		public GameObject() : this("New Game Object", true) { }
@@ -58,7 +58,7 @@ namespace UnityEngine
 			if (isLive) live.Add(this);
 		}
 
-		public bool activeInHierarchy
+		internal bool activeInHierarchy
 		{
 			get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
@@ -116,19 +116,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		// calls the named method (public or private, no arguments) on each MonoBehaviour of this object,
-		// as the engine calls Awake/Start/Update/LateUpdate; the host uses it to drive the game
-		public void SendMessage(string method)
-		{
-			foreach (Component c in comps.ToArray()) {
-				if (c.destroyed || !(c is MonoBehaviour)) continue;
-				MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-				if (m == null) continue;
-				object r = m.Invoke(c, null);
-				if (r is IEnumerator) ((MonoBehaviour)c).StartCoroutine((IEnumerator)r);
-			}
-		}
-
 		internal override void OnDestroyed()
 		{
 			if (destroyed) return;
@@ -148,7 +135,7 @@ namespace UnityEngine
 		GameObject CloneTree(Transform parent)
 		{
 			GameObject g = new GameObject(name, true);
-			g.layer = layer; g.tag = tag; g.activeSelf = activeSelf;
+			g.layer = layer; g.activeSelf = activeSelf;
 			Transform t = g.transform;
 			t.localPosition = transform.localPosition; t.localRotation = transform.localRotation; t.localScale = transform.localScale;
 			if (parent != null) t.SetParent(parent, false);
@@ -205,7 +192,7 @@ namespace UnityEngine
 			if (worldPositionStays) { position = wp; rotation = wr; }
 		}
 
-		public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
+		internal Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
 		public Vector3 position
 		{
 			get { return _parent == null ? localPosition : _parent.TransformPoint(localPosition); }
@@ -228,8 +215,8 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-		public Vector3 InverseTransformPoint(Vector3 p)
+		internal Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
+		internal Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 s = lossyScale, v = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
@@ -277,6 +264,26 @@ namespace UnityEngine
 			running.Add(c);
 			Advance(c);
 			return c;
+		}
+
+		// Host: calls the named Unity message (Awake, Start, Update, LateUpdate: a method with no
+		// arguments, public or not) on every enabled MonoBehaviour of every active live GameObject;
+		// a message that returns IEnumerator is started as a coroutine.
+		public static void Broadcast(string method)
+		{
+			foreach (GameObject g in GameObject.live.ToArray()) {
+				if (!g.activeInHierarchy) continue;
+				foreach (Component c in g.comps.ToArray()) {
+					MonoBehaviour b = c as MonoBehaviour;
+					if (b == null || b.destroyed || !b.enabled) continue;
+					MethodInfo m = b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+					if (m == null) continue;
+					object r;
+					try { r = m.Invoke(b, null); }
+					catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+					if (r is IEnumerator) b.StartCoroutine((IEnumerator)r);
+				}
+			}
 		}
 
 		// Host: call once a frame, after Update (and after Time.Step), to move every waiting coroutine on.
@@ -388,12 +395,8 @@ namespace UnityEngine
 				return d;
 			}
 		}
-		public static bool HasKey(string k) { return D.ContainsKey(k); }
-		public static string GetString(string k, string def = "") { string v; return D.TryGetValue(k, out v) ? v : def; }
-		public static int GetInt(string k, int def = 0) { string v; int r; return D.TryGetValue(k, out v) && int.TryParse(v, out r) ? r : def; }
+		public static string GetString(string k, string def) { string v; return D.TryGetValue(k, out v) ? v : def; }
 		public static void SetString(string k, string v) { D[k] = v; }
-		public static void SetInt(string k, int v) { D[k] = v.ToString(); }
-		public static void DeleteKey(string k) { D.Remove(k); }
 		public static void Save()
 		{
 			List<string> l = new List<string>();

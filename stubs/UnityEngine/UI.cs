@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's UI, scene, event, audio-mixer and navigation parts: a plain stand-in,
+// Stands in for the Unity engine's UI, scene, event and navigation parts: a plain stand-in,
 // no renderer, no audio output. Only what the game names.
 using System.Collections.Generic;
 
@@ -12,19 +12,13 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-	public class Graphic : Behaviour
+	public class Text : Behaviour
 	{
+		public string text = "";
 		public Color color = Color.white;
 	}
 
-	public class Text : Graphic
-	{
-		public string text = "";
-		public Font font;
-		public int fontSize = 14;
-	}
-
-	public class Image : Graphic { }
+	public class Image : Behaviour { }
 }
 
 namespace UnityEngine.SceneManagement
@@ -43,11 +37,6 @@ namespace UnityEngine.EventSystems
 	{
 		public static EventSystem current;
 	}
-}
-
-namespace UnityEngine.Audio
-{
-	public class AudioMixer : Object { }
 }
 
 namespace UnityEngine.AI

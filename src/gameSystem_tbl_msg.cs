@@ -1,0 +1,433 @@
+public partial class gameSystem
+{
+	// name characters: A-Z 0-25, a-z 26-51, digits and signs 52-66, hiragana 67-147, katakana 148-228, accented capitals 229-252 and small letters 253-276
+	public string name_str_tbl = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789-!?. あいうえおかきくけこさしすせそたちつてとなにぬねのはひふへほまみむめもやゆよらりるれろわをんがぎぐげござじずぜぞだぢづでどばびぶべぼぱぴぷぺぽぁぃぅぇぉっゃゅょーアイウエオカキクケコサシスセソタチツテトナニヌネノハヒフヘホマミムメモヤユヨラリルレロワヲンガギグゲゴザジズゼゾダヂヅデドバビブベボパピプペポァィゥェォッャュョーÀÁÂÄÇÈÉÊËÌÍÎÏÑÒÓÔÖÙÚÛÜÝŒàáâäçèéêëìíîïñòóôöùúûüýœ";
+
+	// per input mode and button: the characters one press cycles through
+	public short[][][] name_input_btn_tbl = new short[][][]
+	{
+		new short[][] { new short[] { 0, 1, 2 }, new short[] { 3, 4, 5 }, new short[] { 6, 7, 8 }, new short[] { 9, 10, 11 }, new short[] { 12, 13, 14 }, new short[] { 15, 16, 17, 18 }, new short[] { 19, 20, 21 }, new short[] { 22, 23, 24, 25 } },
+		new short[][] { new short[] { 26, 27, 28 }, new short[] { 29, 30, 31 }, new short[] { 32, 33, 34 }, new short[] { 35, 36, 37 }, new short[] { 38, 39, 40 }, new short[] { 41, 42, 43, 44 }, new short[] { 45, 46, 47 }, new short[] { 48, 49, 50, 51 } },
+		new short[][] { new short[] { 52, 53, 54, 55, 56 }, new short[] { 57, 58, 59, 60, 61 }, new short[] { 62, 63, 64, 65, 66 } },
+		new short[][] { new short[] { 67, 68, 69, 70, 71 }, new short[] { 72, 73, 74, 75, 76 }, new short[] { 77, 78, 79, 80, 81 }, new short[] { 82, 83, 84, 85, 86 }, new short[] { 87, 88, 89, 90, 91 }, new short[] { 92, 93, 94, 95, 96 }, new short[] { 97, 98, 99, 100, 101 }, new short[] { 102, 103, 104 }, new short[] { 105, 106, 107, 108, 109 }, new short[] { 110, 111, 112 } },
+		new short[][] { new short[] { 148, 149, 150, 151, 152 }, new short[] { 153, 154, 155, 156, 157 }, new short[] { 158, 159, 160, 161, 162 }, new short[] { 163, 164, 165, 166, 167 }, new short[] { 168, 169, 170, 171, 172 }, new short[] { 173, 174, 175, 176, 177 }, new short[] { 178, 179, 180, 181, 182 }, new short[] { 183, 184, 185 }, new short[] { 186, 187, 188, 189, 190 }, new short[] { 191, 192, 193 } },
+	};
+
+	public string[][] name_input_btn_str_tbl = new string[][]
+	{
+		new string[] { "ABC", "DEF", "GHI", "JKL", "MNO", "PQRS", "TUV", "WXYZ" },
+		new string[] { "abc", "def", "ghi", "jkl", "mno", "pqrs", "tuv", "wxyz" },
+		new string[] { "0-4", "5-9", "-!?" },
+		new string[] { "あ", "か", "さ", "た", "な", "は", "ま", "や", "ら", "わ" },
+		new string[] { "ア", "カ", "サ", "タ", "ナ", "ハ", "マ", "ヤ", "ラ", "ワ" },
+	};
+
+	public string[] name_input_str_tbl = new string[]
+	{
+		"ret", "かな", "カナ", "英数",
+	};
+
+	public string[] name_input_str2_tbl = new string[]
+	{
+		"゛", "゜", "小", "決定",
+	};
+
+	public string[] name_input_str3_tbl = new string[]
+	{
+		"かな", "カナ", "ABC", "abc",
+	};
+
+	public static string[] chr_name_tbl = new string[]
+	{
+		"アレン", "リナ", "ガルド", "ミオ", "カイ", "セラ", "ドルフ", "ノア",
+	};
+
+	// question lines of each confirm window
+	public string[][] menu_sel_str_tbl = new string[][]
+	{
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "メニューを閉じますか？", "" },
+		new string[] { "タイトルへ戻りますか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "セーブしますか？", "" },
+		new string[] { "ロードしますか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "売りますか？", "" },
+		new string[] { "買いますか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "{0}へ移動しますか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "成長剤を{0}個使いますか？", "" },
+		new string[] { "{0}ANPを使いますか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+		new string[] { "よろしいですか？", "" },
+	};
+
+	// answers of each confirm window
+	public string[][] menu_sel_ans_str_tbl = new string[][]
+	{
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "1人目", "2人目", "3人目", "4人目", "5人目", "6人目", "7人目", "8人目" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "1人目", "2人目", "3人目", "4人目", "5人目", "6人目", "7人目", "8人目" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "1人目", "2人目", "3人目", "4人目", "5人目", "6人目", "7人目", "8人目" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ", "やめる" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+		new string[] { "はい", "いいえ" },
+	};
+
+	// [1] is the top button
+	public static string[] ask_str = new string[]
+	{
+		"いいえ", "はい",
+	};
+
+	public static string[] ask_str2 = new string[]
+	{
+		"はい", "いいえ",
+	};
+
+	public static string[] retry_str = new string[]
+	{
+		"リトライ", "タイトルへ",
+	};
+
+	// choice layouts by count - 2: x, button width, step
+	public static int[,] sel_btn_pos_tbl = new int[,]
+	{
+		{ 180, 280, 320 }, { 180, 280, 320 },
+		{ 80, 240, 270 }, { 40, 200, 220 },
+		{ 20, 170, 185 }, { 10, 140, 155 },
+		{ 10, 120, 132 }, { 10, 100, 115 },
+	};
+
+	// line orders for shuffled choices
+	public static int[][] rnd_sel_tbl = new int[][]
+	{
+		new int[] { 0, 1, 2, 3 }, new int[] { 1, 0, 2, 3 }, new int[] { 2, 0, 1, 3 }, new int[] { 1, 2, 0, 3 },
+		new int[] { 0, 2, 1, 3 }, new int[] { 2, 1, 0, 3 }, new int[] { 3, 1, 2, 0 }, new int[] { 1, 3, 0, 2 },
+	};
+
+	// per shop: plate, buy, sell, other
+	public string[,] shop_sel_msg_tbl = new string[,]
+	{
+		{ "いらっしゃい！", "何を買うかい？", "何を売るかい？", "ほかに用はあるかい？" },
+		{ "いらっしゃい！", "何を買うかい？", "何を売るかい？", "ほかに用はあるかい？" },
+		{ "いらっしゃい！", "何を買うかい？", "何を売るかい？", "ほかに用はあるかい？" },
+		{ "いらっしゃい！", "何を買うかい？", "何を売るかい？", "ほかに用はあるかい？" },
+		{ "いらっしゃい！", "何を買うかい？", "何を売るかい？", "ほかに用はあるかい？" },
+		{ "いらっしゃい！", "何を買うかい？", "何を売るかい？", "ほかに用はあるかい？" },
+		{ "いらっしゃい！", "何を買うかい？", "何を売るかい？", "ほかに用はあるかい？" },
+		{ "いらっしゃい！", "何を買うかい？", "何を売るかい？", "ほかに用はあるかい？" },
+	};
+
+	// two answers per choice page, per speaker
+	public static string[][] pre_response_tbl = new string[][]
+	{
+		new string[] { "そうだね。", "ちがうよ。", "たのむ。", "まかせて。" },
+		new string[] { "そうだね。", "ちがうよ。", "たのむ。", "まかせて。" },
+		new string[] { "そうだね。", "ちがうよ。", "たのむ。", "まかせて。" },
+		new string[] { "そうだね。", "ちがうよ。", "たのむ。", "まかせて。" },
+		new string[] { "そうだね。", "ちがうよ。", "たのむ。", "まかせて。" },
+		new string[] { "そうだね。", "ちがうよ。", "たのむ。", "まかせて。" },
+		new string[] { "そうだね。", "ちがうよ。", "たのむ。", "まかせて。" },
+		new string[] { "そうだね。", "ちがうよ。", "たのむ。", "まかせて。" },
+	};
+
+	public static string[] title_str_tbl = new string[]
+	{
+		"はじめから", "つづきから", "オプション", "ヘルプ", "サウンドテスト",
+	};
+
+	public static int[] top_msg_col_tbl = new int[]
+	{
+		0xffffff, 0xffff00, 0xff8080, 0x80ff80, 0x80c0ff,
+	};
+
+	public static short[] sound_test_num_tbl = new short[]
+	{
+		0, 1, 2, 3, 4, 5, 6, 7, 8,
+	};
+
+	public static string[] sound_test_str_tbl = new string[]
+	{
+		"タイトル", "フィールド", "町", "ダンジョン", "戦闘",
+		"ボス戦", "勝利", "イベント", "エンディング",
+	};
+
+	// title, message
+	public string[][] notify_achievement_tbl = new string[][]
+	{
+		new string[] { "実績解除", "はじめての戦闘に勝った。" },
+		new string[] { "実績解除", "はじめての戦闘に勝った。" },
+		new string[] { "実績解除", "はじめての戦闘に勝った。" },
+		new string[] { "実績解除", "はじめての戦闘に勝った。" },
+	};
+
+	public static string[] shokai_msg_str = new string[]
+	{
+		"ようこそ！",
+		"このゲームは王道のRPGです。",
+		"冒険の旅に出かけましょう。",
+	};
+
+	public static string[] analytics_qes_msg_str = new string[]
+	{
+		"アプリの品質向上のため",
+		"利用状況の情報を送信してもよろしいですか？",
+	};
+
+	public static string[] analytics_qes_str = new string[]
+	{
+		"はい", "いいえ",
+	};
+
+	public static string[] eula_qes_msg_str = new string[]
+	{
+		"利用規約とプライバシーポリシーを",
+		"お読みのうえ、同意してください。",
+	};
+
+	public static string[] e_eula_qes_msg_str = new string[]
+	{
+		"Please read the Terms of Use and",
+		"the Privacy Policy, and agree to them.",
+	};
+
+	public static string[] eula_qes_str = new string[]
+	{
+		"同意する", "同意しない",
+	};
+
+	public static string[] e_eula_qes_str = new string[]
+	{
+		"Agree", "Disagree",
+	};
+
+	public static string[] eula_pp_str = new string[]
+	{
+		"利用規約", "プライバシーポリシー",
+	};
+
+	public static string[] e_eula_pp_str = new string[]
+	{
+		"Terms of Use", "Privacy Policy",
+	};
+
+	// colour, line
+	public static string[][] prologue2_str = new string[][]
+	{
+		new string[] { "0", "遠い昔、この世界には" },
+		new string[] { "0", "古代の力が眠っていた。" },
+		new string[] { "1", "そして今、新たな冒険が始まる。" },
+	};
+
+	// image per prologue step, -1 none
+	public static int[][][] prologue_img_tbl = new int[][][]
+	{
+		new int[][] { new int[] { -1 } },
+		new int[][] { new int[] { -1 } },
+	};
+
+	public static string[] opt_idx_str = new string[]
+	{
+		"BGM", "効果音", "バトル演出", "オート戦闘", "メッセージ速度", "移動速度", "画面",
+		"振動", "通知", "ヘルプ表示", "カーソル記憶", "ミニマップ", "キー表示", "戦闘速度",
+		"エンカウント", "文字サイズ", "セーブ確認", "自動セーブ", "ボタン配置", "言語", "クリア特典",
+	};
+
+	// choice labels per option row
+	public static string[][] opt_dat_str = new string[][]
+	{
+		new string[] { "" },
+		new string[] { "" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "遅い", "普通", "速い" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+	};
+
+	// three lines per option
+	public static string[] opt_setumei_tbl = new string[]
+	{
+		"設定を変更します。", "", "", "設定を変更します。", "", "",
+		"設定を変更します。", "", "", "設定を変更します。", "", "",
+		"設定を変更します。", "", "", "設定を変更します。", "", "",
+		"設定を変更します。", "", "", "設定を変更します。", "", "",
+		"設定を変更します。", "", "", "設定を変更します。", "", "",
+		"設定を変更します。", "", "", "設定を変更します。", "", "",
+		"設定を変更します。", "", "", "設定を変更します。", "", "",
+		"設定を変更します。", "", "", "設定を変更します。", "", "",
+		"設定を変更します。", "", "", "設定を変更します。", "", "",
+		"設定を変更します。", "", "", "設定を変更します。", "", "",
+		"設定を変更します。", "", "",
+	};
+
+	// sys_save index of each option row
+	public static int[] sys_sav_tbl = new int[]
+	{
+		0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15,
+		16, 17, 18, 19, 20,
+	};
+
+	// ended by -1
+	public static int[][] opt_chg_chk_tbl = new int[][]
+	{
+		new int[] { -1, 0, 0, 0 },
+	};
+
+	public static string[] icade_opt_str = new string[]
+	{
+		"上", "下", "左", "右", "決定", "キャンセル",
+	};
+
+	public static string[] eng_icade_opt_str = new string[]
+	{
+		"Up", "Down", "Left", "Right", "OK", "Cancel",
+	};
+
+	public static string[] icade_opt_btn_str = new string[]
+	{
+		"Aボタン", "Bボタン", "Cボタン", "Dボタン",
+	};
+
+	public static string[] eng_icade_opt_btn_str = new string[]
+	{
+		"A button", "B button", "C button", "D button",
+	};
+}
