@@ -592,6 +592,9 @@ public partial class gameSystem
 				btl_auto_act(app, head);
 			}
 		}else{
+			// 番の始めは演出の待ちが残っていない
+			app.btlaniTime = 0;
+			app.startbtlaniTime = 0;
 			btl_emy_act(app, head);
 		}
 	}

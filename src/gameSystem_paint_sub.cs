@@ -296,7 +296,7 @@ public partial class gameSystem
 		{
 			// Boot sequence driven by gamMod: 0 checks storage, 0x14 opens the record store, 3
 			// loads the system save, 1 marks the first run, and 2 starts loader row 0 and the fade
-			// in phase 9.
+			// in phase 9, or the notice (78) while the analytics question is unanswered.
 			case 0:
 				_setSoftLabel(app, 0, "");
 				app.sftKeyChg = -1;
@@ -395,7 +395,7 @@ public partial class gameSystem
 					app.get_res_mode = 1;
 					app.get_res_mode_idx = 0;
 					app.draw_gage_len = 0;
-					app.gamPha = 9;
+					app.gamPha = (app.sys_save[KEY_DIR_MOVE] == 0) ? 78 : 9;
 					app.gage_disp_flg = 0;
 					// Starts at -1, so phase 9 spends one frame at -1 before the font load at 0.
 					app.fade_cnt = -1;
