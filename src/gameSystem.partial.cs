@@ -35,13 +35,18 @@ public partial class gameSystem
 	
 	int screen_ofx;
 	
-	public byte[] cobj_ani_type;
+	public byte[] cobj_ani_type = new byte[Defines.OBJ_DATA_MAX];
 	SHARED_DATA shared_data;
-	float[,] btl_cam_dat;
+	float[,] btl_cam_dat = {		// battle cameras: position, rotation, field of view
+		{ 0f, 2f, -8f, 10f, 0f, 0f, 30f }, { 0f, 2f, -8f, 10f, 0f, 0f, 30f }, { 0f, 2f, -8f, 10f, 0f, 0f, 30f },
+		{ 0f, 2f, -8f, 10f, 0f, 0f, 30f }, { 0f, 2f, -8f, 10f, 0f, 0f, 30f }, { 0f, 2f, -8f, 10f, 0f, 0f, 30f },
+		{ 0f, 2f, -8f, 10f, 0f, 0f, 30f }, { 0f, 2f, -8f, 10f, 0f, 0f, 30f }, { 0f, 2f, -8f, 10f, 0f, 0f, 30f },
+		{ 0f, 2f, -8f, 10f, 0f, 0f, 30f }, { 0f, 2f, -8f, 10f, 0f, 0f, 30f }, { 0f, 2f, -8f, 10f, 0f, 0f, 30f },
+	};
 
-	sbyte[] dam_move;
-	sbyte[] up_move;
-	sbyte[] multi_dam_pos;
+	sbyte[] dam_move = { 0, 4, 8, 11, 13, 14, 13, 11, 8, 4, 0, 2, 3, 2, 0 };	// damage number bounce, by 14 - count
+	sbyte[] up_move = { 0, 2, 4, 6, 8, 10, 12, 14, 16, 18, 20 };	// rising marks, by 10 - count
+	sbyte[] multi_dam_pos = { 0, 0, 24, -16, -24, -16, 24, 16, -24, 16, 48, 0, -48, 0 };	// x, y per hit of a combo
 	
 	/// <summary>
 	/// Run each frame over the damage request table. A slot is idle when its target [0] or its

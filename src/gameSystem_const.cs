@@ -120,9 +120,9 @@ public partial class gameSystem
 	// Touch event codes and touch-key constants of the key system.
 	enum fNum_Key
 	{
-		TOUCH_PRESS = 0,
-		TOUCH_MOVE = 1,
-		TOUCH_RELEASE = 2,
+		TOUCH_PRESS = 0,			// onTouchEventSub ev: 0 down, 1 up, 2 move (its thinning is for 2)
+		TOUCH_RELEASE = 1,
+		TOUCH_MOVE = 2,
 		SYS_TOUCH_NEW = -2,			// sys_key_req: mark every area for release
 		KEY_SFT_ATK = 0x12,			// sys_window_flg bits
 		KEY_SFT_DER = 0x40,

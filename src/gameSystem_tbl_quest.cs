@@ -30,10 +30,10 @@ public partial class gameSystem
 		new short[] { 0, 1, 2 }, new short[] { 0, 1, 2 },
 	};
 
-	// conditions: operator << 28 | scr_hensu index << 16 | value
+	// conditions (operator << 28 | index << 16 | value); none means always shown
 	public static int[][] quest_make_tbl = new int[][]
 	{
-		new int[] { 0 }, new int[] { 0 }, new int[] { 0 },
+		new int[] {  }, new int[] {  }, new int[] {  },
 	};
 
 	// reward item, count pairs
