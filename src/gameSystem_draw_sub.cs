@@ -388,6 +388,7 @@ public partial class gameSystem {
 			deco = 4;
 			__setColor(app , 0xffff00);
 		}
+		sys_key_req_num_tag(idx , 1);		// choice idx for the key cursor
 		draw_win_cur_area(app , x , y , w , h , col , deco , alpha , key);
 		drawString_sub(app , str , x + w / 2 , y + (h - font_size) / 2 , 5);
 		__setColor(app , now_col);

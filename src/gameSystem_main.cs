@@ -18,6 +18,10 @@ public partial class gameSystem
 		game_sys_init();
 		// the start-up picture init_start_draw shows on the first frame
 		image_set_tbl(14);
+		// fonts, resident images, then the map's own images
+		for (map_img_set_cnt = Glb.Def.IMG_MAP_SET_FONT; map_img_set_cnt <= Glb.Def.IMG_MAP_SET_HIJYOU; map_img_set_cnt++) {
+			map_img_set(gameLibWork);
+		}
 	}
 
 	// One frame: the layers restart, the game runs and draws, and the requests are flushed.
@@ -27,5 +31,11 @@ public partial class gameSystem
 		not_flip_cnt_ctrl();
 		game_exec();
 		req_flush(0);
+		// a map change asks for its resources to be read again (1), or only for the field to be set up (2)
+		if (coroutine_make_flg != 0) {
+			coroutine_pha = coroutine_make_flg;
+			coroutine_make_flg = 0;
+			StartCoroutine(coroutine_map_res_read(gameLibWork));
+		}
 	}
 }

@@ -865,15 +865,22 @@ public partial class gameSystem
 		1L << 62, 1L << 63,
 	};
 
-	// key code, key, -, up or down, -; ended by -1
+	// key code (the key_code_event_*_chk cases), 0 press / 1 release, button (0 up 1 right
+	// 2 down 3 left; 4096 | n: the button in sys_save[n]), 0 on key down / 1 on key up, source
+	// type; ended by -1. Codes 24..27 are the arrow keys (stick bits 1, 64, 8, 128), 34 Return.
 	public static int[][] icade_key_code_tbl = new int[][]
 	{
+		new int[] { 24, 0, 0, 0, 0 }, new int[] { 25, 0, 1, 0, 0 }, new int[] { 26, 0, 2, 0, 0 }, new int[] { 27, 0, 3, 0, 0 },
+		new int[] { 24, 1, 0, 1, 0 }, new int[] { 25, 1, 1, 1, 0 }, new int[] { 26, 1, 2, 1, 0 }, new int[] { 27, 1, 3, 1, 0 },
+		new int[] { 34, 0, 4096 | 102, 0, 1 }, new int[] { 34, 1, 4096 | 102, 1, 1 },
 		new int[] { -1, 0, 0, 0, 0 },
 	};
 
+	// joy bits of each button row (icade_joy_data_idx): rows 0..3 the directions, row 4 + n the
+	// button in sys_save[102 + n] (102 decide); columns by action type
 	public static int[][] icade_joy_tbl = new int[][]
 	{
-		new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 },
+		new int[] { 1, 0, 0, 0 }, new int[] { 64, 0, 0, 0 }, new int[] { 8, 0, 0, 0 }, new int[] { 128, 0, 0, 0 }, new int[] { 1024, 0, 0, 0 }, new int[] { 0, 0, 0, 0 },
 	};
 
 	public static sbyte[] icade_opt_typ_tbl = new sbyte[]

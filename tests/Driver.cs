@@ -50,10 +50,22 @@ public class Driver
 		return cond();
 	}
 
-	public void Tap(int x, int y)
+	// Taps at x, y (as the host's "tap X Y") until the condition holds.
+	public bool TapUntil(int x, int y, Func<bool> cond, int max = 300)
 	{
-		Input.Tap(x, y);
-		Frame();
-		Frame();
+		for (int i = 0; i < max && !cond(); i++) {
+			Input.Tap(x, y);
+			Frame();
+			Frame();
+		}
+		return cond();
+	}
+
+	// From a fresh save through the notice and the analytics question (answered "yes") to the title.
+	public void ToTitle()
+	{
+		TapUntil(480, 300, () => app.gamPha == 111);
+		TapUntil(480, 570, () => app.gamPha != 111);
+		TapUntil(480, 300, () => app.gamPha == 7);
 	}
 }

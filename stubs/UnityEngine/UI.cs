@@ -33,10 +33,7 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.EventSystems
 {
-	public class EventSystem : Behaviour
-	{
-		public static EventSystem current;
-	}
+	public class EventSystem : Behaviour { }
 }
 
 namespace UnityEngine.AI
