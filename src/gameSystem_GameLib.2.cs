@@ -712,7 +712,7 @@ public partial class gameSystem
 		public int taihou_bonus_gold;
 		public int taihou_csr_flg;
 		public int taihou_str;
-		public short[] toki_btl_skl_use_select = new short[2];
+		public short[] toki_btl_skl_use_select = new short[KEY_DIR_SC_UP];
 		public int top_tag_idx;
 		public bool trap_btl_flg;
 		public bool trap_btl_set_flg;

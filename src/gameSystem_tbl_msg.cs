@@ -316,12 +316,12 @@ public partial class gameSystem
 
 	public static string[] eula_qes_str = new string[]
 	{
-		"同意する", "同意しない",
+		"同意しない", "同意する",
 	};
 
 	public static string[] e_eula_qes_str = new string[]
 	{
-		"Agree", "Disagree",
+		"Disagree", "Agree",
 	};
 
 	public static string[] eula_pp_str = new string[]
@@ -401,8 +401,8 @@ public partial class gameSystem
 	// sys_save index of each option row
 	public static int[] sys_sav_tbl = new int[]
 	{
-		0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15,
-		16, 17, 18, 19, 20,
+		2, gameSystem.KEY_DIR_12, -1, 5, 7, 8, 6, 10, 11, 9, 12, 13, 14, 3, 15, 16,
+		21, 23, 33, 34, 35,
 	};
 
 	// ended by -1

@@ -297,12 +297,11 @@ namespace UnityEngine
 			}
 		}
 
+		// WWW and web requests finish at once here, so only timed waits and other coroutines hold
 		static bool Ready(Coroutine c)
 		{
 			object w = c.wait;
 			if (w is WaitForSeconds) return Time.time >= c.until;
-			if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
-			if (w is WWW) return ((WWW)w).isDone;
 			if (w is Coroutine) return ((Coroutine)w).done;
 			return true;
 		}

@@ -8,7 +8,7 @@ namespace UnityEngine
 	{
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
-		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+		internal float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -28,7 +28,7 @@ namespace UnityEngine
 		internal static Vector3 up { get { return new Vector3(0, 1, 0); } }
 		internal static Vector3 forward { get { return new Vector3(0, 0, 1); } }
 		internal static Vector3 right { get { return new Vector3(1, 0, 0); } }
-		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
+		internal float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		internal Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 		public void Set(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		internal static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
@@ -194,7 +194,7 @@ namespace UnityEngine
 		internal const float Rad2Deg = 180f / PI;
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-		public static float Clamp(float v, float lo, float hi) { return v < lo ? lo : v > hi ? hi : v; }
+		internal static float Clamp(float v, float lo, float hi) { return v < lo ? lo : v > hi ? hi : v; }
 		internal static float Clamp01(float v) { return Clamp(v, 0, 1); }
 	}
 }

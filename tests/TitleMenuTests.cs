@@ -1,0 +1,169 @@
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class TitleMenuTests
+{
+	// Title buttons with the licence check refusing (crack_flg set), centres of 266x72 keys.
+	const int HELP_X = 322, OPTION_X = 637, LOWER_Y = 551;
+	const int CONTINUE_X = 165, UPPER_Y = 431;
+
+	static void Frames(Driver d, int n)
+	{
+		for (int i = 0; i < n; i++) {
+			d.Frame();
+		}
+	}
+
+	static void Tap(Driver d, int x, int y)
+	{
+		Input.Tap(x, y);
+		Frames(d, 2);
+	}
+
+	static void Key(Driver d, KeyCode k)
+	{
+		Input.Press(k);
+		Frames(d, 2);
+	}
+
+	// The title first waits for a tap before it shows its buttons.
+	static Driver Title()
+	{
+		Driver d = new Driver();
+		d.ToTitle();
+		Assert.True(d.TapUntil(480, 300, () => d.app.logo_cnt == -1, 20));
+		Frames(d, 5);
+		return d;
+	}
+
+	static int point(Driver d)
+	{
+		return (d.app.kakin_hensu[0] & 0xffff) + d.app.kakin_hensu[1] * 65536;
+	}
+
+	[Fact]
+	public void AnOptionChangedOnTheOptionsScreenIsSavedAndReadBackAtTheNextBoot()
+	{
+		Driver d = new Driver();
+		d.ToTitle();
+		Assert.True(d.TapUntil(OPTION_X, LOWER_Y, () => d.app.gamPha == 19, 20));
+		Frames(d, 10);
+		Tap(d, 920, 320);		// next page: rows 4 to 7
+		Frames(d, 30);
+		Assert.Equal(4, d.app.selOptSta);
+		sbyte[] before = (sbyte[])d.app.sys_save.Clone();
+		Tap(d, 480, 300);		// the first tap picks row 5, the second changes it
+		Assert.Equal(5, d.app.selOpt);
+		Tap(d, 480, 300);
+		int changed = -1;
+		for (int i = 0; i < before.Length; i++) {
+			if (before[i] != d.app.sys_save[i]) {
+				Assert.Equal(-1, changed);
+				changed = i;
+			}
+		}
+		Assert.NotEqual(-1, changed);
+		sbyte now = d.app.sys_save[changed];
+
+		Key(d, KeyCode.Backspace);
+		Assert.True(d.Until(() => d.app.gamPha == 7, 120));
+		Assert.Equal((byte)now, File.ReadAllBytes(Path.Combine(d.data_path, "savedata0"))[changed]);
+
+		Driver again = new Driver(d.data_path);
+		Assert.True(again.Until(() => again.app.gamPha == 7));
+		Assert.Equal(now, again.app.sys_save[changed]);
+	}
+
+	[Fact]
+	public void HelpOpensATopicAndBackLeadsToTheListThenToTheTitle()
+	{
+		Driver d = new Driver();
+		d.ToTitle();
+		Assert.True(d.TapUntil(HELP_X, LOWER_Y, () => d.app.gamPha == 18, 20));
+		Frames(d, 10);
+		Key(d, KeyCode.Return);		// the first key after taps only turns the key cursor on
+		Key(d, KeyCode.Return);
+		Assert.Equal(1, d.app.sys_menu_pha);
+		Key(d, KeyCode.DownArrow);		// scrolls the page within its lines
+		Key(d, KeyCode.RightArrow);
+		Frames(d, 10);
+		Assert.Equal(1, d.app.sys_menu_pha);
+		Key(d, KeyCode.Backspace);
+		Frames(d, 10);
+		Assert.Equal(0, d.app.sys_menu_pha);
+		Assert.Equal(18, d.app.gamPha);
+		Key(d, KeyCode.Backspace);
+		Assert.True(d.Until(() => d.app.gamPha == 7, 120));
+	}
+
+	[Fact]
+	public void ContinueWithoutAQuickSaveIsRefusedAndTheTitleStays()
+	{
+		Driver d = Title();
+		Tap(d, CONTINUE_X, UPPER_Y);
+		Assert.Equal(1, d.app.selNum);
+		Frames(d, 20);
+		Assert.Equal(7, d.app.gamPha);
+
+		Key(d, KeyCode.Return);		// key cursor on, at new game
+		Key(d, KeyCode.LeftArrow);
+		Assert.Equal(1, d.app.selNum);
+		Key(d, KeyCode.Return);
+		Frames(d, 20);
+		Assert.Equal(7, d.app.gamPha);
+		Assert.Equal(0, d.app.continue_flg);
+	}
+
+	[Fact]
+	public void TheLicenceCheckDropsTheReviewButtonAndCentresOptions()
+	{
+		Driver d = Title();
+		Tap(d, 795, LOWER_Y);		// where review stands when the check passes
+		Frames(d, 10);
+		Assert.Equal(7, d.app.gamPha);
+		Assert.True(d.TapUntil(740, LOWER_Y, () => d.app.gamPha == 19, 20));
+	}
+
+	[Fact]
+	public void TheInquiryAndPageButtonsOnlyOpenTheStandInWindowsAndComeBack()
+	{
+		Driver d = Title();
+		Binding.calls.Clear();
+		Tap(d, 850, 20);
+		Assert.True(d.Until(() => d.app.gamPha == 7, 60));
+		Assert.Contains(Binding.calls, c => c.StartsWith("otoiawase_req"));
+		Frames(d, 10);
+		Tap(d, 50, 20);
+		Assert.True(d.Until(() => d.app.gamPha == 7, 60));
+		Assert.Contains(Binding.calls, c => c.StartsWith("jump_web_page2"));
+	}
+
+	[Fact]
+	public void APurchaseCreditsOnlyThePointsTheStoreReportsAndOnlyOnce()
+	{
+		Driver d = new Driver();
+		d.ToTitle();
+		FieldInfo req = typeof(gameSystem).GetField("kakin_req_flg", BindingFlags.NonPublic | BindingFlags.Instance);
+		Binding.point_add = 0;
+		Binding.calls.Clear();
+		req.SetValue(d.game, 6);		// what the save before a purchase leaves
+		Frames(d, 5);
+		Assert.Contains("priritec_point_buy", Binding.calls);
+		Assert.Equal(0, (int)req.GetValue(d.game));
+		Assert.Equal(0, point(d));
+
+		Binding.point_add = 500;
+		req.SetValue(d.game, 6);
+		Frames(d, 5);
+		Assert.Equal(500, point(d));
+		req.SetValue(d.game, 7);		// a later point check with nothing new bought
+		Frames(d, 5);
+		Assert.Equal(500, point(d));
+
+		Driver again = new Driver(d.data_path);
+		Assert.True(again.Until(() => again.app.gamPha == 7));
+		Assert.Equal(500, point(again));
+	}
+}
