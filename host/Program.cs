@@ -1,7 +1,7 @@
 // The host example: it does Unity's part for the game and no more. It makes the GameObject with
 // its camera and gameSystem, calls the Unity messages (Awake and Start once, Update and
 // LateUpdate each frame), steps time and coroutines, and turns each typed line into input for
-// the next frame: a key name (Return, Escape, UpArrow, ...), "tap X Y", or an empty line for a
+// the next frame: a key name (Return, Backspace, UpArrow, ...), "tap X Y", or an empty line for a
 // frame with no input. The end of input ends the program.
 using System;
 using UnityEngine;

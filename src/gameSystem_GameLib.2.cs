@@ -58,7 +58,7 @@ public partial class gameSystem
 		public short[][] sav_tmp_dat = new short[5][];	// rows from app_mem_init
 		public string[][] sav_tmp_dat_name = new string[5][];	// rows from app_mem_init
 		public int save_item_chr_idx;
-		public string[] save_now_scr_msg = new string[4];
+		public string[] save_now_scr_msg = { "", "", "", "" };
 		public int scut_save_flg;
 		public int srnd_push_idx;
 		public long[] srnd_w = new long[2];	// slot 0 runs srnd, slot 1 is kept in sys_save
@@ -127,10 +127,10 @@ public partial class gameSystem
 		public int msg_null_flg;
 		public int[] msg_num = new int[32];	// numbers read from one script command
 		public int msg_num_cnt;
-		public int msgFlg;
+		public int msgFlg = 8 | gameSystem.SYS_KEY_BUTTON_OFF | gameSystem.SYS_KEY_BUTTON_MOVE_END;	// message window, portraits, text
 		public int ncall_idx;
 		public int not_scr_msg_draw_cnt;
-		public string[] now_scr_msg = new string[4];
+		public string[] now_scr_msg = { "", "", "", "" };
 		public int npc_eve_req;
 		public int old_scr_msg_wait;
 		public int ret_cnt;
@@ -155,7 +155,7 @@ public partial class gameSystem
 		public int scr_loop_flg;
 		public string[] scr_msg = new string[4];	// message lines
 		public int[] scr_msg_cnt = new int[4];
-		public int scr_msg_cnt_add;
+		public int scr_msg_cnt_add = 5;	// typing speed, slow until txt_spd_chg reads the option
 		public int scr_msg_cnt_max;
 		public sbyte scr_msg_disp_up_flg;
 		public int scr_msg_draw_chk;

@@ -81,14 +81,32 @@ public partial class gameSystem
 	/// </summary>
 	void run_scr(GameLib app)
 	{
+		// with no message up, a screen effect (a warp's fade) steps here; a finished one is cleared
+		if (app.scr_msg_idx == -1 && app.scr_msg_wait == 0 && app.efe_draw_flg != 0) {
+			if ((app.efe_draw_flg & 128) == 0) {
+				disp_efe_ctrl(app);
+			}
+			else {
+				app.efe_draw_flg = 0;
+			}
+		}
+		// the hero moves before the script: the world map (299 <= 0) or a field map
+		if (app.scr_hensu[299] <= 0) {
+			player_world_main(app);
+		}
+		else {
+			gctrl_player_main(app);
+		}
 		scr_go(app, 0);
 	}
 
 	/// <summary>
-	/// Empties the message lines and the typing count before a new message is laid out.
+	/// Empties the message lines and the typing count and ends the wait before a new message is
+	/// laid out (or the script goes on after the last page).
 	/// </summary>
 	void scr_msg_clr(GameLib app)
 	{
+		app.scr_msg_wait = 0;
 		app.scr_msg_line = 0;
 		app.scr_msg_put_cnt = 0;
 		app.scr_msg_cnt_max = 0;

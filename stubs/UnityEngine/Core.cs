@@ -379,12 +379,14 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, string> d;
+		static string dPath;	// the file d was read from: a new data folder reads its own
 		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.txt"); } }
 		static Dictionary<string, string> D
 		{
 			get {
-				if (d == null) {
+				if (d == null || dPath != FilePath) {
 					d = new Dictionary<string, string>();
+					dPath = FilePath;
 					if (File.Exists(FilePath))
 						foreach (string l in File.ReadAllLines(FilePath)) {
 							int i = l.IndexOf('\t');
