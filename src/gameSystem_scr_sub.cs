@@ -81,6 +81,9 @@ public partial class gameSystem
 	/// </summary>
 	void run_scr(GameLib app)
 	{
+		int i;
+		// this frame's counts and cell holds start afresh before anyone moves
+		run_scr_work_clr(app);
 		// with no message up, a screen effect (a warp's fade) steps here; a finished one is cleared
 		if (app.scr_msg_idx == -1 && app.scr_msg_wait == 0 && app.efe_draw_flg != 0) {
 			if ((app.efe_draw_flg & 128) == 0) {
@@ -96,6 +99,28 @@ public partial class gameSystem
 		}
 		else {
 			gctrl_player_main(app);
+		}
+		// the other characters (the hero moved above), then every character's animation count
+		for (i = 0; i < app.eveChrCnt; i++) {
+			if (i != app.plyIdx && gchr_chk_life(app, i)) {
+				gchr_think(app, i, 0);
+			}
+		}
+		for (i = 0; i < app.eveChrCnt; i++) {
+			if (app.gchr_flg[i] != 0 && (app.gchr_flg[i] & KEY_DIR_SHARP) == 0) {
+				gchr_cnt_ctrl(app, i);
+			}
+		}
+		// a \G mini game (msg_game_set) runs by its kind until it sets scr_hensu[276] to 1
+		if (app.scr_hensu[276] == 2) {
+			switch (app.scr_hensu[277]) {
+			case 9:
+				kakin_chk_ctrl(app);
+				break;
+			case 12:
+				procMessageGameWait(app);
+				break;
+			}
 		}
 		scr_go(app, 0);
 	}

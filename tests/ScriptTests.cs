@@ -1,0 +1,62 @@
+using UnityEngine;
+using Xunit;
+
+// Map 2 (src/Resources/mstr_003) also holds a villager (character 1) at cell 8,7 facing right, of
+// move type 11: he walks his way a cell at a time and turns back at a wall.
+public class ScriptTests
+{
+	// title -> new game -> first map -> its warp to map 3 -> the door back to map 2 (hero at 180,240)
+	static Driver BackOnMap2()
+	{
+		Driver d = new Driver();
+		d.ToTitle();
+		Assert.True(d.TapUntil(480, 430, () => d.app.gamPha == 113));
+		Assert.True(d.TapUntil(480, 570, () => d.app.gamPha != 113, 20));
+		Assert.True(d.TapUntil(243, 421, () => d.app.gamPha != 57, 20));
+		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
+		d.Until(() => false, 10);
+		Input.Hold(KeyCode.RightArrow);
+		Assert.True(d.Until(() => d.app.gchr_x[d.app.plyIdx] >= 600, 60));
+		Input.Release(KeyCode.RightArrow);
+		d.Until(() => false, 10);
+		Input.Hold(KeyCode.DownArrow);
+		Assert.True(d.Until(() => d.app.scr_hensu[299] == 2, 60));
+		Input.Release(KeyCode.DownArrow);
+		Assert.True(d.Until(() => d.app.gamPha == 13, 60));
+		return d;
+	}
+
+	[Fact]
+	public void AWalkingVillagerGoesHisWayAnimatingAndTurnsBackAtTheWall()
+	{
+		Driver d = BackOnMap2();
+		int x = d.app.gchr_x[1], ptn = d.app.gchr_ptn_cnt[1];
+		d.Until(() => false, 10);
+		Assert.True(d.app.gchr_x[1] > x);
+		Assert.NotEqual(ptn, d.app.gchr_ptn_cnt[1]);
+		// cell 15 is wall: he stops on cell 14 and walks back
+		Assert.True(d.Until(() => d.app.gchr_x[1] == 840, 150));
+		Assert.True(d.Until(() => d.app.gchr_x[1] < 840, 10));
+		Assert.Equal(2, d.app.gchr_move_muki[1]);
+		Assert.Equal(420, d.app.gchr_y[1]);
+		Assert.Equal(180, d.app.gchr_x[d.app.plyIdx]);
+		Assert.Equal(240, d.app.gchr_y[d.app.plyIdx]);
+	}
+
+	[Fact]
+	public void TheHeroStandingInHisWayStopsTheVillagerOnTheNextCell()
+	{
+		Driver d = BackOnMap2();
+		d.Until(() => false, 40);
+		// three cells down: the hero stands on cell 3,7, in the villager's row
+		Input.Hold(KeyCode.DownArrow);
+		Assert.True(d.Until(() => d.app.gchr_y[d.app.plyIdx] >= 405, 30));
+		Input.Release(KeyCode.DownArrow);
+		d.Until(() => false, 5);
+		Assert.Equal(420, d.app.gchr_y[d.app.plyIdx]);
+		int min = 9999;
+		Assert.False(d.Until(() => (min = System.Math.Min(min, d.app.gchr_x[1])) < 240, 300));
+		Assert.Equal(240, d.app.gchr_x[1]);
+		Assert.Equal(180, d.app.gchr_x[d.app.plyIdx]);
+	}
+}
