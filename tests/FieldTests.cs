@@ -6,7 +6,8 @@ using Xunit;
 // cell 3,3, sets flag 1500 and, until map 3 was seen, warps there (hero at 120,120). Map 3 sets flag
 // 1501, holds a villager (character 1) at cell 2,4 who says "Hello." and then sets flag 1502 and
 // counts variable 1001, and a door at cell 10,5 back to map 2, cell 3,4. Both maps are 16 x 11
-// cells of floor ringed by wall.
+// cells of floor ringed by wall. Map 2 also holds a walking villager at cell 8,7 and its warp
+// character (see ScriptTests).
 public class FieldTests
 {
 	// title -> new game -> licence accepted -> easy mode
