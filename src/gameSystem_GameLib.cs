@@ -124,7 +124,7 @@ public partial class gameSystem
 		public int list_camera_cancel;
 
 		// messages, dialogs, name input
-		public System.Text.StringBuilder[] a_msg = { new System.Text.StringBuilder(), new System.Text.StringBuilder(), new System.Text.StringBuilder() };
+		public System.Text.StringBuilder[] a_msg = { new System.Text.StringBuilder(), new System.Text.StringBuilder(), new System.Text.StringBuilder(), new System.Text.StringBuilder() };	// lines 0..3
 		public sbyte[] any_buff = new sbyte[0x80000];	// file reads of up to 0x80000 bytes
 		public string[] any_str = new string[4];
 		public bool auto_moji_non_kasoku_flg;

@@ -782,6 +782,10 @@ public partial class gameSystem
 	void select_shop_item(GameLib app, int kind)
 	{
 		int csr, item, price;
+		// 「戻る」ラベルで戻るキーが SOFT1 になる (9 は呼び元が置く)
+		if (kind != 9) {
+			app.sftKeyChg = 3;
+		}
 		if ((app.joyTrg & _KEY_DIR_SOFT1) != 0) {
 			snd_req_sub(app, KEY_DIR_9, 1);
 			if (kind == 9) {
@@ -790,6 +794,7 @@ public partial class gameSystem
 			}
 			else {
 				app.scr_hensu[301] = 0;
+				app.sftKeyChg = 0;
 			}
 			return;
 		}
@@ -800,11 +805,11 @@ public partial class gameSystem
 		else if ((app.joyCnt & 8) != 0) {
 			csr += 2;
 		}
-		else if ((app.joyCnt & 64) != 0) {
-			csr--;
-		}
-		else if ((app.joyCnt & 128) != 0) {
+		else if ((app.joyCnt & DEF_KEY_RIGHT) != 0) {
 			csr++;
+		}
+		else if ((app.joyCnt & DEF_KEY_LEFT) != 0) {
+			csr--;
 		}
 		if (csr != app.menu_csr && csr >= 0 && csr < app.mnuMax) {
 			snd_req_sub(app, KEY_DIR_8, 1);
@@ -831,10 +836,14 @@ public partial class gameSystem
 				app.menu_csr = Math.Min(csr, Math.Max(app.mnuMax - 1, 0));
 				app.menu_idx_start = app.menu_csr / 6 * 6;
 			}
-			else if (price >= 0 && shop_money_get(app) >= price && item_chk(app, item, 3) != 0 && app.scr_flg[2] != 2) {
-				snd_req_sub(app, KEY_DIR_9, 1);
-				item_chk(app, item, 1);
-				shop_money_add(app, -price);
+			else if (price >= 0 && shop_money_get(app) >= price) {
+				// 確認 3 は scr_flg[2] が 2 なら持ちきれない
+				item_chk(app, item, 3);
+				if (app.scr_flg[2] != 2) {
+					snd_req_sub(app, KEY_DIR_9, 1);
+					item_chk(app, item, 1);
+					shop_money_add(app, -price);
+				}
 			}
 		}
 		window_draw(app, 10, 10, 184, KEY_DIR_MAX, 8192, 5, 100);
