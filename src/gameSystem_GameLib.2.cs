@@ -61,10 +61,10 @@ public partial class gameSystem
 		public string[] save_now_scr_msg = { "", "", "", "" };
 		public int scut_save_flg;
 		public int srnd_push_idx;
-		public long[] srnd_w = new long[2];	// slot 0 runs srnd, slot 1 is kept in sys_save
-		public long[] srnd_x = new long[2];
-		public long[] srnd_y = new long[2];
-		public long[] srnd_z = new long[2];
+		public long[] srnd_w = { 88675123, 88675123 };	// slot 0 runs srnd, slot 1 is kept in sys_save
+		public long[] srnd_x = { 123456789, 123456789 };
+		public long[] srnd_y = { 362436069, 362436069 };
+		public long[] srnd_z = { 521288629, 521288629 };
 		public sbyte[] sys_save = new sbyte[421];	// saved from 0 for SYS_KEY_BUTTON_ON bytes
 		public int taiken_save_flg;
 		public short[] tmp_hensu = new short[5 * 121];	// 5 save rows of 121

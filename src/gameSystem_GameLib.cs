@@ -158,10 +158,10 @@ public partial class gameSystem
 		public string[] code_put_work_str = new string[10];	// slots named by one digit
 		public short cur_msg_len;
 		public string diaStr;
-		public string diaSubStr;
+		public string diaSubStr = "";
 		public int diaTim;
 		public int dia_str_col_num;
-		public string[] dia_sub_str = new string[2];
+		public string[] dia_sub_str = { "", "" };
 		public int dia_sub_str_col_num;
 		public int dialogFlg;
 		public int dialog_disp_flg;
@@ -727,10 +727,10 @@ public partial class gameSystem
 		public int[] getItemRareLv = new int[8];
 		public short[] getWepSetIdx = new short[8];
 		public int get_bskill_num;
-		public int get_exp_late;
-		public int get_exp_late2;
-		public int get_gold_late;
-		public int get_gold_late2;
+		public int get_exp_late = 1;
+		public int get_exp_late2 = 1;
+		public int get_gold_late = 1;
+		public int get_gold_late2 = 1;
 		public int get_item_cnt;
 		public int[] get_skill_tbl_idx = new int[4];
 		public bool hinshi_hit_flg;

@@ -91,10 +91,26 @@ public partial class gameSystem
 			}
 			else {
 				app.efe_draw_flg = 0;
+				// the encounter flash (encounter_chk) has ended: the battle with group scr_hensu[317]
+				if (app.map_effect_mode == 1) {
+					app.map_effect_mode = 0;
+					app.gamPha = 32;
+					return;
+				}
 			}
 		}
+		// fresh encounter counters asked for by a map load, a new game or the script
+		if (app.encounter_init_flg != 0) {
+			encounter_init(app);
+		}
+		// an open menu, or the shop list (select_shop_item), takes the input instead of the hero
+		if (app.mnuFlg != 0 && app.scr_msg_idx == -1 && app.scr_msg_wait == 0) {
+			kakin_chk_ctrl(app);
+		}
+		else if (app.scr_hensu[301] != 0) {
+		}
 		// the hero moves before the script: the world map (299 <= 0) or a field map
-		if (app.scr_hensu[299] <= 0) {
+		else if (app.scr_hensu[299] <= 0) {
 			player_world_main(app);
 		}
 		else {

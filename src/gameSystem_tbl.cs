@@ -816,6 +816,7 @@ public partial class gameSystem
 
 	public static int[] win_col_ptn_tbl = new int[]
 	{
+		140, 140, 140, 140, 140, 140, 140, 140, 140, 140, 140, 140, 140, 140, 140, 140,
 		140, 140, 140, 140, 140, 140, 140, 140,
 	};
 

@@ -165,10 +165,10 @@ public partial class gameSystem
 		"スライム", "おおねずみ", "こうもり", "ゴブリン", "おおかみ",
 	};
 
-	// built by the map scan
-	public short[] monster_life_tbl = null;
+	// home map of each monster (-1 none yet), filled by the map scan
+	public short[] monster_life_tbl = { -1, -1, -1, -1, -1 };
 
-	public short[] monster_life_cnt_tbl = null;
+	public short[] monster_life_cnt_tbl = { 0, 0, 0, 0, 0 };
 
 	// [0]..[3] members, [4] [5] count range, [6] kept member, [7] its limit
 	public short[][] monster_group_tbl = new short[][]

@@ -6,10 +6,10 @@ public partial class gameSystem
 		0, 100, 260, 358, 358, 465, 538,
 	};
 
-	// [0] kind bits (1 weapon, 2 armour, 4 head, 8 ring, 16 field use, 32 battle use, 128 legend), [1] group, [2] use kind, [3] who may equip
+	// [0] kind bits (1 weapon, 2 armour, 4 head, 8 ring, 16 field use, 32 kept when used (64 not), 128 legend), [1] group, [2] use kind, [3] who may equip
 	public int[][] item_dat_tbl = new int[][]
 	{
-		new int[] { 48, 0, 1, 255 }, new int[] { 48, 0, 2, 255 }, new int[] { 48, 0, 12, 255 }, new int[] { 48, 0, 20, 255 }, new int[] { 48, 0, 33, 255 }, new int[] { 48, 0, 72, 255 },
+		new int[] { 16, 0, 1, 255 }, new int[] { 16, 0, 2, 255 }, new int[] { 16, 0, 12, 255 }, new int[] { 16, 0, 20, 255 }, new int[] { 16, 0, 33, 255 }, new int[] { 16, 0, 72, 255 },
 		new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 },
 		new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 },
 		new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 }, new int[] { 0, 0, 0, 0 },

@@ -209,7 +209,7 @@ public partial class gameSystem
 
 	public static string[] retry_str = new string[]
 	{
-		"リトライ", "タイトルへ",
+		"復活する", "リトライ", "タイトルへ",
 	};
 
 	// choice layouts by count - 2: x, button width, step
