@@ -103,6 +103,8 @@ public partial class gameSystem
 		if (app.encounter_init_flg != 0) {
 			encounter_init(app);
 		}
+		// under a script lock or a message gctrl_player_main reads no keys
+		app.play_lock_cnt = Scr_lock_chk(app) ? 1 : 0;
 		// an open menu, or the shop list (select_shop_item), takes the input instead of the hero
 		if (app.mnuFlg != 0 && app.scr_msg_idx == -1 && app.scr_msg_wait == 0) {
 			kakin_chk_ctrl(app);

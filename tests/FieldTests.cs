@@ -144,6 +144,24 @@ public class FieldTests
 	}
 
 	[Fact]
+	public void AHeldArrowDoesNotWalkTheHeroWhileTheVillagersMessageIsOpen()
+	{
+		Driver d = OnMap3();
+		Walk(d, KeyCode.DownArrow, 30);
+		Decide(d);
+		Assert.Equal("Hello.", d.app.scr_msg[0]);
+		Walk(d, KeyCode.RightArrow, 30);
+		Assert.Equal(120, X(d));
+		Assert.Equal(180, Y(d));
+		for (int i = 0; i < 4 && d.app.scr_flg[1502] == 0; i++) {
+			Decide(d);
+		}
+		Assert.Equal(1, d.app.scr_flg[1502]);
+		Walk(d, KeyCode.RightArrow, 10);
+		Assert.True(X(d) > 120);
+	}
+
+	[Fact]
 	public void AStepIsQuickSavedAndContinueFromTheTitlePutsTheHeroBack()
 	{
 		Driver d = OnMap3();
