@@ -149,6 +149,7 @@ public partial class gameSystem
 	void btl_cock_draw(GameLib app){
 		int i;
 		string[] com_str = { "逃げる", "防御", "おまかせ", "攻撃" };
+		string[] com_str2 = { "アイテム", "スキル" };
 		if(app.btl_pha == 2 || app.btl_pha == 6 || app.btl_pha == 7){
 			for(i = app.btl_ply_max; i < app.btl_chr_max; i++){
 				if(app.btl_chr_hp[i] > 0){
@@ -160,10 +161,19 @@ public partial class gameSystem
 			tag_sel_draw(app);
 		}
 		if(app.btl_pha == 2 && !app.btl_auto_flg && app.btl_act_que_tbl[0] < app.btl_ply_max){
+			if(app.btl_com_pha == 2){
+				app.cptDrw |= 4;	// btl_skill_item_menu
+				return;
+			}
 			window_draw(app, 20 - screen_ofx, 400 - screen_ofy, 200, 4 * 40 + 16, 0x800, 8, 100);
+			window_draw(app, 230 - screen_ofx, 440 - screen_ofy, 200, 2 * 40 + 16, 0x800, 8, 100);
 			for(i = 0; i < 4; i++){
-				__setColor(app, (i == app.selBtl) ? 0xFFFF00 : 0xFFFFFF);
+				__setColor(app, (i == app.selBtl && app.btl_com_pha == 0) ? 0xFFFF00 : 0xFFFFFF);
 				drawString_sub(app, com_str[i], 50 - screen_ofx, 408 + i * 40 - screen_ofy, 8);
+			}
+			for(i = 1; i < 3; i++){
+				__setColor(app, (i == app.selBtl && app.btl_com_pha == 1) ? 0xFFFF00 : 0xFFFFFF);
+				drawString_sub(app, com_str2[i - 1], 260 - screen_ofx, 408 + i * 40 - screen_ofy, 8);
 			}
 		}
 	}
@@ -331,7 +341,11 @@ public partial class gameSystem
 		}
 	}
 
-	// コマンド入力 (selBtl: 0 逃げる, 1 防御, 2 おまかせ, 3 攻撃)
+	/// <summary>
+	/// コマンド入力。btl_com_pha 0 は左の列 (selBtl: 0 逃げる, 1 防御, 2 おまかせ, 3 攻撃)、
+	/// 1 は右の列 (selBtl: 1 アイテム, 2 スキル)、2 は一覧 (item_show_mode 1 アイテム, 2 スキル) の選択中。
+	/// 一覧で決めると menu_item_ctrl / menu_skill_ctrl がターゲット選択 (6/7) へ進める。
+	/// </summary>
 	void btl_com_input(GameLib app){
 		int head = app.btl_act_que_tbl[0];
 		if(app.btl_auto_flg || (app.btl_chr_flg[head] & 0x80000) != 0){
@@ -341,15 +355,53 @@ public partial class gameSystem
 		if(app.command_ini_wait_time > 0){
 			return;
 		}
-		if((app.joyTrg & DEF_KEY_UP) != 0){
-			app.selBtl = (sbyte)((app.selBtl + 3) % 4);
+		if(app.btl_com_pha == 2){
+			if((app.joyTrg & _KEY_DIR_SOFT1) != 0){
+				snd_req_sub(app, KEY_DIR_9, 1);
+				app.item_show_mode = 0;
+				app.btl_com_pha = 1;
+				app.sftKeyChg = 0;
+			}else if(app.item_show_mode == 1){
+				menu_item_ctrl(app);
+			}else{
+				menu_skill_ctrl(app);
+			}
+			return;
+		}
+		if((app.joyTrg & (DEF_KEY_LEFT | DEF_KEY_RIGHT)) != 0){
+			app.btl_com_pha ^= 1;
+			if(app.btl_com_pha == 1 && (app.selBtl == 0 || app.selBtl == 3)){
+				app.selBtl = 2;
+			}
 			snd_req_sub(app, KEY_DIR_8, 1);
-		}else if((app.joyTrg & DEF_KEY_DOWN) != 0){
-			app.selBtl = (sbyte)((app.selBtl + 1) % 4);
+		}else if((app.joyTrg & (DEF_KEY_UP | DEF_KEY_DOWN)) != 0){
+			if(app.btl_com_pha == 1){
+				app.selBtl = (sbyte)(3 - app.selBtl);
+			}else if((app.joyTrg & DEF_KEY_UP) != 0){
+				app.selBtl = (sbyte)((app.selBtl + 3) % 4);
+			}else{
+				app.selBtl = (sbyte)((app.selBtl + 1) % 4);
+			}
 			snd_req_sub(app, KEY_DIR_8, 1);
 		}else if((app.joyTrg & _KEY_DIR_SELECT) != 0){
 			snd_req_sub(app, KEY_DIR_9, 1);
 			app.selBtlBk = app.selBtl;
+			if(app.btl_com_pha == 1){
+				app.show_chr = (sbyte)head;
+				app.itemIdx = app.itemIdxSta = 0;
+				if(app.selBtl == 1){
+					app.selGrp = 0;
+					item_list_make(app, 0);
+					sel_ctrl_init(app, 1, app.selGrp, 6);
+					app.item_show_mode = 1;
+				}else{
+					skl_pos_dat_get(app, head, 0);
+				}
+				app.selSys = (app.have_item_list_max > 0) ? 1 : 0;
+				app.sftKeyChg = 3;	// 戻る
+				app.btl_com_pha = 2;
+				return;
+			}
 			switch(app.selBtl){
 				case 0:
 					app.btl_pha = 3;
@@ -404,6 +456,7 @@ public partial class gameSystem
 		}else if((app.joyTrg & _KEY_DIR_SELECT) != 0){
 			int tag = st + app.selUse;
 			app.ret_btl_pha_idx = 0;
+			app.sftKeyChg = 0;
 			if(app.btl_com_dat == 3){
 				btl_item_use_dat_set(app, app.itemIdx, 1, tag);
 				btl_item_exec(app);
