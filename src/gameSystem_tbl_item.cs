@@ -768,11 +768,12 @@ public partial class gameSystem
 		0, 1, 2, 3, 4, 5, 6, 7, 8, 9,
 	};
 
-	// attribute sum, then the result for each material group
+	// attribute sum (a digit each of attributes 0..4: 200 is two of attribute 2), then the
+	// result for each material group
 	public static int[,] gouse_make_tbl = new int[,]
 	{
-		{ 2, 0, 100, 260 }, { 3, 1, 101, 261 },
-		{ 4, 2, 102, 311 }, { 5, 3, 103, 358 },
+		{ 200, 0, 100, 260 }, { 110, 1, 101, 261 },
+		{ 20, 2, 102, 311 }, { 210, 3, 103, 358 },
 	};
 
 	public static int[] gousei_group_tbl = new int[]
@@ -785,23 +786,24 @@ public partial class gameSystem
 		0, 1, 2, 3,
 	};
 
-	public static int[][] gousei_item_remake_tbl = null;
+	// the crafting caches below belong to one game (a fresh game starts them empty)
+	public int[][] gousei_item_remake_tbl = null;
 
-	public static int[] gousei_item_remake_sort_tbl = null;
+	public int[] gousei_item_remake_sort_tbl = null;
 
-	public static int sozai1_cash_data = -1;
+	public int sozai1_cash_data = -1;
 
-	public static int sozai2_cash_data = -1;
+	public int sozai2_cash_data = -1;
 
-	public static int sozai3_cash_data = -1;
+	public int sozai3_cash_data = -1;
 
-	public static long[] soze_cash_tbl = new long[KEY_DIR_16];
+	public long[] soze_cash_tbl = new long[KEY_DIR_16];
 
-	public static int[] soze_cash_tbl_data = new int[KEY_DIR_16];
+	public int[] soze_cash_tbl_data = new int[KEY_DIR_16];
 
-	public static int soze_cash_tbl_cnt = 0;
+	public int soze_cash_tbl_cnt = 0;
 
-	public static int soze_cash_tbl_cnt_idx = 0;
+	public int soze_cash_tbl_cnt_idx = 0;
 
 	// reward item by exp tier
 	public static int[][] housyu_chg_tbl = new int[][]
