@@ -251,7 +251,13 @@ public partial class gameSystem {
 		gctrl_v2_ctrl_draw(app);
 		if(app.mnuFlg != 0)
 			app.cptDrw |= app.mnuFlg;
-		if(app.scr_hensu[301] != 0)
+		// shop 6 is the quest board (shop_mode 10); leaving it clears auto_quest_lock_flg
+		if(app.scr_hensu[301] != 0 && app.shop_mode == 10) {
+			menu_mission_ctrl(app);
+			if(app.auto_quest_lock_flg == 0)
+				app.scr_hensu[301] = 0;
+		}
+		else if(app.scr_hensu[301] != 0)
 			select_shop_item(app , app.scr_hensu[301]);
 		if(app.dlgDrwFlg != 0)
 			app.cptDrw |= app.dlgDrwFlg;

@@ -3,17 +3,17 @@ public partial class gameSystem
 	// least hunter rank, icon, exp row
 	public static int[][] quest_data_tbl = new int[][]
 	{
-		new int[] { 0, 0, 1 }, new int[] { 0, 1, 1 }, new int[] { 1, 2, 1 },
+		new int[] { 0, 0, 1 }, new int[] { 0, 1, 1 }, new int[] { 1, 2, 1 }, new int[] { 0, 0, 1 },
 	};
 
 	public static string[] quest_name_tbl = new string[]
 	{
-		"スライム退治", "薬草あつめ", "ゴブリン討伐",
+		"スライム退治", "薬草あつめ", "ゴブリン討伐", "旅立ち",
 	};
 
 	public static string[] quest_mini_setumei_tbl = new string[]
 	{
-		"スライムを倒そう。", "やくそうを集めよう。", "ゴブリンを倒そう。",
+		"スライムを倒そう。", "やくそうを集めよう。", "ゴブリンを倒そう。", "村を出よう。",
 	};
 
 	// lines; generated quests format map and monster into 0 and count into 1
@@ -22,30 +22,33 @@ public partial class gameSystem
 		new string[] { "{0}に出る{1}を", "{0}匹倒してください。", "報酬が出ます。" },
 		new string[] { "やくそうを集めてください。", "", "" },
 		new string[] { "ゴブリンを倒してください。", "", "" },
+		new string[] { "村を出て草原へ向かおう。", "", "" },
 	};
 
-	// quest order of the two lists
+	// quest order of the story list and the quest list (neither empty; the board lists both, so no
+	// quest is in two)
 	public short[][] quest_narabi_tbl = new short[][]
 	{
-		new short[] { 0, 1, 2 }, new short[] { 0, 1, 2 },
+		new short[] { 3 }, new short[] { 0, 1, 2 },
 	};
 
-	// conditions (operator << 28 | index << 16 | value); none means always shown
+	// board conditions (operator << 28 | index << 16 | value), all must hold; none means never shown.
+	// 0x101A0000: scr_hensu[26] (hunter rank) >= 0
 	public static int[][] quest_make_tbl = new int[][]
 	{
-		new int[] {  }, new int[] {  }, new int[] {  },
+		new int[] { 0x101A0000 }, new int[] { 0x101A0000 }, new int[] { 0x101A0000 }, new int[] { },
 	};
 
 	// reward item, count pairs
 	public static int[][] quest_housyu_tbl = new int[][]
 	{
-		new int[] { 0, 3 }, new int[] { 1, 2 }, new int[] { 2, 1 },
+		new int[] { 0, 3 }, new int[] { 1, 2 }, new int[] { 2, 1 }, new int[] { },
 	};
 
 	// map of each quest
 	public static int[,] quest_map_data_tbl = new int[,]
 	{
-		{ 2 }, { 2 }, { 3 },
+		{ 2 }, { 2 }, { 3 }, { 2 },
 	};
 
 	// area name per map
