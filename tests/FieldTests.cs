@@ -7,7 +7,8 @@ using Xunit;
 // 1501, holds a villager (character 1) at cell 2,4 who says "Hello." and then sets flag 1502 and
 // counts variable 1001, and a door at cell 10,5 back to map 2, cell 3,4. Both maps are 16 x 11
 // cells of floor ringed by wall. Map 2 also holds a walking villager at cell 8,7 and its warp
-// character (see ScriptTests).
+// character (see ScriptTests); map 3 a shopkeeper at cell 14,4 (ShopTests) and a quest board at
+// cell 2,1 (MenuJobTests).
 public class FieldTests
 {
 	// title -> new game -> licence accepted -> easy mode

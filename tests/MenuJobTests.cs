@@ -152,13 +152,20 @@ public class MenuJobTests
 		Assert.Equal(0x20, d.app.mnuFlg);
 	}
 
-	// The quest board is shop 6: the script sets variable 301 to 6 and makes the shop list.
+	// The quest board is shop 6. On map 3 it stands on cell 2,1, right above the hero's start
+	// (character 4, label 5 of src/Resources/mstr_004): its talk sets variable 301 to 6, which makes
+	// the list. Leaving asks the map script for its label 44, which ends the talk (variable 3, flag 36).
 	static void OpenBoard(Driver d)
 	{
-		d.app.scr_hensu[301] = 6;
-		Call(d, "shop_menu_make", d.app, 6, 0);
-		d.Until(() => false, 5);
-		Press(d, KeyCode.Return, 10);	// key mode
+		Input.Hold(KeyCode.UpArrow);	// the board stops him: he only turns to face it
+		d.Until(() => false, 10);
+		Input.Release(KeyCode.UpArrow);
+		d.Until(() => false, 10);
+		Assert.Equal(120, d.app.gchr_y[d.app.plyIdx]);
+		Press(d, KeyCode.Return, 10);
+		Assert.Equal(6, d.app.scr_hensu[301]);
+		Assert.Equal(10, d.app.shop_mode);
+		Assert.Equal(0, d.app.selUse);	// the key that talked opens no quest
 	}
 
 	[Fact]
@@ -177,9 +184,18 @@ public class MenuJobTests
 		Assert.Equal(1, d.app.scr_flg[397]);
 		Press(d, KeyCode.Return, 10);
 		Assert.Equal(0, d.app.selUse);
-		Press(d, KeyCode.Backspace, 10);
+		Press(d, KeyCode.Backspace, 1);
 		Assert.Equal(0, d.app.scr_hensu[301]);
 		Assert.Equal(44, d.app.scr_hensu[3]);	// leaving asks the map script for its label 44
+		d.Until(() => false, 5);
+		Assert.Equal(0, d.app.scr_hensu[3]);
+		Assert.Equal(0, d.app.scr_flg[36]);
+		// the lock is gone: the hero walks again
+		int x = d.app.gchr_x[d.app.plyIdx];
+		Input.Hold(KeyCode.RightArrow);
+		d.Until(() => false, 10);
+		Input.Release(KeyCode.RightArrow);
+		Assert.True(d.app.gchr_x[d.app.plyIdx] > x);
 	}
 
 	[Fact]
