@@ -349,35 +349,36 @@ public partial class gameSystem
 		new int[][] { new int[] { -1 } },
 	};
 
+	// option rows; rows 0 and 1 are volume gauges, 2 resets volumes, 8 opens the settings screen, 18 the sound test
 	public static string[] opt_idx_str = new string[]
 	{
-		"BGM", "効果音", "バトル演出", "オート戦闘", "メッセージ速度", "移動速度", "画面",
-		"振動", "通知", "ヘルプ表示", "カーソル記憶", "ミニマップ", "キー表示", "戦闘速度",
-		"エンカウント", "文字サイズ", "セーブ確認", "自動セーブ", "ボタン配置", "言語", "クリア特典",
+		"効果音", "BGM", "音量リセット", "バトル演出", "ミニマップ", "16方向移動", "メッセージ速度",
+		"操作モード", "詳細設定", "戦闘スキップ", "回復ボタン", "サブメニューボタン", "ショートカットボタン", "振動",
+		"ウィンドウ不透明", "かんたん設定", "他プレイヤー立ち絵", "小矢印表示", "サウンドテスト", "キーパッド", "ユーザーキーパッド",
 	};
 
-	// choice labels per option row
+	// choice labels per option row, indexed by the slot's value
 	public static string[][] opt_dat_str = new string[][]
 	{
 		new string[] { "" },
 		new string[] { "" },
+		new string[] { "実行" },
 		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "通常", "全体" },
 		new string[] { "OFF", "ON" },
-		new string[] { "OFF", "ON" },
-		new string[] { "OFF", "ON" },
-		new string[] { "遅い", "普通", "速い" },
-		new string[] { "OFF", "ON" },
-		new string[] { "OFF", "ON" },
-		new string[] { "OFF", "ON" },
-		new string[] { "OFF", "ON" },
-		new string[] { "OFF", "ON" },
-		new string[] { "OFF", "ON" },
-		new string[] { "OFF", "ON" },
+		new string[] { "遅い", "速い", "瞬間" },
+		new string[] { "タッチA", "タッチB", "キーA", "キーB" },
+		new string[] { "設定" },
 		new string[] { "OFF", "ON" },
 		new string[] { "OFF", "ON" },
 		new string[] { "OFF", "ON" },
 		new string[] { "OFF", "ON" },
 		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "OFF", "ON" },
+		new string[] { "再生" },
 		new string[] { "OFF", "ON" },
 		new string[] { "OFF", "ON" },
 	};
@@ -385,24 +386,35 @@ public partial class gameSystem
 	// three lines per option
 	public static string[] opt_setumei_tbl = new string[]
 	{
-		"設定を変更します。", "", "", "設定を変更します。", "", "",
-		"設定を変更します。", "", "", "設定を変更します。", "", "",
-		"設定を変更します。", "", "", "設定を変更します。", "", "",
-		"設定を変更します。", "", "", "設定を変更します。", "", "",
-		"設定を変更します。", "", "", "設定を変更します。", "", "",
-		"設定を変更します。", "", "", "設定を変更します。", "", "",
-		"設定を変更します。", "", "", "設定を変更します。", "", "",
-		"設定を変更します。", "", "", "設定を変更します。", "", "",
-		"設定を変更します。", "", "", "設定を変更します。", "", "",
-		"設定を変更します。", "", "", "設定を変更します。", "", "",
-		"設定を変更します。", "", "",
+		"効果音の音量を変更します。", "", "",
+		"BGMの音量を変更します。", "", "",
+		"音量を初期値に戻します。", "", "",
+		"バトル演出の表示を切り替えます。", "", "",
+		"ミニマップの表示を切り替えます。", "", "",
+		"キー操作の16方向移動を切り替えます。", "", "",
+		"メッセージの表示速度を変更します。", "", "",
+		"操作モードを切り替えます。", "", "",
+		"詳細な設定を行います。", "", "",
+		"弱い敵との戦闘のスキップを切り替えます。", "", "",
+		"回復ボタンの表示を切り替えます。", "", "",
+		"サブメニューボタンの表示を切り替えます。", "", "",
+		"ショートカットボタンの表示を切り替えます。", "", "",
+		"振動を切り替えます。", "", "",
+		"ウィンドウの不透明表示を切り替えます。", "", "",
+		"かんたん設定を切り替えます。", "", "",
+		"他のプレイヤーの立ち絵を切り替えます。", "", "",
+		"小矢印の表示を切り替えます。", "", "",
+		"曲を選んで再生します。", "", "",
+		"キーパッドの表示を切り替えます。", "", "",
+		"ユーザーキーパッドを切り替えます。", "", "",
 	};
 
-	// sys_save index of each option row
+	// sys_save index of each option row (the slots the reset-all branch of menu_option_ctrl names), -1 none
 	public static int[] sys_sav_tbl = new int[]
 	{
-		2, gameSystem.KEY_DIR_12, -1, 5, 7, 8, 6, 10, 11, 9, 12, 13, 14, 3, 15, 16,
-		21, 23, 33, 34, 35,
+		2, gameSystem.KEY_DIR_12, -1, gameSystem.KEY_DIR_8, 65, gameSystem.KEY_DIR_ANA_ALL2, 6,
+		gameSystem.KEY_DIR_14, -1, gameSystem.KEY_DIR_31, gameSystem.KEY_DIR_15, gameSystem.KEY_DIR_ALL, gameSystem.KEY_DIR_MAX, 3,
+		63, 61, 67, gameSystem.KEY_DIR_16, -1, gameSystem.KEY_DIR_MENU, gameSystem.USER_KEY_BUTTON_MAX,
 	};
 
 	// ended by -1

@@ -76,6 +76,65 @@ public class TitleMenuTests
 		Assert.Equal(now, again.app.sys_save[changed]);
 	}
 
+	static Driver Options()
+	{
+		Driver d = new Driver();
+		d.ToTitle();
+		Assert.True(d.TapUntil(OPTION_X, LOWER_Y, () => d.app.gamPha == 19, 20));
+		Frames(d, 10);
+		return d;
+	}
+
+	[Fact]
+	public void TheControlModeRowLandsInKeyDir14AndItsTouchOrKeySubSlot()
+	{
+		Driver d = Options();
+		Tap(d, 920, 320);		// next page: rows 4 to 7
+		Frames(d, 30);
+		Tap(d, 480, 510);		// picks row 7
+		Assert.Equal(7, d.app.selOpt);
+		sbyte[] before = (sbyte[])d.app.sys_save.Clone();
+		Tap(d, 480, 510);
+		for (int i = 0; i < before.Length; i++) {
+			bool mine = i == gameSystem.KEY_DIR_14 || i == 62;
+			Assert.True(mine ? d.app.sys_save[i] == 1 : before[i] == d.app.sys_save[i], "slot " + i);
+		}
+		Tap(d, 480, 510);
+		Tap(d, 480, 510);
+		Assert.Equal(3, d.app.sys_save[gameSystem.KEY_DIR_14]);		// read as the key mode
+		Assert.Equal(1, d.app.sys_save[gameSystem.KEY_DIR_28]);
+		Tap(d, 480, 510);
+		Assert.Equal(0, d.app.sys_save[gameSystem.KEY_DIR_14]);
+	}
+
+	[Fact]
+	public void ResetAllPutsEveryOptionRowBackOnOneOfItsChoices()
+	{
+		Driver d = Options();
+		int[] cnt = (int[])typeof(gameSystem).GetField("opt_idx_cnt", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d.game);
+		foreach (int s in gameSystem.sys_sav_tbl) {
+			if (s >= 0) {
+				d.app.sys_save[s] = -1;
+			}
+		}
+		// the reset-all branch (selOpt 99, answer yes) that no row reaches in play
+		d.app.selOpt = 99;
+		d.app.selSubMnu = 1;
+		d.app.selAsk = 0;
+		d.app.joyTrg = gameSystem._KEY_DIR_SELECT;
+		typeof(gameSystem).GetMethod("menu_option_ctrl", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(d.game, new object[] { d.app });
+		for (int r = 0; r < gameSystem.sys_sav_tbl.Length; r++) {
+			int s = gameSystem.sys_sav_tbl[r];
+			if (s >= 0) {
+				Assert.InRange(d.app.sys_save[s], 0, cnt[r] - 1);
+			}
+		}
+		Assert.Equal(60, d.app.sys_save[gameSystem.KEY_DIR_12]);
+		Assert.Equal(1, d.app.sys_save[3]);
+		d.app.selOpt = 0;
+		Frames(d, 5);		// every row draws its reset choice
+	}
+
 	[Fact]
 	public void HelpOpensATopicAndBackLeadsToTheListThenToTheTitle()
 	{
