@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,51 +8,15 @@ using Xunit;
 // 87 (2 EN, a cut at one enemy); item 0 heals 50. Battles come from map 3's encounter rows.
 public class BattleCommandTests
 {
-	static object Call(Driver d, string name, params object[] a)
-	{
-		foreach (MethodInfo m in typeof(gameSystem).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)) {
-			if (m.Name == name && m.GetParameters().Length == a.Length) {
-				return m.Invoke(d.game, a);
-			}
-		}
-		throw new MissingMethodException(name);
-	}
-
-	static void Press(Driver d, KeyCode k, int frames = 5)
-	{
-		Input.Press(k);
-		d.Until(() => false, frames);
-	}
-
 	// New game to map 3, down into the encounter rows and up and down there until the hero's
 	// first command.
 	static Driver ToBattle(Action<Driver> before = null)
 	{
-		Driver d = new Driver();
-		d.ToTitle();
-		Assert.True(d.TapUntil(480, 430, () => d.app.gamPha == 113));
-		Assert.True(d.TapUntil(480, 570, () => d.app.gamPha != 113, 20));
-		Assert.True(d.TapUntil(243, 421, () => d.app.gamPha != 57, 20));
-		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
-		d.Until(() => false, 10);
+		Driver d = Driver.OnMap3();
 		if (before != null) {
 			before(d);
 		}
-		Input.Hold(KeyCode.RightArrow);
-		d.Until(() => false, 20);
-		Input.Release(KeyCode.RightArrow);
-		d.Until(() => false, 10);
-		Input.Hold(KeyCode.DownArrow);
-		d.Until(() => d.app.gchr_y[d.app.plyIdx] >= 420, 100);
-		Input.Release(KeyCode.DownArrow);
-		for (int i = 0; i < 40 && d.app.gamPha == 13; i++) {
-			KeyCode k = (i % 2 == 0) ? KeyCode.DownArrow : KeyCode.UpArrow;
-			Input.Hold(k);
-			d.Until(() => d.app.gamPha != 13, 8);
-			Input.Release(k);
-			d.Until(() => d.app.gamPha != 13, 4);
-		}
-		Assert.True(d.Until(() => d.app.gamPha == 34 && d.app.btl_pha == 2, 600));
+		d.ToBattle();
 		d.Until(() => d.app.command_ini_wait_time == 0, 60);
 		// the random state is seeded from the clock; fixed here so a hit never turns into a miss
 		d.app.srnd_x[0] = 123456789;
@@ -77,14 +40,14 @@ public class BattleCommandTests
 	{
 		Driver d = ToBattle();
 		int en = d.app.btl_energy_write, hp = EnemyHp(d);
-		Press(d, KeyCode.RightArrow);
+		d.Press(KeyCode.RightArrow);
 		Assert.Equal(2, d.app.selBtl);
-		Press(d, KeyCode.Return);
+		d.Press(KeyCode.Return);
 		Assert.Equal(2, d.app.btl_com_pha);
 		Assert.Equal(87, d.app.have_item_list[d.app.itemIdx]);
-		Press(d, KeyCode.Return, 15);	// choosing locks the keys a few frames
+		d.Press(KeyCode.Return, 15);	// choosing locks the keys a few frames
 		Assert.Equal(7, d.app.btl_pha);
-		Press(d, KeyCode.Return);
+		d.Press(KeyCode.Return);
 		Assert.Equal(en - 2, d.app.btl_energy_write);
 		Assert.True(d.Until(() => d.app.btl_pha != 4, 400));
 		Assert.True(EnemyHp(d) < hp);
@@ -95,17 +58,17 @@ public class BattleCommandTests
 	{
 		Driver d = ToBattle(g => {
 			g.app.scr_flg[720] = 2;
-			Call(g, "sint_set2", g.app, g.app.scr_hensu, 394 + g.app.scr_hensu[269], 1115 + g.app.scr_hensu[269], 10);
+			g.Call("sint_set2", g.app, g.app.scr_hensu, 394 + g.app.scr_hensu[269], 1115 + g.app.scr_hensu[269], 10);
 		});
 		Assert.Equal(10, d.app.btl_chr_hp_write[0]);
-		Press(d, KeyCode.LeftArrow);
-		Press(d, KeyCode.DownArrow);
+		d.Press(KeyCode.LeftArrow);
+		d.Press(KeyCode.DownArrow);
 		Assert.Equal(1, d.app.selBtl);
-		Press(d, KeyCode.Return);
+		d.Press(KeyCode.Return);
 		Assert.Equal(1, d.app.item_show_mode);
-		Press(d, KeyCode.Return, 15);
+		d.Press(KeyCode.Return, 15);
 		Assert.Equal(6, d.app.btl_pha);
-		Press(d, KeyCode.Return);
+		d.Press(KeyCode.Return);
 		Assert.Equal(1, d.app.scr_flg[720]);
 		Assert.True(d.Until(() => d.app.btl_pha != 4, 400));
 		Assert.Equal(60, d.app.btl_chr_hp_write[0]);
@@ -115,28 +78,28 @@ public class BattleCommandTests
 	public void BackLeavesTheTargetChoiceAndTheListAndASkillBeyondTheEnIsRefused()
 	{
 		Driver d = ToBattle();
-		Press(d, KeyCode.RightArrow);
-		Press(d, KeyCode.Return);
-		Press(d, KeyCode.Return, 15);	// choosing locks the keys a few frames
+		d.Press(KeyCode.RightArrow);
+		d.Press(KeyCode.Return);
+		d.Press(KeyCode.Return, 15);	// choosing locks the keys a few frames
 		Assert.Equal(7, d.app.btl_pha);
-		Press(d, KeyCode.Backspace);
+		d.Press(KeyCode.Backspace);
 		Assert.Equal(2, d.app.btl_pha);
 		Assert.Equal(2, d.app.btl_com_pha);
-		Press(d, KeyCode.Backspace);
+		d.Press(KeyCode.Backspace);
 		Assert.Equal(1, d.app.btl_com_pha);
 		// with 1 EN the skill stays in the list, and attack still works from the first column
 		d.app.btl_energy_write = 1;
-		Press(d, KeyCode.Return);
-		Press(d, KeyCode.Return);
+		d.Press(KeyCode.Return);
+		d.Press(KeyCode.Return);
 		Assert.Equal(2, d.app.btl_pha);
 		Assert.Equal(1, d.app.btl_energy_write);
-		Press(d, KeyCode.Backspace);
-		Press(d, KeyCode.RightArrow);
-		Press(d, KeyCode.DownArrow);
+		d.Press(KeyCode.Backspace);
+		d.Press(KeyCode.RightArrow);
+		d.Press(KeyCode.DownArrow);
 		Assert.Equal(0, d.app.btl_com_pha);
 		Assert.Equal(3, d.app.selBtl);
 		int hp = EnemyHp(d);
-		Press(d, KeyCode.Return);
+		d.Press(KeyCode.Return);
 		Assert.Equal(1, d.app.btl_com_dat);
 		Assert.True(d.Until(() => d.app.btl_pha != 4, 400));
 		Assert.True(EnemyHp(d) < hp);

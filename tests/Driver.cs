@@ -2,7 +2,9 @@
 // messages called in order, time, input and coroutines stepped once a frame.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -67,5 +69,93 @@ public class Driver
 		TapUntil(480, 300, () => app.gamPha == 111);
 		TapUntil(480, 570, () => app.gamPha != 111);
 		TapUntil(480, 300, () => app.gamPha == 7);
+	}
+
+	// title -> new game -> licence accepted -> easy mode
+	public static Driver NewGame()
+	{
+		Driver d = new Driver();
+		d.ToTitle();
+		Assert.True(d.TapUntil(480, 430, () => d.app.gamPha == 113));
+		Assert.True(d.TapUntil(480, 570, () => d.app.gamPha != 113, 20));
+		Assert.Equal(1, d.app.sys_save[199]);
+		Assert.True(d.TapUntil(243, 421, () => d.app.gamPha != 57, 20));
+		return d;
+	}
+
+	// a new game on map 3, after the first map's event has warped the hero there
+	public static Driver OnMap3()
+	{
+		Driver d = NewGame();
+		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
+		d.Until(() => false, 10);
+		return d;
+	}
+
+	public int X { get { return app.gchr_x[app.plyIdx]; } }
+	public int Y { get { return app.gchr_y[app.plyIdx]; } }
+
+	// one of the game's own methods, by name and argument count
+	public object Call(string name, params object[] a)
+	{
+		foreach (MethodInfo m in typeof(gameSystem).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)) {
+			if (m.Name == name && m.GetParameters().Length == a.Length) {
+				return m.Invoke(game, a);
+			}
+		}
+		throw new MissingMethodException(name);
+	}
+
+	public void Press(KeyCode k, int frames = 5)
+	{
+		Input.Press(k);
+		Until(() => false, frames);
+	}
+
+	public void Walk(KeyCode k, int frames)
+	{
+		Input.Hold(k);
+		Until(() => false, frames);
+		Input.Release(k);
+		Until(() => false, 10);
+	}
+
+	// opens the field menu's entry
+	public void OpenEntry(int entry)
+	{
+		Press(KeyCode.Menu);
+		Assert.True(Until(() => app.menu_act_time == 0 && app.mnuFlg != 0, 30));
+		if (entry >= 6) {
+			Press(KeyCode.DownArrow);
+		}
+		for (int i = 0; i < 8 && app.selMnu != entry; i++) {
+			Press(KeyCode.RightArrow);
+		}
+		Assert.Equal(entry, app.selMnu);
+		for (int i = 0; i < 3 && (app.mnuFlg & 0x10) == 0; i++) {
+			Press(KeyCode.Return, 10);
+		}
+		Assert.NotEqual(0, app.mnuFlg & 0x10);
+	}
+
+	// from map 3 down into the encounter rows, up and down there until the hero's first command
+	public void ToBattle()
+	{
+		Walk(KeyCode.RightArrow, 20);
+		Input.Hold(KeyCode.DownArrow);
+		Until(() => Y >= 420, 100);
+		Input.Release(KeyCode.DownArrow);
+		Assert.Equal(13, app.gamPha);
+		bool met = false;
+		for (int i = 0; i < 40 && !met; i++) {
+			KeyCode k = (i % 2 == 0) ? KeyCode.DownArrow : KeyCode.UpArrow;
+			Input.Hold(k);
+			met = Until(() => app.gamPha != 13, 8);
+			Input.Release(k);
+			met = Until(() => app.gamPha != 13, 4);
+		}
+		Assert.True(met);
+		Assert.True(Y >= 420);
+		Assert.True(Until(() => app.gamPha == 34 && app.btl_pha == 2, 600));
 	}
 }

@@ -11,60 +11,29 @@ using Xunit;
 // cell 2,1 (MenuJobTests).
 public class FieldTests
 {
-	// title -> new game -> licence accepted -> easy mode
-	static Driver NewGame()
-	{
-		Driver d = new Driver();
-		d.ToTitle();
-		Assert.True(d.TapUntil(480, 430, () => d.app.gamPha == 113));
-		Assert.True(d.TapUntil(480, 570, () => d.app.gamPha != 113, 20));
-		Assert.Equal(1, d.app.sys_save[199]);
-		Assert.True(d.TapUntil(243, 421, () => d.app.gamPha != 57, 20));
-		return d;
-	}
-
-	static Driver OnMap3()
-	{
-		Driver d = NewGame();
-		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
-		d.Until(() => false, 10);
-		return d;
-	}
-
-	static int X(Driver d) { return d.app.gchr_x[d.app.plyIdx]; }
-	static int Y(Driver d) { return d.app.gchr_y[d.app.plyIdx]; }
-
-	static void Walk(Driver d, KeyCode k, int frames)
-	{
-		Input.Hold(k);
-		d.Until(() => false, frames);
-		Input.Release(k);
-		d.Until(() => false, 10);
-	}
-
 	[Fact]
 	public void NewGameRunsThePrologueOnceThenReachesTheFirstMapWithTheNamedHero()
 	{
-		Driver d = NewGame();
+		Driver d = Driver.NewGame();
 		Assert.True(d.Until(() => d.app.gamPha == 43, 100));
 		Assert.True(d.Until(() => d.app.gamPha == 13, 1000));
 		d.Frame();
 		Assert.Equal(1, d.app.scr_hensu[89]);
 		Assert.Equal(2, d.app.scr_hensu[299]);
 		Assert.Equal(gameSystem.chr_name_tbl[0], d.app.ply_name_tbl[0]);
-		Assert.Equal(180, X(d));
-		Assert.Equal(180, Y(d));
+		Assert.Equal(180, d.X);
+		Assert.Equal(180, d.Y);
 		Assert.Equal(1, d.app.scr_flg[1500]);
 	}
 
 	[Fact]
 	public void TheFirstMapsEventWarpsTheHeroToTheNextMapAtTheGivenSpot()
 	{
-		Driver d = OnMap3();
+		Driver d = Driver.OnMap3();
 		Assert.Equal(3, d.app.fldNum);
 		Assert.Equal(16, d.app.map_size_x);
-		Assert.Equal(120, X(d));
-		Assert.Equal(120, Y(d));
+		Assert.Equal(120, d.X);
+		Assert.Equal(120, d.Y);
 		Assert.Equal(1, d.app.scr_flg[1501]);
 		Assert.Equal(0, d.app.scr_hensu[6]);
 	}
@@ -72,9 +41,9 @@ public class FieldTests
 	[Fact]
 	public void SteppingOnTheDoorTakesTheHeroToItsMapAndSpot()
 	{
-		Driver d = OnMap3();
+		Driver d = Driver.OnMap3();
 		Input.Hold(KeyCode.RightArrow);
-		Assert.True(d.Until(() => X(d) >= 600, 60));
+		Assert.True(d.Until(() => d.X >= 600, 60));
 		Input.Release(KeyCode.RightArrow);
 		d.Until(() => false, 10);
 		Input.Hold(KeyCode.DownArrow);
@@ -84,24 +53,24 @@ public class FieldTests
 		d.Until(() => false, 30);
 		// map 3 was seen, so the first map keeps the hero this time
 		Assert.Equal(2, d.app.scr_hensu[299]);
-		Assert.Equal(180, X(d));
-		Assert.Equal(240, Y(d));
+		Assert.Equal(180, d.X);
+		Assert.Equal(240, d.Y);
 	}
 
 	[Fact]
 	public void WalkingMovesTheHeroUntilAWallOrACharacterStopsHim()
 	{
-		Driver d = OnMap3();
-		Walk(d, KeyCode.DownArrow, 30);
+		Driver d = Driver.OnMap3();
+		d.Walk(KeyCode.DownArrow, 30);
 		// the villager stands on the next cell down
-		Assert.Equal(120, X(d));
-		Assert.Equal(180, Y(d));
-		Walk(d, KeyCode.RightArrow, 120);
+		Assert.Equal(120, d.X);
+		Assert.Equal(180, d.Y);
+		d.Walk(KeyCode.RightArrow, 120);
 		// cell 15 is wall, so the hero ends on cell 14
-		Assert.Equal(840, X(d));
-		Assert.Equal(180, Y(d));
-		Walk(d, KeyCode.UpArrow, 60);
-		Assert.Equal(60, Y(d));
+		Assert.Equal(840, d.X);
+		Assert.Equal(180, d.Y);
+		d.Walk(KeyCode.UpArrow, 60);
+		Assert.Equal(60, d.Y);
 	}
 
 	static void Decide(Driver d)
@@ -113,8 +82,8 @@ public class FieldTests
 	[Fact]
 	public void TalkingToTheVillagerShowsHisWordsThenRunsHisEventAndFacingNobodyRunsNone()
 	{
-		Driver d = OnMap3();
-		Walk(d, KeyCode.DownArrow, 30);
+		Driver d = Driver.OnMap3();
+		d.Walk(KeyCode.DownArrow, 30);
 		Decide(d);
 		Assert.Equal("Hello.", d.app.scr_msg[0]);
 		Assert.Equal(0, d.app.scr_flg[1502]);
@@ -133,42 +102,42 @@ public class FieldTests
 		d.Until(() => false, 10);
 
 		// facing the empty cell to the right
-		Walk(d, KeyCode.RightArrow, 10);
-		int x = X(d);
+		d.Walk(KeyCode.RightArrow, 10);
+		int x = d.X;
 		Decide(d);
 		Decide(d);
 		Assert.Equal(-1, d.app.scr_msg_idx);
 		Assert.Equal(0, d.app.scr_msg_wait);
 		Assert.Equal(2, d.app.scr_hensu[1001]);
-		Walk(d, KeyCode.RightArrow, 10);
-		Assert.True(X(d) > x);
+		d.Walk(KeyCode.RightArrow, 10);
+		Assert.True(d.X > x);
 	}
 
 	[Fact]
 	public void AHeldArrowDoesNotWalkTheHeroWhileTheVillagersMessageIsOpen()
 	{
-		Driver d = OnMap3();
-		Walk(d, KeyCode.DownArrow, 30);
+		Driver d = Driver.OnMap3();
+		d.Walk(KeyCode.DownArrow, 30);
 		Decide(d);
 		Assert.Equal("Hello.", d.app.scr_msg[0]);
-		Walk(d, KeyCode.RightArrow, 30);
-		Assert.Equal(120, X(d));
-		Assert.Equal(180, Y(d));
+		d.Walk(KeyCode.RightArrow, 30);
+		Assert.Equal(120, d.X);
+		Assert.Equal(180, d.Y);
 		for (int i = 0; i < 4 && d.app.scr_flg[1502] == 0; i++) {
 			Decide(d);
 		}
 		Assert.Equal(1, d.app.scr_flg[1502]);
-		Walk(d, KeyCode.RightArrow, 10);
-		Assert.True(X(d) > 120);
+		d.Walk(KeyCode.RightArrow, 10);
+		Assert.True(d.X > 120);
 	}
 
 	[Fact]
 	public void AStepIsQuickSavedAndContinueFromTheTitlePutsTheHeroBack()
 	{
-		Driver d = OnMap3();
+		Driver d = Driver.OnMap3();
 		string qsave = Path.Combine(d.data_path, "savedata5");
-		Walk(d, KeyCode.RightArrow, 20);
-		int x = X(d);
+		d.Walk(KeyCode.RightArrow, 20);
+		int x = d.X;
 		Assert.True(x > 120);
 		Assert.True(File.Exists(qsave));
 
@@ -178,8 +147,8 @@ public class FieldTests
 		Assert.True(again.Until(() => again.app.gamPha == 13, 300));
 		again.Until(() => false, 5);
 		Assert.Equal(3, again.app.scr_hensu[299]);
-		Assert.Equal(x, X(again));
-		Assert.Equal(120, Y(again));
+		Assert.Equal(x, again.X);
+		Assert.Equal(120, again.Y);
 		Assert.Equal(gameSystem.chr_name_tbl[0], again.app.ply_name_tbl[0]);
 		Assert.Equal(1, again.app.scr_flg[1500]);
 	}
