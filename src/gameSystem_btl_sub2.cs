@@ -604,6 +604,12 @@ public partial class gameSystem
 		}
 		for(i = 0; i < app.btl_chr_max; i++){
 			if(app.btl_chr_hp[i] > 0 && app.btl_chr_hp_write[i] <= 0){
+				// 捕獲できる敵は倒すと (捕獲ゲージ 100) 生け捕り (mode 3): 預かりのオニゴ、錬成の素材になる
+				if(i >= app.btl_ply_max && hokaku_emy_chk(app, i - app.btl_ply_max)
+					&& have_sozai_add(app, app.btl_emy_no[i - app.btl_ply_max], app.btl_emy_lv[i - app.btl_ply_max], 0, 1) == 0){
+					btl_death_set(app, i, 3);
+					continue;
+				}
 				btl_death_set(app, i, 0);
 			}else if(app.btl_chr_hp_write[i] > 0){
 				app.btl_chr_hp[i] = app.btl_chr_hp_write[i];

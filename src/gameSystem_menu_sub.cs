@@ -379,4 +379,155 @@ public partial class gameSystem {
 			chr_soubi_keep_tbl[i , 3] = app.scr_hensu[3192 + i];
 		}
 	}
+
+	//------------------------------------------------------*
+	//	錬成（\G 13）: menu_gousei_draw の画面を動かす		*
+	//------------------------------------------------------*
+	/// <summary>
+	/// The crafting screen one frame, as menu_gousei_draw shows it. On the slots selOpt picks a
+	/// material slot (0 .. genCnt - 1) or, once gousei_item_no holds a result, the craft button
+	/// (3); a slot opens the creature list (selOptSta 1, selOdr 0, made by sozai_list_set), whose
+	/// right key turns to the recipe list (selOdr 1: recipe_list_set, recipe_data_get), where a
+	/// recipe fills the slots from the held creatures (recipe_mon_search). The button asks
+	/// (selEqu 1), adds the item and shows it (selEqu 2); the next key uses the materials up
+	/// (sozai_gousei_end). Soft key 1 steps back; on the slots it ends the mini game.
+	/// </summary>
+	void menu_gousei_ctrl(GameLib app) {
+		int i;
+		long trg = app.joyTrg , cnt = app.joyCnt;
+		if(!actMessageGameWait) {
+			actMessageGameWait = true;
+			menu_gousei_init(app);
+			return;
+		}
+		app.cptDrw |= 0x1000000;
+		// 「戻る」ラベルで戻るキーが SOFT1 になる (select_shop_item と同じく毎フレーム置く)
+		app.sftKeyChg = 3;
+		if(app.selEqu == 2) {
+			if((trg & (_KEY_DIR_SELECT | _KEY_DIR_SOFT1)) != 0) {
+				snd_req_sub(app , KEY_DIR_9 , 1);
+				sozai_gousei_end(app);
+				app.selEqu = 0;
+				app.selOpt = 0;
+			}
+		} else if(app.selEqu == 1) {
+			if((cnt & DEF_KEY_MOVE) != 0) {
+				snd_req_sub(app , KEY_DIR_8 , 1);
+				app.selAsk ^= 1;
+			} else if((trg & _KEY_DIR_SELECT) != 0) {
+				snd_req_sub(app , KEY_DIR_9 , 1);
+				app.selEqu = 0;
+				// answer 0 is はい (menu_sel_ans_str_tbl[59])
+				if(app.selAsk == 0) {
+					app.item_chk_cnt = 1;
+					item_chk(app , app.gousei_item_no , 1);
+					app.selEqu = 2;
+				}
+			} else if((trg & _KEY_DIR_SOFT1) != 0) {
+				app.selEqu = 0;
+			}
+		} else if(app.selOptSta != 0 && app.selOdr == 0) {
+			if((trg & _KEY_DIR_SOFT1) != 0) {
+				snd_req_sub(app , KEY_DIR_9 , 1);
+				app.selOptSta = 0;
+			} else if((cnt & DEF_KEY_RIGHT) != 0) {
+				snd_req_sub(app , KEY_DIR_8 , 1);
+				app.selOdr = 1;
+				app.mnuMax = (short)recipe_list_set(app , app.shop_item_list);
+				app.menu_csr = 0;
+				app.menu_idx_start = 0;
+				recipe_data_get(app);
+			} else if((cnt & (DEF_KEY_UP | DEF_KEY_DOWN)) != 0) {
+				i = app.itemIdx + ((cnt & DEF_KEY_UP) != 0 ? -1 : 1);
+				if(i >= 0 && i < app.have_item_list_max) {
+					snd_req_sub(app , KEY_DIR_8 , 1);
+					app.itemIdx = i;
+					app.itemIdxSta = Math.Min(app.itemIdxSta , i);
+					app.itemIdxSta = Math.Max(app.itemIdxSta , i - 5);
+				}
+			} else if((trg & _KEY_DIR_SELECT) != 0 && app.have_item_list_max > 0) {
+				i = app.have_item_list[app.itemIdx];
+				// -13 empties the slot; below -1 is a heading
+				if(i == -13 || i > -1) {
+					snd_req_sub(app , KEY_DIR_9 , 1);
+					app.gousei_sozai[app.selOpt] = (short)(i == -13 ? -1 : i);
+					app.selOptSta = 0;
+					menu_gousei_item_set(app);
+				}
+			}
+		} else if(app.selOptSta != 0) {
+			if((trg & _KEY_DIR_SOFT1) != 0 || (cnt & DEF_KEY_LEFT) != 0) {
+				snd_req_sub(app , KEY_DIR_9 , 1);
+				app.selOdr = 0;
+			} else if((cnt & (DEF_KEY_UP | DEF_KEY_DOWN)) != 0) {
+				i = app.menu_csr + ((cnt & DEF_KEY_UP) != 0 ? -1 : 1);
+				if(i >= 0 && i < app.mnuMax) {
+					snd_req_sub(app , KEY_DIR_8 , 1);
+					app.menu_csr = i;
+					app.menu_idx_start = Math.Min(app.menu_idx_start , i);
+					app.menu_idx_start = Math.Max(app.menu_idx_start , i - 5);
+					recipe_data_get(app);
+				}
+			} else if((trg & _KEY_DIR_SELECT) != 0 && app.shop_item_list[app.menu_csr] > -1) {
+				short[] soz = { -1 , -1 , -1 };
+				if(recipe_mon_search(app , app.shop_item_list[app.menu_csr] , soz , app.genCnt) != 0) {
+					snd_req_sub(app , KEY_DIR_9 , 1);
+					for(i = 0 ; i < 3 ; i++) {
+						app.gousei_sozai[i] = soz[i];
+					}
+					app.selOptSta = 0;
+					app.selOdr = 0;
+					menu_gousei_item_set(app);
+				}
+			}
+		} else if((trg & _KEY_DIR_SOFT1) != 0) {
+			snd_req_sub(app , KEY_DIR_9 , 1);
+			shared_data.key_spr_not_draw = 0;
+			app.sftKeyChg = 0;
+			app.scr_hensu[276] = 1;
+			app.scr_hensu[277] = 0;
+		} else if((cnt & (DEF_KEY_LEFT | DEF_KEY_RIGHT)) != 0 && app.selOpt < app.genCnt) {
+			i = app.selOpt + ((cnt & DEF_KEY_LEFT) != 0 ? -1 : 1);
+			if(i >= 0 && i < app.genCnt) {
+				snd_req_sub(app , KEY_DIR_8 , 1);
+				app.selOpt = i;
+			}
+		} else if((cnt & DEF_KEY_DOWN) != 0 && app.gousei_item_no >= 0) {
+			snd_req_sub(app , KEY_DIR_8 , 1);
+			app.selOpt = 3;
+		} else if((cnt & DEF_KEY_UP) != 0 && app.selOpt == 3) {
+			snd_req_sub(app , KEY_DIR_8 , 1);
+			app.selOpt = 0;
+		} else if((trg & _KEY_DIR_SELECT) != 0) {
+			snd_req_sub(app , KEY_DIR_9 , 1);
+			if(app.selOpt == 3) {
+				app.selEqu = 1;
+				app.selAsk = 0;
+			} else {
+				app.have_item_list_max = (short)sozai_list_set(app , app.have_item_list , app.selOpt , app.gousei_sozai , 0);
+				app.itemIdx = 0;
+				app.itemIdxSta = 0;
+				app.selSys = 0;
+				app.selOdr = 0;
+				app.selOptSta = 1;
+			}
+		}
+	}
+
+	/// <summary>
+	/// The result of the chosen materials (gousei_item_no, -1 below two materials or without a
+	/// recipe); the cursor leaves a vanished craft button.
+	/// </summary>
+	void menu_gousei_item_set(GameLib app) {
+		int n = 0;
+		for(int i = 0 ; i < 3 ; i++) {
+			if(app.gousei_sozai[i] != -1) {
+				n++;
+			}
+		}
+		app.gousei_item_no = n < 2 ? -1 : gousei_item_make(app , app.gousei_sozai[0] , app.gousei_sozai[1] , app.gousei_sozai[2] , 0);
+		if(app.gousei_item_no < 0 && app.selOpt == 3) {
+			app.selOpt = 0;
+		}
+	}
 }

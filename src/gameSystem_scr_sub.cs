@@ -138,9 +138,37 @@ public partial class gameSystem
 			case 12:
 				procMessageGameWait(app);
 				break;
+			case 4:
+			case 5:
+			case 8:
+			case 10:
+				scr_game_shop(app);
+				break;
+			case 13:
+				menu_gousei_ctrl(app);
+				break;
 			}
 		}
 		scr_go(app, 0);
+	}
+
+	/// <summary>
+	/// A \G shop kind: the first frame opens the list shop_menu_make makes for it (shop number
+	/// scr_hensu[250], the shop whose plate line the tavern display draws); the existing list
+	/// control runs it while scr_hensu[301] is set, and its back key (301 to 0) ends the mini game.
+	/// </summary>
+	void scr_game_shop(GameLib app)
+	{
+		if (!actMessageGameWait) {
+			actMessageGameWait = true;
+			// the first commit names 4, 8, 10 shop menus and 5 the tavern, not their lists: 4 the
+			// exchange (shop_mode 4 交換), 8 the coin sale (7), 10 the quest board (10), 5 a purchase
+			shop_menu_make(app, app.scr_hensu[277] == 4 ? 7 : app.scr_hensu[277] == 8 ? 8 : app.scr_hensu[277] == 10 ? 6 : 1, app.scr_hensu[250]);
+		}
+		else if (app.scr_hensu[301] == 0) {
+			app.scr_hensu[276] = 1;
+			app.scr_hensu[277] = 0;
+		}
 	}
 
 	/// <summary>
