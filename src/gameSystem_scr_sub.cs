@@ -132,11 +132,31 @@ public partial class gameSystem
 		// a \G mini game (msg_game_set) runs by its kind until it sets scr_hensu[276] to 1
 		if (app.scr_hensu[276] == 2) {
 			switch (app.scr_hensu[277]) {
+			case 0:
+			case 2:
+			case 11:
+				// an event battle with the group (P) and set-up msg_game_set read; pha_btl_end sets 276 to 1
+				app.gamPha = 32;
+				return;
 			case 9:
-				kakin_chk_ctrl(app);
+				// the point shop stays behind the licence check, as field menu entry 11 does
+				if (shared_data.crack_flg != 0) {
+					app.scr_hensu[276] = 1;
+					app.scr_hensu[277] = 0;
+				}
+				else {
+					kakin_chk_ctrl(app);
+				}
 				break;
 			case 12:
 				procMessageGameWait(app);
+				break;
+			case 14:	// the name input for character P: kind 14 has no other meaning in the first commit
+				if (!actMessageGameWait) {
+					actMessageGameWait = true;
+					name_input_init(app, app.scr_hensu[317]);
+				}
+				name_input_ctrl(app, 0);
 				break;
 			}
 		}

@@ -83,13 +83,33 @@ public class Driver
 		return d;
 	}
 
-	// a new game on map 3, after the first map's event has warped the hero there
+	// a new game on map 3, after the opening's name input (the name kept) and the first map's
+	// event has warped the hero there
 	public static Driver OnMap3()
 	{
 		Driver d = NewGame();
+		d.KeepName();
 		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
 		d.Until(() => false, 10);
 		return d;
+	}
+
+	// the opening's name input (message game kind 14) as it stands: its OK key, then "yes"
+	public void KeepName()
+	{
+		Assert.True(Until(() => app.scr_hensu[276] == 2 && app.scr_hensu[277] == 14, 1500));
+		Until(() => false, 10);
+		NameOk();
+	}
+
+	// the name input's OK key (the grid's bottom right), then "yes"
+	public void NameOk()
+	{
+		Assert.True(TapUntil(852, 467, () => app.selGrp == 2, 10));
+		for (int i = 0; i < 3 && app.scr_hensu[277] == 14; i++) {
+			Press(KeyCode.Return);
+		}
+		Assert.Equal(0, app.scr_hensu[277]);
 	}
 
 	public int X { get { return app.gchr_x[app.plyIdx]; } }

@@ -8,13 +8,7 @@ public class ScriptTests
 	// title -> new game -> first map -> its warp to map 3 -> the door back to map 2 (hero at 180,240)
 	static Driver BackOnMap2()
 	{
-		Driver d = new Driver();
-		d.ToTitle();
-		Assert.True(d.TapUntil(480, 430, () => d.app.gamPha == 113));
-		Assert.True(d.TapUntil(480, 570, () => d.app.gamPha != 113, 20));
-		Assert.True(d.TapUntil(243, 421, () => d.app.gamPha != 57, 20));
-		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
-		d.Until(() => false, 10);
+		Driver d = Driver.OnMap3();
 		Input.Hold(KeyCode.RightArrow);
 		Assert.True(d.Until(() => d.app.gchr_x[d.app.plyIdx] >= 600, 60));
 		Input.Release(KeyCode.RightArrow);

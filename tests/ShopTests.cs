@@ -29,13 +29,7 @@ public class ShopTests
 	// new game -> map 3 -> to the wall on the hero's row, then down until the shopkeeper stops him
 	static void ToShopkeeper()
 	{
-		d = new Driver();
-		d.ToTitle();
-		Assert.True(d.TapUntil(480, 430, () => d.app.gamPha == 113));
-		Assert.True(d.TapUntil(480, 570, () => d.app.gamPha != 113, 20));
-		Assert.True(d.TapUntil(243, 421, () => d.app.gamPha != 57, 20));
-		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
-		d.Until(() => false, 10);
+		d = Driver.OnMap3();
 		Walk(KeyCode.RightArrow, 120);
 		Walk(KeyCode.DownArrow, 30);
 		Assert.Equal(840, d.app.gchr_x[d.app.plyIdx]);
