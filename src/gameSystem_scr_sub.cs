@@ -135,7 +135,9 @@ public partial class gameSystem
 			case 0:
 			case 2:
 			case 11:
-				// an event battle with the group (P) and set-up msg_game_set read; pha_btl_end sets 276 to 1
+				// an event battle with the group (P) and set-up msg_game_set read; pha_btl_end sets 276 to
+				// 1, and the message window comes back as after any acting message game
+				actMessageGameWait = true;
 				app.gamPha = 32;
 				return;
 			case 9:

@@ -112,6 +112,39 @@ public class Driver
 		Assert.Equal(0, app.scr_hensu[277]);
 	}
 
+	// from map 3's arrival cell right to cell 5,2, then talking up to the character on 5,1 until
+	// his event battle (message game kind 0) waits for the hero's first command
+	public void ToEventBattle()
+	{
+		Input.Hold(KeyCode.RightArrow);
+		Until(() => X >= 300, 60);
+		Input.Release(KeyCode.RightArrow);
+		Until(() => false, 10);
+		Walk(KeyCode.UpArrow, 10);
+		for (int i = 0; i < 3 && app.gamPha == 13; i++) {
+			Press(KeyCode.Return, 10);
+		}
+		Assert.True(Until(() => app.gamPha == 34 && app.btl_pha == 2, 600));
+	}
+
+	// attacks until the battle is won, then the result's key back to the field
+	public void WinBattle()
+	{
+		for (int i = 0; i < 60 && app.gamPha == 34 && app.btl_pha != 19; i++) {
+			if (app.btl_pha == 2) {
+				while (app.selBtl != 3) {
+					Press(KeyCode.UpArrow);
+				}
+				Press(KeyCode.Return);
+			}
+			Until(() => false, 10);
+		}
+		Assert.Equal(19, app.btl_pha);
+		Until(() => false, 20);
+		Press(KeyCode.Return);
+		Assert.True(Until(() => app.gamPha == 13, 300));
+	}
+
 	public int X { get { return app.gchr_x[app.plyIdx]; } }
 	public int Y { get { return app.gchr_y[app.plyIdx]; } }
 

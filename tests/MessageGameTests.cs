@@ -1,0 +1,58 @@
+using UnityEngine;
+using Xunit;
+
+// Message games (\G in a script's message, run by run_scr by kind). Map 2's opening asks the
+// hero's name (kind 14, the name input, for character 0) on the first visit. Map 3's script holds a
+// character on cell 5,1 whose event starts battle kind 0 with group 3 (\G(G=0,P=3)); after the win
+// it sets flag 1515, shows a line and asks for the ending (variable 6 = 7).
+public class MessageGameTests
+{
+	[Fact]
+	public void TheNameGivenInTheOpeningShowsOnTheStatusScreen()
+	{
+		Driver d = Driver.NewGame();
+		Assert.True(d.Until(() => d.app.scr_hensu[276] == 2 && d.app.scr_hensu[277] == 14, 1500));
+		d.Until(() => false, 10);
+		// the first key of the kana grid adds its first kana to the name
+		Assert.True(d.TapUntil(320, 137, () => d.app.input_name[6] != -1, 10));
+		d.Until(() => false, 25);
+		d.NameOk();
+		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
+		d.Until(() => false, 10);
+		d.OpenEntry(2);
+		Assert.Equal(gameSystem.chr_name_tbl[0] + "あ", d.Call("get_chr_name", d.app, d.app.scr_hensu[269 + d.app.show_chr]));
+	}
+
+	[Fact]
+	public void AWonEventBattleCannotBeEscapedAndTheScriptGoesOn()
+	{
+		Driver d = Driver.OnMap3();
+		d.ToEventBattle();
+		Assert.False(d.app.btl_esc_flg);
+		// escape is refused: the battle goes on to the hero's next command
+		d.Press(KeyCode.DownArrow);
+		Assert.Equal(0, d.app.selBtl);
+		d.Press(KeyCode.Return);
+		Assert.True(d.Until(() => d.app.btl_pha == 2, 600));
+		Assert.Equal(34, d.app.gamPha);
+		Assert.True(d.app.btl_mst_max > 0);
+		Assert.Equal(0, d.app.scr_flg[1515]);
+		d.WinBattle();
+		Assert.True(d.Until(() => d.app.scr_flg[1515] == 1 && d.app.scr_msg[0] == "Well fought. The way is open.", 30));
+	}
+
+	[Fact]
+	public void ThePointShopKindEndsAtOnceUnderTheLicenceCheck()
+	{
+		Driver d = Driver.OnMap3();
+		// as a script's \G(G=9) leaves it: the message waits for the game's end
+		d.app.scr_hensu[276] = 2;
+		d.app.scr_hensu[277] = 9;
+		d.app.scr_msg_wait = 5;
+		d.Until(() => false, 2);
+		Assert.Equal(0, d.app.scr_hensu[276]);
+		Assert.Equal(0, d.app.scr_hensu[277]);
+		Assert.Equal(0, d.app.mnuFlg);
+		Assert.Equal(13, d.app.gamPha);
+	}
+}
