@@ -297,9 +297,10 @@ public partial class gameSystem
 		"利用状況の情報を送信してもよろしいですか？",
 	};
 
+	// option 0 stores 0 (analytics off), option 1 stores 1 (on)
 	public static string[] analytics_qes_str = new string[]
 	{
-		"はい", "いいえ",
+		"いいえ", "はい",
 	};
 
 	public static string[] eula_qes_msg_str = new string[]

@@ -63,11 +63,12 @@ public class Driver
 		return cond();
 	}
 
-	// From a fresh save through the notice and the analytics question (answered "yes") to the title.
+	// From a fresh save through the notice and the analytics question (answered "yes", the lower
+	// row 「はい」) to the title.
 	public void ToTitle()
 	{
 		TapUntil(480, 300, () => app.gamPha == 111);
-		TapUntil(480, 570, () => app.gamPha != 111);
+		TapUntil(480, 460 + System.Array.IndexOf(gameSystem.analytics_qes_str, "はい") * 80 + 30, () => app.gamPha != 111);
 		TapUntil(480, 300, () => app.gamPha == 7);
 	}
 

@@ -28,6 +28,21 @@ public class StartTests
 		Assert.True(again.Until(() => again.app.gamPha == 7));
 	}
 
+	// the answer rows stand at y 460 and 540, 60 high
+	[Theory]
+	[InlineData("はい", 1, "analytics_create")]
+	[InlineData("いいえ", 0, "analytics_destroy")]
+	public void TheAnalyticsAnswerTappedByItsLabelTurnsAnalyticsOnOrLeavesItOff(string label, int stored, string call)
+	{
+		Driver d = new Driver();
+		d.TapUntil(480, 300, () => d.app.gamPha == 111);
+		Binding.calls.Clear();
+		int y = 460 + System.Array.IndexOf(gameSystem.analytics_qes_str, label) * 80 + 30;
+		Assert.True(d.TapUntil(480, y, () => d.app.sys_save[gameSystem.KEY_DIR_MOVE] == 1));
+		Assert.Equal(stored, d.app.sys_save[gameSystem.KEY_DIR_SHARP]);
+		Assert.Contains(call, Binding.calls);
+	}
+
 	[Fact]
 	public void NewGameAsksForTheLicenceAndRefusingItGoesBackToTheTitle()
 	{
