@@ -61,7 +61,8 @@ namespace Slb {
 			}
 		}
 
-		// levels 0..1 for BGM, sound effects and voices; a negative level keeps that one
+		// levels 0..1 for BGM (the game passes sys_save[2]), sound effects (sys_save[26]) and voices
+		// (sys_save[27]); a negative level keeps that one
 		public static void vol_set(float bgm, float se, float voice) {
 			float[] v = { bgm, se, voice };
 			for (int i = 0; i < 3; i++) {

@@ -53,8 +53,8 @@ public partial class gameSystem
 		new string[] { "タイトルへ戻りますか？", "" },
 		new string[] { "よろしいですか？", "" },
 		new string[] { "よろしいですか？", "" },
-		new string[] { "セーブしますか？", "" },
-		new string[] { "ロードしますか？", "" },
+		new string[] { "音量を初期値に戻しますか？", "" },
+		new string[] { "設定を初期値に戻しますか？", "" },
 		new string[] { "よろしいですか？", "" },
 		new string[] { "売りますか？", "" },
 		new string[] { "買いますか？", "" },
@@ -130,8 +130,8 @@ public partial class gameSystem
 		new string[] { "はい", "いいえ" },
 		new string[] { "はい", "いいえ" },
 		new string[] { "はい", "いいえ" },
-		new string[] { "はい", "いいえ" },
-		new string[] { "はい", "いいえ" },
+		new string[] { "いいえ", "はい" },	// 8, 9: the options' volume and reset-all questions draw answer 1 for selAsk 0, which resets
+		new string[] { "いいえ", "はい" },
 		new string[] { "1人目", "2人目", "3人目", "4人目", "5人目", "6人目", "7人目", "8人目" },
 		new string[] { "はい", "いいえ" },
 		new string[] { "はい", "いいえ" },
@@ -350,12 +350,14 @@ public partial class gameSystem
 		new int[][] { new int[] { -1 } },
 	};
 
-	// option rows; rows 0 and 1 are volume gauges, 2 resets volumes, 8 opens the settings screen, 18 the sound test
+	// option rows; rows 0 (BGM, sys_save[2]) and 1 (sound effects, sys_save[KEY_DIR_12]) are volume gauges,
+	// 2 resets volumes, 8 opens the settings screen, 18 the sound test; 21 the difficulty (row 6)
 	public static string[] opt_idx_str = new string[]
 	{
-		"効果音", "BGM", "音量リセット", "バトル演出", "ミニマップ", "16方向移動", "メッセージ速度",
+		"BGM", "効果音", "音量リセット", "バトル演出", "ミニマップ", "16方向移動", "メッセージ速度",
 		"操作モード", "詳細設定", "戦闘スキップ", "回復ボタン", "サブメニューボタン", "ショートカットボタン", "振動",
 		"ウィンドウ不透明", "かんたん設定", "他プレイヤー立ち絵", "小矢印表示", "サウンドテスト", "キーパッド", "ユーザーキーパッド",
+		"難易度",
 	};
 
 	// choice labels per option row, indexed by the slot's value
@@ -382,13 +384,14 @@ public partial class gameSystem
 		new string[] { "再生" },
 		new string[] { "OFF", "ON" },
 		new string[] { "OFF", "ON" },
+		new string[] { "さくさく", "", "じっくり" },	// the new game's modes 0 and 2
 	};
 
 	// three lines per option
 	public static string[] opt_setumei_tbl = new string[]
 	{
-		"効果音の音量を変更します。", "", "",
 		"BGMの音量を変更します。", "", "",
+		"効果音の音量を変更します。", "", "",
 		"音量を初期値に戻します。", "", "",
 		"バトル演出の表示を切り替えます。", "", "",
 		"ミニマップの表示を切り替えます。", "", "",
@@ -408,6 +411,7 @@ public partial class gameSystem
 		"曲を選んで再生します。", "", "",
 		"キーパッドの表示を切り替えます。", "", "",
 		"ユーザーキーパッドを切り替えます。", "", "",
+		"敵の強さを切り替えます。", "さくさく：敵は弱め", "じっくり：敵は強め",
 	};
 
 	// sys_save index of each option row (the slots the reset-all branch of menu_option_ctrl names), -1 none
@@ -416,6 +420,7 @@ public partial class gameSystem
 		2, gameSystem.KEY_DIR_12, -1, gameSystem.KEY_DIR_8, 65, gameSystem.KEY_DIR_ANA_ALL2, 6,
 		gameSystem.KEY_DIR_14, -1, gameSystem.KEY_DIR_31, gameSystem.KEY_DIR_15, gameSystem.KEY_DIR_ALL, gameSystem.KEY_DIR_MAX, 3,
 		63, 61, 67, gameSystem.KEY_DIR_16, -1, gameSystem.KEY_DIR_MENU, gameSystem.USER_KEY_BUTTON_MAX,
+		gameSystem.KEY_DIR_11,
 	};
 
 	// ended by -1

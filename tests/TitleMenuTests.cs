@@ -107,13 +107,33 @@ public class TitleMenuTests
 		Assert.Equal(0, d.app.sys_save[gameSystem.KEY_DIR_14]);
 	}
 
+	// the question window's two answers are 280 wide at x 188 and 508, y 328 to 398
+	[Theory]
+	[InlineData("はい", gameSystem.KEY_DIR_26, 60)]
+	[InlineData("いいえ", 0, 0)]
+	public void TheVolumeResetAsksAboutResettingAndResetsOnYes(string answer, int vol2, int vol26)
+	{
+		Driver d = Options();
+		d.app.sys_save[2] = 0;
+		d.app.sys_save[gameSystem.KEY_DIR_12] = 0;
+		Tap(d, 480, 460);		// picks row 2, then opens its question
+		Tap(d, 480, 460);
+		Assert.Equal(1, d.app.selSubMnu);
+		Assert.Equal("音量を初期値に戻しますか？", d.game.menu_sel_str_tbl[8][0]);
+		Frames(d, 2);
+		Tap(d, 328 + System.Array.IndexOf(d.game.menu_sel_ans_str_tbl[8], answer) * 320, 363);
+		Assert.Equal(0, d.app.selSubMnu);
+		Assert.Equal(vol2, d.app.sys_save[2]);
+		Assert.Equal(vol26, d.app.sys_save[gameSystem.KEY_DIR_12]);
+	}
+
 	[Fact]
 	public void ResetAllPutsEveryOptionRowBackOnOneOfItsChoices()
 	{
 		Driver d = Options();
 		int[] cnt = (int[])typeof(gameSystem).GetField("opt_idx_cnt", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d.game);
 		foreach (int s in gameSystem.sys_sav_tbl) {
-			if (s >= 0) {
+			if (s >= 0 && s != gameSystem.KEY_DIR_11) {		// the difficulty is kept
 				d.app.sys_save[s] = -1;
 			}
 		}
