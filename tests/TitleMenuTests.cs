@@ -177,6 +177,24 @@ public class TitleMenuTests
 		Assert.True(d.Until(() => d.app.gamPha == 7, 120));
 	}
 
+	// a dynamic font holds a character once a draw has asked for it
+	[Fact]
+	public void AHelpTopicOpenedFromTheTitleDrawsItsFirstLine()
+	{
+		Driver d = new Driver();
+		d.ToTitle();
+		Assert.True(d.TapUntil(HELP_X, LOWER_Y, () => d.app.gamPha == 18, 20));
+		Frames(d, 10);
+		BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
+		Font font = ((Font[])typeof(gameSystem).GetField("tex_font_res", f).GetValue(d.game))[0];
+		string line = ((string[][])typeof(gameSystem).GetField("help", f).GetValue(d.game))[0][0];
+		Assert.Contains(line, c => !font.GetCharacterInfo(c, out CharacterInfo _));
+		Key(d, KeyCode.Return);
+		Key(d, KeyCode.Return);
+		Assert.Equal(1, d.app.sys_menu_pha);
+		Assert.All(line, c => Assert.True(font.GetCharacterInfo(c, out CharacterInfo _)));
+	}
+
 	[Fact]
 	public void ContinueWithoutAQuickSaveIsRefusedAndTheTitleStays()
 	{
