@@ -104,4 +104,29 @@ public class BattleCommandTests
 		Assert.True(d.Until(() => d.app.btl_pha != 4, 400));
 		Assert.True(EnemyHp(d) < hp);
 	}
+
+	// the shown hit count climbs each frame toward the hits landed; the most it reaches
+	static int MostHits(Driver d)
+	{
+		int n = 0;
+		d.Until(() => { n = Math.Max(n, d.app.skl_combo_draw_num); return d.app.btl_pha != 4; }, 400);
+		d.Until(() => { n = Math.Max(n, d.app.skl_combo_draw_num); return false; }, 10);
+		return n;
+	}
+
+	[Fact]
+	public void OneHitDrawsNoHitCountAndTwoHitsDrawTwo()
+	{
+		Driver d = ToBattle();
+		d.Press(KeyCode.Return);
+		Assert.Equal(1, d.app.btl_com_dat);
+		Assert.Equal(1, MostHits(d));
+		d = ToBattle();
+		d.game.skill_data_tbl[87][11] = 2;	// the hero's skill hits twice
+		d.Press(KeyCode.RightArrow);
+		d.Press(KeyCode.Return);
+		d.Press(KeyCode.Return, 15);
+		d.Press(KeyCode.Return);
+		Assert.Equal(2, MostHits(d));
+	}
 }
