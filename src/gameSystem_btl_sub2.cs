@@ -167,14 +167,19 @@ public partial class gameSystem
 			}
 			window_draw(app, 20 - screen_ofx, 400 - screen_ofy, 200, 4 * 40 + 16, 0x800, 8, 100);
 			window_draw(app, 230 - screen_ofx, 440 - screen_ofy, 200, 2 * 40 + 16, 0x800, 8, 100);
+			// rows as tap keys (btl_com_input reads them): 14 + selBtl on the left, 17 + selBtl on the right
+			app.sys_key_req_hosei_flg = 0;
 			for(i = 0; i < 4; i++){
 				__setColor(app, (i == app.selBtl && app.btl_com_pha == 0) ? 0xFFFF00 : 0xFFFFFF);
 				drawString_sub(app, com_str[i], 50 - screen_ofx, 408 + i * 40 - screen_ofy, 8);
+				sys_key_req(14 + i, 20 - screen_ofx, 404 + i * 40 - screen_ofy, 200, 40, 1, 2);
 			}
 			for(i = 1; i < 3; i++){
 				__setColor(app, (i == app.selBtl && app.btl_com_pha == 1) ? 0xFFFF00 : 0xFFFFFF);
 				drawString_sub(app, com_str2[i - 1], 260 - screen_ofx, 408 + i * 40 - screen_ofy, 8);
+				sys_key_req(17 + i, 230 - screen_ofx, 404 + i * 40 - screen_ofy, 200, 40, 1, 2);
 			}
+			app.sys_key_req_hosei_flg = 1;
 		}
 	}
 
@@ -368,6 +373,20 @@ public partial class gameSystem
 			}
 			return;
 		}
+		// a tap picks a row, a tap on the picked row decides it
+		bool tap_dec = false;
+		if((app.joyTrg & 0xFC000L) != 0){
+			int k = get_sc_key_idx(app.joyTrg & 0xFC000L);
+			int pha = (k < 4) ? 0 : 1;
+			int sel = (k < 4) ? k : k - 3;
+			tap_dec = (pha == app.btl_com_pha && sel == app.selBtl);
+			if(!tap_dec){
+				app.btl_com_pha = pha;
+				app.selBtl = (sbyte)sel;
+				snd_req_sub(app, KEY_DIR_8, 1);
+				return;
+			}
+		}
 		if((app.joyTrg & (DEF_KEY_LEFT | DEF_KEY_RIGHT)) != 0){
 			app.btl_com_pha ^= 1;
 			if(app.btl_com_pha == 1 && (app.selBtl == 0 || app.selBtl == 3)){
@@ -383,7 +402,7 @@ public partial class gameSystem
 				app.selBtl = (sbyte)((app.selBtl + 1) % 4);
 			}
 			snd_req_sub(app, KEY_DIR_8, 1);
-		}else if((app.joyTrg & _KEY_DIR_SELECT) != 0){
+		}else if((app.joyTrg & _KEY_DIR_SELECT) != 0 || tap_dec){
 			snd_req_sub(app, KEY_DIR_9, 1);
 			app.selBtlBk = app.selBtl;
 			if(app.btl_com_pha == 1){

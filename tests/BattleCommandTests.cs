@@ -129,4 +129,22 @@ public class BattleCommandTests
 		d.Press(KeyCode.Return);
 		Assert.Equal(2, MostHits(d));
 	}
+
+	// the rows are 40 high from y 404: attack (4th) at 120,544, skill (right, 2nd) at 330,504
+	[Fact]
+	public void ATapPicksABattleCommandAndASecondTapDecidesIt()
+	{
+		Driver d = ToBattle();
+		Assert.True(d.TapUntil(330, 504, () => d.app.btl_com_pha == 1, 1));
+		Assert.Equal(2, d.app.selBtl);
+		Assert.True(d.TapUntil(330, 504, () => d.app.btl_com_pha == 2, 1));
+		Assert.Equal(2, d.app.item_show_mode);
+		d.Until(() => false, 10);
+		d.Press(KeyCode.Backspace);
+		Assert.True(d.TapUntil(120, 544, () => d.app.btl_com_pha == 0, 1));
+		Assert.Equal(3, d.app.selBtl);
+		Assert.Equal(2, d.app.btl_pha);
+		Assert.True(d.TapUntil(120, 544, () => d.app.btl_pha != 2, 1));
+		Assert.Equal(1, d.app.btl_com_dat);
+	}
 }
