@@ -26,6 +26,15 @@ public partial class gameSystem
 
 	// One frame: the layers restart, the game runs and draws, and the requests are flushed.
 	void Update() {
+		// the boot waits for the initial data download once it has checked the free space and
+		// opened the record store (gamMod 0 -> KEY_DIR_6 -> 3)
+		if (data_dl_pha != 2 && gameLibWork.gamPha == 0 && gameLibWork.gamMod == 3) {
+			if (data_dl_pha == 0) {
+				data_dl_pha = 1;
+				StartCoroutine(coroutine_data_dl_all(gameLibWork));
+			}
+			return;
+		}
 		req_init();
 		g2d_req_init(1.0f);
 		not_flip_cnt_ctrl();

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.IO;
+using System.Collections;
 using System.Collections.Generic;
 
 public partial class gameSystem
@@ -16,6 +17,38 @@ public partial class gameSystem
 		} catch (Exception) {
 			shared_data.err_code = 1;
 		}
+	}
+
+	//------------------------------------------------------*
+	//	初期データダウンロード（起動時、空き容量の確認の後）	*
+	//------------------------------------------------------*
+	// The bundles dataNN.bin that get_data_bundle_name hands to makeTexture_png (data00 BGM,
+	// data08 voices): for each data_download_tbl entry NN the 16-byte MD5 file NN_hs.bin is
+	// checked first and the bundle fetched only when the one kept in mem_path does not match it;
+	// a fetched bundle whose MD5 differs from its hash file is deleted.
+	int data_dl_pha;		// 0 not started, 1 running, 2 done
+	IEnumerator coroutine_data_dl_all(GameLib app) {
+		storage_mode = 0;
+		dl_fname = "data";		// the first commit sets no remote name: the same as the local one
+		data_download_max = data_download_tbl.Length;
+		for (int k = 0; k < data_download_max; k++) {
+			string f = mem_path + string.Format("data{0:d2}", data_download_tbl[k]);
+			string dat = f + "." + download_file_ext_tbl[data_download_tbl[k]];
+			data_download_end_flg = 0;
+			data_download_idx = data_download_tbl[k];		// coroutine_data_chk names the file by the index itself
+			yield return StartCoroutine(coroutine_data_chk(app));
+			if (data_download_end_flg != 1 || chk_md5(dat, f + "_hs.bin")) {
+				continue;
+			}
+			data_download_idx = k;		// coroutine_data_download looks the number up in data_download_tbl
+			data_download_end_flg = 0;
+			yield return StartCoroutine(coroutine_data_download(app));
+			if (data_download_end_flg == 1 && !chk_md5(dat, f + "_hs.bin")) {
+				File.Delete(dat);
+				data_download_end_flg = 2;
+			}
+		}
+		data_dl_pha = 2;
 	}
 
 	//------------------------------------------------------*
