@@ -104,4 +104,47 @@ public class BattleCommandTests
 		Assert.True(d.Until(() => d.app.btl_pha != 4, 400));
 		Assert.True(EnemyHp(d) < hp);
 	}
+
+	// the shown hit count climbs each frame toward the hits landed; the most it reaches
+	static int MostHits(Driver d)
+	{
+		int n = 0;
+		d.Until(() => { n = Math.Max(n, d.app.skl_combo_draw_num); return d.app.btl_pha != 4; }, 400);
+		d.Until(() => { n = Math.Max(n, d.app.skl_combo_draw_num); return false; }, 10);
+		return n;
+	}
+
+	[Fact]
+	public void OneHitDrawsNoHitCountAndTwoHitsDrawTwo()
+	{
+		Driver d = ToBattle();
+		d.Press(KeyCode.Return);
+		Assert.Equal(1, d.app.btl_com_dat);
+		Assert.Equal(1, MostHits(d));
+		d = ToBattle();
+		d.game.skill_data_tbl[87][11] = 2;	// the hero's skill hits twice
+		d.Press(KeyCode.RightArrow);
+		d.Press(KeyCode.Return);
+		d.Press(KeyCode.Return, 15);
+		d.Press(KeyCode.Return);
+		Assert.Equal(2, MostHits(d));
+	}
+
+	// the rows are 40 high from y 404: attack (4th) at 120,544, skill (right, 2nd) at 330,504
+	[Fact]
+	public void ATapPicksABattleCommandAndASecondTapDecidesIt()
+	{
+		Driver d = ToBattle();
+		Assert.True(d.TapUntil(330, 504, () => d.app.btl_com_pha == 1, 1));
+		Assert.Equal(2, d.app.selBtl);
+		Assert.True(d.TapUntil(330, 504, () => d.app.btl_com_pha == 2, 1));
+		Assert.Equal(2, d.app.item_show_mode);
+		d.Until(() => false, 10);
+		d.Press(KeyCode.Backspace);
+		Assert.True(d.TapUntil(120, 544, () => d.app.btl_com_pha == 0, 1));
+		Assert.Equal(3, d.app.selBtl);
+		Assert.Equal(2, d.app.btl_pha);
+		Assert.True(d.TapUntil(120, 544, () => d.app.btl_pha != 2, 1));
+		Assert.Equal(1, d.app.btl_com_dat);
+	}
 }
