@@ -118,7 +118,9 @@ public partial class gameSystem
 		else {
 			gctrl_player_main(app);
 		}
-		// the other characters (the hero moved above), then every character's animation count
+		// the other characters (the hero moved above), then every character's animation count;
+		// game_think_cnt counts these frames (gctrl_gchr_think skips off-screen thinkers by its parity)
+		app.game_think_cnt++;
 		for (i = 0; i < app.eveChrCnt; i++) {
 			if (i != app.plyIdx && gchr_chk_life(app, i)) {
 				gchr_think(app, i, 0);

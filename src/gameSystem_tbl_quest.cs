@@ -4,25 +4,28 @@ public partial class gameSystem
 	public static int[][] quest_data_tbl = new int[][]
 	{
 		new int[] { 0, 0, 1 }, new int[] { 0, 1, 1 }, new int[] { 1, 2, 1 }, new int[] { 0, 0, 1 },
+		new int[] { 0, 0, 1 },
 	};
 
 	public static string[] quest_name_tbl = new string[]
 	{
-		"スライム退治", "薬草あつめ", "ゴブリン討伐", "旅立ち",
+		"スライム退治", "薬草あつめ", "ゴブリン討伐", "旅立ち", "討伐依頼",
 	};
 
 	public static string[] quest_mini_setumei_tbl = new string[]
 	{
-		"スライムを倒そう。", "やくそうを集めよう。", "ゴブリンを倒そう。", "村を出よう。",
+		"スライムを倒そう。", "やくそうを集めよう。", "ゴブリンを倒そう。", "村を出よう。", "魔物を倒そう。",
 	};
 
-	// lines; generated quests format map and monster into 0 and count into 1
+	// lines; row 4 is the generated quests' template (auto_quest_use_map): map and monster go into
+	// line 0, the count into line 1
 	public static string[][] quest_setumei_tbl = new string[][]
 	{
-		new string[] { "{0}に出る{1}を", "{0}匹倒してください。", "報酬が出ます。" },
+		new string[] { "スライムを倒してください。", "", "" },
 		new string[] { "やくそうを集めてください。", "", "" },
 		new string[] { "ゴブリンを倒してください。", "", "" },
 		new string[] { "村を出て草原へ向かおう。", "", "" },
+		new string[] { "{0}に出る{1}を", "{0}匹倒してください。", "報酬が出ます。" },
 	};
 
 	// quest order of the story list and the quest list (neither empty; the board lists both, so no
@@ -37,18 +40,19 @@ public partial class gameSystem
 	public static int[][] quest_make_tbl = new int[][]
 	{
 		new int[] { 0x101A0000 }, new int[] { 0x101A0000 }, new int[] { 0x101A0000 }, new int[] { },
+		new int[] { },
 	};
 
 	// reward item, count pairs
 	public static int[][] quest_housyu_tbl = new int[][]
 	{
-		new int[] { 0, 3 }, new int[] { 1, 2 }, new int[] { 2, 1 }, new int[] { },
+		new int[] { 0, 3 }, new int[] { 1, 2 }, new int[] { 2, 1 }, new int[] { }, new int[] { },
 	};
 
 	// map of each quest
 	public static int[,] quest_map_data_tbl = new int[,]
 	{
-		{ 2 }, { 2 }, { 3 }, { 2 },
+		{ 2 }, { 2 }, { 3 }, { 2 }, { 2 },
 	};
 
 	// area name per map
