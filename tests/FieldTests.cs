@@ -8,7 +8,7 @@ using Xunit;
 // counts variable 1001, and a door at cell 10,5 back to map 2, cell 3,4. Both maps are 16 x 11
 // cells of floor ringed by wall. Map 2 also holds a walking villager at cell 8,7 and its warp
 // character (see ScriptTests); map 3 a shopkeeper at cell 14,4 (ShopTests) and a quest board at
-// cell 2,1 (MenuJobTests).
+// cell 2,1 (MenuJobTests), and two chests (tbox_data) at cells 11,1 (a seed) and 12,1.
 public class FieldTests
 {
 	[Fact]
@@ -151,5 +151,31 @@ public class FieldTests
 		Assert.Equal(120, again.Y);
 		Assert.Equal(gameSystem.chr_name_tbl[0], again.app.ply_name_tbl[0]);
 		Assert.Equal(1, again.app.scr_flg[1500]);
+	}
+
+	[Fact]
+	public void AChestOnMap3GivesItsSeedOnceAndStaysOpen()
+	{
+		Driver d = Driver.OnMap3();
+		Input.Hold(KeyCode.RightArrow);
+		Assert.True(d.Until(() => d.X >= 660, 60));
+		Input.Release(KeyCode.RightArrow);
+		d.Until(() => false, 10);
+		d.Walk(KeyCode.UpArrow, 5);
+		Assert.Equal(120, d.Y);
+		int chest = d.app.eveChrCnt - 2;
+		Assert.Equal(62, d.app.gchr_image_num[chest]);
+		Decide(d);
+		Assert.Equal(d.game.item_nam_tbl[17] + " found.", d.app.a_msg[0].ToString());
+		Assert.Equal(1, d.app.scr_flg[720 + 17]);
+		Assert.Equal(63, d.app.gchr_image_num[chest]);
+		for (int i = 0; i < 6 && d.app.scr_flg[36] != 0; i++) {
+			Decide(d);
+		}
+		Assert.Equal(0, d.app.scr_hensu[3]);
+		Decide(d);
+		Decide(d);
+		Assert.Equal(1, d.app.scr_flg[720 + 17]);
+		Assert.Equal(0, d.app.scr_flg[36]);
 	}
 }

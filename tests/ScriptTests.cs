@@ -2,7 +2,8 @@ using UnityEngine;
 using Xunit;
 
 // Map 2 (src/Resources/mstr_003) also holds a villager (character 1) at cell 8,7 facing right, of
-// move type 11: he walks his way a cell at a time and turns back at a wall.
+// move type 11: he walks his way a cell at a time and turns back at a wall; held up (or talked to)
+// he runs his event once a visit (flag 217).
 public class ScriptTests
 {
 	// title -> new game -> first map -> its warp to map 3 -> the door back to map 2 (hero at 180,240)
@@ -58,5 +59,28 @@ public class ScriptTests
 		Assert.False(d.Until(() => (min = System.Math.Min(min, d.app.gchr_x[1])) < 240, 300));
 		Assert.Equal(240, d.app.gchr_x[1]);
 		Assert.Equal(180, d.app.gchr_x[d.app.plyIdx]);
+	}
+
+	[Fact]
+	public void HeldUpByTheHeroHeRunsHisEventOnceAVisitAndItEnds()
+	{
+		Driver d = BackOnMap2();
+		d.Until(() => false, 40);
+		Input.Hold(KeyCode.DownArrow);
+		Assert.True(d.Until(() => d.Y >= 405, 30));
+		Input.Release(KeyCode.DownArrow);
+		// he walks up to the hero and, held up, runs his event
+		Assert.True(d.Until(() => d.app.scr_msg[0] == "Excuse me.", 400));
+		Assert.Equal(1, d.app.eve_chr_num);
+		for (int i = 0; i < 6 && d.app.scr_flg[36] != 0; i++) {
+			d.Press(KeyCode.Return);
+		}
+		Assert.Equal(0, d.app.scr_flg[36]);
+		Assert.Equal(0, d.app.scr_hensu[3]);
+		// still held up, he asks no more this visit; the hero walks on
+		Assert.False(d.Until(() => d.app.scr_flg[36] != 0 || d.app.scr_msg_idx != -1, 200));
+		Assert.Equal(240, d.app.gchr_x[1]);
+		d.Walk(KeyCode.UpArrow, 20);
+		Assert.True(d.Y < 420);
 	}
 }
