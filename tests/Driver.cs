@@ -92,6 +92,21 @@ public class Driver
 		return d;
 	}
 
+	// a new game on map 3, along row 2 to column 11, facing the chest on cell 11,1 (a seed), and
+	// opening it with the decide key
+	public static Driver SeedFromTheChest()
+	{
+		Driver d = OnMap3();
+		Input.Hold(KeyCode.RightArrow);
+		Assert.True(d.Until(() => d.X >= 660, 60));
+		Input.Release(KeyCode.RightArrow);
+		d.Until(() => false, 10);
+		d.Walk(KeyCode.UpArrow, 5);
+		Assert.Equal(120, d.Y);
+		d.Press(KeyCode.Return);
+		return d;
+	}
+
 	public int X { get { return app.gchr_x[app.plyIdx]; } }
 	public int Y { get { return app.gchr_y[app.plyIdx]; } }
 

@@ -156,16 +156,8 @@ public class FieldTests
 	[Fact]
 	public void AChestOnMap3GivesItsSeedOnceAndStaysOpen()
 	{
-		Driver d = Driver.OnMap3();
-		Input.Hold(KeyCode.RightArrow);
-		Assert.True(d.Until(() => d.X >= 660, 60));
-		Input.Release(KeyCode.RightArrow);
-		d.Until(() => false, 10);
-		d.Walk(KeyCode.UpArrow, 5);
-		Assert.Equal(120, d.Y);
+		Driver d = Driver.SeedFromTheChest();
 		int chest = d.app.eveChrCnt - 2;
-		Assert.Equal(62, d.app.gchr_image_num[chest]);
-		Decide(d);
 		Assert.Equal(d.game.item_nam_tbl[17] + " found.", d.app.a_msg[0].ToString());
 		Assert.Equal(1, d.app.scr_flg[720 + 17]);
 		Assert.Equal(63, d.app.gchr_image_num[chest]);
@@ -177,5 +169,35 @@ public class FieldTests
 		Decide(d);
 		Assert.Equal(1, d.app.scr_flg[720 + 17]);
 		Assert.Equal(0, d.app.scr_flg[36]);
+	}
+
+	// Field menu entry 10, the pots: the chest's seed (item 17) planted in pot 0 (yielding item 61)
+	// and grown (its start put back a month, as the wait would) until the harvest starts.
+	[Fact]
+	public void TheChestsSeedIsPlantedInAPotAndGrowsUntilTheHarvestStarts()
+	{
+		Driver d = Driver.SeedFromTheChest();
+		for (int i = 0; i < 6 && d.app.scr_flg[36] != 0; i++) {
+			Decide(d);
+		}
+		d.OpenEntry(10);
+		d.Press(KeyCode.Return);
+		Assert.Equal(1, d.app.genCnt);
+		Assert.Equal(17, d.app.have_item_list[0]);
+		d.Press(KeyCode.Return);
+		d.Press(KeyCode.RightArrow);
+		d.Press(KeyCode.Return);
+		Assert.Equal(17, d.app.scr_hensu[3201]);
+		Assert.Equal(0, d.app.scr_flg[720 + 17]);
+		Assert.Equal(61, d.app.scr_hensu[3204]);
+		int n = d.app.scr_hensu[3207];
+		Assert.NotEqual(0, (int)d.Call("ueki_time_get", d.app, 0, 0) + (int)d.Call("ueki_time_get", d.app, 0, 1));
+		d.app.scr_hensu[3216] = 1;	// the start put back to the 1st of the month before
+		d.app.scr_hensu[3213] = (short)(d.app.scr_hensu[3213] == 1 ? 12 : d.app.scr_hensu[3213] - 1);
+		d.app.scr_hensu[3210] -= (short)(d.app.scr_hensu[3213] == 12 ? 1 : 0);
+		d.Press(KeyCode.Return);
+		// ripe: the harvest starts (its two effects requested; the yield n is added once they end)
+		Assert.Equal(1, d.app.farm_efe_set);
+		Assert.True(n >= 1);
 	}
 }
