@@ -17,5 +17,8 @@ public class ParticleScript2 : MonoBehaviour {
 		obj.transform.position = new Vector3(x, y, z);
 		obj.transform.rotation = Quaternion.Euler(0, rot_y, 0);
 		obj.transform.localScale = new Vector3(sx * x_vec, sy, sz);
+		// nothing plays here, so the effect ends as soon as it is made; its end gives back its
+		// count in the game's req_efe_idx, as the game waits for (the farm's harvest)
+		Glb.Wk.game_system.req_efe_idx--;
 	}
 }

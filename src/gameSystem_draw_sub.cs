@@ -295,10 +295,11 @@ public partial class gameSystem {
 	}
 
 	void draw_2d_req_draw_sub(GameLib app , int z) {
-		// Each request is issued once; the effect then runs on its own until it ends.
+		// Each request is issued once, as a particle made at once (the caller counts it in
+		// req_efe_idx, as the farm does); the effect then runs on its own until it ends.
 		for(int i = 0 ; i < 10 ; i++) {
 			if(app.draw_2d_req_efe_tbl[i][0] != -1 && app.draw_2d_req_efe_tbl[i][3] == 0) {
-				effect_request(app.draw_2d_req_efe_tbl[i][0] , app.draw_2d_req_efe_tbl[i][1] , app.draw_2d_req_efe_tbl[i][2] , z , 0 , 0 , 1.0f , Vector3.zero , Vector3.zero);
+				efe_particle_set(app.draw_2d_req_efe_tbl[i][0] , app.draw_2d_req_efe_tbl[i][1] , app.draw_2d_req_efe_tbl[i][2] , z , 0 , 1 , 1.0f , 0 , Vector3.zero , Vector3.zero , "");
 				app.draw_2d_req_efe_tbl[i][3] = 1;
 			}
 		}

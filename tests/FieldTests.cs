@@ -174,7 +174,7 @@ public class FieldTests
 	// Field menu entry 10, the pots: the chest's seed (item 17) planted in pot 0 (yielding item 61)
 	// and grown (its start put back a month, as the wait would) until the harvest starts.
 	[Fact]
-	public void TheChestsSeedIsPlantedInAPotAndGrowsUntilTheHarvestStarts()
+	public void TheChestsSeedIsPlantedInAPotGrowsAndIsHarvested()
 	{
 		Driver d = Driver.SeedFromTheChest();
 		for (int i = 0; i < 6 && d.app.scr_flg[36] != 0; i++) {
@@ -196,8 +196,10 @@ public class FieldTests
 		d.app.scr_hensu[3213] = (short)(d.app.scr_hensu[3213] == 1 ? 12 : d.app.scr_hensu[3213] - 1);
 		d.app.scr_hensu[3210] -= (short)(d.app.scr_hensu[3213] == 12 ? 1 : 0);
 		d.Press(KeyCode.Return);
-		// ripe: the harvest starts (its two effects requested; the yield n is added once they end)
-		Assert.Equal(1, d.app.farm_efe_set);
+		// ripe: the harvest starts; once its two effects end the yield n is in the bag
 		Assert.True(n >= 1);
+		Assert.True(d.Until(() => d.app.farm_efe_set == 0 && d.app.dialogFlg == 4, 30));
+		Assert.Equal(n, (int)d.Call("get_have_item_num", d.app, 61, 1, 0));
+		Assert.Equal(0, d.app.scr_hensu[3201]);
 	}
 }
