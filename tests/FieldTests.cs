@@ -8,7 +8,7 @@ using Xunit;
 // counts variable 1001, and a door at cell 10,5 back to map 2, cell 3,4. Both maps are 16 x 11
 // cells of floor ringed by wall. Map 2 also holds a walking villager at cell 8,7 and its warp
 // character (see ScriptTests); map 3 a shopkeeper at cell 14,4 (ShopTests) and a quest board at
-// cell 2,1 (MenuJobTests).
+// cell 2,1 (MenuJobTests), and two chests (tbox_data) at cells 11,1 (a seed) and 12,1.
 public class FieldTests
 {
 	[Fact]
@@ -151,5 +151,55 @@ public class FieldTests
 		Assert.Equal(120, again.Y);
 		Assert.Equal(gameSystem.chr_name_tbl[0], again.app.ply_name_tbl[0]);
 		Assert.Equal(1, again.app.scr_flg[1500]);
+	}
+
+	[Fact]
+	public void AChestOnMap3GivesItsSeedOnceAndStaysOpen()
+	{
+		Driver d = Driver.SeedFromTheChest();
+		int chest = d.app.eveChrCnt - 2;
+		Assert.Equal(d.game.item_nam_tbl[17] + " found.", d.app.a_msg[0].ToString());
+		Assert.Equal(1, d.app.scr_flg[720 + 17]);
+		Assert.Equal(63, d.app.gchr_image_num[chest]);
+		for (int i = 0; i < 6 && d.app.scr_flg[36] != 0; i++) {
+			Decide(d);
+		}
+		Assert.Equal(0, d.app.scr_hensu[3]);
+		Decide(d);
+		Decide(d);
+		Assert.Equal(1, d.app.scr_flg[720 + 17]);
+		Assert.Equal(0, d.app.scr_flg[36]);
+	}
+
+	// Field menu entry 10, the pots: the chest's seed (item 17) planted in pot 0 (yielding item 61)
+	// and grown (its start put back a month, as the wait would) until the harvest starts.
+	[Fact]
+	public void TheChestsSeedIsPlantedInAPotGrowsAndIsHarvested()
+	{
+		Driver d = Driver.SeedFromTheChest();
+		for (int i = 0; i < 6 && d.app.scr_flg[36] != 0; i++) {
+			Decide(d);
+		}
+		d.OpenEntry(10);
+		d.Press(KeyCode.Return);
+		Assert.Equal(1, d.app.genCnt);
+		Assert.Equal(17, d.app.have_item_list[0]);
+		d.Press(KeyCode.Return);
+		d.Press(KeyCode.RightArrow);
+		d.Press(KeyCode.Return);
+		Assert.Equal(17, d.app.scr_hensu[3201]);
+		Assert.Equal(0, d.app.scr_flg[720 + 17]);
+		Assert.Equal(61, d.app.scr_hensu[3204]);
+		int n = d.app.scr_hensu[3207];
+		Assert.NotEqual(0, (int)d.Call("ueki_time_get", d.app, 0, 0) + (int)d.Call("ueki_time_get", d.app, 0, 1));
+		d.app.scr_hensu[3216] = 1;	// the start put back to the 1st of the month before
+		d.app.scr_hensu[3213] = (short)(d.app.scr_hensu[3213] == 1 ? 12 : d.app.scr_hensu[3213] - 1);
+		d.app.scr_hensu[3210] -= (short)(d.app.scr_hensu[3213] == 12 ? 1 : 0);
+		d.Press(KeyCode.Return);
+		// ripe: the harvest starts; once its two effects end the yield n is in the bag
+		Assert.True(n >= 1);
+		Assert.True(d.Until(() => d.app.farm_efe_set == 0 && d.app.dialogFlg == 4, 30));
+		Assert.Equal(n, (int)d.Call("get_have_item_num", d.app, 61, 1, 0));
+		Assert.Equal(0, d.app.scr_hensu[3201]);
 	}
 }
