@@ -9,6 +9,38 @@ using Xunit;
 // cells of floor ringed by wall. Map 2 also holds a walking villager at cell 8,7 and its warp
 // character (see ScriptTests); map 3 a shopkeeper at cell 14,4 (ShopTests) and a quest board at
 // cell 2,1 (MenuJobTests), and two chests (tbox_data) at cells 11,1 (a seed) and 12,1.
+//
+// Byte layouts (words are 16-bit, low byte first; a cell is 60 pixels):
+// - Scripts mstr_NNN: a map load reads mstr_000 and then mstr_<map+1> into one buffer and runs it
+//   from byte 0, so addresses count from the buffer's start (mstr_000 is "goto 3"). Code is an
+//   opcode byte and word operands; a value word with bit 15 set and a low part n below 8000 reads a
+//   work (flag n below 2000, else variable n-2000). Opcodes used: 00 yield, 01 A goto, 02 A message
+//   at A, 06 A make the characters of the table at A, 07 A scene table, 09..0e X Y A if X ==, !=, <,
+//   >, <=, >= Y goto A, 0f..13 W V W +=, -=, *=, /=, %= V, 15 W V and 18 N V set a work or variable,
+//   17 F V set flag F, 19 F V A if flag F == V goto A, 21 V warp by the parameters, 24 I N C item
+//   check (mode 1 adds), 27 W chest (the chest's item into W).
+// - Block tables end with fe; a block is a header and commands up to the next byte of 228 or more.
+//   Conditions: fc/fd f.. listed flags all 0/1, f0..f5 F V and f6..fb N V flag or variable compares,
+//   ed c.. the character talked to, e7 P X Y the hero's cell. Settings: ec b.. parameters (signed
+//   bytes), eb/ea set a flag/variable, e9 I N give an item.
+// - Character table: 16-byte headers ff, image, facing (0 right, 1 up, 2 left, 3 down), type<<4 |
+//   move type, x cell, y cell, special, width, height, x and y offset, think, dam, event, alpha,
+//   angle; the n-th block is character n (0 the hero). Type 13 move 0 carries the doors; move type
+//   11 walks and turns at walls. A door is an e4 header of type 13: image, facing, d0, x, y, width,
+//   height, target x, target y, target facing, map*4+place, offsets, name, bit.
+// - Event table (address in variable 15): ff E and conditions (usually ed c). Talking to or being
+//   blocked by character c sets variable 3 = E, variable 0 = 2 and flag 36; the script's main loop
+//   jumps on variable 3 and its event code clears 3, 0 and flag 36. Variable 6 is the game's request
+//   (6 warp, 7 the ending, 10 the prologue), 301 opens a shop or menu.
+// - Messages run to a ff byte followed by 252 or more; 00 starts a line; ASCII and Shift-JIS print;
+//   \P marks a choice, \U waits for it (variable 4), \E ends, %b0% puts a work's item name, and
+//   \G(G=kind,P=group,...) starts a message game (variables 277, 317) and waits for variable 276 = 1:
+//   kinds 0/2/11 event battles, 4/5/8/10 shop lists, 13 crafting, 14 the name input of character P.
+// - Maps mapNNN_T: _0 cells, word width, word height, then a word a cell row by row (a tile, 65535
+//   none); _atr, byte 123+t the kind of tile t (0 floor, 1 wall); _5 encounters, word width, word
+//   height, a byte a cell (the monster group, 255 none).
+// - set1_022 monster data: word monster count, word stat count, then a 4-byte int a stat, monster
+//   by monster; stat 15 (monster_dat_tbl[..][21]) is the capture kind.
 public class FieldTests
 {
 	[Fact]
