@@ -205,6 +205,7 @@ public partial class gameSystem
 				app.btl_efe_obj_id_emy[i - app.btl_ply_max] = null;
 			}
 		}
+		efe_all_reset(0, 0);	// the battle's effect requests end with it, as on escape and retry
 		i = 0;
 		while (i < app.btl_ply_max) {
 			// Party values are clamped to their caps before the equipment check below.

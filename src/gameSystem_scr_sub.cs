@@ -99,6 +99,11 @@ public partial class gameSystem
 				}
 			}
 		}
+		// a map change's warp (or a continue) leaves the screen closed, efe_wait_pha 2: once the new map's
+		// script has taken the request, it opens again (3), whose end clears the wait
+		if (app.efe_wait_pha == 2 && app.efe_draw_flg == 0 && app.scr_hensu[6] == 0) {
+			efe_wait_set(app, 3);
+		}
 		// fresh encounter counters asked for by a map load, a new game or the script
 		if (app.encounter_init_flg != 0) {
 			encounter_init(app);
