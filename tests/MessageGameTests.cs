@@ -4,7 +4,8 @@ using Xunit;
 // Message games (\G in a script's message, run by run_scr by kind). Map 2's opening asks the
 // hero's name (kind 14, the name input, for character 0) on the first visit. Map 3's script holds a
 // character on cell 5,1 whose event starts battle kind 0 with group 3 (\G(G=0,P=3)); after the win
-// it sets flag 1515, shows a line and asks for the ending (variable 6 = 7).
+// it sets flag 1515, shows a line and asks for the ending (variable 6 = 7): the credits, then the
+// clear save's list, from which the round button leads back to the title.
 public class MessageGameTests
 {
 	[Fact]
@@ -39,6 +40,27 @@ public class MessageGameTests
 		Assert.Equal(0, d.app.scr_flg[1515]);
 		d.WinBattle();
 		Assert.True(d.Until(() => d.app.scr_flg[1515] == 1 && d.app.scr_msg[0] == "Well fought. The way is open.", 30));
+	}
+
+	[Fact]
+	public void TheEndingAfterTheEventBattleReturnsToTheTitle()
+	{
+		Driver d = Driver.OnMap3();
+		d.ToEventBattle();
+		d.WinBattle();
+		Assert.True(d.Until(() => d.app.scr_msg[0] == "Well fought. The way is open.", 30));
+		for (int i = 0; i < 5 && d.app.gamPha == 13; i++) {
+			d.Press(KeyCode.Return, 10);
+		}
+		Assert.Equal(44, d.app.gamPha);
+		// a tap once the credits take input: the clear save's list, whose round button (soft key
+		// label 9) asks whether to leave; 「はい」 is the left choice
+		Assert.True(d.TapUntil(480, 320, () => d.app.gamPha == 25, 40));
+		Assert.Equal(1, d.app.clr_save_flg);
+		Assert.True(d.TapUntil(888, 562, () => d.app.genCnt == 1, 10));
+		d.Press(KeyCode.LeftArrow);
+		d.Press(KeyCode.Return);
+		Assert.True(d.Until(() => d.app.gamPha == 7, 300));
 	}
 
 	[Fact]
