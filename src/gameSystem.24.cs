@@ -39,7 +39,9 @@ public partial class gameSystem
 			new int[]{ -1, -1, -1 },
 			new int[]{ -1, -1, -1 },
 			new int[]{ -1, -1, -1 },
-			new int[]{ -1, -1, -1 }
+			new int[]{ -1, -1, -1 },
+			new int[]{ -1, -1, -1 },
+			new int[]{ 76, 76, 5 }
 		};
 
         int cx, cy;

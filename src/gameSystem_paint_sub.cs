@@ -2391,7 +2391,7 @@ public partial class gameSystem
 					{
 						if (app.selMnu == 0)
 						{
-							if (app.selOdr == 0 && (app.joyTrg & 0x4400L) != 0L)
+							if (app.selOdr >= 0 && (app.joyTrg & 0x4400L) != 0L)
 							{
 								snd_req_sub(app, KEY_DIR_9, 1);
 								app.selMnu = 1;

@@ -84,6 +84,10 @@ public partial class gameSystem
 		int i;
 		// this frame's counts and cell holds start afresh before anyone moves
 		run_scr_work_clr(app);
+		// a warp's closing fade (efe_wait_set 1) waits in phase 2 until the new map is up: it opens here
+		if (app.efe_wait_pha == 2 && app.efe_draw_flg == 0) {
+			efe_wait_set(app, 3);
+		}
 		// with no message up, a screen effect (a warp's fade) steps here; a finished one is cleared
 		if (app.scr_msg_idx == -1 && app.scr_msg_wait == 0 && app.efe_draw_flg != 0) {
 			if ((app.efe_draw_flg & 128) == 0) {
@@ -95,6 +99,15 @@ public partial class gameSystem
 				if (app.map_effect_mode == 1) {
 					app.map_effect_mode = 0;
 					app.gamPha = 32;
+					return;
+				}
+				// the world-map prompt (gctrl_player_main) said yes: the map screen of case 40, escape on a
+				// field map, the warp list on the world map; its soft key 1 comes back to this phase
+				if (app.map_effect_mode == 4) {
+					app.map_effect_mode = 0;
+					app.world_map_ret_flg = 0;
+					app.bk_gamPha = app.gamPha;
+					app.gamPha = 40;
 					return;
 				}
 			}
@@ -111,8 +124,9 @@ public partial class gameSystem
 		}
 		else if (app.scr_hensu[301] != 0) {
 		}
-		// the hero moves before the script: the world map (299 <= 0) or a field map
-		else if (app.scr_hensu[299] <= 0) {
+		// the hero moves before the script: the town list (home_flg, set on leaving map 1 for the world
+		// map) or, on the world map (299 <= 0, where the ride code runs) and a field map, on foot
+		else if (app.scr_hensu[299] <= 0 && app.home_flg != 0) {
 			player_world_main(app);
 		}
 		else {

@@ -1,0 +1,121 @@
+using UnityEngine;
+using Xunit;
+
+// The world map is map 0 (src/Resources/map000_0, mstr_001): 32 x 32 cells of floor that wrap at the
+// edges (gctrl_map_png_set), with map 3's door at cell 16,15 (to map 3, cell 12,7, place 2). Map 3
+// sets flag 97, the mode-0 flag of world_ride_map_flg_idx_tbl, so the field shows the world-map
+// button (soft key 2, label 5) once option row 12 (sys_save[56]) is on. Its prompt's yes opens the
+// map screen of gamPha 40/41 (escape on a field map, by map_escape_tbl's row for scr_hensu[260]).
+public class WorldMapTests
+{
+	// title -> options, row 12 on -> new game on map 3
+	static Driver OnMap3WithMapButton()
+	{
+		Driver d = new Driver();
+		d.ToTitle();
+		Assert.True(d.TapUntil(637, 551, () => d.app.gamPha == 19, 20));
+		d.Until(() => false, 10);
+		for (int i = 0; i < 3; i++) {
+			Input.Tap(920, 320);		// next page: rows 12 to 15 at the last
+			d.Until(() => false, 30);
+		}
+		Assert.True(d.TapUntil(480, 195, () => d.app.sys_save[gameSystem.KEY_DIR_MAX] != 0, 4));
+		d.Press(KeyCode.Backspace);
+		Assert.True(d.Until(() => d.app.gamPha == 7, 120));
+		Assert.True(d.TapUntil(480, 430, () => d.app.gamPha == 113));
+		Assert.True(d.TapUntil(480, 570, () => d.app.gamPha != 113, 20));
+		Assert.True(d.TapUntil(243, 421, () => d.app.gamPha != 57, 20));
+		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
+		d.Until(() => false, 30);
+		return d;
+	}
+
+	// the world-map button (885,105) and its prompt's yes: the map screen, back to the field after
+	static void ToMapScreen(Driver d)
+	{
+		Assert.True(d.TapUntil(900, 120, () => d.app.world_map_ret_flg != 0, 10));
+		for (int i = 0; i < 10 && d.app.gamPha != 41; i++) {
+			d.Press(KeyCode.Return, 10);
+		}
+		Assert.Equal(41, d.app.gamPha);
+		Assert.Equal(13, d.app.bk_gamPha);
+		d.Until(() => false, 10);
+	}
+
+	// map screen -> escape -> yes -> the world map
+	static void Escape(Driver d)
+	{
+		ToMapScreen(d);
+		Assert.Equal(1, d.app.selOdr);
+		d.Press(KeyCode.Return, 10);
+		d.Press(KeyCode.Return, 10);
+		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 0, 300));
+		d.Until(() => false, 20);
+	}
+
+	static void Walk(Driver d, KeyCode k, System.Func<bool> until)
+	{
+		Input.Hold(k);
+		d.Until(until, 200);
+		Input.Release(k);
+		d.Until(() => false, 10);
+	}
+
+	[Fact]
+	public void EscapeFromMap3LeadsOutToItsDoorOnTheWorldMap()
+	{
+		Driver d = OnMap3WithMapButton();
+		Assert.Equal(2, d.app.scr_hensu[260]);
+		Escape(d);
+		// map 3's row: map 0, cell 16,16, place 0 (the hero walks in a little on his facing)
+		Assert.Equal(0, d.app.scr_hensu[260]);
+		Assert.InRange(d.X, 960 - 180, 960 + 180);
+		Assert.InRange(d.Y, 960 - 180, 960 + 180);
+		Assert.Equal(0, d.app.map_effect_mode);
+		Assert.Equal(0, d.app.world_map_ret_flg);
+	}
+
+	[Fact]
+	public void TheWorldMapIsWalkedAndItsDoorLeadsBackIntoMap3()
+	{
+		Driver d = OnMap3WithMapButton();
+		Escape(d);
+		Walk(d, d.X > 960 ? KeyCode.LeftArrow : KeyCode.RightArrow, () => d.X == 960);
+		Walk(d, d.Y > 960 ? KeyCode.UpArrow : KeyCode.DownArrow, () => d.Y == 960);
+		Input.Hold(KeyCode.UpArrow);
+		Assert.True(d.Until(() => d.app.scr_hensu[299] == 3, 60));
+		Input.Release(KeyCode.UpArrow);
+		Assert.True(d.Until(() => d.app.gamPha == 13, 300));
+		d.Until(() => false, 20);
+		// cell 12,7 and the walk in on the door's facing (down)
+		Assert.Equal(720, d.X);
+		Assert.InRange(d.Y, 420, 540);
+		Assert.Equal(2, d.app.scr_hensu[260]);
+	}
+
+	[Fact]
+	public void EscapeWhereThePlaceHasNoRowIsRefusedAndSoftKey1GoesBackToTheField()
+	{
+		Driver d = OnMap3WithMapButton();
+		// map 3's door to map 2 (cell 10,5) sets place 1, map 2's own, which has no row
+		Walk(d, KeyCode.RightArrow, () => d.X >= 600);
+		Input.Hold(KeyCode.DownArrow);
+		Assert.True(d.Until(() => d.app.scr_hensu[299] == 2, 60));
+		Input.Release(KeyCode.DownArrow);
+		Assert.True(d.Until(() => d.app.gamPha == 13, 300));
+		d.Until(() => false, 30);
+		Assert.Equal(1, d.app.scr_hensu[260]);
+		ToMapScreen(d);
+		Assert.Equal(-1, d.app.selOdr);
+		d.Press(KeyCode.Return, 10);
+		d.Press(KeyCode.Return, 10);
+		Assert.Equal(0, d.app.selMnu);
+		Assert.Equal(41, d.app.gamPha);
+		// soft key 1 (the back button at 872,546) fades back to the field
+		Assert.True(d.TapUntil(890, 560, () => d.app.gamPha == 13, 30));
+		d.Until(() => false, 20);
+		Assert.Equal(2, d.app.scr_hensu[299]);
+		d.Walk(KeyCode.UpArrow, 30);
+		Assert.True(d.Y < 240);
+	}
+}
