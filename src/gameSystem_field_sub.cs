@@ -795,6 +795,8 @@ public partial class gameSystem
 			else {
 				app.scr_hensu[301] = 0;
 				app.sftKeyChg = 0;
+				// the choice window that opened the list (0x20) closes with it, as next_msg_set does
+				shared_data.sys_window_flg &= ~0x20;
 			}
 			return;
 		}

@@ -118,4 +118,37 @@ public class WorldMapTests
 		d.Walk(KeyCode.UpArrow, 30);
 		Assert.True(d.Y < 240);
 	}
+
+	[Fact]
+	public void TheWarpItemBoughtOnMap3TakesTheHeroToItsPlaceOnTheWorldMap()
+	{
+		Driver d = OnMap3WithMapButton();
+		// the shopkeeper (cell 14,4): Buy, the fifth entry (item 6, 50), leave
+		d.Walk(KeyCode.RightArrow, 120);
+		d.Walk(KeyCode.DownArrow, 30);
+		d.Press(KeyCode.Return, 15);
+		d.Press(KeyCode.Return);
+		Assert.True(d.Until(() => d.app.scr_hensu[301] == 1, 60));
+		d.Until(() => false, 10);
+		d.Press(KeyCode.DownArrow);
+		d.Press(KeyCode.DownArrow);
+		d.Press(KeyCode.Return);
+		Assert.Equal(1, d.app.scr_flg[720 + 6]);
+		d.Press(KeyCode.Backspace);
+		Assert.True(d.Until(() => d.app.scr_hensu[301] == 0 && d.app.scr_hensu[3] == 0, 20));
+		Escape(d);
+		Walk(d, KeyCode.DownArrow, () => d.Y >= 1200);		// away from the place
+		d.OpenEntry(0);
+		d.Press(KeyCode.Return, 10);		// the warp item: its list of places (map 3's)
+		Assert.Equal(3, d.app.shop_item_list[0]);		// place 3, map 3's door
+		d.Press(KeyCode.Return, 10);
+		d.Press(KeyCode.RightArrow);		// yes
+		d.Press(KeyCode.Return);
+		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.mnuFlg == 0 && d.Y < 1200, 300));
+		d.Until(() => false, 20);
+		Assert.Equal(0, d.app.scr_hensu[299]);
+		Assert.Equal(0, d.app.scr_flg[720 + 6]);
+		Assert.InRange(d.X, 960 - 180, 960 + 180);
+		Assert.InRange(d.Y, 960 - 180, 960 + 180);
+	}
 }
