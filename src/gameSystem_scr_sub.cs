@@ -97,6 +97,15 @@ public partial class gameSystem
 					app.gamPha = 32;
 					return;
 				}
+				// the world-map prompt (gctrl_player_main) said yes: the map screen of case 40, escape on a
+				// field map, the warp list on the world map; its soft key 1 comes back to this phase
+				if (app.map_effect_mode == 4) {
+					app.map_effect_mode = 0;
+					app.world_map_ret_flg = 0;
+					app.bk_gamPha = app.gamPha;
+					app.gamPha = 40;
+					return;
+				}
 			}
 		}
 		// a map change's warp (or a continue) leaves the screen closed, efe_wait_pha 2: once the new map's
@@ -116,8 +125,9 @@ public partial class gameSystem
 		}
 		else if (app.scr_hensu[301] != 0) {
 		}
-		// the hero moves before the script: the world map (299 <= 0) or a field map
-		else if (app.scr_hensu[299] <= 0) {
+		// the hero moves before the script: the town list (home_flg, set on leaving map 1 for the world
+		// map) or, on the world map (299 <= 0, where the ride code runs) and a field map, on foot
+		else if (app.scr_hensu[299] <= 0 && app.home_flg != 0) {
 			player_world_main(app);
 		}
 		else {
