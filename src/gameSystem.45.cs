@@ -402,6 +402,11 @@ public partial class gameSystem
 											app.itemIdx = 0;
 											dram_roll_init(2, 1, 300, 262, app.have_item_list, sound_test_str_tbl, null, 300, 60, ref app.have_item_list_max, 5, -2, 2);
 										}
+										else if ((opt_dat_idx[app.selOpt] == 22) && (app.title_jump != 0))
+										{
+											// iCade settings (row id 22); leaving them returns to gamPha 17
+											app.gamPha = 58;
+										}
 										else if ((app.selOpt != 6) || ((app.btl_jump == 0) && (app.title_jump == 0)))
 										{
 											f = opt_dat_idx[app.selOpt];

@@ -868,9 +868,15 @@ public partial class gameSystem
 
 	// key code (the key_code_event_*_chk cases), 0 press / 1 release, button (0 up 1 right
 	// 2 down 3 left; 4096 | n: the button in sys_save[n]), 0 on key down / 1 on key up, source
-	// type; ended by -1. Codes 24..27 are the arrow keys (stick bits 1, 64, 8, 128), 34 Return.
+	// type; ended by -1. Codes 24..27 are the arrow keys (stick bits 1, 64, 8, 128), 34 Return;
+	// 4..11 (Y H U J I K O L) press and 16..23 (T R F N M P G V) release the iCade buttons 4..11,
+	// each sent as a key down as the iCade does.
 	public static int[][] icade_key_code_tbl = new int[][]
 	{
+		new int[] { 4, 0, 4, 0, 0 }, new int[] { 5, 0, 5, 0, 0 }, new int[] { 6, 0, 6, 0, 0 }, new int[] { 7, 0, 7, 0, 0 },
+		new int[] { 8, 0, 8, 0, 0 }, new int[] { 9, 0, 9, 0, 0 }, new int[] { 10, 0, 10, 0, 0 }, new int[] { 11, 0, 11, 0, 0 },
+		new int[] { 16, 1, 4, 0, 0 }, new int[] { 17, 1, 5, 0, 0 }, new int[] { 18, 1, 6, 0, 0 }, new int[] { 19, 1, 7, 0, 0 },
+		new int[] { 20, 1, 8, 0, 0 }, new int[] { 21, 1, 9, 0, 0 }, new int[] { 22, 1, 10, 0, 0 }, new int[] { 23, 1, 11, 0, 0 },
 		new int[] { 24, 0, 0, 0, 0 }, new int[] { 25, 0, 1, 0, 0 }, new int[] { 26, 0, 2, 0, 0 }, new int[] { 27, 0, 3, 0, 0 },
 		new int[] { 24, 1, 0, 1, 0 }, new int[] { 25, 1, 1, 1, 0 }, new int[] { 26, 1, 2, 1, 0 }, new int[] { 27, 1, 3, 1, 0 },
 		new int[] { 34, 0, 4096 | 102, 0, 1 }, new int[] { 34, 1, 4096 | 102, 1, 1 },
@@ -884,9 +890,10 @@ public partial class gameSystem
 		new int[] { 1, 0, 0, 0 }, new int[] { 64, 0, 0, 0 }, new int[] { 8, 0, 0, 0 }, new int[] { 128, 0, 0, 0 }, new int[] { 1024, 0, 0, 0 }, new int[] { 0, 0, 0, 0 },
 	};
 
+	// per row of icade_opt_syssave_idx: 0 on/off, 1 a button
 	public static sbyte[] icade_opt_typ_tbl = new sbyte[]
 	{
-		0, 0, 0, 0, 1, 1,
+		0, 1, 1, 1, 1, 1, 1, 1,
 	};
 
 	// loader steps; 4 ends

@@ -351,13 +351,14 @@ public partial class gameSystem
 	};
 
 	// option rows; rows 0 (BGM, sys_save[2]) and 1 (sound effects, sys_save[KEY_DIR_12]) are volume gauges,
-	// 2 resets volumes, 8 opens the settings screen, 18 the sound test; 21 the difficulty (row 6)
+	// 2 resets volumes, 8 opens the settings screen, 18 the sound test; 21 the difficulty (row 6);
+	// 22 opens the iCade settings (gamPha 58) from the title, its slot KEY_DIR_4 (ICADE調整) stays 0
 	public static string[] opt_idx_str = new string[]
 	{
 		"BGM", "効果音", "音量リセット", "バトル演出", "ミニマップ", "16方向移動", "メッセージ速度",
 		"操作モード", "詳細設定", "戦闘スキップ", "回復ボタン", "サブメニューボタン", "ショートカットボタン", "振動",
 		"ウィンドウ不透明", "かんたん設定", "他プレイヤー立ち絵", "小矢印表示", "サウンドテスト", "キーパッド", "ユーザーキーパッド",
-		"難易度",
+		"難易度", "iCade設定",
 	};
 
 	// choice labels per option row, indexed by the slot's value
@@ -385,6 +386,7 @@ public partial class gameSystem
 		new string[] { "OFF", "ON" },
 		new string[] { "OFF", "ON" },
 		new string[] { "さくさく", "", "じっくり" },	// the new game's modes 0 and 2
+		new string[] { "設定" },
 	};
 
 	// three lines per option
@@ -412,6 +414,7 @@ public partial class gameSystem
 		"キーパッドの表示を切り替えます。", "", "",
 		"ユーザーキーパッドを切り替えます。", "", "",
 		"敵の強さを切り替えます。", "さくさく：敵は弱め", "じっくり：敵は強め",
+		"iCadeのボタンの割り当てを設定します。", "タイトルのオプションから開けます。", "",
 	};
 
 	// sys_save index of each option row (the slots the reset-all branch of menu_option_ctrl names), -1 none
@@ -420,7 +423,7 @@ public partial class gameSystem
 		2, gameSystem.KEY_DIR_12, -1, gameSystem.KEY_DIR_8, 65, gameSystem.KEY_DIR_ANA_ALL2, 6,
 		gameSystem.KEY_DIR_14, -1, gameSystem.KEY_DIR_31, gameSystem.KEY_DIR_15, gameSystem.KEY_DIR_ALL, gameSystem.KEY_DIR_MAX, 3,
 		63, 61, 67, gameSystem.KEY_DIR_16, -1, gameSystem.KEY_DIR_MENU, gameSystem.USER_KEY_BUTTON_MAX,
-		gameSystem.KEY_DIR_11,
+		gameSystem.KEY_DIR_11, gameSystem.KEY_DIR_4,
 	};
 
 	// ended by -1
@@ -429,23 +432,25 @@ public partial class gameSystem
 		new int[] { -1, 0, 0, 0 },
 	};
 
+	// the three rows icade_config_ctrl draws: slots 101 (on/off), 102 (decide), 103 (cancel)
 	public static string[] icade_opt_str = new string[]
 	{
-		"上", "下", "左", "右", "決定", "キャンセル",
+		"iCade", "決定", "キャンセル",
 	};
 
 	public static string[] eng_icade_opt_str = new string[]
 	{
-		"Up", "Down", "Left", "Right", "OK", "Cancel",
+		"iCade", "OK", "Cancel",
 	};
 
+	// names of the iCade buttons 4..11 (index button - 4)
 	public static string[] icade_opt_btn_str = new string[]
 	{
-		"Aボタン", "Bボタン", "Cボタン", "Dボタン",
+		"Aボタン", "Bボタン", "Cボタン", "Dボタン", "Eボタン", "Fボタン", "Gボタン", "Hボタン",
 	};
 
 	public static string[] eng_icade_opt_btn_str = new string[]
 	{
-		"A button", "B button", "C button", "D button",
+		"A button", "B button", "C button", "D button", "E button", "F button", "G button", "H button",
 	};
 }

@@ -155,6 +155,28 @@ public class TitleMenuTests
 		Frames(d, 5);		// every row draws its reset choice
 	}
 
+	// the last row opens the iCade settings; on the decide row (slot 102) the iCade button L
+	// (11, the cancel row's button, released with V) swaps the two; back returns to the options
+	[Fact]
+	public void TheICadeRowOpensItsSettingsWhereAButtonIsSwappedAndBackReturns()
+	{
+		Driver d = Options();
+		Tap(d, 40, 320);		// the left arrow wraps to the last page: rows 20 and 21
+		Frames(d, 30);
+		Tap(d, 480, 300);
+		Assert.Equal(21, d.app.selOpt);
+		Tap(d, 480, 300);
+		Assert.True(d.Until(() => d.app.gamPha == 59, 5));
+		Key(d, KeyCode.DownArrow);
+		Frames(d, 3);
+		Key(d, KeyCode.L);
+		Key(d, KeyCode.V);
+		Assert.Equal(new sbyte[] { 11, 9 }, new[] { d.app.sys_save[102], d.app.sys_save[103] });
+		Assert.Equal(11, File.ReadAllBytes(Path.Combine(d.data_path, "savedata0"))[102]);
+		Key(d, KeyCode.Backspace);
+		Assert.Equal(19, d.app.gamPha);
+	}
+
 	[Fact]
 	public void HelpOpensATopicAndBackLeadsToTheListThenToTheTitle()
 	{
