@@ -287,7 +287,11 @@ public partial class gameSystem {
 		public static void gpg_achievement_set(string identifier, float percent) {
 		}
 
+		// counts the requests for the achievements view (a test reads it)
+		public static int gpg_achievement_show_cnt;
+
 		public static void gpg_achievement_show() {
+			gpg_achievement_show_cnt++;
 		}
 	}
 }

@@ -376,6 +376,7 @@ public partial class gameSystem {
 		}
 
 		sel_ctrl_sub_init( app, 1, app.selSys, 5, 1, 1 );
+		gpg_key_init( app );
 		add_menu(new Delegate( menu_sys_ctrl ), new Delegate( menu_sys_draw ), new Delegate( menu_sys_ret ));
 	}
 
@@ -389,6 +390,10 @@ public partial class gameSystem {
 
 		if( app.efe_draw_flg == 0 )
 		{
+			if( app.genCnt == 0 )
+			{
+				gpg_key_ctrl( app );
+			}
 			if( (app.joyCnt & 1225L) == 0 )
 			{
 				if( app.genCnt == 0 )
@@ -548,6 +553,7 @@ public partial class gameSystem {
 
 				draw_menu_icon_button( app, fld_menu_idx_tbl[KEY_DIR_SC_UP+a] ,c, d, 100, ((e) & 0xFFFF), 100, b, 0, (0 & 0xFFFF), (0 & 0xFFFF), (0 & 0xFFFF) );
 			}
+			gpg_key_draw( app );
 		} else {
 			sel_window_draw( app, 8, 205, menu_sel_str_tbl[4], menu_sel_ans_str_tbl[4], 2, app.selAsk, 14, (0 & 0xFFFF) );
 		}

@@ -934,7 +934,7 @@ public partial class gameSystem
 		int	ret = 0;
 		// Returns 0 unless the load reports more than 0.
 		if(data_idx_load(gameLibWork, gameLibWork.any_buff, 0, (int)fNum_If_Button.SYS_BUTTON_ON) > 0){
-			ret = gameLibWork.any_buff[66];
+			ret = gameLibWork.any_buff[50];
 		}
 		return ret;
 	}

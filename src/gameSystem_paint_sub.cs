@@ -411,6 +411,11 @@ public partial class gameSystem
 						icade_active = false;
                     }
 					icade_key_csr_init();
+					// the game service: its save, then the sign-in the player left on (sys_save[50])
+					game_center_ctrl_init (app);
+					if (auto_sign_in_chk () != 0) {
+						gc_resign_in_chk (app);
+					}
 					break;
 				}
 				goto default;

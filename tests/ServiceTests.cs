@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using UnityEngine;
 using Xunit;
 
-// Boot data download, sign-in and achievements buttons, iCade settings from the options.
+// Boot data download, sign-in and achievements buttons (the iCade settings: TitleMenuTests).
 public class ServiceTests
 {
 	// GAME_DOWNLOAD_URL names a folder holding data01.bin and data01_hs.bin, its 16-byte MD5
@@ -28,6 +28,39 @@ public class ServiceTests
 			Assert.Equal(dat, File.ReadAllBytes(Path.Combine(d.data_path, "data01.bin")));
 		} finally {
 			Environment.SetEnvironmentVariable("GAME_DOWNLOAD_URL", null);
+		}
+	}
+
+	// the field menu's SYSTEM page: the sign-in button top right (691, 5, 246x84), the
+	// achievements button bottom centre (425, 545, 110x84, shown while signed in); the next boot
+	// signs in again by the saved choice
+	[Fact]
+	public void TheSystemPageSignsInShowsAchievementsAndTheNextBootSignsInAgain()
+	{
+		gameSystem.GSYS.gpg_sign_in_ok = true;
+		try {
+			Driver d = Driver.OnMap3();
+			d.OpenEntry(8);
+			Input.Tap(814, 47);
+			d.Until(() => false, 10);
+			Assert.True(gameSystem.GSYS.gpg_stat_chk());
+			Assert.Equal(1, File.ReadAllBytes(Path.Combine(d.data_path, "savedata0"))[50]);
+			Input.Tap(814, 47);		// signs out, then in again after the 4-frame wait
+			d.Until(() => false, 10);
+			Assert.False(gameSystem.GSYS.gpg_stat_chk());
+			Assert.Equal(0, File.ReadAllBytes(Path.Combine(d.data_path, "savedata0"))[50]);
+			Input.Tap(814, 47);
+			d.Until(() => false, 10);
+			int shown = gameSystem.GSYS.gpg_achievement_show_cnt;
+			Assert.True(d.TapUntil(480, 587, () => gameSystem.GSYS.gpg_achievement_show_cnt > shown, 60));
+
+			gameSystem.GSYS.gpg_sign_out();		// a new start
+			Driver again = new Driver(d.data_path);
+			Assert.True(again.Until(() => again.app.gamPha == 7));
+			Assert.True(gameSystem.GSYS.gpg_stat_chk());
+		} finally {
+			gameSystem.GSYS.gpg_sign_in_ok = false;
+			gameSystem.GSYS.gpg_sign_out();
 		}
 	}
 }
