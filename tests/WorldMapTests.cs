@@ -25,6 +25,7 @@ public class WorldMapTests
 		Assert.True(d.TapUntil(480, 430, () => d.app.gamPha == 113));
 		Assert.True(d.TapUntil(480, 570, () => d.app.gamPha != 113, 20));
 		Assert.True(d.TapUntil(243, 421, () => d.app.gamPha != 57, 20));
+		d.KeepName();
 		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
 		d.Until(() => false, 30);
 		return d;
