@@ -152,4 +152,25 @@ public class WorldMapTests
 		Assert.InRange(d.X, 960 - 180, 960 + 180);
 		Assert.InRange(d.Y, 960 - 180, 960 + 180);
 	}
+
+	// the air ship (character 2, image 109, type 11) at cell 18,16: decide on its cell boards it (event 28,
+	// flag 37 = 2); decide over the landing tile 22 at cell 18,20 brings it down (event 29), parked there
+	[Fact]
+	public void TheAirShipIsBoardedAndLeftOnItsLandingTile()
+	{
+		Driver d = OnMap3WithMapButton();
+		Escape(d);
+		Assert.Equal(1, d.app.scr_flg[58]);
+		Walk(d, d.Y > 960 ? KeyCode.UpArrow : KeyCode.DownArrow, () => d.Y == 960);
+		Walk(d, d.X > 1080 ? KeyCode.LeftArrow : KeyCode.RightArrow, () => d.X == 1080);
+		d.Press(KeyCode.Return);
+		Assert.True(d.Until(() => d.app.scr_flg[37] == 2 && d.app.air_ship_ofy == 96, 60));
+		Assert.Equal(0, d.app.scr_flg[58]);
+		Walk(d, KeyCode.DownArrow, () => d.Y >= 1170);		// in flight the hero stops off the cell; its centre counts
+		d.Press(KeyCode.Return);
+		Assert.True(d.Until(() => d.app.scr_flg[37] == 0, 60));
+		Assert.Equal(1, d.app.scr_flg[58]);
+		Assert.Equal(1080, d.app.scr_hensu[93]);
+		Assert.Equal(1200, d.app.scr_hensu[94]);
+	}
 }
