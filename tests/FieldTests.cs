@@ -39,6 +39,8 @@ using Xunit;
 // - Maps mapNNN_T: _0 cells, word width, word height, then a word a cell row by row (a tile, 65535
 //   none); _atr, byte 123+t the kind of tile t (0 floor, 1 wall); _5 encounters, word width, word
 //   height, a byte a cell (the monster group, 255 none).
+//   The world map (map 0, variable 299 <= 0) reads map000_* and mstr_001 in the same layouts and wraps
+//   at its edges.
 // - set1_022 monster data: word monster count, word stat count, then a 4-byte int a stat, monster
 //   by monster; stat 15 (monster_dat_tbl[..][21]) is the capture kind.
 public class FieldTests
