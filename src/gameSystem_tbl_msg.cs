@@ -358,7 +358,7 @@ public partial class gameSystem
 		"BGM", "効果音", "音量リセット", "バトル演出", "ミニマップ", "16方向移動", "メッセージ速度",
 		"操作モード", "詳細設定", "戦闘スキップ", "回復ボタン", "サブメニューボタン", "ショートカットボタン", "振動",
 		"ウィンドウ不透明", "かんたん設定", "他プレイヤー立ち絵", "小矢印表示", "サウンドテスト", "キーパッド", "ユーザーキーパッド",
-		"難易度", "iCade設定",
+		"難易度", "iCade設定", "ツイッター連携",
 	};
 
 	// choice labels per option row, indexed by the slot's value
@@ -387,6 +387,7 @@ public partial class gameSystem
 		new string[] { "OFF", "ON" },
 		new string[] { "さくさく", "", "じっくり" },	// the new game's modes 0 and 2
 		new string[] { "設定" },
+		new string[] { "OFF", "ON" },
 	};
 
 	// three lines per option
@@ -415,15 +416,17 @@ public partial class gameSystem
 		"ユーザーキーパッドを切り替えます。", "", "",
 		"敵の強さを切り替えます。", "さくさく：敵は弱め", "じっくり：敵は強め",
 		"iCadeのボタンの割り当てを設定します。", "タイトルのオプションから開けます。", "",
+		"ツイッター連携を切り替えます。", "ONでメニューからツイートできます。", "",
 	};
 
-	// sys_save index of each option row (the slots the reset-all branch of menu_option_ctrl names), -1 none
+	// sys_save index of each option row (the slots the reset-all branch of menu_option_ctrl names, and
+	// 72, the social post twitter_req needs), -1 none
 	public static int[] sys_sav_tbl = new int[]
 	{
 		2, gameSystem.KEY_DIR_12, -1, gameSystem.KEY_DIR_8, 65, gameSystem.KEY_DIR_ANA_ALL2, 6,
 		gameSystem.KEY_DIR_14, -1, gameSystem.KEY_DIR_31, gameSystem.KEY_DIR_15, gameSystem.KEY_DIR_ALL, gameSystem.KEY_DIR_MAX, 3,
 		63, 61, 67, gameSystem.KEY_DIR_16, -1, gameSystem.KEY_DIR_MENU, gameSystem.USER_KEY_BUTTON_MAX,
-		gameSystem.KEY_DIR_11, gameSystem.KEY_DIR_4,
+		gameSystem.KEY_DIR_11, gameSystem.KEY_DIR_4, 72,
 	};
 
 	// ended by -1

@@ -4,7 +4,8 @@ using System.Security.Cryptography;
 using UnityEngine;
 using Xunit;
 
-// Boot data download, sign-in and achievements buttons (the iCade settings: TitleMenuTests).
+// Boot data download, sign-in and achievements buttons, the social post (the iCade settings:
+// TitleMenuTests).
 public class ServiceTests
 {
 	// GAME_DOWNLOAD_URL names a folder holding data01.bin and data01_hs.bin, its 16-byte MD5
@@ -62,5 +63,36 @@ public class ServiceTests
 			gameSystem.GSYS.gpg_sign_in_ok = false;
 			gameSystem.GSYS.gpg_sign_out();
 		}
+	}
+
+	// the title's options, last row (social post, sys_save[72]) on; in play the field menu's up key
+	// moves to the post button, its prompt's right choice posts through Application.OpenURL
+	[Fact]
+	public void TheOptionRowLetsTheFieldMenuPostThroughTheBrowser()
+	{
+		Driver d = new Driver();
+		d.ToTitle();
+		Assert.True(d.TapUntil(637, 551, () => d.app.gamPha == 19, 20));
+		d.Until(() => false, 10);
+		Input.Tap(40, 320);		// the left arrow wraps to the last page: rows 20 to 22
+		d.Until(() => false, 30);
+		Assert.True(d.TapUntil(480, 400, () => d.app.sys_save[72] != 0, 4));
+		d.Press(KeyCode.Backspace);
+		Assert.True(d.Until(() => d.app.gamPha == 7, 120));
+		Assert.True(d.TapUntil(480, 430, () => d.app.gamPha == 113));
+		Assert.True(d.TapUntil(480, 570, () => d.app.gamPha != 113, 20));
+		Assert.True(d.TapUntil(243, 421, () => d.app.gamPha != 57, 20));
+		d.KeepName();
+		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
+		d.Until(() => false, 30);
+		d.Press(KeyCode.Menu);
+		Assert.True(d.Until(() => d.app.menu_act_time == 0 && d.app.mnuFlg != 0, 30));
+		int n = Application.openedURLs.Count;
+		d.Press(KeyCode.UpArrow);
+		d.Press(KeyCode.Return, 10);
+		d.Press(KeyCode.RightArrow);
+		d.Press(KeyCode.Return);
+		Assert.Equal(n + 1, Application.openedURLs.Count);
+		Assert.StartsWith("https://twitter.com/intent/tweet?", Application.openedURLs[n]);
 	}
 }

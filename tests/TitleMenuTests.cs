@@ -133,7 +133,7 @@ public class TitleMenuTests
 		Driver d = Options();
 		int[] cnt = (int[])typeof(gameSystem).GetField("opt_idx_cnt", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d.game);
 		foreach (int s in gameSystem.sys_sav_tbl) {
-			if (s >= 0 && s != gameSystem.KEY_DIR_11) {		// the difficulty is kept
+			if (s >= 0 && s != gameSystem.KEY_DIR_11 && s != 72) {		// the difficulty and the social post are kept
 				d.app.sys_save[s] = -1;
 			}
 		}
