@@ -916,8 +916,9 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Sets trap idx on cell (x, y) with bait esa and device. It runs an hour and catches one of
-	/// the map's monsters (0x7fff when the map has none).
+	/// Sets trap idx on cell (x, y) with bait esa and device. It runs the bait's minutes of
+	/// trap_time_tbl (as the menu shows) and catches one of the map's monsters (0x7fff when the
+	/// map has none).
 	/// </summary>
 	void trap_data_set(GameLib app, int idx, int area, int x, int y, int esa, int device)
 	{
@@ -928,7 +929,7 @@ public partial class gameSystem
 		app.scr_hensu[3544 + idx] = (short)device;
 		app.scr_hensu[3550 + idx] = app.scr_hensu[299];
 		sint_set2(app, app.scr_hensu, 3494 + idx, 3500 + idx, trap_now_sec());
-		app.scr_hensu[3506 + idx] = 60;
+		app.scr_hensu[3506 + idx] = (short)trap_time_tbl[esa - KEY_DIR_31];
 		btl_monster_map_chk(app, app.scr_hensu[299]);
 		if (map_set_monster_tbl_cnt > 0) {
 			app.scr_hensu[3538 + idx] = (short)map_set_monster_tbl[srnd(app) % map_set_monster_tbl_cnt];
@@ -939,10 +940,15 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Empties trap idx (mode 1 taken in by the player, 0 thrown away).
+	/// Empties trap idx (mode 1 taken in by the player, 0 thrown away). A catch taken in joins
+	/// the kept creatures, the crafting material (have_sozai_add mode 1, as a capture in battle);
+	/// the trap gives no level, so it comes at level 1.
 	/// </summary>
 	void trap_data_del(GameLib app, int idx, int mode)
 	{
+		if (mode == 1 && trap_stat_get(app, idx) != 0 && (app.scr_hensu[3538 + idx] & 0x7fff) != 0x7fff) {
+			have_sozai_add(app, app.scr_hensu[3538 + idx] & 0x7fff, 1, 0, 1);
+		}
 		app.scr_hensu[3470 + idx] = -1;
 		app.scr_hensu[3476 + idx] = 0;
 		app.scr_hensu[3482 + idx] = 0;

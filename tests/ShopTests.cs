@@ -4,7 +4,8 @@ using Xunit;
 // Map 3's script (src/Resources/mstr_004) also holds a shopkeeper (character 3) at cell 14,4. Talking
 // to him (scene 3, shop 0) offers Buy / Sell / Leave; Buy sets variable 301 to 1 and Sell to 2, which
 // opens the list (shop_menu_make), and the script waits until the list's back key sets 301 to 0.
-// Shop 0 sells items 0, 1, 2 and 4 for 10, 40, 60 and 100; a new game starts with 300.
+// Shop 0 sells items 0, 1, 2 and 4 for 10, 40, 60 and 100 (and the trap's bait 45 and device 48);
+// a new game starts with 300.
 public class ShopTests
 {
 	static Driver d;
@@ -64,7 +65,7 @@ public class ShopTests
 		ToShopkeeper();
 		Choose(0);
 		Assert.Equal(1, d.app.scr_hensu[301]);
-		Assert.Equal(4, d.app.mnuMax);
+		Assert.Equal(6, d.app.mnuMax);
 		Assert.Equal(300, Money());
 		Press(KeyCode.Return);
 		Assert.Equal(290, Money());
