@@ -411,6 +411,11 @@ public partial class gameSystem
 						icade_active = false;
                     }
 					icade_key_csr_init();
+					// the game service: its save, then the sign-in the player left on (sys_save[50])
+					game_center_ctrl_init (app);
+					if (auto_sign_in_chk () != 0) {
+						gc_resign_in_chk (app);
+					}
 					break;
 				}
 				goto default;
@@ -2391,7 +2396,7 @@ public partial class gameSystem
 					{
 						if (app.selMnu == 0)
 						{
-							if (app.selOdr == 0 && (app.joyTrg & 0x4400L) != 0L)
+							if (app.selOdr >= 0 && (app.joyTrg & 0x4400L) != 0L)
 							{
 								snd_req_sub(app, KEY_DIR_9, 1);
 								app.selMnu = 1;
