@@ -33,7 +33,8 @@ using Xunit;
 //   jumps on variable 3 and its event code clears 3, 0 and flag 36. Variable 6 is the game's request
 //   (6 warp, 7 the ending, 10 the prologue), 301 opens a shop or menu.
 // - Messages run to a ff byte followed by 252 or more; 00 starts a line; ASCII and Shift-JIS print;
-//   \P marks a choice, \U waits for it (variable 4), \E ends, %b0% puts a work's item name, and
+//   \P marks a choice, \U waits for it (variable 4), \E ends, %b0% puts a work's item name,
+//   %c(NAME=v) runs a message command (TRAP_GET=0 takes in the trap stood on, 1 clears it), and
 //   \G(G=kind,P=group,...) starts a message game (variables 277, 317) and waits for variable 276 = 1:
 //   kinds 0/2/11 event battles, 4/5/8/10 shop lists, 13 crafting, 14 the name input of character P.
 // - Maps mapNNN_T: _0 cells, word width, word height, then a word a cell row by row (a tile, 65535
@@ -233,5 +234,71 @@ public class FieldTests
 		Assert.True(d.Until(() => d.app.farm_efe_set == 0 && d.app.dialogFlg == 4, 30));
 		Assert.Equal(n, (int)d.Call("get_have_item_num", d.app, 61, 1, 0));
 		Assert.Equal(0, d.app.scr_hensu[3201]);
+	}
+
+	// The trap: bait 45 and device 48 bought from the shopkeeper, the trap menu opened by its
+	// on-screen button (key bit _KEY_DIR_4), a trap set where the hero stands; stepping on it runs
+	// map 3's trap event (variable 3537: 0 waiting, 1 caught), and once its time has run (its start
+	// put back an hour) the catch is taken in.
+	[Fact]
+	public void ATrapSetFromItsButtonCatchesOneOfTheMapsCreaturesOnceItsTimeHasRun()
+	{
+		Driver d = Driver.OnMap3();
+		d.Walk(KeyCode.RightArrow, 120);
+		d.Walk(KeyCode.DownArrow, 30);
+		d.Press(KeyCode.Return, 10);
+		d.Press(KeyCode.Return);
+		Assert.True(d.Until(() => d.app.scr_hensu[301] == 1, 40));
+		d.Until(() => false, 10);
+		// the list in rows of two: 0 1 / 2 4 / 6 45 / 48
+		d.Press(KeyCode.DownArrow);
+		d.Press(KeyCode.DownArrow);
+		d.Press(KeyCode.RightArrow);
+		d.Press(KeyCode.Return);
+		d.Press(KeyCode.LeftArrow);
+		d.Press(KeyCode.DownArrow);
+		d.Press(KeyCode.Return);
+		Assert.Equal(1, d.app.scr_flg[720 + 45]);
+		Assert.Equal(1, d.app.scr_flg[720 + 48]);
+		d.Press(KeyCode.Backspace);
+		Assert.True(d.Until(() => d.app.scr_hensu[3] == 0, 20));
+		Assert.True(d.TapUntil(920, 230, () => d.app.map_trap_menu_flg == 1, 10));
+		// a touch puts the keys to sleep (icade_btn_on_cnt): the first decide only wakes them
+		d.Press(KeyCode.Return);
+		Assert.Equal(0, d.app.selUse);
+		d.Press(KeyCode.Return);
+		Assert.Equal(1, d.app.selUse);
+		// up past the top row goes to the place button; decide asks, decide sets it
+		d.Press(KeyCode.UpArrow);
+		d.Press(KeyCode.Return);
+		d.Press(KeyCode.Return);
+		Assert.Equal(2, d.app.selOdr);
+		Assert.Equal(d.app.scr_hensu[260], d.app.scr_hensu[3470]);
+		Assert.Equal(0, d.app.scr_flg[720 + 45]);
+		Assert.Equal(0, d.app.scr_flg[720 + 48]);
+		d.Press(KeyCode.Return);
+		d.Press(KeyCode.Backspace);
+		Assert.Equal(0, d.app.map_trap_menu_flg);
+		// the hero stands on it: still waiting
+		Assert.True(d.Until(() => d.app.scr_hensu[3] == 45, 10));
+		Assert.Equal(0, d.app.scr_hensu[3537]);
+		Assert.Equal("The trap is waiting.", d.app.scr_msg[0]);
+		for (int i = 0; i < 5 && d.app.scr_hensu[3] != 0; i++) {
+			d.Press(KeyCode.Return, 10);
+		}
+		Assert.Equal(0, d.app.scr_hensu[3]);
+		// its start put back an hour
+		int t = (int)d.Call("sint_get2", d.app, d.app.scr_hensu, 3494, 3500);
+		d.Call("sint_set2", d.app, d.app.scr_hensu, 3494, 3500, t - 3600);
+		int mon = d.app.scr_hensu[3538] & 0x7fff;
+		d.Walk(KeyCode.LeftArrow, 10);
+		d.Walk(KeyCode.RightArrow, 30);
+		Assert.True(d.Until(() => d.app.scr_hensu[3] == 45, 10));
+		Assert.Equal(1, d.app.scr_hensu[3537]);
+		for (int i = 0; i < 5 && d.app.scr_hensu[3] != 0; i++) {
+			d.Press(KeyCode.Return, 10);
+		}
+		Assert.Equal(-1, d.app.scr_hensu[3470]);
+		Assert.Equal((1 << 9) | mon, d.app.scr_hensu[3245]);
 	}
 }
