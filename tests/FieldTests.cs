@@ -7,8 +7,10 @@ using Xunit;
 // 1501, holds a villager (character 1) at cell 2,4 who says "Hello." and then sets flag 1502 and
 // counts variable 1001, and a door at cell 10,5 back to map 2, cell 3,4. Both maps are 16 x 11
 // cells of floor ringed by wall. Map 2 also holds a walking villager at cell 8,7 and its warp
-// character (see ScriptTests); map 3 a shopkeeper at cell 14,4 (ShopTests) and a quest board at
-// cell 2,1 (MenuJobTests), and two chests (tbox_data) at cells 11,1 (a seed) and 12,1.
+// character (see ScriptTests); map 3 a shopkeeper at cell 14,4 (ShopTests), a quest board at
+// cell 2,1 (MenuJobTests), an event-battle character at 5,1 (MessageGameTests), the crafting and
+// tavern keepers at 7,1 and 8,1 (ShopKindTests), and two chests (tbox_data) at cells 11,1 (a seed)
+// and 12,1.
 //
 // Byte layouts (words are 16-bit, low byte first; a cell is 60 pixels):
 // - Scripts mstr_NNN: a map load reads mstr_000 and then mstr_<map+1> into one buffer and runs it
