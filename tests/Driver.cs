@@ -72,11 +72,13 @@ public class Driver
 		TapUntil(480, 300, () => app.gamPha == 7);
 	}
 
-	// title -> new game -> licence accepted -> easy mode
-	public static Driver NewGame()
+	// title -> new game -> licence accepted -> easy mode, from a fresh save or d at the title
+	public static Driver NewGame(Driver d = null)
 	{
-		Driver d = new Driver();
-		d.ToTitle();
+		if (d == null) {
+			d = new Driver();
+			d.ToTitle();
+		}
 		Assert.True(d.TapUntil(480, 430, () => d.app.gamPha == 113));
 		Assert.True(d.TapUntil(480, 570, () => d.app.gamPha != 113, 20));
 		Assert.Equal(1, d.app.sys_save[199]);
@@ -86,9 +88,9 @@ public class Driver
 
 	// a new game on map 3, after the opening's name input (the name kept) and the first map's
 	// event has warped the hero there
-	public static Driver OnMap3()
+	public static Driver OnMap3(Driver d = null)
 	{
-		Driver d = NewGame();
+		d = NewGame(d);
 		d.KeepName();
 		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
 		d.Until(() => false, 10);

@@ -79,12 +79,8 @@ public class ServiceTests
 		Assert.True(d.TapUntil(480, 400, () => d.app.sys_save[72] != 0, 4));
 		d.Press(KeyCode.Backspace);
 		Assert.True(d.Until(() => d.app.gamPha == 7, 120));
-		Assert.True(d.TapUntil(480, 430, () => d.app.gamPha == 113));
-		Assert.True(d.TapUntil(480, 570, () => d.app.gamPha != 113, 20));
-		Assert.True(d.TapUntil(243, 421, () => d.app.gamPha != 57, 20));
-		d.KeepName();
-		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
-		d.Until(() => false, 30);
+		Driver.OnMap3(d);
+		d.Until(() => false, 20);
 		d.Press(KeyCode.Menu);
 		Assert.True(d.Until(() => d.app.menu_act_time == 0 && d.app.mnuFlg != 0, 30));
 		int n = Application.openedURLs.Count;
