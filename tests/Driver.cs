@@ -97,6 +97,17 @@ public class Driver
 		return d;
 	}
 
+	// from map 3's arrival cell to the shopkeeper (cell 14,4), talking, Buy: his list open
+	public void ToShopList()
+	{
+		Walk(KeyCode.RightArrow, 120);
+		Walk(KeyCode.DownArrow, 30);
+		Press(KeyCode.Return, 15);
+		Press(KeyCode.Return);
+		Assert.True(Until(() => app.scr_hensu[301] == 1, 60));
+		Until(() => false, 10);
+	}
+
 	// the opening's name input (message game kind 14) as it stands: its OK key, then "yes"
 	public void KeepName()
 	{

@@ -248,12 +248,7 @@ public class FieldTests
 	public void ATrapSetFromItsButtonCatchesOneOfTheMapsCreaturesOnceItsTimeHasRun()
 	{
 		Driver d = Driver.OnMap3();
-		d.Walk(KeyCode.RightArrow, 120);
-		d.Walk(KeyCode.DownArrow, 30);
-		d.Press(KeyCode.Return, 10);
-		d.Press(KeyCode.Return);
-		Assert.True(d.Until(() => d.app.scr_hensu[301] == 1, 40));
-		d.Until(() => false, 10);
+		d.ToShopList();
 		// the list in rows of two: 0 1 / 2 4 / 6 45 / 48
 		d.Press(KeyCode.DownArrow);
 		d.Press(KeyCode.DownArrow);

@@ -121,12 +121,7 @@ public class WorldMapTests
 	{
 		Driver d = OnMap3WithMapButton();
 		// the shopkeeper (cell 14,4): Buy, the fifth entry (item 6, 50), leave
-		d.Walk(KeyCode.RightArrow, 120);
-		d.Walk(KeyCode.DownArrow, 30);
-		d.Press(KeyCode.Return, 15);
-		d.Press(KeyCode.Return);
-		Assert.True(d.Until(() => d.app.scr_hensu[301] == 1, 60));
-		d.Until(() => false, 10);
+		d.ToShopList();
 		d.Press(KeyCode.DownArrow);
 		d.Press(KeyCode.DownArrow);
 		d.Press(KeyCode.Return);
