@@ -726,6 +726,7 @@ public partial class gameSystem
 		if(app.command_ini_wait_time == 0 && (app.joyTrg & _KEY_DIR_SELECT) != 0){
 			app.btl_com_pha = 0;
 			app.btl_end_flg = true;
+			app.battle_flg = false;	// back to the field, as btl_escape_set clears it
 			app.gamPha = KEY_DIR_ASTER;
 		}
 	}

@@ -159,6 +159,22 @@ public class MenuBattleTests
 	}
 
 	[Fact]
+	public void AfterAWonBattleAHealingItemFromTheMenuHealsTheHurtHero()
+	{
+		Driver d = Driver.OnMap3();
+		d.ToBattle();
+		d.WinBattle();
+		d.Until(() => false, 5);
+		d.app.scr_flg[720] = 1;		// item 0 heals 50
+		SetHp(d, 10);
+		d.OpenEntry(0);
+		d.Press(KeyCode.Return);	// the item, then the member
+		d.Press(KeyCode.Return);
+		Assert.Equal(60, Hp(d));
+		Assert.Equal(0, d.app.scr_flg[720]);
+	}
+
+	[Fact]
 	public void EscapingEndsTheBattleWithNothingGained()
 	{
 		Driver d = Driver.OnMap3();
