@@ -237,8 +237,16 @@ namespace UnityEngine
 			material = new Material((Shader)null);
 			material.mainTexture = new Texture2D(256, 256);
 		}
+		// the characters requested in the current frame, in order: the text drawn (tests read it)
+		public static readonly System.Text.StringBuilder drawn = new System.Text.StringBuilder();
+		static int drawn_frame = -1;
 		// a dynamic font holds a character once it is requested
-		public void RequestCharactersInTexture(string chars) { foreach (char c in chars) requested.Add(c); }
+		public void RequestCharactersInTexture(string chars)
+		{
+			if (drawn_frame != Time.frameCount) { drawn_frame = Time.frameCount; drawn.Clear(); }
+			drawn.Append(chars);
+			foreach (char c in chars) requested.Add(c);
+		}
 		public bool GetCharacterInfo(char ch, out CharacterInfo info)
 		{
 			info = new CharacterInfo();
