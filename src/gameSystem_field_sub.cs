@@ -853,7 +853,7 @@ public partial class gameSystem
 		setShadowColor(app, 0);
 		drawString_sub(app, app.menu_title, 96, KEY_DIR_12, 9);
 		draw_kazu_str_sub(app, shop_money_get(app), 8, 900, KEY_DIR_12, 1, 8, KEY_DIR_1);
-		item_list_draw2(app, KEY_DIR_25, 211, 430, 102, 451, 111, app.shop_item_list, item_nam_tbl,
+		item_list_draw2(app, KEY_DIR_25, 211, 430, 102, 451, 111, app.shop_item_list, app.menu_one_page_data,
 			app.menu_idx_start, 6, app.mnuMax, 2, app.menu_csr, 0, 6, 0, 14);
 	}
 	#endregion

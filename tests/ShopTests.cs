@@ -84,6 +84,16 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void EachRowOfTheListIsNamedAfterItsItem()
+	{
+		ToShopkeeper();
+		Choose(0);
+		// row 5 of the first page holds item 45, the bait
+		Assert.Equal(45, d.app.shop_item_list[5]);
+		Assert.Contains(d.game.item_nam_tbl[45], Font.drawn.ToString());
+	}
+
+	[Fact]
 	public void BuyingWhatTheMoneyDoesNotCoverIsRefused()
 	{
 		ToShopkeeper();
