@@ -146,6 +146,7 @@ public class WorldMapTests
 
 	// the air ship (character 2, image 109, type 11) at cell 18,16: decide on its cell boards it (event 28,
 	// flag 37 = 2); decide over the landing tile 22 at cell 18,20 brings it down (event 29), parked there
+	// (remade from variables 93/94) and boarded again there
 	[Fact]
 	public void TheAirShipIsBoardedAndLeftOnItsLandingTile()
 	{
@@ -163,5 +164,10 @@ public class WorldMapTests
 		Assert.Equal(1, d.app.scr_flg[58]);
 		Assert.Equal(1080, d.app.scr_hensu[93]);
 		Assert.Equal(1200, d.app.scr_hensu[94]);
+		d.Until(() => false, 30);
+		Assert.Equal(1080, d.app.gchr_x[2]);
+		Assert.Equal(1200, d.app.gchr_y[2]);
+		d.Press(KeyCode.Return);
+		Assert.True(d.Until(() => d.app.scr_flg[37] == 2, 60));
 	}
 }
