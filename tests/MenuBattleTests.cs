@@ -121,6 +121,22 @@ public class MenuBattleTests
 		Assert.Equal(7, g.app.scr_flg[1600]);
 	}
 
+	// the question window's answers are 280 wide at x 188 and 508, y 328 to 398
+	[Fact]
+	public void TappingYesOnTheSaveQuestionSavesInTheSlot()
+	{
+		Driver d = Driver.OnMap3();
+		d.OpenEntry(8);
+		d.Press(KeyCode.Return, 10);	// save
+		d.Press(KeyCode.Return, 10);	// slot 1: its question
+		Assert.Equal(26, d.app.sys_menu_pha);
+		Assert.Equal(0, d.app.sav_tmp_dat[0][0]);
+		Input.Tap(328 + System.Array.IndexOf(d.game.menu_sel_ans_str_tbl[6], "はい") * 320, 363);
+		d.Until(() => false, 4);
+		Assert.Equal(27, d.app.sys_menu_pha);
+		Assert.NotEqual(0, d.app.sav_tmp_dat[0][0]);
+	}
+
 	[Fact]
 	public void WalkingOnTheEncounterRowsStartsABattleThatAttacksWinWithExperienceAndMoney()
 	{
