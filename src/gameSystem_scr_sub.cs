@@ -119,11 +119,12 @@ public partial class gameSystem
 		}
 		// under a script lock or a message gctrl_player_main reads no keys
 		app.play_lock_cnt = Scr_lock_chk(app) ? 1 : 0;
-		// an open menu, or the shop list (select_shop_item), takes the input instead of the hero
+		// an open menu, or the shop list (select_shop_item) or the name input (\G kind 14, whose grid
+		// state genFlg gctrl_player_main would set), takes the input instead of the hero
 		if (app.mnuFlg != 0 && app.scr_msg_idx == -1 && app.scr_msg_wait == 0) {
 			kakin_chk_ctrl(app);
 		}
-		else if (app.scr_hensu[301] != 0) {
+		else if (app.scr_hensu[301] != 0 || (app.scr_hensu[276] == 2 && app.scr_hensu[277] == 14)) {
 		}
 		// the hero moves before the script: the town list (home_flg, set on leaving map 1 for the world
 		// map) or, on the world map (299 <= 0, where the ride code runs) and a field map, on foot
