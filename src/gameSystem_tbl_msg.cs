@@ -11,6 +11,8 @@ public partial class gameSystem
 		new short[][] { new short[] { 52, 53, 54, 55, 56 }, new short[] { 57, 58, 59, 60, 61 }, new short[] { 62, 63, 64, 65, 66 } },
 		new short[][] { new short[] { 67, 68, 69, 70, 71 }, new short[] { 72, 73, 74, 75, 76 }, new short[] { 77, 78, 79, 80, 81 }, new short[] { 82, 83, 84, 85, 86 }, new short[] { 87, 88, 89, 90, 91 }, new short[] { 92, 93, 94, 95, 96 }, new short[] { 97, 98, 99, 100, 101 }, new short[] { 102, 103, 104 }, new short[] { 105, 106, 107, 108, 109 }, new short[] { 110, 111, 112 } },
 		new short[][] { new short[] { 148, 149, 150, 151, 152 }, new short[] { 153, 154, 155, 156, 157 }, new short[] { 158, 159, 160, 161, 162 }, new short[] { 163, 164, 165, 166, 167 }, new short[] { 168, 169, 170, 171, 172 }, new short[] { 173, 174, 175, 176, 177 }, new short[] { 178, 179, 180, 181, 182 }, new short[] { 183, 184, 185 }, new short[] { 186, 187, 188, 189, 190 }, new short[] { 191, 192, 193 } },
+		// mode 5, the panel of column 4's row 2 (pages of 15): the voiced, half-voiced and small kana and ー
+		new short[][] { new short[] { 113 }, new short[] { 114 }, new short[] { 115 }, new short[] { 116 }, new short[] { 117 }, new short[] { 118 }, new short[] { 119 }, new short[] { 120 }, new short[] { 121 }, new short[] { 122 }, new short[] { 123 }, new short[] { 124 }, new short[] { 125 }, new short[] { 126 }, new short[] { 127 }, new short[] { 128 }, new short[] { 129 }, new short[] { 130 }, new short[] { 131 }, new short[] { 132 }, new short[] { 133 }, new short[] { 134 }, new short[] { 135 }, new short[] { 136 }, new short[] { 137 }, new short[] { 138 }, new short[] { 139 }, new short[] { 140 }, new short[] { 141 }, new short[] { 142 }, new short[] { 143 }, new short[] { 144 }, new short[] { 145 }, new short[] { 146 }, new short[] { 147 } },
 	};
 
 	public string[][] name_input_btn_str_tbl = new string[][]
@@ -20,21 +22,25 @@ public partial class gameSystem
 		new string[] { "0-4", "5-9", "-!?" },
 		new string[] { "あ", "か", "さ", "た", "な", "は", "ま", "や", "ら", "わ" },
 		new string[] { "ア", "カ", "サ", "タ", "ナ", "ハ", "マ", "ヤ", "ラ", "ワ" },
+		new string[] { "が", "ぎ", "ぐ", "げ", "ご", "ざ", "じ", "ず", "ぜ", "ぞ", "だ", "ぢ", "づ", "で", "ど", "ば", "び", "ぶ", "べ", "ぼ", "ぱ", "ぴ", "ぷ", "ぺ", "ぽ", "ぁ", "ぃ", "ぅ", "ぇ", "ぉ", "っ", "ゃ", "ゅ", "ょ", "ー" },
 	};
 
+	// column 0 of the grid, rows 0-3 (name_input_ctrl): modes 0-2, then "ret", drawn 削除, deletes
 	public string[] name_input_str_tbl = new string[]
 	{
-		"ret", "かな", "カナ", "英数",
+		"ABC", "abc", "0-9", "ret",
 	};
 
+	// column 4, rows 0-3: modes 3 and 4, the mode 5 panel, then OK
 	public string[] name_input_str2_tbl = new string[]
 	{
-		"゛", "゜", "小", "決定",
+		"かな", "カナ", "゛゜小", "決定",
 	};
 
+	// the panel's side buttons (selUse 0-3): page back, page on, back to the grid, delete
 	public string[] name_input_str3_tbl = new string[]
 	{
-		"かな", "カナ", "ABC", "abc",
+		"前へ", "次へ", "戻る", "削除",
 	};
 
 	public static string[] chr_name_tbl = new string[]
