@@ -111,9 +111,20 @@ public class Driver
 	// the opening's name input (message game kind 14) as it stands: its OK key, then "yes"
 	public void KeepName()
 	{
-		Assert.True(Until(() => app.scr_hensu[276] == 2 && app.scr_hensu[277] == 14, 1500));
+		ToNameInput();
 		Until(() => false, 10);
 		NameOk();
+	}
+
+	// from a new game to the opening's question, a page of its own that the decide key closes, and on
+	// into the name input
+	public void ToNameInput()
+	{
+		Assert.True(Until(() => app.scr_msg[0] == "What is your name?" && app.scr_msg_wait == 1, 1500));
+		for (int i = 0; i < 4 && app.scr_hensu[277] != 14; i++) {
+			Press(KeyCode.Return, 10);
+		}
+		Assert.True(app.scr_hensu[276] == 2 && app.scr_hensu[277] == 14);
 	}
 
 	// the name input's OK key (the grid's bottom right), then "yes"

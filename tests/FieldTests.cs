@@ -35,10 +35,12 @@ using Xunit;
 //   jumps on variable 3 and its event code clears 3, 0 and flag 36. Variable 6 is the game's request
 //   (6 warp, 7 the ending, 10 the prologue), 301 opens a shop or menu.
 // - Messages run to a ff byte followed by 252 or more; 00 starts a line; ASCII and Shift-JIS print;
-//   \P marks a choice, \U waits for it (variable 4), \E ends, %b0% puts a work's item name,
-//   %c(NAME=v) runs a message command (TRAP_GET=0 takes in the trap stood on, 1 clears it), and
-//   \G(G=kind,P=group,...) starts a message game (variables 277, 317) and waits for variable 276 = 1:
-//   kinds 0/2/11 event battles, 4/5/8/10 shop lists, 13 crafting, 14 the name input of character P.
+//   \P marks a choice, \U waits for it (variable 4), \K ends a page at a key, \E ends, %b0% puts a
+//   work's item name, %c(NAME=v) runs a message command (TRAP_GET=0 takes in the trap stood on, 1
+//   clears it), and \G(G=kind,P=group,...) starts a message game (variables 277, 317) and waits for
+//   variable 276 = 1: kinds 0/2/11 event battles, 4/5/8/10 shop lists, 13 crafting, 14 the name
+//   input of character P. The words of a page that holds a \G are never typed, so the words before
+//   the name input and the event battle are a page of their own, ended by \K.
 // - Maps mapNNN_T: _0 cells, word width, word height, then a word a cell row by row (a tile, 65535
 //   none); _atr, byte 123+t the kind of tile t (0 floor, 1 wall); _5 encounters, word width, word
 //   height, a byte a cell (the monster group, 255 none).

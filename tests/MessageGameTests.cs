@@ -12,7 +12,7 @@ public class MessageGameTests
 	public void TheNameGivenInTheOpeningShowsOnTheStatusScreen()
 	{
 		Driver d = Driver.NewGame();
-		Assert.True(d.Until(() => d.app.scr_hensu[276] == 2 && d.app.scr_hensu[277] == 14, 1500));
+		d.ToNameInput();
 		d.Until(() => false, 10);
 		// the first key of the kana grid adds its first kana to the name
 		Assert.True(d.TapUntil(320, 137, () => d.app.input_name[6] != -1, 10));
