@@ -25,6 +25,37 @@ public class MessageGameTests
 	}
 
 	[Fact]
+	public void TheNameInputTakesArrowsReturnAndBackspace()
+	{
+		Driver d = Driver.NewGame();
+		d.ToNameInput();
+		d.Until(() => false, 10);
+		// the grid's cell 1 (あ) and cell 6 (た) add a kana each; the left column's row 3 (削除)
+		// takes the last one back off
+		d.Press(KeyCode.RightArrow);
+		d.Press(KeyCode.Return, 25);
+		d.Press(KeyCode.DownArrow);
+		d.Press(KeyCode.Return, 25);
+		d.Press(KeyCode.LeftArrow);
+		d.Press(KeyCode.DownArrow);
+		d.Press(KeyCode.DownArrow);
+		Assert.Equal(15, d.app.itemIdx);
+		d.Press(KeyCode.Return);
+		// the back key asks whether to stop, and a second one answers no
+		d.Press(KeyCode.Backspace);
+		Assert.Equal(3, d.app.selGrp);
+		d.Press(KeyCode.Backspace);
+		Assert.Equal(1, d.app.selGrp);
+		// left from the left column wraps to 決定, and Return keeps the name (answer 1 of row 31)
+		d.Press(KeyCode.LeftArrow);
+		d.Press(KeyCode.Return);
+		Assert.Equal(2, d.app.selGrp);
+		d.Press(KeyCode.Return);
+		Assert.Equal(0, d.app.scr_hensu[277]);
+		Assert.Equal(gameSystem.chr_name_tbl[0] + "あ", d.Call("get_chr_name", d.app, d.app.scr_hensu[269 + d.app.show_chr]));
+	}
+
+	[Fact]
 	public void AWonEventBattleCannotBeEscapedAndTheScriptGoesOn()
 	{
 		Driver d = Driver.OnMap3();
