@@ -12,7 +12,7 @@ public class MessageGameTests
 	public void TheNameGivenInTheOpeningShowsOnTheStatusScreen()
 	{
 		Driver d = Driver.NewGame();
-		Assert.True(d.Until(() => d.app.scr_hensu[276] == 2 && d.app.scr_hensu[277] == 14, 1500));
+		d.ToNameInput();
 		d.Until(() => false, 10);
 		// the first key of the kana grid adds its first kana to the name
 		Assert.True(d.TapUntil(320, 137, () => d.app.input_name[6] != -1, 10));
@@ -21,6 +21,37 @@ public class MessageGameTests
 		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 3, 1500));
 		d.Until(() => false, 10);
 		d.OpenEntry(2);
+		Assert.Equal(gameSystem.chr_name_tbl[0] + "あ", d.Call("get_chr_name", d.app, d.app.scr_hensu[269 + d.app.show_chr]));
+	}
+
+	[Fact]
+	public void TheNameInputTakesArrowsReturnAndBackspace()
+	{
+		Driver d = Driver.NewGame();
+		d.ToNameInput();
+		d.Until(() => false, 10);
+		// the grid's cell 1 (あ) and cell 6 (た) add a kana each; the left column's row 3 (削除)
+		// takes the last one back off
+		d.Press(KeyCode.RightArrow);
+		d.Press(KeyCode.Return, 25);
+		d.Press(KeyCode.DownArrow);
+		d.Press(KeyCode.Return, 25);
+		d.Press(KeyCode.LeftArrow);
+		d.Press(KeyCode.DownArrow);
+		d.Press(KeyCode.DownArrow);
+		Assert.Equal(15, d.app.itemIdx);
+		d.Press(KeyCode.Return);
+		// the back key asks whether to stop, and a second one answers no
+		d.Press(KeyCode.Backspace);
+		Assert.Equal(3, d.app.selGrp);
+		d.Press(KeyCode.Backspace);
+		Assert.Equal(1, d.app.selGrp);
+		// left from the left column wraps to 決定, and Return keeps the name (answer 1 of row 31)
+		d.Press(KeyCode.LeftArrow);
+		d.Press(KeyCode.Return);
+		Assert.Equal(2, d.app.selGrp);
+		d.Press(KeyCode.Return);
+		Assert.Equal(0, d.app.scr_hensu[277]);
 		Assert.Equal(gameSystem.chr_name_tbl[0] + "あ", d.Call("get_chr_name", d.app, d.app.scr_hensu[269 + d.app.show_chr]));
 	}
 
