@@ -40,7 +40,7 @@ using Xunit;
 //   clears it), and \G(G=kind,P=group,...) starts a message game (variables 277, 317) and waits for
 //   variable 276 = 1: kinds 0/2/11 event battles, 4/5/8/10 shop lists, 13 crafting, 14 the name
 //   input of character P. The words of a page that holds a \G are never typed, so the words before
-//   the name input and the event battle are a page of their own, ended by \K.
+//   each message game are a page of their own, ended by \K.
 // - Maps mapNNN_T: _0 cells, word width, word height, then a word a cell row by row (a tile, 65535
 //   none); _atr, byte 123+t the kind of tile t (0 floor, 1 wall); _5 encounters, word width, word
 //   height, a byte a cell (the monster group, 255 none).

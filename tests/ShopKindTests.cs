@@ -28,7 +28,10 @@ public class ShopKindTests
 		Assert.Equal(x * 60, d.X);
 		Assert.Equal(120, d.Y);
 		d.Walk(KeyCode.UpArrow, 5);
-		d.Press(KeyCode.Return);
+		// talk, then close the keeper's words, a page of their own before his message game
+		for (int i = 0; i < 4 && d.app.scr_hensu[276] != 2; i++) {
+			d.Press(KeyCode.Return, 10);
+		}
 		Assert.True(d.Until(() => d.app.scr_hensu[276] == 2, 100));
 		d.Until(() => false, 5);
 	}
