@@ -590,8 +590,8 @@ public partial class gameSystem
 										{
 											app.name_input_cnt = 0;
 											// nextIdx is where the cursor would land after the
-											// current character; it only decides whether there is
-											// room.
+											// current character; the new one goes there when there
+											// is room.
 											int nextIdx = (int)app.name_input_idx;
 											if (nextIdx < nameMax)
 											{
@@ -604,6 +604,10 @@ public partial class gameSystem
 											if (nextIdx >= nameMax || ((int)this.name_input_btn_tbl[(int)app.name_input_mode][btnIdx][(int)app.name_input_cnt] >= 67 && nextIdx + 1 >= nameMax))
 											{
 												rejected = true;
+											}
+											else
+											{
+												app.name_input_idx = nextIdx;
 											}
 										}
 									}

@@ -30,10 +30,10 @@ public class MessageGameTests
 		Driver d = Driver.NewGame();
 		d.ToNameInput();
 		d.Until(() => false, 10);
-		// the grid's cell 1 (あ) and cell 6 (た) add a kana each; the left column's row 3 (削除)
-		// takes the last one back off
+		// the grid's cell 1 (あ) and cell 6 (た), typed at once after it, add a kana each; the left
+		// column's row 3 (削除) takes the last one back off
 		d.Press(KeyCode.RightArrow);
-		d.Press(KeyCode.Return, 25);
+		d.Press(KeyCode.Return);
 		d.Press(KeyCode.DownArrow);
 		d.Press(KeyCode.Return, 25);
 		d.Press(KeyCode.LeftArrow);
