@@ -2,7 +2,7 @@
 // its camera and gameSystem, calls the Unity messages (Awake and Start once, Update and
 // LateUpdate each frame), steps time and coroutines, and turns each typed line into input for
 // the next frame: a key name (Return, Backspace, UpArrow, ...), "tap X Y", or an empty line for a
-// frame with no input. The end of input ends the program.
+// frame with no input. The end of input, or the game's Application.Quit, ends the program.
 using System;
 using UnityEngine;
 
@@ -16,7 +16,7 @@ public static class Program
 		MonoBehaviour.Broadcast("Awake");
 		MonoBehaviour.Broadcast("Start");
 		string line;
-		while ((line = Console.ReadLine()) != null) {
+		while (!Application.quitRequested && (line = Console.ReadLine()) != null) {
 			string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			KeyCode key;
 			if (w.Length == 3 && w[0] == "tap") {

@@ -241,7 +241,13 @@ public partial class gameSystem {
 	//	画面描画（毎フレーム）								*
 	//------------------------------------------------------*
 	void paint(GameLib app) {
-		paint_sub(app);
+		// the back key's end dialog (game_end_flg 1, then 2 up) stands in for the frame while open
+		if(app.game_end_flg == 1)
+			app.game_end_flg = 2;
+		if(app.game_end_flg >= 2)
+			draw_end_dialog(app);
+		else
+			paint_sub(app);
 	}
 
 	//------------------------------------------------------*

@@ -112,6 +112,20 @@ public class FieldTests
 		Assert.Equal(60, d.Y);
 	}
 
+	// Backspace on the field with nothing open asks 「タイトルに戻りますか？」 (game_end_flg 3 off the
+	// title's phases); はい (right, 508..788) goes back to the title
+	[Fact]
+	public void BackOnTheFieldAsksToReturnToTheTitleAndYesReturns()
+	{
+		Driver d = Driver.OnMap3();
+		d.Press(KeyCode.Backspace);
+		Assert.Equal(3, d.app.game_end_flg);
+		Assert.Equal(13, d.app.gamPha);
+		Assert.True(d.TapUntil(648, 363, () => d.app.game_end_flg == 5, 3));
+		Assert.True(d.Until(() => d.app.gamPha == 7, 300));
+		Assert.Equal(0, d.app.game_end_flg);
+	}
+
 	static void Decide(Driver d)
 	{
 		Input.Press(KeyCode.Return);

@@ -285,4 +285,22 @@ public class TitleMenuTests
 		Assert.True(again.Until(() => again.app.gamPha == 7));
 		Assert.Equal(500, point(again));
 	}
+
+	// Backspace on the title asks 「ゲームを終了しますか？」 (game_end_flg 3 on a title phase);
+	// いいえ (left, 188..468) leaves the title taking taps, はい (right, 508..788) quits
+	[Fact]
+	public void BackOnTheTitleAsksToEndTheGameNoStaysAndYesQuits()
+	{
+		Driver d = Title();
+		Application.quitRequested = false;
+		Key(d, KeyCode.Backspace);
+		Assert.Equal(3, d.app.game_end_flg);
+		Tap(d, 328, 363);
+		Assert.True(d.Until(() => d.app.game_end_flg == 0, 3));
+		Tap(d, CONTINUE_X, UPPER_Y);
+		Assert.Equal(1, d.app.selNum);
+		Key(d, KeyCode.Backspace);
+		Assert.Equal(3, d.app.game_end_flg);
+		Assert.True(d.TapUntil(648, 363, () => Application.quitRequested, 3));
+	}
 }
