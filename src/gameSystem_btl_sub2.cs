@@ -242,6 +242,7 @@ public partial class gameSystem
 				drawString_sub(app, item_nam_tbl[app.getItem[i]], x + 40, y + 170 + i * 40, 8);
 			}
 		}
+		sys_key_req(14, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);	// 画面のどこを触っても閉じる
 	}
 
 	/// <summary>
@@ -703,13 +704,14 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// 結果: 最初に経験値を入れてレベルを上げ、決定で戦闘を終える。
+	/// 結果: 最初に戦闘の HP をフィールドへ戻し、経験値を入れてレベルを上げ、決定かタップで戦闘を終える。
 	/// </summary>
 	void btl_result_main(GameLib app){
 		app.cptDrw |= 0x800;
 		if(app.btl_com_pha == 0){
 			for(int i = 0; i < app.btl_ply_max; i++){
 				int a = app.scr_hensu[269 + i];
+				sint_set2(app, app.scr_hensu, 394 + a, 1115 + a, app.btl_chr_hp[i]);
 				exp_dat_set(app, i, app.btl_get_exp + app.btl_get_exp_bonus);
 				if(app.lvup_cnt[0][i] > 0){
 					app.scr_hensu[738 + a] += app.lvup_cnt[0][i];
@@ -723,7 +725,7 @@ public partial class gameSystem
 			app.command_ini_wait_time = KEY_DIR_10;
 			return;
 		}
-		if(app.command_ini_wait_time == 0 && (app.joyTrg & _KEY_DIR_SELECT) != 0){
+		if(app.command_ini_wait_time == 0 && (app.joyTrg & 0x4400) != 0){
 			app.btl_com_pha = 0;
 			app.btl_end_flg = true;
 			app.battle_flg = false;	// back to the field, as btl_escape_set clears it

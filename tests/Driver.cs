@@ -152,7 +152,7 @@ public class Driver
 		Assert.True(Until(() => app.gamPha == 34 && app.btl_pha == 2, 600));
 	}
 
-	// attacks until the battle is won, then the result's key back to the field
+	// attacks until the battle is won, then a tap on the result back to the field
 	public void WinBattle()
 	{
 		for (int i = 0; i < 60 && app.gamPha == 34 && app.btl_pha != 19; i++) {
@@ -166,7 +166,7 @@ public class Driver
 		}
 		Assert.Equal(19, app.btl_pha);
 		Until(() => false, 20);
-		Press(KeyCode.Return);
+		Input.Tap(480, 320);
 		Assert.True(Until(() => app.gamPha == 13, 300));
 	}
 

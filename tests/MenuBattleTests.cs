@@ -175,18 +175,26 @@ public class MenuBattleTests
 	}
 
 	[Fact]
-	public void AfterAWonBattleAHealingItemFromTheMenuHealsTheHurtHero()
+	public void AfterAWonBattleTheHeroKeepsTheHurtOfItTillAHealingItemFromTheMenu()
 	{
 		Driver d = Driver.OnMap3();
+		int max = Hp(d);
 		d.ToBattle();
+		for (int i = 0; i < 2; i++) {	// defend twice: the monster's hit lands
+			d.Press(KeyCode.UpArrow);
+			d.Press(KeyCode.UpArrow);
+			d.Press(KeyCode.Return);
+			Assert.True(d.Until(() => d.app.btl_pha == 2, 600));
+		}
 		d.WinBattle();
 		d.Until(() => false, 5);
+		Assert.True(d.app.btl_chr_hp[0] < max);
+		Assert.Equal(d.app.btl_chr_hp[0], Hp(d));
 		d.app.scr_flg[720] = 1;		// item 0 heals 50
-		SetHp(d, 10);
 		d.OpenEntry(0);
 		d.Press(KeyCode.Return);	// the item, then the member
 		d.Press(KeyCode.Return);
-		Assert.Equal(60, Hp(d));
+		Assert.Equal(max, Hp(d));
 		Assert.Equal(0, d.app.scr_flg[720]);
 	}
 
@@ -216,10 +224,13 @@ public class MenuBattleTests
 		int chr = d.app.scr_hensu[269];
 		d.Call("add_have_wep_item", d.app, 101, 0, new short[0]);	// attack 15
 		int atk = (int)d.Call("get_equ_wep_atk", d.app, chr, 0);
+		SetHp(d, 10);
 		d.OpenEntry(1);
 		d.Press(KeyCode.Return, 10);	// weapon
+		Assert.Equal(10, Hp(d));	// the list's trial equip heals nothing
 		d.Press(KeyCode.Return, 10);	// the first in the list
 		Assert.Equal(101, d.app.scr_hensu[514 + chr]);
+		Assert.Equal(10, Hp(d));
 		Assert.Equal(atk + 15, (int)d.Call("get_equ_wep_atk", d.app, chr, 0));
 		Assert.Equal(-1, d.app.scr_hensu[1700]);
 		d.Press(KeyCode.Return, 10);	// weapon
