@@ -435,7 +435,7 @@ public partial class gameSystem {
                 app.genFlg = 0;
             }
         }
-        if (app.scr_hensu[299] <= 0)
+        if (app.scr_hensu[299] >= 0)
         {
             if (app.selMnu == 0)
             {

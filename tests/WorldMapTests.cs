@@ -50,6 +50,20 @@ public class WorldMapTests
 		d.Until(() => false, 20);
 	}
 
+	// the escape icon (860,10) on a field map, by taps: its question's いいえ (left) closes it, はい escapes
+	[Fact]
+	public void TheEscapeIconAndItsQuestionAreTappedOnMap3()
+	{
+		Driver d = OnMap3WithMapButton();
+		ToMapScreen(d);
+		Assert.True(d.TapUntil(880, 30, () => d.app.selMnu == 1, 4));
+		Assert.True(d.TapUntil(320, 360, () => d.app.selMnu == 0, 4));
+		Assert.Equal(41, d.app.gamPha);
+		Assert.True(d.TapUntil(880, 30, () => d.app.selMnu == 1, 4));
+		d.TapUntil(640, 360, () => d.app.gamPha != 41, 4);
+		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 0, 300));
+	}
+
 	static void Walk(Driver d, KeyCode k, System.Func<bool> until)
 	{
 		Input.Hold(k);
