@@ -381,7 +381,8 @@ public partial class gameSystem : MonoBehaviour
 
                         // With scr_flg[KEY_DIR_23] at 5, the landing spot is stored in character 3
                         // and ride slot 2. Otherwise it goes to character 2 and ride slot 1, and
-                        // the map music is requested. Both paths reset encounters.
+                        // the map music is requested. Both paths reset encounters and, as a world-map
+                        // load does, the hero's step and passable tiles on foot.
                         if (app.scr_flg[KEY_DIR_23] == 5)
                         {
                             app.scr_hensu[3] = KEY_DIR_26;
@@ -404,6 +405,8 @@ public partial class gameSystem : MonoBehaviour
                             map_bgm_req_set(app);
                         }
                         encounter_init(app);
+                        cel_move_cnt = 6;
+                        nuru_chk_tbl = nuru_chk_tbl_world;
                     }
                 }
                 else if (app.air_ship_ofy >= 96)

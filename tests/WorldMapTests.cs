@@ -181,6 +181,11 @@ public class WorldMapTests
 		d.Until(() => false, 30);
 		Assert.Equal(1080, d.app.gchr_x[2]);
 		Assert.Equal(1200, d.app.gchr_y[2]);
+		Input.Hold(KeyCode.RightArrow);		// on foot again: the world map's step of 10
+		d.Until(() => d.X != 1080, 20);
+		Assert.Equal(1090, d.X);
+		Input.Release(KeyCode.RightArrow);
+		Walk(d, KeyCode.LeftArrow, () => d.X == 1080);
 		d.Press(KeyCode.Return);
 		Assert.True(d.Until(() => d.app.scr_flg[37] == 2, 60));
 	}
