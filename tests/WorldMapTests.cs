@@ -50,6 +50,20 @@ public class WorldMapTests
 		d.Until(() => false, 20);
 	}
 
+	// the escape icon (860,10) on a field map, by taps: its question's いいえ (left) closes it, はい escapes
+	[Fact]
+	public void TheEscapeIconAndItsQuestionAreTappedOnMap3()
+	{
+		Driver d = OnMap3WithMapButton();
+		ToMapScreen(d);
+		Assert.True(d.TapUntil(880, 30, () => d.app.selMnu == 1, 4));
+		Assert.True(d.TapUntil(320, 360, () => d.app.selMnu == 0, 4));
+		Assert.Equal(41, d.app.gamPha);
+		Assert.True(d.TapUntil(880, 30, () => d.app.selMnu == 1, 4));
+		d.TapUntil(640, 360, () => d.app.gamPha != 41, 4);
+		Assert.True(d.Until(() => d.app.gamPha == 13 && d.app.scr_hensu[299] == 0, 300));
+	}
+
 	static void Walk(Driver d, KeyCode k, System.Func<bool> until)
 	{
 		Input.Hold(k);
@@ -167,6 +181,11 @@ public class WorldMapTests
 		d.Until(() => false, 30);
 		Assert.Equal(1080, d.app.gchr_x[2]);
 		Assert.Equal(1200, d.app.gchr_y[2]);
+		Input.Hold(KeyCode.RightArrow);		// on foot again: the world map's step of 10
+		d.Until(() => d.X != 1080, 20);
+		Assert.Equal(1090, d.X);
+		Input.Release(KeyCode.RightArrow);
+		Walk(d, KeyCode.LeftArrow, () => d.X == 1080);
 		d.Press(KeyCode.Return);
 		Assert.True(d.Until(() => d.app.scr_flg[37] == 2, 60));
 	}
