@@ -10,7 +10,8 @@ using Xunit;
 // character (see ScriptTests); map 3 a shopkeeper at cell 14,4 (ShopTests), a quest board at
 // cell 2,1 (MenuJobTests), an event-battle character at 5,1 (MessageGameTests), the crafting and
 // tavern keepers at 7,1 and 8,1 (ShopKindTests), and two chests (tbox_data) at cells 11,1 (a seed)
-// and 12,1.
+// and 12,1. Map 1, where a loaded clear save puts the hero (cell 39,33), is 41 x 35 cells of floor
+// ringed by wall with a door at cell 36,33 to map 3, cell 2,2.
 //
 // Byte layouts (words are 16-bit, low byte first; a cell is 60 pixels):
 // - Scripts mstr_NNN: a map load reads mstr_000 and then mstr_<map+1> into one buffer and runs it

@@ -121,6 +121,46 @@ public class MenuBattleTests
 		Assert.Equal(7, g.app.scr_flg[1600]);
 	}
 
+	// the ending's clear save (◆) in slot 1, loaded from the title: map 1, the hero on cell 39,33
+	// (clear_save_make's scr_hensu[294], [295]), walking and opening the menu
+	[Fact]
+	public void AClearSaveLoadsOnMap1WhereTheHeroWalks()
+	{
+		Driver d = Driver.OnMap3();
+		d.ToEventBattle();
+		d.WinBattle();
+		for (int i = 0; i < 8 && d.app.gamPha == 13; i++) {
+			d.Press(KeyCode.Return, 10);
+		}
+		Assert.True(d.TapUntil(480, 320, () => d.app.gamPha == 25, 40));
+		d.Press(KeyCode.Return, 10);	// slot 1, yes, the "saved" note
+		d.Press(KeyCode.Return, 10);
+		d.Press(KeyCode.Return, 10);
+		Assert.Equal(1, (d.app.sav_tmp_dat[0][0] & 6) >> 1);
+		Assert.True(d.TapUntil(888, 562, () => d.app.genCnt == 1, 10));
+		d.Press(KeyCode.LeftArrow);
+		d.Press(KeyCode.Return);
+		Assert.True(d.Until(() => d.app.gamPha == 7, 300));
+		Assert.True(d.TapUntil(480, 300, () => d.app.logo_cnt == -1, 20));
+		d.Until(() => false, 5);
+		for (int i = 0; i < 2; i++) {
+			Input.Tap(795, 431);
+			d.Until(() => false, 4);
+		}
+		for (int i = 0; i < 4 && d.app.gamPha == 21; i++) {
+			d.Press(KeyCode.Return, 10);
+		}
+		Assert.True(d.Until(() => d.app.gamPha == 13, 300));
+		d.Until(() => false, 5);
+		Assert.Equal(1, d.app.scr_hensu[299]);
+		Assert.Equal(2340, d.X);
+		Assert.Equal(1980, d.Y);
+		d.Walk(KeyCode.UpArrow, 20);
+		Assert.True(d.Y < 1980);
+		Assert.Equal(1, d.app.scr_hensu[299]);
+		d.OpenEntry(8);
+	}
+
 	// the question window's answers are 280 wide at x 188 and 508, y 328 to 398
 	[Fact]
 	public void TappingYesOnTheSaveQuestionSavesInTheSlot()
