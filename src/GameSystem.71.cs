@@ -25,9 +25,9 @@ public partial class gameSystem
 		// entries back one place. idx lands after every entry whose counter is not smaller than
 		// its own, and never ahead of the slot it had. Example: [A5, B4, C3] with A dropping to 2
 		// gives [B, C, A].
-		for (int i = app.btl_chr_max - app.btl_chr_death - 1; i > 0; i--)
+		for (int i = app.btl_chr_max - app.btl_chr_death - 1; i >= 0; i--)
 		{
-			if (app.btl_act_que_time_cnt[idx] <= app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i - 1]] || i == num)
+			if (i == 0 || app.btl_act_que_time_cnt[idx] <= app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i - 1]] || i == num)
 			{
 				app.btl_act_que_tbl[i] = (short)idx;
 				break;
