@@ -307,7 +307,7 @@ public partial class gameSystem {
                                         // pattern 444 onto the 938x496 panel drawn at (10,122).
                                         window_draw(app, 10 + (int)(tmp_x * (938.0f / get_ptn_width(app, 444))) - j / 2, 122 + (int)((40 + tmp_y) * (496.0f / get_ptn_height(app, 444))) - 10, j, 40, KEY_DIR_2, 0, 100);
                                         setFont(0, KEY_DIR_6);
-                                        drawString_sub(app, mini_map_str[i], 10 + (int)(tmp_x * (938.0f / get_ptn_width(app, 444))), 122 + (int)((40 + tmp_y) * (496.0f / get_ptn_height(app, 444))) - 2, 9);
+                                        drawString_sub(app, mini_map_str[land_idx], 10 + (int)(tmp_x * (938.0f / get_ptn_width(app, 444))), 122 + (int)((40 + tmp_y) * (496.0f / get_ptn_height(app, 444))) - 2, 9);
                                     }else {
                                         window_draw(app, 10 + (int)((x + world_point_str_pos_tbl[land_idx, 0]) * (938f / get_ptn_width(app, 444))) - j / 2, 122 + (int)((y + 40 + world_point_str_pos_tbl[land_idx, 1]) * (496f / get_ptn_height(app, 444))) - 10, j, 40, KEY_DIR_2, 0, 100);
                                         setFont(0, KEY_DIR_6);
