@@ -111,7 +111,7 @@ void map_name_draw(GameLib app, int idx, int x, int x2, int y) {
 
     if (app.map_name_cnt >= 1) {
         int map_disp_tbl_idx = 0;
-        if (app.map_name_floor_flg >= 0 && map_floor_tbl[app.map_name_floor_flg].Length < map_stop_area_chk(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx])) {
+        if (app.map_name_floor_flg >= 0 && map_floor_tbl[app.map_name_floor_flg].Length > map_stop_area_chk(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx])) {
             map_disp_tbl_idx = 1;
         }
         var tmp = quest_map_str[idx];
@@ -368,7 +368,7 @@ int have_item_list_err_chk(GameLib app) {
 /// Appends without checking for duplicates, so adding the same id twice lists it twice.
 /// </summary>
 void have_item_list_add(GameLib app, int item_no) {
-    if (app.scr_hensu[1302] < 700) {
+    if (app.scr_hensu[1302] < 335) {
         int idx = app.scr_hensu[1302];
         app.scr_hensu[1303 + idx] = (short)item_no;
         app.scr_hensu[1302]++;
