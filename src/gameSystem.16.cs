@@ -170,16 +170,16 @@ public partial class gameSystem{
 					num = bskill_pw_get(app, chr, skl_no, int.Parse(str.Substring(i+1,j-1)), 0 );
 				}
 				n_str += get_str_large_num(app, num, 1);
-				// Moves past the closing '&' and makes j the start of the next plain segment. From
-				// here on j is a start index, not a length.
-				i = i+j+1;
-				j = i;
+				// Stops on the closing '&', which the loop then steps past, and makes j the start of
+				// the next plain segment. From here on j is a start index, not a length.
+				i = i+j;
+				j = i+1;
 			}
 		}
 		// Appends the text after the last marker. Example with chr -1: "Heals &30& HP" becomes
 		// "Heals " + get_str_large_num(30) + " HP". With no marker, j stays 0 and the whole string
 		// is returned.
-		n_str += str.Substring(j,i-j);
+		n_str += str.Substring(System.Math.Min(j,num_len));
 		return n_str;
 	}
 	///スキル一覧表示
