@@ -472,6 +472,7 @@ public partial class gameSystem
 			{
 				int i = 1;
 				int code;
+				stringBuilder.Length = 0;
 				while (true)
 				{
 					code = get_scr_code(app, start + i);
