@@ -1229,7 +1229,10 @@ public partial class gameSystem
                                 ed = 0;
                             }
                         }
-                        app.scr_hensu[dy] = (short)ed;
+                        if (dy >= 0)
+                        {
+                            app.scr_hensu[dy] = (short)ed;
+                        }
                         if (dy == 278)
                         {
                             // Writing 278 drives event checks. 0 runs event 9999 and sets the
