@@ -405,7 +405,7 @@ public partial class gameSystem {
             lyp = base_y;
             for (lp_y = sy; lp_y < last_y; lp_y++)
             {
-                if ((app.map_ex_data[lp_x][lp_y] & 0x3f) != 0xff)
+                if ((app.map_ex_data[lp_x][lp_y] & 0xff) != 0xff)
                 {
                     // Overlay patterns start at index 1406 plus the low 6 bits of the cell. Each
                     // pattern takes 4 entries in all_ptn: x, y, width and height.
@@ -475,7 +475,7 @@ public partial class gameSystem {
                     int sa = app.scr_ofs_x - app.scr_x % app.map_cel_size + app.map_write_ofx + app.map_stop_err_ofx;
                     int sb = app.scr_ofs_y - app.scr_y % app.map_cel_size + app.map_write_ofy;
                     if (sa > 0)
-                        _fillRect(0, sb, sa, 240);
+                        _fillRect(0, sb, sa, 640);
                 }
             }
             if(app.map_stop_err_flg == 1)
