@@ -444,6 +444,7 @@ public partial class gameSystem
                                             work = param;
                                             if (work > 3)
                                             {
+                                                work -= 4;
                                                 work %= 3;
                                             }
                                             app.face_type[work] = 0;
@@ -1236,7 +1237,7 @@ public partial class gameSystem
                                                         // components, and entry 0x318 is copied to 800.
                                                         sint_set2(app, app.scr_hensu, 0x18a + work, 0x45b + work, chr_para_get(app, work, 8));
                                                         app.scr_hensu[0x19a + work] = (short)((app.scr_hensu[0x1a2 + work] + app.scr_hensu[0x22a + work]) + app.scr_hensu[0x2da + work]);
-                                                        app.scr_hensu[0x410 + work] &= (sbyte)(flagMask = 0x4000);
+                                                        app.scr_hensu[0x410 + work] &= (short)(flagMask = 0x4000);
                                                         app.scr_hensu[800 + work] = app.scr_hensu[0x318 + work];
                                                     }
                                                     idx++;
@@ -1255,7 +1256,7 @@ public partial class gameSystem
                                                         {
                                                             sint_set2(app, app.scr_hensu, 0x18a + work, 0x45b + work, chr_para_get(app, work, 8));
                                                             app.scr_hensu[0x19a + work] = (short)((app.scr_hensu[0x1a2 + work] + app.scr_hensu[0x22a + work]) + app.scr_hensu[0x2da + work]);
-                                                            app.scr_hensu[0x410 + work] &= (sbyte)(flagMask = 0x4000);
+                                                            app.scr_hensu[0x410 + work] &= (short)(flagMask = 0x4000);
                                                             app.scr_hensu[800 + work] = app.scr_hensu[0x318 + work];
                                                         }
                                                         idx++;
@@ -1561,7 +1562,7 @@ public partial class gameSystem
                                                 // components.
                                                 sint_set2(app, app.mem_hensu, 0x18a + idx, 0x45b + idx, (sint_get2(app, app.mem_hensu, 0x192 + idx, 0x463 + idx) + sint_get2(app, app.mem_hensu, 0x222 + idx, 0x46b + idx)) + sint_get2(app, app.mem_hensu, 0x2d2 + idx, 0x473 + idx));
                                                 app.mem_hensu[410 + idx] = (short)((app.mem_hensu[0x1a2 + idx] + app.mem_hensu[0x22a + idx]) + app.mem_hensu[0x2da + idx]);
-                                                app.mem_hensu[0x410 + idx] &= (sbyte)(flagMask = 0x4000);
+                                                app.mem_hensu[0x410 + idx] &= (short)(flagMask = 0x4000);
                                                 idx++;
                                             }
                                             app.mem_hensu[3] = 0;
