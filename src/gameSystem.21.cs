@@ -30,6 +30,7 @@ public partial class gameSystem {
                 rnot = ((int)app.scr_hensu[ridx] & 0xffff);
             }
         }
+        if (rmax == 1 && rnot == 0) { rnot = -1; }
         do {
             ret = (srnd(app) % rmax);
         } while (ret == rnot);

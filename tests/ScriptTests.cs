@@ -77,4 +77,15 @@ public class ScriptTests
 		d.Walk(KeyCode.UpArrow, 20);
 		Assert.True(d.Y < 420);
 	}
+
+	// %c(FRND=flag,max,not): a random value below max other than not (-2: other than the one
+	// stored); with one value to draw the exclusion is dropped and it gives 0
+	[Fact]
+	public void ARandomFlagWithOneValueToDrawEndsAtZeroThoughTheStoredZeroIsExcluded()
+	{
+		Driver d = Driver.OnMap3();
+		d.app.scr_flg[1900] = 0;
+		Assert.True(System.Threading.Tasks.Task.Run(() => d.Call("_code_drawString", d.app, "%c(FRND=1900,1,-2)", 0, 0, 0, 0, 0, 0xfffe)).Wait(5000));
+		Assert.Equal(0, d.app.scr_flg[1900]);
+	}
 }
