@@ -768,6 +768,8 @@ public partial class gameSystem : MonoBehaviour
 							}
 							else
 							{
+								_len = 0;
+
 								for(_sub_fetch_1 = 0; _sub_fetch_1 < gatya_seed_item_tbl[app.selOpt].Length; _sub_fetch_1++)
 								{
 									_sub_len = 0;
