@@ -608,7 +608,10 @@ public partial class gameSystem
 							}
 						}
 					}
-					num9 += this.chr_para_get(app, num4, 8) - this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4));
+					if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4)) > 0)
+					{
+						num9 += this.chr_para_get(app, num4, 8) - this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4));
+					}
 				}
 			}
 			if (num9 == 0 || num16 > 0 || num17 > 0)
@@ -672,9 +675,13 @@ public partial class gameSystem
 				if (num4 != -1)
 				{
 					num13 = this.chr_para_get(app, num4, 8) - this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4));
+					if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4)) <= 0)
+					{
+						num13 = 0;
+					}
 					num3 += num13;
-					// The single-heal target is the first party member, in party order, whose HP
-					// is below its maximum.
+					// The single-heal target is the first living party member, in party order,
+					// whose HP is below its maximum.
 					if (num13 != 0 && (int)num6 < 0)
 					{
 						num6 = (int)((short)num4);
