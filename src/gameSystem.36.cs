@@ -372,13 +372,14 @@ public partial class gameSystem
         if (code < 0)
         {
             // Negative codes repeat the last stored move; -2 also zeroes distance and speed so
-            // nothing is displaced. code2 still holds the negative value.
+            // nothing is displaced. code2 takes the stored move as well.
             if (code == -2)
             {
                 movesize = 0;
                 speed = 0;
             }
             code = app.gchr_old_move[num];
+            code2 = code;
 
         }
 
