@@ -219,7 +219,7 @@ public partial class gameSystem {
                 // worp_ret is reset before each search so a leftover value cannot mark this hit as
                 // kind 2.
                 app.worp_ret = -1;
-                if (mode == 0 || (app.map_data[mapX][mapY] & 0xFFF & 0x2000) != 0) {
+                if (mode == 0 || (app.map_data[mapX][mapY] & 0x2000) != 0) {
                     chk = gctrl_chr_idx_search(app, num, (short)j, (short)k, 0x80 | work | mode);
                     if (chk != -1) {
                         // Mode 0 keeps only character types 2, 9, 11 and KEY_DIR_SC_UP, and other
