@@ -114,6 +114,7 @@ public partial class gameSystem {
 		if (time > 0){
 			if (soubi_status_chk(app,app.plyIdx,0xd000) == 0){
 				time = 0;
+				app.spike_time = time;
 			}else{
 				time--;
 				app.spike_time = time;
