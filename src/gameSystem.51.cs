@@ -475,15 +475,15 @@ public partial class gameSystem {
 	public void SetWeapon(GameLib app, int id, CanvasMenu.WeaponButton item) {
 		List<int> p = new List<int>();
 		List<int> v = new List<int>();
-		// The name and description index is (id + 100) masked to 8 bits. The high byte, id >> 8,
+		// The name and description index is the low byte of id plus 100. The high byte, id >> 8,
 		// is what selects the weapon's upgrade level, colour and parameters.
-		string title = item_nam_tbl[(short)((id + 100) & 0xff)];
+		string title = item_nam_tbl[(short)((id & 0xff) + 100)];
 		int n = get_wep_param(app, (short)((id >> 8) & 0xff), 1);
 		if (n > 0) {
 			title += "＋" + CanvasMenu.UIObject.GetZenNum(n.ToString());
 		}
 		item.SetTitle(title);
-		item.SetText(get_quest_setumei_chg(app, item_setumei_tbl[((short)((id + 100) & 0xff) * 2) + 0]) + "\n" + get_quest_setumei_chg(app, item_setumei_tbl[((short)((id + 100) & 0xff) * 2) + 1]));
+		item.SetText(get_quest_setumei_chg(app, item_setumei_tbl[((short)((id & 0xff) + 100) * 2) + 0]) + "\n" + get_quest_setumei_chg(app, item_setumei_tbl[((short)((id & 0xff) + 100) * 2) + 1]));
 		item.SetTitleColor(col_tbl[get_have_wep_col_num(app, (short)((id >> 8) & 0xff))]);
 		for (int j = 0; j < 4; j++) {
 			n = get_wep_param(app, (short)((id >> 8) & 0xff), 10 + j);
@@ -843,7 +843,7 @@ public partial class gameSystem {
 			app.menu_title = "MENU";
 			app.show_chr_sel = 0;
 			sel_ctrl_sub_init(app, 2, app.selMnu, 12, 6, 1);
-			for (i = 0; i < 4; i++) {
+			for (i = 0; i < 6; i++) {
 				if ((app.btl_model_load_flg & (1 << i)) != 0) {     /* 戦闘モデルあり */
 					// Battle models were scaled to 3 for this screen and are set back to the menu
 					// scale here.

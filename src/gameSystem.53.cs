@@ -558,7 +558,7 @@ public partial class	gameSystem {
 			
 			// Battle models get scale 1.495 back before the load flags are cleared below, since
 			// this loop reads those flags.
-			for( i=0;i < 4;i++ ) {
+			for( i=0;i < 6;i++ ) {
 				if( ( app.btl_model_load_flg & (1 << i) ) != 0 ) {
 					M_postScale( 0+i,1.495f,1.495f,1.495f );
 				}
