@@ -42,6 +42,7 @@ public partial class	gameSystem {
 					}
 					
 					app.selOptSta=1;
+					if( app.selEqu<3 ) app.selEqu=3;
 					app.selUse=0;
 				}
 			}
@@ -61,7 +62,7 @@ public partial class	gameSystem {
 								menu_stat_skill_init( app );
 							}
 						}
-					} else if( app.selOptSta==0 || act==2 ) {
+					} else if( ( app.selOptSta==0 && act!=4 ) || act==2 ) {
 						if( ( app.joyTrg & 128L )!=0 ) {
 							app.show_chr--;
 							if( app.show_chr<0 ) app.show_chr+=app.player_max;

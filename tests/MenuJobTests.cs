@@ -73,6 +73,30 @@ public class MenuJobTests
 		Assert.Equal(0x20, d.app.mnuFlg);
 	}
 
+	// Up from the slots: the options row, then the character row; down from there to the options
+	// row, a tap on the party member's button takes the focus to the first slot, and from the
+	// character row a tap on the skill-list button opens the list.
+	[Fact]
+	public void TapsOnTheSkillRingScreensPartyAndSkillListButtonsAreTakenFromAnyRow()
+	{
+		Driver d = Driver.OnMap3();
+		d.OpenEntry(6);
+		d.Press(KeyCode.UpArrow, 10);
+		d.Press(KeyCode.UpArrow, 10);
+		d.Press(KeyCode.DownArrow, 10);
+		Assert.Equal(2, d.app.selOptSta);
+		Input.Tap(557, 592);
+		d.Until(() => false, 10);
+		Assert.Equal(1, d.app.selOptSta);
+		Assert.Equal(3, d.app.selEqu);
+		d.Press(KeyCode.UpArrow, 10);
+		d.Press(KeyCode.UpArrow, 10);
+		Assert.Equal(0, d.app.selOptSta);
+		Input.Tap(518, 40);
+		d.Until(() => false, 10);
+		Assert.Equal(1, d.app.skill_equ_flg);
+	}
+
 	// Skill 3 heals the party (kind 10, column 3 not 0) for power 30 x mind / 100 and costs 3 EN.
 	[Fact]
 	public void AHealingSkillUsedFromTheSkillListHealsByItsPowerAndCostsItsEnButNoUsesNothing()
