@@ -224,7 +224,7 @@ public partial class gameSystem {
 				}
 			}
 			i2 = 0;
-			sys_dialog_req(app, get_pname_chg(app, quest_name_tbl[data_no_tmp]), item_name_txt[i2] + "手に入れました。");
+			sys_dialog_req(app, get_pname_chg(app, quest_name_tbl[quest_no >= 9000 ? app.scr_hensu[3690 + data_no_tmp] : data_no_tmp]), item_name_txt[i2] + "手に入れました。");
 		}
 	}
 
