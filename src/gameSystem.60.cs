@@ -790,6 +790,8 @@ public partial class gameSystem
 		sozai1_cash_data = -1;
 		sozai2_cash_data = -1;
 		sozai3_cash_data = -1;
+		soze_cash_tbl_cnt = 0;
+		soze_cash_tbl_cnt_idx = 0;
 		// Mode 1 lists every held creature without headers or duplicate filtering, and 700 entries
 		// must cover it. The material caches are reset first, as mode 1 lookups never reset them.
 		cnt_max = sozai_list_set(app, tmp, -1, app.gousei_sozai, 1);

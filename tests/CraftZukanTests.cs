@@ -92,6 +92,7 @@ public class CraftZukanTests
 		d.Call("have_sozai_add", d.app, 0, 5, 0, 1, -1);
 		Assert.Equal(0, (int)d.Call("recipe_mon_search", d.app, 0, soz, 2));
 		d.Call("have_sozai_add", d.app, 3, 5, 0, 1, -1);	// attribute 3: the pair makes item 1
+		Assert.Equal(0, (int)d.Call("recipe_mon_search", d.app, 0, soz, 2));	// a miss first
 		Assert.Equal(1, (int)d.Call("recipe_mon_search", d.app, 1, soz, 2));
 		Assert.Equal(0, soz[0]);
 		Assert.Equal(1, soz[1]);
