@@ -137,9 +137,9 @@ public partial class gameSystem {
 			//出力決定
 			int ut;
 			// The value comes from two columns of the row picked by ss: column bonus2*2 and
-			// bonus2*2+1. For example, bonus2 = 1 uses columns 2 and 3. Since % binds tighter than
-			// - and +, the expression works out to srnd(app) % rateTbl[ss,bonus2*2+1] + 1.
-			ut = srnd(app) % rateTbl[ss,bonus2*2+1] - rateTbl[ss,bonus2*2] +1 + rateTbl[ss,bonus2*2];
+			// bonus2*2+1. For example, bonus2 = 1 uses columns 2 and 3. The result runs from the
+			// first column's value up to the second column's value.
+			ut = srnd(app) % (rateTbl[ss,bonus2*2+1] - rateTbl[ss,bonus2*2] +1) + rateTbl[ss,bonus2*2];
 			//設定
 			param_tbl[l*2+0] = (short)wep_para_use_tbl[ss];
 			// param_tbl holds pairs for each slot: the kind at l*2 and the value at l*2+1.
