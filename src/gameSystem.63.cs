@@ -190,10 +190,10 @@ public partial class gameSystem {
 			for(int i = 0; i<app.btl_ply_max; i++) {
 				if(app.btl_chr_alpha[i] != 0) {
 					if((app.btl_chr_flg[i] & 0x80000) == 0) {
-						g3d_col_set_chr(app, app.btl_act_que_tbl[0], app.btl_chr_col[app.btl_act_que_tbl[0], 0], app.btl_chr_col[app.btl_act_que_tbl[0], 1], 1.0f, 1.0f, 0);
+						g3d_col_set_chr(app, i, app.btl_chr_col[i, 0], app.btl_chr_col[i, 1], app.btl_chr_col[i, 2], 1.0f, 0);
 					}
 					else {
-						g3d_col_set_chr(app, app.btl_act_que_tbl[0], app.btl_chr_col[app.btl_act_que_tbl[0], 0], app.btl_chr_col[app.btl_act_que_tbl[0], 1], 0.0f, 1.0f, 0);
+						g3d_col_set_chr(app, i, app.btl_chr_col[i, 0], app.btl_chr_col[i, 1], app.btl_chr_col[i, 2], 0.0f, 0);
 					}
 
 					if((app.btl_chr_flg[i] & 0x01000000) == 0) {
@@ -668,7 +668,7 @@ public partial class gameSystem {
 				}
 				else {
 					if(GSYS.cobj_data_obj[0 + k] != null) {
-						GSYS.cobj_data_obj[0 + k].transform.rotation = new Quaternion(0,0,0,0);
+						GSYS.cobj_data_obj[0 + k].transform.rotation = Quaternion.identity;
 					}
 				}
 

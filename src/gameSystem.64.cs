@@ -73,7 +73,7 @@ void btl_chr_fbx_road_idx(GameLib app, int mode, int idx, int read_mode){
             // A retry keeps the loaded model and textures and only restarts the motion.
             btl_animation_req(i,motion_chg_chk(app,r,0),0,3);
             if (GSYS.cobj_data_obj[0+i] != null){
-                GSYS.cobj_data_obj[0+i].transform.rotation = new Quaternion(0,0,0,0);
+                GSYS.cobj_data_obj[0+i].transform.rotation = Quaternion.identity;
             }
         }
         if (read_mode != 0){
