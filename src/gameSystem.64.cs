@@ -569,7 +569,7 @@ void auto_brain_set(GameLib app,int chr_idx){
                             // Tries up to q entries, each with its own strategy chance. The last
                             // list entry is always taken if reached. Skills with column 8 equal to
                             // 22 are rejected.
-                            for(j = 0;j < q;j++){
+                            for(j = 0;j < q && j < app.bh_item_list_max;j++){
         		                p = sakusen_num_chg_get(app,j,0,chr_idx);
         		                if((int)(srnd(app) % 100) < p || (j == app.bh_item_list_max-1)){
         		                    // スキルの使用可能コマンドが含まれているか
