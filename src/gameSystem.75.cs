@@ -343,8 +343,8 @@ public partial class gameSystem : MonoBehaviour {
         for(i=0;i<6;i++) {
             if(i < app.sys_save[KEY_DIR_29] && GSYS.cobj_data_obj[0+i] != null) {
                 chr_btl_animation_all_stop(app,i,-1);
-                GSYS.cobj_data_obj[0+i].transform.rotation = new Quaternion(0,0,0,0);
-                GSYS.cobj_data_obj[0+i].transform.position.Set(0,0,0);
+                GSYS.cobj_data_obj[0+i].transform.rotation = Quaternion.identity;
+                GSYS.cobj_data_obj[0+i].transform.position = new Vector3(0,0,0);
                 g3d_del_req(GSYS.cobj_data_obj[0+i]);
                 GSYS.cobj_data_obj[0+i].GetComponent<Animation>().cullingType = AnimationCullingType.BasedOnRenderers;
             }
