@@ -418,7 +418,8 @@ public partial class gameSystem{
 				// A retry that began with first strike repeats it.
 				roll = sensei_per - 1;
 			}else if(app.fuiuchi_flg){
-				roll = sensei_per + 1;
+				roll = sensei_per;
+				fuiuchi_per = 1;
 			}
 		}
 		if(roll < sensei_per){
