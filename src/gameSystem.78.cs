@@ -353,6 +353,28 @@ public partial class gameSystem{
 					hit = 1;
 				}
 			}
+			if( sb_8 >= 0 ){
+				if( soubi_kouka_tbl[sb_8][0] == chk_kouka ){
+					rc += soubi_kouka_tbl[sb_8][2];
+					app.kouka_hatudou_soubi = (short)(sb_8+100);
+					hit = 1;
+				}else if( soubi_kouka_tbl[sb_8][1] == chk_kouka ){
+					rc += soubi_kouka_tbl[sb_8][3];
+					app.kouka_hatudou_soubi = (short)(sb_8+100);
+					hit = 1;
+				}
+			}
+			if( sb_9 >= 0 ){
+				if( soubi_kouka_tbl[sb_9][0] == chk_kouka ){
+					rc += soubi_kouka_tbl[sb_9][2];
+					app.kouka_hatudou_soubi = (short)(sb_9+100);
+					hit = 1;
+				}else if( soubi_kouka_tbl[sb_9][1] == chk_kouka ){
+					rc += soubi_kouka_tbl[sb_9][3];
+					app.kouka_hatudou_soubi = (short)(sb_9+100);
+					hit = 1;
+				}
+			}
 		}
 
 		// A match whose values cancel to 0 still returns 1, so callers testing for non-zero see
