@@ -240,7 +240,8 @@ public partial class gameSystem
 						}
 					}
 				}
-				if (flag)
+			}
+				if (flag && j == num8 - 1)
 				{
 					int num22 = this.monster_dat_tbl2.GetLength(0);
 					if (this.monster_life_all_cnt > 0)
@@ -266,7 +267,7 @@ public partial class gameSystem
 						}
 					}
 				}
-				if (flag)
+				if (flag && j == num8 - 1)
 				{
 					for (num9 = 0; num9 < this.monster_life_tbl.GetLength(0); num9++)
 					{
@@ -276,7 +277,6 @@ public partial class gameSystem
 						}
 					}
 				}
-			}
 		}
 	}
 
