@@ -49,7 +49,7 @@ public partial class gameSystem {
 	//------------------------------------------------------*
 	int effect_request2(int efe_no , int x , int y , int z , int mode , int wait , float size , UnityEngine.Vector3 tag , UnityEngine.Vector3 tag2) {
 		int ret;
-		ret = effect_request_sub(efe_no , x , y , z , mode , wait , size , 0 , tag , tag2);
+		ret = effect_request_sub(efe_no , x , y , z , mode , wait , size , 1 , tag , tag2);
 		// Moves this request's count from req_efe_idx to req_efe_idx2. Occlusion culling in
 		// draw_req_effect stays off while either counter is nonzero.
 		req_efe_idx--;
@@ -367,7 +367,7 @@ public partial class gameSystem {
 						wk = efe_req(0 , efe_no , epos[0] , epos[1] , epos[2] , mode , (anime_link_tbl2[ani_no][1 + i * 2 + 2] + wait * 100 / KEY_DIR_16)*-1 , 1 , size , tag , tag2 );
 					}
 				} else if(anime_link_tbl2[ani_no][1 + i * 2 + 2] < 0) {
-					wk = efe_req(0 , efe_no , epos[0] , epos[1] , epos[2] , mode , anime_link_tbl2[ani_no][1 + i * 2 + 2] * -1 + wait , 0 , size , tag , tag2 );
+					wk = efe_req(0 , efe_no , epos[0] , epos[1] , epos[2] , mode , anime_link_tbl2[ani_no][1 + i * 2 + 2] * -1 + wait , 1 , size , tag , tag2 );
 				} else {
 					wk = efe_req(0 , efe_no , epos[0] , epos[1] , epos[2] , mode , (anime_link_tbl2[ani_no][1 + i * 2 + 2] + wait * 100 / KEY_DIR_16)*-1 , 1 , size , tag , tag2 );
 				}
