@@ -100,7 +100,7 @@ public partial class gameSystem
             int bad = 0;
             try
             {
-                fs = new FileStream(mem_path + savename, FileMode.OpenOrCreate, FileAccess.Write);
+                fs = new FileStream(mem_path + savename, FileMode.Create, FileAccess.Write);
                 fs.Write(data_s, 0, len);
             }
             catch (System.Exception)
@@ -201,7 +201,7 @@ public partial class gameSystem
             int bad = 0;
             try
             {
-                fs = new FileStream(mem_path + savename, FileMode.OpenOrCreate, FileAccess.Write);
+                fs = new FileStream(mem_path + savename, FileMode.Create, FileAccess.Write);
                 fs.Write(data_s, 0, len);
             }
             catch (System.Exception)
@@ -537,7 +537,7 @@ public partial class gameSystem
         {
             ca = (float)alpha / 100.0F;
         }
-        else if (flg == 4096)
+        if (flg == 4096)
         {
             flg = gameSystem.KEY_DIR_2; // 加算ブレンデイング
         }
@@ -596,7 +596,7 @@ public partial class gameSystem
         {
             ca = (float)alpha / 100.0F;
         }
-        else if (flg == 4096)
+        if (flg == 4096)
         {
             flg = gameSystem.KEY_DIR_2; // 加算ブレンデイング
         }
@@ -656,12 +656,12 @@ public partial class gameSystem
             cg2 = ra2;
             cb2 = ra2;
         }
+        cd = (float)alpha2 / 100.0F;
         if (alpha != 100)
         {
             ca = (float)alpha / 100.0F;
-            cd = (float)alpha2 / 100.0F;
         }
-        else if (flg == 4096)
+        if (flg == 4096)
         {
             flg = gameSystem.KEY_DIR_2; // 加算ブレンデイング
         }
