@@ -178,7 +178,7 @@ public partial class gameSystem
 							for (i = 0; i < 3; i++) {
 								if (key_flgp [i] != 0) {
 									if (key_newidx [i] != -1 && old_mv_x [key_newidx [i]] != -1) {
-										onTouchEventSub (key_newidx [i], old_mv_x [i], old_mv_y [i], (int)fNum_Key.TOUCH_RELEASE);
+										onTouchEventSub (key_newidx [i], old_mv_x [key_newidx [i]], old_mv_y [key_newidx [i]], (int)fNum_Key.TOUCH_RELEASE);
 										count_new--;
 									}
 								}
@@ -187,7 +187,7 @@ public partial class gameSystem
 
 							ev = key_newidx[point];
 							if (ev != -1 && old_mv_x[ev] != -1) {
-								onTouchEventSub(ev,old_mv_x[point], old_mv_y[point],(int)fNum_Key.TOUCH_RELEASE);
+								onTouchEventSub(ev,old_mv_x[ev], old_mv_y[ev],(int)fNum_Key.TOUCH_RELEASE);
 							}
 						}
 					
