@@ -29,6 +29,7 @@ public void sys_katamuki_init(int asobix, int asobiy)
     _katamuki_key_work.base_degx = _katamuki_key_work.base_degy = _katamuki_key_work.base_degz = 0;
     _katamuki_key_work.mv_degx = _katamuki_key_work.mv_degy = _katamuki_key_work.mv_degz = 0;
     _katamuki_key_work._katamuki_key = 0;
+    _katamuki_key_work._key_asobix = asobix;
     _katamuki_key_work._key_asobiy = asobiy;
     _katamuki_key_work._katamuki_key_pos.x = _katamuki_key_work._katamuki_key_pos.y = _katamuki_key_work._katamuki_key_pos.z = (float)9999;
     _katamuki_key_work._katamuki_key_pos_old.x = _katamuki_key_work._katamuki_key_pos_old.y = _katamuki_key_work._katamuki_key_pos_old.z = (float)9999;
@@ -337,7 +338,7 @@ public void sys_katamui_sensor_ctrl()
                 {
                     _katamuki_key_work._katamuki_key |= DEF_KEY_RIGHT;
                 }
-                _katamuki_key_work._katamuki_power_up_down = (short)iz;
+                _katamuki_key_work._katamuki_power_right_left = (short)iz;
             }
             // Once a left/right key is set, the up/down dead zone is scaled to KEY_ALL_WORK_IDX
             // percent of _key_asobix.
@@ -356,7 +357,7 @@ public void sys_katamui_sensor_ctrl()
                 {
                     _katamuki_key_work._katamuki_key |= DEF_KEY_UP;
                 }
-                _katamuki_key_work._katamuki_power_right_left = (short)ix;
+                _katamuki_key_work._katamuki_power_up_down = (short)ix;
             }
         }
         else
