@@ -1045,6 +1045,15 @@ public partial class gameSystem
                                 stat_add_set(app, chr, 0, addShort, 1);
                                 hitCnt++;
                               }
+                              if ((kind == 77) && (get_stat(app, chr, 1, 0) < 999) && (get_stat(app, chr, 1, 2) < 999))
+                              {
+                                stat_add_set(app, chr, 1, enAdd, 1);
+                                hitCnt += 10;
+                              }
+                              else if ((kind == 77) && (get_stat(app, chr, 1, 2) >= 999))
+                              {
+                                maxedCnt++;
+                              }
                             }
                             if (hitCnt != 0)
                             {
