@@ -198,8 +198,11 @@ public partial class gameSystem {
 			sys_key_flg=0;
 			sys_menu_csr_select=2;
 			if(i!=0){
-				sys_menu_csr_select_idx=j=check_key_dim_tbl[check_dim_key_csr_x][check_dim_key_csr_y];
-				sys_key_chk((int)sys_button_key[j,0],(int)sys_button_key[j,1],1);
+				j=check_key_dim_tbl[check_dim_key_csr_x][check_dim_key_csr_y];
+				if(j!=-1){
+					sys_menu_csr_select_idx=j;
+					sys_key_chk((int)sys_button_key[j,0],(int)sys_button_key[j,1],1);
+				}
 			}else{
 				l2= icade_joy_data_get( icade_btn_num);
 				if(icade_btn_on_cnt>0){
@@ -945,7 +948,7 @@ public partial class gameSystem {
 					
 					// ここにディマキーパッド追加
 					if(w_flg2 && icade_not_flip_flg==0  ){
-						long l_jj=1<<(int)sys_button_key[i,11];
+						long l_jj=1L<<(int)sys_button_key[i,11];
 						// 現在ページでアサインされているボタンで、アサインされているもの
 						// J3820_ズームシステムに、iOSで使われてるものが混ざっている　-----
 						if(icade_btn_on_cnt>0){
@@ -1230,7 +1233,7 @@ public partial class gameSystem {
 				int l_joy=(int)sys_button_key[l_idx,11];
 				// The bit number comes from column 11, and 0 is treated as no assignment.
 				if(l_joy !=0){	// T5351 ExtensionをiCade対応する(機能拡張JOYPAD)　-----
-					l_ret=1<<l_joy;
+					l_ret=1L<<l_joy;
 				}
 			}
 		}
