@@ -215,6 +215,16 @@ public partial class gameSystem
 							get_str_large_num(app, app.gatya_rare_cnt * 10, 1));
 					drawString_sub(app,	buff, 480, c + (cw*4), 9);
 				}
+				else if(twitter_req_mode >= 4 && twitter_req_mode <= 7)
+				{
+					drawString_sub(app,	"おめでとうございます！", 480, c, 9);
+					buff = string.Format("受付嬢に{0}のダメージを与えました！", button_tbl[twitter_req_mode - 4]);
+					drawString_sub(app,	buff, 480, c + cw, 9);
+					drawString_sub(app,	"結果をツイートすることで、貴重アイテムの購入に", 480, c + (cw*3), 9);
+					buff = string.Format("使えるＡＮＰが{0}ポイントもらえます！",
+							get_str_large_num(app, anp_add[twitter_req_mode - 4], 1));
+					drawString_sub(app,	buff, 480, c + (cw*4), 9);
+				}
 
 				drawString_sub(app,	"※ツイッター連携を使用しない場合、オプション画面で", 480, c + (cw*6), 9);
 				drawString_sub(app,	"設定を切り替えられます。", 480, c + (cw*7), 9);
