@@ -42,6 +42,7 @@ public partial class	gameSystem {
 					}
 					
 					app.selOptSta=1;
+					if( app.selEqu<3 ) app.selEqu=3;
 					app.selUse=0;
 				}
 			}
@@ -61,7 +62,7 @@ public partial class	gameSystem {
 								menu_stat_skill_init( app );
 							}
 						}
-					} else if( app.selOptSta==0 || act==2 ) {
+					} else if( ( app.selOptSta==0 && act!=4 ) || act==2 ) {
 						if( ( app.joyTrg & 128L )!=0 ) {
 							app.show_chr--;
 							if( app.show_chr<0 ) app.show_chr+=app.player_max;
@@ -558,7 +559,7 @@ public partial class	gameSystem {
 			
 			// Battle models get scale 1.495 back before the load flags are cleared below, since
 			// this loop reads those flags.
-			for( i=0;i < 4;i++ ) {
+			for( i=0;i < 6;i++ ) {
 				if( ( app.btl_model_load_flg & (1 << i) ) != 0 ) {
 					M_postScale( 0+i,1.495f,1.495f,1.495f );
 				}

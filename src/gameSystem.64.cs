@@ -73,7 +73,7 @@ void btl_chr_fbx_road_idx(GameLib app, int mode, int idx, int read_mode){
             // A retry keeps the loaded model and textures and only restarts the motion.
             btl_animation_req(i,motion_chg_chk(app,r,0),0,3);
             if (GSYS.cobj_data_obj[0+i] != null){
-                GSYS.cobj_data_obj[0+i].transform.rotation = new Quaternion(0,0,0,0);
+                GSYS.cobj_data_obj[0+i].transform.rotation = Quaternion.identity;
             }
         }
         if (read_mode != 0){
@@ -569,7 +569,7 @@ void auto_brain_set(GameLib app,int chr_idx){
                             // Tries up to q entries, each with its own strategy chance. The last
                             // list entry is always taken if reached. Skills with column 8 equal to
                             // 22 are rejected.
-                            for(j = 0;j < q;j++){
+                            for(j = 0;j < q && j < app.bh_item_list_max;j++){
         		                p = sakusen_num_chg_get(app,j,0,chr_idx);
         		                if((int)(srnd(app) % 100) < p || (j == app.bh_item_list_max-1)){
         		                    // スキルの使用可能コマンドが含まれているか
