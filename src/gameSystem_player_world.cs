@@ -690,7 +690,7 @@ public partial class gameSystem
 			if (now>=0) {
 				sint_set2(app,app.scr_hensu,now+379+15,now+379+736,chr_para_get(app,now,8));		// hp
 				app.scr_hensu[now+395+15]=(short)(app.scr_hensu[now+403+15]+app.scr_hensu[now+539+15]+app.scr_hensu[now+715+15]);
-				app.scr_hensu[now+1025+15] &= unchecked((short)0x4000);
+				app.scr_hensu[now+1025+15] &= 0x4000;
 				app.scr_hensu[now+785+15]=app.scr_hensu[now+777+15];
 			}
 		}
