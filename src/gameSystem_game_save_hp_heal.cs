@@ -7,30 +7,30 @@ public partial class gameSystem
 {
 	private void top_half_draw(gameSystem.GameLib app)
 	{
-		int num,num2;
-		int num3 = this.map_stop_area_chk(app, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx]);
-		int num4 = gameSystem.top_half_area_tbl.Length;
-		for (num = 0; num < num4; num++)
+		int i,j;
+		int area = this.map_stop_area_chk(app, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx]);
+		int row_cnt = gameSystem.top_half_area_tbl.Length;
+		for (i = 0; i < row_cnt; i++)
 		{
 			// Table row layout: [0] is a flag index (negative means no flag is needed), [1] is the
 			// map, [2] the colour, [3] a percentage scaled to 0–255 (50 gives 127), [4] the alpha
 			// mode, and [5] onward the area ids. The first matching row wins.
-			if ((int)gameSystem.top_half_area_tbl[num][1] == (int)app.scr_hensu[299])
+			if ((int)gameSystem.top_half_area_tbl[i][1] == (int)app.scr_hensu[299])
 			{
-				if ((int)gameSystem.top_half_area_tbl[num][0] < 0 || (int)app.scr_flg[(int)gameSystem.top_half_area_tbl[num][0]] != 0)
+				if ((int)gameSystem.top_half_area_tbl[i][0] < 0 || (int)app.scr_flg[(int)gameSystem.top_half_area_tbl[i][0]] != 0)
 				{
-					int num5 = gameSystem.top_half_area_tbl[num].Length;
-					for (num2 = 5; num2 < num5; num2++)
+					int col_cnt = gameSystem.top_half_area_tbl[i].Length;
+					for (j = 5; j < col_cnt; j++)
 					{
-						if ((int)gameSystem.top_half_area_tbl[num][num2] == (int)num3)
+						if ((int)gameSystem.top_half_area_tbl[i][j] == (int)area)
 						{
 							break;
 						}
 					}
-					if (num2 < num5)
+					if (j < col_cnt)
 					{
-						this.shared_data.alpha_mode = (sbyte)((int)gameSystem.top_half_area_tbl[num][4]);
-						this.fillRectRGB(-this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, (int)gameSystem.top_half_area_tbl[num][2] | (int)gameSystem.top_half_area_tbl[num][3] * 255 / 100 << KEY_DIR_10, 0, 1);
+						this.shared_data.alpha_mode = (sbyte)((int)gameSystem.top_half_area_tbl[i][4]);
+						this.fillRectRGB(-this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, (int)gameSystem.top_half_area_tbl[i][2] | (int)gameSystem.top_half_area_tbl[i][3] * 255 / 100 << KEY_DIR_10, 0, 1);
 						// alpha_mode is reset so that later draws are not blended.
 						this.shared_data.alpha_mode = 0;
 						return;
@@ -54,8 +54,8 @@ public partial class gameSystem
 
 	private void draw_title_init(gameSystem.GameLib app)
 	{
-		int num;
-		int[] array = new int[]
+		int i;
+		int[] x_tbl = new int[]
 		{
 			200,
 			400,
@@ -65,60 +65,60 @@ public partial class gameSystem
 		app.title_bg_cnt = 0;
 		app.title_bg_cnt2 = 0;
 		app.title_bg_add = 32767;
-		for (num = 0; num < 10; num++)
+		for (i = 0; i < 10; i++)
 		{
-			app.title_bg_use[num] = 0;
+			app.title_bg_use[i] = 0;
 		}
 		// Saves the shared random state, advances it 0 to 99 steps based on the clock's
 		// milliseconds to vary the title layout, then restores it. This leaves the game's random
 		// sequence unchanged by the title screen.
-		long num2 = (long)((ulong)app.srnd_x[0]);
-		long num3 = (long)((ulong)app.srnd_y[0]);
-		long num4 = (long)((ulong)app.srnd_z[0]);
-		long num5 = (long)((ulong)app.srnd_w[0]);
+		long x_bak = (long)((ulong)app.srnd_x[0]);
+		long y_bak = (long)((ulong)app.srnd_y[0]);
+		long z_bak = (long)((ulong)app.srnd_z[0]);
+		long w_bak = (long)((ulong)app.srnd_w[0]);
 		System.DateTime now = System.DateTime.Now;
-		int num6 = now.Millisecond % 100;
-		for (num = 0; num < num6; num++)
+		int rnd_cnt = now.Millisecond % 100;
+		for (i = 0; i < rnd_cnt; i++)
 		{
 			this.srnd(app);
 		}
-		for (num = 0; num < 3; num++)
+		for (i = 0; i < 3; i++)
 		{
-			app.title_bg_use[num] = 1;
+			app.title_bg_use[i] = 1;
 			// X positions are pixels × 65535, which allows sub-pixel speeds. For example, 200 px
 			// is stored as 13,107,000, and drawing divides by 65535 again.
-			app.title_bg_x[num] = (array[this.srnd(app) % 4] + num * KEY_DIR_16) * 65535;
-			app.title_bg_y[num] = gameSystem.title_bg_y_tbl[this.srnd(app) % 4];
-			app.title_bg_spd[num] = gameSystem.title_bg_spd_tbl[this.srnd(app) % 3];
+			app.title_bg_x[i] = (x_tbl[this.srnd(app) % 4] + i * KEY_DIR_16) * 65535;
+			app.title_bg_y[i] = gameSystem.title_bg_y_tbl[this.srnd(app) % 4];
+			app.title_bg_spd[i] = gameSystem.title_bg_spd_tbl[this.srnd(app) % 3];
 		}
-		app.srnd_x[0] = (int)num2;
-		app.srnd_y[0] = (int)num3;
-		app.srnd_z[0] = (int)num4;
-		app.srnd_w[0] = (int)num5;
+		app.srnd_x[0] = (int)x_bak;
+		app.srnd_y[0] = (int)y_bak;
+		app.srnd_z[0] = (int)z_bak;
+		app.srnd_w[0] = (int)w_bak;
 		return;
 	}
 
 	private void draw_title(gameSystem.GameLib app)
 	{
-		int num,num2,num3,num4;
-		num4 = 10;
+		int i,done_cnt,ptn,logo_y;
+		logo_y = 10;
 		this.clip_enable_flg = false;
 		this.SprReqSubF(this.shared_data.all_img[2], -88, -40, -1, -1, -1, -1, 0, 0, 1136f / (float)this.Iget_image_width(2), 720f / (float)this.Iget_image_height(2), 0, -1, 0, 100, 100);
 		this.clip_enable_flg = true;
-		num3 = 1844;
+		ptn = 1844;
 		// A new background sprite enters at the right edge every 1000 frames if one of the 10
 		// slots is free. The counter wraps at 30000, a multiple of 1000, so the spawn rhythm
 		// continues across the wrap.
 		if (app.title_bg_cnt2 % 1000 == 0)
 		{
-			for (num = 0; num < 10; num++)
+			for (i = 0; i < 10; i++)
 			{
-				if ((int)app.title_bg_use[num] == 0)
+				if ((int)app.title_bg_use[i] == 0)
 				{
-					app.title_bg_use[num] = 1;
-					app.title_bg_x[num] = this.screen_width * 65535;
-					app.title_bg_y[num] = gameSystem.title_bg_y_tbl[this.srnd(app) % 4];
-					app.title_bg_spd[num] = gameSystem.title_bg_spd_tbl[this.srnd(app) % 3];
+					app.title_bg_use[i] = 1;
+					app.title_bg_x[i] = this.screen_width * 65535;
+					app.title_bg_y[i] = gameSystem.title_bg_y_tbl[this.srnd(app) % 4];
+					app.title_bg_spd[i] = gameSystem.title_bg_spd_tbl[this.srnd(app) % 3];
 					break;
 				}
 			}
@@ -128,63 +128,63 @@ public partial class gameSystem
 		{
 			app.title_bg_cnt2 = 0;
 		}
-		for (num = 0; num < 10; num++)
+		for (i = 0; i < 10; i++)
 		{
-			if ((int)app.title_bg_use[num] != 0)
+			if ((int)app.title_bg_use[i] != 0)
 			{
-				this.SprReqSubRGB(this.shared_data.all_img[(int)app.all_idx[461]], app.title_bg_x[num] / 65535, app.title_bg_y[num], app.all_ptn[num3], app.all_ptn[num3 + 1], app.all_ptn[num3 + 2], app.all_ptn[num3 + 3], 0, 0, 1f, 1f, 0, 0, 0, 100, 16777215);
-				app.title_bg_x[num] -= app.title_bg_spd[num];
+				this.SprReqSubRGB(this.shared_data.all_img[(int)app.all_idx[461]], app.title_bg_x[i] / 65535, app.title_bg_y[i], app.all_ptn[ptn], app.all_ptn[ptn + 1], app.all_ptn[ptn + 2], app.all_ptn[ptn + 3], 0, 0, 1f, 1f, 0, 0, 0, 100, 16777215);
+				app.title_bg_x[i] -= app.title_bg_spd[i];
 				// A slot is freed once the sprite's right edge has passed the left side of the
 				// screen.
-				if (app.title_bg_x[num] / 65535 < -this.screen_ofx - app.all_ptn[num3 + 2])
+				if (app.title_bg_x[i] / 65535 < -this.screen_ofx - app.all_ptn[ptn + 2])
 				{
-					app.title_bg_use[num] = 0;
+					app.title_bg_use[i] = 0;
 				}
 			}
 		}
 		if ((int)app.logo_cnt != -1)
 		{
-			num3 = 1824;
+			ptn = 1824;
 			app.logo_cnt += 1;
-			num2 = 0;
+			done_cnt = 0;
 			// The logo fades in as 10-pixel columns. Column n starts when logo_cnt passes n and
 			// has alpha (logo_cnt − n) × 2, so it becomes opaque 50 frames later. The last column
 			// is narrower: for a width of 95 there are 10 columns and the last is 5 px wide.
-			for (num = 0; num < (app.all_ptn[num3 + 2] + 9) / 10; num++)
+			for (i = 0; i < (app.all_ptn[ptn + 2] + 9) / 10; i++)
 			{
-				if ((int)app.logo_cnt > num)
+				if ((int)app.logo_cnt > i)
 				{
-					int num6 = ((int)app.logo_cnt - num) * 2;
-					if (num6 > 100)
+					int col_alpha = ((int)app.logo_cnt - i) * 2;
+					if (col_alpha > 100)
 					{
-						num2 = num + 1;
-						if (num2 * 10 >= (int)app.all_ptn[num3 + 2])
+						done_cnt = i + 1;
+						if (done_cnt * 10 >= (int)app.all_ptn[ptn + 2])
 						{
 							app.logo_cnt = -1;
 						}
 					}
 					else
 					{
-						int num7 = 10;
-						if (num * 10 + 10 > (int)app.all_ptn[num3 + 2])
+						int col_w = 10;
+						if (i * 10 + 10 > (int)app.all_ptn[ptn + 2])
 						{
-							num7 = (int)app.all_ptn[num3 + 2] - num * 10;
+							col_w = (int)app.all_ptn[ptn + 2] - i * 10;
 						}
-						this.SprReqSub(this.shared_data.all_img[(int)app.all_idx[456]], 480 - (int)app.all_ptn[num3 + 2] / 2 + num * 10, -this.screen_ofy + num4, (int)app.all_ptn[num3] + num * 10, (int)app.all_ptn[num3 + 1], num7, (int)app.all_ptn[num3 + 3], 0, 0, 100, 100, 0, -1, 0, num6, 100);
+						this.SprReqSub(this.shared_data.all_img[(int)app.all_idx[456]], 480 - (int)app.all_ptn[ptn + 2] / 2 + i * 10, -this.screen_ofy + logo_y, (int)app.all_ptn[ptn] + i * 10, (int)app.all_ptn[ptn + 1], col_w, (int)app.all_ptn[ptn + 3], 0, 0, 100, 100, 0, -1, 0, col_alpha, 100);
 					}
 				}
 			}
-			// The opaque columns always form a leading run, which is drawn as a single strip num2
+			// The opaque columns always form a leading run, which is drawn as a single strip done_cnt
 			// × 10 wide. Once that run covers the full width, logo_cnt becomes -1 and the whole
 			// pattern is drawn.
-			if (num2 > 0)
+			if (done_cnt > 0)
 			{
-				this.SprReqSub(this.shared_data.all_img[(int)app.all_idx[456]], 480 - (int)app.all_ptn[num3 + 2] / 2, -this.screen_ofy + num4, (int)app.all_ptn[num3], (int)app.all_ptn[num3 + 1], num2 * 10, (int)app.all_ptn[num3 + 3], 0, 0, 100, 100, 0, -1, 0, 100, 100);
+				this.SprReqSub(this.shared_data.all_img[(int)app.all_idx[456]], 480 - (int)app.all_ptn[ptn + 2] / 2, -this.screen_ofy + logo_y, (int)app.all_ptn[ptn], (int)app.all_ptn[ptn + 1], done_cnt * 10, (int)app.all_ptn[ptn + 3], 0, 0, 100, 100, 0, -1, 0, 100, 100);
 			}
 		}
 		else
 		{
-			this.draw_ptn(app, 456, 480 - this.get_ptn_width(app, 456) / 2, -this.screen_ofy + num4);
+			this.draw_ptn(app, 456, 480 - this.get_ptn_width(app, 456) / 2, -this.screen_ofy + logo_y);
 		}
 		this._drawImageNum(app, 3, 480 - this.Iget_image_width(3) / 2, 610 + this.screen_ofy);
 		return;
@@ -438,17 +438,17 @@ public partial class gameSystem
 
 	private int map_zoom_limit_chk(gameSystem.GameLib app)
 	{
-		int num,num2;
+		int i,area;
 		int result = 10;
 		// Map 0 has no table. Rows hold (area, limit) pairs, and the default limit is 10.
 		if ((int)app.scr_hensu[299] > 0)
 		{
-			num2 = this.map_stop_area_chk(app, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx]);
-			for (num = 0; num < gameSystem.map_zoom_limit_tbl[(int)app.scr_hensu[299] - 1].Length; num += 2)
+			area = this.map_stop_area_chk(app, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx]);
+			for (i = 0; i < gameSystem.map_zoom_limit_tbl[(int)app.scr_hensu[299] - 1].Length; i += 2)
 			{
-				if (gameSystem.map_zoom_limit_tbl[(int)app.scr_hensu[299] - 1][num] == num2)
+				if (gameSystem.map_zoom_limit_tbl[(int)app.scr_hensu[299] - 1][i] == area)
 				{
-					result = gameSystem.map_zoom_limit_tbl[(int)app.scr_hensu[299] - 1][num + 1];
+					result = gameSystem.map_zoom_limit_tbl[(int)app.scr_hensu[299] - 1][i + 1];
 					break;
 				}
 			}
@@ -458,9 +458,9 @@ public partial class gameSystem
 
 	private void pad_chg_draw(gameSystem.GameLib app, int alpha)
 	{
-		int num = 100;
-		int num2 = 0;
-		int num3 = 0;
+		int scale = 100;
+		int ofs_x = 0;
+		int ofs_y = 0;
 		if (app.key_pad_chg_draw != 0)
 		{
 			if ((int)app.pad_chg_wait > 0)
@@ -471,15 +471,15 @@ public partial class gameSystem
 			{
 				if ((app.joy & gameSystem.key_idx_flg_tbl[KEY_DIR_21]) != 0L)
 				{
-					num = KEY_ALL_WORK_IDX;
+					scale = KEY_ALL_WORK_IDX;
 					int ptn_width = this.get_ptn_width(app, 167) / 2;
 					int ptn_height = this.get_ptn_height(app, 167) / 2;
 					// These offsets keep the pressed, shrunk icon centred on its unpressed
 					// position.
-					num2 = (ptn_width - ptn_width * num / 100) / 2;
-					num3 = (ptn_height - ptn_height * num / 100) / 2;
+					ofs_x = (ptn_width - ptn_width * scale / 100) / 2;
+					ofs_y = (ptn_height - ptn_height * scale / 100) / 2;
 				}
-				this.draw_ptn_sub2(app, 167, 896 + this.screen_ofx + num2, 485 - this.screen_ofy + num3, KEY_DIR_ANA_ALL * num / 100, KEY_DIR_ANA_ALL * num / 100, 0, alpha, 100, 0, 0, 0, 0, 0, 0);
+				this.draw_ptn_sub2(app, 167, 896 + this.screen_ofx + ofs_x, 485 - this.screen_ofy + ofs_y, KEY_DIR_ANA_ALL * scale / 100, KEY_DIR_ANA_ALL * scale / 100, 0, alpha, 100, 0, 0, 0, 0, 0, 0);
 				this.sys_key_req(KEY_DIR_21, 887 + this.screen_ofx, 467 - this.screen_ofy, 73, USER_KEY_BUTTON_MAX, 1, 2);
 			}
 		}
@@ -516,18 +516,18 @@ public partial class gameSystem
 	/// </summary>
 	private int hp_auto_heal(gameSystem.GameLib app)
 	{
-		int num,num2,num3,num4,num5,num6,num7;
+		int i,j,wk,chr,heal,target,item;
 		int result = 3;
-		int num8;
-		int num9 = 0;
-		int num10;
-		int num13;
-		int num14;
-		int num15;
+		int pos;
+		int lack_hp = 0;
+		int cost;
+		int tmp;
+		int lp;
+		int skl;
 		// Two skill groups, each listed in order of preference. Group 0 heals one member, group 1
 		// heals every party member. Each character uses the first skill of a group that appears in
 		// its have_item_list.
-		int[][] array = new int[][]
+		int[][] skl_tbl = new int[][]
 		{
 			new int[]
 			{
@@ -548,281 +548,281 @@ public partial class gameSystem
 		};
 		// Indexed by [character, group]: 0 is the SP cost, 1 the heal amount, 2 the skill number.
 		// All three are -1 when the character has none of that group's skills.
-		int[,,] array2 = new int[6, 2, 3];
-		int num16 = 0;
-		int num17 = 0;
-		int[] array3 = new int[6];
-		int[] array4 = new int[6];
-		for (num14 = 0; num14 < 2; num14++)
+		int[,,] heal_tbl = new int[6, 2, 3];
+		int one_cnt = 0;
+		int all_cnt = 0;
+		int[] one_list = new int[6];
+		int[] all_list = new int[6];
+		for (lp = 0; lp < 2; lp++)
 		{
-			num9 = 0;
-			num16 = 0;
-			num17 = 0;
-			for (num = 0; num < 6; num++)
+			lack_hp = 0;
+			one_cnt = 0;
+			all_cnt = 0;
+			for (i = 0; i < 6; i++)
 			{
-				num4 = (int)app.scr_hensu[269 + num];
-				if (num4 != -1)
+				chr = (int)app.scr_hensu[269 + i];
+				if (chr != -1)
 				{
-					this.use_skill_list_set(app, KEY_DIR_9, num4, 0);
-					for (num13 = 0; num13 < array.Length; num13++)
+					this.use_skill_list_set(app, KEY_DIR_9, chr, 0);
+					for (tmp = 0; tmp < skl_tbl.Length; tmp++)
 					{
-						for (num2 = 0; num2 < array[num13].Length; num2++)
+						for (j = 0; j < skl_tbl[tmp].Length; j++)
 						{
-							for (num3 = 0; num3 < app.have_item_list_max; num3++)
+							for (wk = 0; wk < app.have_item_list_max; wk++)
 							{
-								num7 = (int)app.have_item_list[num3];
-								if (array[num13][num2] == num7)
+								item = (int)app.have_item_list[wk];
+								if (skl_tbl[tmp][j] == item)
 								{
-									array2[num4, num13, 0] = this.ace_shouhi_sp_get(app, num, (int)this.skill_data_tbl[num7][0], num7);
-									array2[num4, num13, 1] = this.heel_hp_damage_get(app, (int)(app.scr_hensu[498 + num4] + app.scr_hensu[586 + num4] + app.scr_hensu[960 + num4]), num7, this.btl_narabi_idx_get(app, num4));
-									array2[num4, num13, 2] = num7;
+									heal_tbl[chr, tmp, 0] = this.ace_shouhi_sp_get(app, i, (int)this.skill_data_tbl[item][0], item);
+									heal_tbl[chr, tmp, 1] = this.heel_hp_damage_get(app, (int)(app.scr_hensu[498 + chr] + app.scr_hensu[586 + chr] + app.scr_hensu[960 + chr]), item, this.btl_narabi_idx_get(app, chr));
+									heal_tbl[chr, tmp, 2] = item;
 									break;
 								}
 							}
-							if (num3 < app.have_item_list_max)
+							if (wk < app.have_item_list_max)
 							{
 								break;
 							}
 						}
-						if (num2 >= array[num13].Length)
+						if (j >= skl_tbl[tmp].Length)
 						{
-							array2[num4, num13, 0] = -1;
-							array2[num4, num13, 1] = -1;
-							array2[num4, num13, 2] = -1;
+							heal_tbl[chr, tmp, 0] = -1;
+							heal_tbl[chr, tmp, 1] = -1;
+							heal_tbl[chr, tmp, 2] = -1;
 						}
 					}
 					// Only characters with HP above 0 and bits 33792 clear can cast. A character
 					// goes into the single-heal list if it can pay for its group 0 skill, and into
 					// the group list only otherwise.
-					if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4)) > 0 && ((int)app.scr_hensu[1040 + num4] & 33792) == 0)
+					if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)chr), (int)(1115 + chr)) > 0 && ((int)app.scr_hensu[1040 + chr] & 33792) == 0)
 					{
-						if ((int)array2[num4, 0, 0] >= 0 && (int)this.get_chr_sp(app, num4) >= (int)array2[num4, 0, 0])
+						if ((int)heal_tbl[chr, 0, 0] >= 0 && (int)this.get_chr_sp(app, chr) >= (int)heal_tbl[chr, 0, 0])
 						{
-							array3[num16++] = num4;
+							one_list[one_cnt++] = chr;
 						}
 						else
 						{
-							if ((int)array2[num4, 1, 0] >= 0 && (int)this.get_chr_sp(app, num4) >= (int)array2[num4, 1, 0])
+							if ((int)heal_tbl[chr, 1, 0] >= 0 && (int)this.get_chr_sp(app, chr) >= (int)heal_tbl[chr, 1, 0])
 							{
-								array4[num17++] = num4;
+								all_list[all_cnt++] = chr;
 							}
 						}
 					}
-					if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4)) > 0)
+					if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)chr), (int)(1115 + chr)) > 0)
 					{
-						num9 += this.chr_para_get(app, num4, 8) - this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4));
+						lack_hp += this.chr_para_get(app, chr, 8) - this.sint_get2(app, app.scr_hensu, (int)(394 + (short)chr), (int)(1115 + chr));
 					}
 				}
 			}
-			if (num9 == 0 || num16 > 0 || num17 > 0)
+			if (lack_hp == 0 || one_cnt > 0 || all_cnt > 0)
 			{
 				break;
 			}
 		}
-		if (num9 == 0)
+		if (lack_hp == 0)
 		{
 			return 1;
 		}
-		if (num16 == 0 && num17 == 0)
+		if (one_cnt == 0 && all_cnt == 0)
 		{
 			return 2;
 		}
-		float num18;
-		float num19;
+		float rate;
+		float rate_prev;
 		// Single healers are sorted by heal per SP, highest first. For example, 300 HP for 10 SP
 		// (30.0) comes before 200 HP for 5 SP (40.0) only if 40.0 is not higher, so here 40.0 goes
 		// first.
-		for (num = 0; num < num16 - 1; num++)
+		for (i = 0; i < one_cnt - 1; i++)
 		{
-			for (num2 = num16 - 1; num2 > num;num2--) 
+			for (j = one_cnt - 1; j > i;j--) 
 			{
 
-				num18 = (float)array2[(int)array3[num2], 0, 1] / (float)array2[(int)array3[num2], 0, 0];
-				num19 = (float)array2[(int)array3[num2 - 1], 0, 1] / (float)array2[(int)array3[num2 - 1], 0, 0];
-				if (num19 < num18)
+				rate = (float)heal_tbl[(int)one_list[j], 0, 1] / (float)heal_tbl[(int)one_list[j], 0, 0];
+				rate_prev = (float)heal_tbl[(int)one_list[j - 1], 0, 1] / (float)heal_tbl[(int)one_list[j - 1], 0, 0];
+				if (rate_prev < rate)
 				{
-					num4 = (int)array3[num2];
-					array3[num2] = array3[num2 - 1];
-					array3[num2 - 1] = (short)num4;
+					chr = (int)one_list[j];
+					one_list[j] = one_list[j - 1];
+					one_list[j - 1] = (short)chr;
 				}
 			}
 		}
 		// The comparison is the reverse of the one above, so group healers are sorted by heal per
 		// SP, lowest first.
-		for (num = 0; num < num17 - 1; num++)
+		for (i = 0; i < all_cnt - 1; i++)
 		{
-			for (num2 = num17 - 1; num2 > num; num2--)
+			for (j = all_cnt - 1; j > i; j--)
 			{
-				num18 = (float)array2[(int)array4[num2], 1, 1] / (float)array2[(int)array4[num2], 1, 0];
-				num19 = (float)array2[(int)array4[num2 - 1], 1, 1] / (float)array2[(int)array4[num2 - 1], 1, 0];
-				if (num18 < num19)
+				rate = (float)heal_tbl[(int)all_list[j], 1, 1] / (float)heal_tbl[(int)all_list[j], 1, 0];
+				rate_prev = (float)heal_tbl[(int)all_list[j - 1], 1, 1] / (float)heal_tbl[(int)all_list[j - 1], 1, 0];
+				if (rate < rate_prev)
 				{
-					num4 = (int)array4[num2];
-					array4[num2] = array4[num2 - 1];
-					array4[num2 - 1] = (short)num4;
+					chr = (int)all_list[j];
+					all_list[j] = all_list[j - 1];
+					all_list[j - 1] = (short)chr;
 				}
 			}
 		}
-		num8 = 0;
-		int num20;
+		pos = 0;
+		int caster;
 		do
 		{
-			num3 = 0;
-			num6 = -1;
-			for (num = 0; num < 6; num++)
+			wk = 0;
+			target = -1;
+			for (i = 0; i < 6; i++)
 			{
-				num4 = (int)app.scr_hensu[269 + num];
-				if (num4 != -1)
+				chr = (int)app.scr_hensu[269 + i];
+				if (chr != -1)
 				{
-					num13 = this.chr_para_get(app, num4, 8) - this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4));
-					if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4)) <= 0)
+					tmp = this.chr_para_get(app, chr, 8) - this.sint_get2(app, app.scr_hensu, (int)(394 + (short)chr), (int)(1115 + chr));
+					if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)chr), (int)(1115 + chr)) <= 0)
 					{
-						num13 = 0;
+						tmp = 0;
 					}
-					num3 += num13;
+					wk += tmp;
 					// The single-heal target is the first living party member, in party order,
 					// whose HP is below its maximum.
-					if (num13 != 0 && (int)num6 < 0)
+					if (tmp != 0 && (int)target < 0)
 					{
-						num6 = (int)((short)num4);
+						target = (int)((short)chr);
 					}
 				}
 			}
-			if (num3 == 0)
+			if (wk == 0)
 			{
 				result = 0;
 				break;
 			}
-			num5 = 0;
-			num20 = -1;
-			num10 = 0;
-			num15 = 0;
+			heal = 0;
+			caster = -1;
+			cost = 0;
+			skl = 0;
 			// Single healers are always used first. The group list is used only once the single
 			// list is empty.
-			if (num16 > 0)
+			if (one_cnt > 0)
 			{
-				num20 = (int)array3[num8];
-				num10 = (int)array2[num20, 0, 0];
-				num5 = (int)array2[num20, 0, 1];
-				num15 = (int)array2[num20, 0, 2];
+				caster = (int)one_list[pos];
+				cost = (int)heal_tbl[caster, 0, 0];
+				heal = (int)heal_tbl[caster, 0, 1];
+				skl = (int)heal_tbl[caster, 0, 2];
 			}
 			else
 			{
-				if (num17 > 0)
+				if (all_cnt > 0)
 				{
-					num20 = (int)array4[num8];
-					num10 = (int)array2[num20, 1, 0];
-					num5 = (int)array2[num20, 1, 1];
-					num15 = (int)array2[num20, 1, 2];
+					caster = (int)all_list[pos];
+					cost = (int)heal_tbl[caster, 1, 0];
+					heal = (int)heal_tbl[caster, 1, 1];
+					skl = (int)heal_tbl[caster, 1, 2];
 				}
 			}
-			if (num5 > 0)
+			if (heal > 0)
 			{
-				num13 = 0;
-				if (num16 > 0)
+				tmp = 0;
+				if (one_cnt > 0)
 				{
-					num3 = this.get_party_idx(app, (int)((short)num6));
-					num13 = num3 + 1;
+					wk = this.get_party_idx(app, (int)((short)target));
+					tmp = wk + 1;
 				}
 				else
 				{
-					if (num17 > 0)
+					if (all_cnt > 0)
 					{
-						num3 = 0;
-						num13 = this.player_num_get(app);
+						wk = 0;
+						tmp = this.player_num_get(app);
 					}
 				}
-				for (num = num3; num < num13; num++)
+				for (i = wk; i < tmp; i++)
 				{
-					num4 = (int)app.scr_hensu[269 + num];
-					if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4)) > 0)
+					chr = (int)app.scr_hensu[269 + i];
+					if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)chr), (int)(1115 + chr)) > 0)
 					{
-						num2 = this.chr_para_get(app, num4, 8);
+						j = this.chr_para_get(app, chr, 8);
 						// The heal is capped at the lower of max HP and 9999. A member at 0 HP is
 						// never healed.
-						if (num2 > 9999)
+						if (j > 9999)
 						{
-							num2 = 9999;
+							j = 9999;
 						}
-						if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4)) < num2)
+						if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)chr), (int)(1115 + chr)) < j)
 						{
-							this.sint_add2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4), num5);
-							if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4)) > num2)
+							this.sint_add2(app, app.scr_hensu, (int)(394 + (short)chr), (int)(1115 + chr), heal);
+							if (this.sint_get2(app, app.scr_hensu, (int)(394 + (short)chr), (int)(1115 + chr)) > j)
 							{
-								this.sint_set2(app, app.scr_hensu, (int)(394 + (short)num4), (int)(1115 + num4), num2);
+								this.sint_set2(app, app.scr_hensu, (int)(394 + (short)chr), (int)(1115 + chr), j);
 							}
 						}
 					}
 				}
 				this.Update_Counter(app, 1101, 1);
-				this.add_chr_sp(app, num20, -num10);
-				this.bskill_exp_add(app, this.btl_narabi_idx_get(app, num20), num15);
-				// A caster that can no longer pay its cost is removed from the list. num8 is
+				this.add_chr_sp(app, caster, -cost);
+				this.bskill_exp_add(app, this.btl_narabi_idx_get(app, caster), skl);
+				// A caster that can no longer pay its cost is removed from the list. pos is
 				// stepped back here so that the step forward below keeps the same position, which
 				// now holds the next caster.
-				if (this.get_chr_sp(app, num20) < num10)
+				if (this.get_chr_sp(app, caster) < cost)
 				{
-					if (num16 > 0)
+					if (one_cnt > 0)
 					{
-						for (num13 = num8; num13 < num16 - 1; num13++)
+						for (tmp = pos; tmp < one_cnt - 1; tmp++)
 						{
-							array3[num13] = array3[num13 + 1];
+							one_list[tmp] = one_list[tmp + 1];
 						}
-						num16--;
-						if (num16 == 0)
+						one_cnt--;
+						if (one_cnt == 0)
 						{
-							num8 = -1;
+							pos = -1;
 						}
 					}
 					else
 					{
-						if (num17 > 0)
+						if (all_cnt > 0)
 						{
-							for (num13 = num8; num13 < num17 - 1; num13++)
+							for (tmp = pos; tmp < all_cnt - 1; tmp++)
 							{
-								array4[num13] = array4[num13 + 1];
+								all_list[tmp] = all_list[tmp + 1];
 							}
-							num17--;
+							all_cnt--;
 						}
 					}
-					if (num8 >= 0)
+					if (pos >= 0)
 					{
-						num8--;
+						pos--;
 					}
 				}
 			}
 			// Round-robin over the casters, wrapping at the end of the list. -1 means the single
 			// list has just emptied, so the group list starts again from 0.
-			if (num8 >= 0)
+			if (pos >= 0)
 			{
-				num8++;
-				if (num16 > 0)
+				pos++;
+				if (one_cnt > 0)
 				{
-					if (num8 >= num16)
+					if (pos >= one_cnt)
 					{
-						num8 = 0;
+						pos = 0;
 					}
 				}
 				else
 				{
-					if (num17 > 0 && num8 >= num17)
+					if (all_cnt > 0 && pos >= all_cnt)
 					{
-						num8 = 0;
+						pos = 0;
 					}
 				}
 			}
 			else
 			{
-				num8 = 0;
+				pos = 0;
 			}
 		}
-		while (num16 > 0 || num17 > 0);
+		while (one_cnt > 0 || all_cnt > 0);
 		return result;
 	}
 
 	private void trap_button_draw(gameSystem.GameLib app, int alpha)
 	{
-		int[] array = new int[]
+		int[] bob_tbl = new int[]
 		{
 			0,
 			-1,
@@ -833,42 +833,42 @@ public partial class gameSystem
 			2,
 			1
 		};
-		int num2 = 885 + this.screen_ofx;
-		int num3 = 195 - this.screen_ofy;
+		int x = 885 + this.screen_ofx;
+		int y = 195 - this.screen_ofy;
 		int rgb_alpha = 100;
-		int num4 = 100;
-		int num5 = 0;
-		int num6 = 0;
-		int num7 = 0;
-		int num8 = 0;
+		int scale = 100;
+		int ofs_x = 0;
+		int ofs_y = 0;
+		int icon_ofs_x = 0;
+		int icon_ofs_y = 0;
 		if ((app.joy & gameSystem.key_idx_flg_tbl[KEY_DIR_4]) != 0L && rgb_alpha == 100)
 		{
-			num4 = KEY_ALL_WORK_IDX;
+			scale = KEY_ALL_WORK_IDX;
 			int ptn_width = this.get_ptn_width(app, 83);
 			int ptn_height = this.get_ptn_height(app, 83);
-			num5 = (ptn_width - ptn_width * num4 / 100) / 2;
-			num6 = (ptn_height - ptn_height * num4 / 100) / 2;
+			ofs_x = (ptn_width - ptn_width * scale / 100) / 2;
+			ofs_y = (ptn_height - ptn_height * scale / 100) / 2;
 			ptn_width = this.get_ptn_width(app, 270) * 80 / 100;
 			ptn_height = this.get_ptn_height(app, 270) * 80 / 100;
-			num7 = (ptn_width - ptn_width * num4 / 100) / 2;
-			num8 = (ptn_height - ptn_height * num4 / 100) / 2;
+			icon_ofs_x = (ptn_width - ptn_width * scale / 100) / 2;
+			icon_ofs_y = (ptn_height - ptn_height * scale / 100) / 2;
 		}
-		this.draw_ptn_sub2(app, 83, num2 + num5, num3 + num6, num4, num4, 0, alpha, rgb_alpha, 0, 0, 0, 0, 0, 0);
-		int num9;
-		for (num9 = 0; num9 < 6; num9++)
+		this.draw_ptn_sub2(app, 83, x + ofs_x, y + ofs_y, scale, scale, 0, alpha, rgb_alpha, 0, 0, 0, 0, 0, 0);
+		int i;
+		for (i = 0; i < 6; i++)
 		{
-			if ((int)app.scr_hensu[3470 + num9] != -1 && this.trap_stat_get(app, num9) != 0)
+			if ((int)app.scr_hensu[3470 + i] != -1 && this.trap_stat_get(app, i) != 0)
 			{
 				break;
 			}
 		}
-		if (num9 < 6)
+		if (i < 6)
 		{
 			// The icon bobs through 8 offsets, each lasting 6 ticks, so the cycle is 48 ticks. It
 			// is shown only if one of the 6 slots holds a trap with a nonzero status.
-			this.draw_ptn_sub2(app, 270, num2 + num7, num3 + num8 + (int)array[(int)((short)((int)app.sysTim / 6 % 8))], 60 * num4 / 100, 60 * num4 / 100, 0, alpha, rgb_alpha, 0, 0, 0, 0, 0, 0);
+			this.draw_ptn_sub2(app, 270, x + icon_ofs_x, y + icon_ofs_y + (int)bob_tbl[(int)((short)((int)app.sysTim / 6 % 8))], 60 * scale / 100, 60 * scale / 100, 0, alpha, rgb_alpha, 0, 0, 0, 0, 0, 0);
 		}
-		this.sys_key_req(KEY_DIR_4, num2 - KEY_DIR_16, num3 - 6, 105, 80, 1, 2);
+		this.sys_key_req(KEY_DIR_4, x - KEY_DIR_16, y - 6, 105, 80, 1, 2);
 		return;
 	}
 
@@ -901,9 +901,9 @@ public partial class gameSystem
 
 	private int get_item_icon(int item_no)
 	{
-		int num;
-		int num2 = -1;
-		int[,] array = new int[,]
+		int i;
+		int icon = -1;
+		int[,] range_tbl = new int[,]
 		{
 			{
 				82,
@@ -954,7 +954,7 @@ public partial class gameSystem
 				-1
 			}
 		};
-		int[] array2 = new int[]
+		int[] type_icon_tbl = new int[]
 		{
 			74,
 			70,
@@ -962,35 +962,35 @@ public partial class gameSystem
 			73,
 			72
 		};
-		for (num = 0; num < array.GetLength(0); num++)
+		for (i = 0; i < range_tbl.GetLength(0); i++)
 		{
 			// Ranges are half-open [start, end). Item 538 and above returns -1. Items 358–464 take
 			// their icon from the skill type, which must be 5 to 9.
-			if (item_no >= array[num, 1] && item_no < array[num, 2])
+			if (item_no >= range_tbl[i, 1] && item_no < range_tbl[i, 2])
 			{
-				num2 = array[num, 0];
-				if (array[num, 3] != -1 && this.tex_fbx_chg_soubi_chk(item_no) != 0)
+				icon = range_tbl[i, 0];
+				if (range_tbl[i, 3] != -1 && this.tex_fbx_chg_soubi_chk(item_no) != 0)
 				{
-					num2 = array[num, 3];
+					icon = range_tbl[i, 3];
 				}
 				else
 				{
-					if (array[num, 0] == 81)
+					if (range_tbl[i, 0] == 81)
 					{
-						num2 = array2[(int)gameSystem.ace_use_skill_type_tbl[item_no - array[num, 1]][2] - 5];
+						icon = type_icon_tbl[(int)gameSystem.ace_use_skill_type_tbl[item_no - range_tbl[i, 1]][2] - 5];
 					}
 				}
 				break;
 			}
 		}
-		return num2;
+		return icon;
 	}
 
 	private int all_zoku_max_chk(gameSystem.GameLib app, int chr)
 	{
-		int num;
+		int i;
 		int result = 1;
-		int[] array = new int[]
+		int[] idx_tbl = new int[]
 		{
 			896,
 			904,
@@ -999,9 +999,9 @@ public partial class gameSystem
 		};
 		// Returns 1 only if all four values are at least 98. Each block holds 8 entries per
 		// character, so chr 2 reads 898, 906, 914 and 922.
-		for (num = 0; num < 4; num++)
+		for (i = 0; i < 4; i++)
 		{
-			if ((int)app.scr_hensu[array[num] + chr] < 98)
+			if ((int)app.scr_hensu[idx_tbl[i] + chr] < 98)
 			{
 				result = 0;
 				break;
@@ -1024,16 +1024,16 @@ public partial class gameSystem
 
 	private void prologue_img_set(gameSystem.GameLib app, int mode)
 	{
-		int num;
-		int num3 = 0;
+		int i;
+		int cnt = 0;
 		// Up to KEY_DIR_1 images are loaded into slots 61 onward, skipping -1 entries.
 		// prologue_img_clr deletes the same range.
-		for (num = 0; num < gameSystem.prologue_img_tbl[mode].Length && num3 < KEY_DIR_1; num++)
+		for (i = 0; i < gameSystem.prologue_img_tbl[mode].Length && cnt < KEY_DIR_1; i++)
 		{
-			if (gameSystem.prologue_img_tbl[mode][num][0] != -1)
+			if (gameSystem.prologue_img_tbl[mode][i][0] != -1)
 			{
-				this.image_ptn_set_name_png(app,  "set1", 61 + num3, null, -1, 0 + gameSystem.prologue_img_tbl[mode][num][0], KEY_ALL_WORK_IDX);
-				num3++;
+				this.image_ptn_set_name_png(app,  "set1", 61 + cnt, null, -1, 0 + gameSystem.prologue_img_tbl[mode][i][0], KEY_ALL_WORK_IDX);
+				cnt++;
 			}
 		}
 		app.pro_img_pha_idx = 0;
@@ -1052,46 +1052,46 @@ public partial class gameSystem
 	private void msg_bup_draw(gameSystem.GameLib app, int x, int y, int bup_chr, int base_ptn, int face_type, int mouth_type, int tere_type, int bup_cnt, int rgb_alpha)
 	{
 		this.draw_ptn_sub2(app, base_ptn, x, y, 100, 100, 0, 100, rgb_alpha, 0, 0, 0, 0, 0, 0);
-		int num = -1;
-		int num2 = -1;
+		int face_ptn = -1;
+		int mouth_ptn = -1;
 		if (tere_type != 0)
 		{
-			num = base_ptn + gameSystem.face_ptn_ofs_tbl[KEY_DIR_22 + face_type];
+			face_ptn = base_ptn + gameSystem.face_ptn_ofs_tbl[KEY_DIR_22 + face_type];
 		}
 		else
 		{
 			if (face_type > 0)
 			{
-				num = base_ptn + gameSystem.face_ptn_ofs_tbl[face_type - 1];
+				face_ptn = base_ptn + gameSystem.face_ptn_ofs_tbl[face_type - 1];
 			}
 		}
-		int num4;
-		int num3;
-		if (num >= 0)
+		int py;
+		int px;
+		if (face_ptn >= 0)
 		{
-			num3 = x + gameSystem.face_pos_tbl[bup_chr][0];
-			num4 = y + gameSystem.face_pos_tbl[bup_chr][1];
+			px = x + gameSystem.face_pos_tbl[bup_chr][0];
+			py = y + gameSystem.face_pos_tbl[bup_chr][1];
 			if ((int)this.shared_data.sprite_hanten_flg == 1)
 			{
 				// When sprites are mirrored, the offset is measured from the base's right edge.
 				// For example, a base 300 wide, an offset of 100 and a face 50 wide give x + 150.
-				num3 = x + this.get_ptn_width(app, base_ptn) - gameSystem.face_pos_tbl[bup_chr][0] - this.get_ptn_width(app, num);
+				px = x + this.get_ptn_width(app, base_ptn) - gameSystem.face_pos_tbl[bup_chr][0] - this.get_ptn_width(app, face_ptn);
 			}
-			this.draw_ptn_sub2(app, num, num3, num4, 100, 100, 0, 100, rgb_alpha, 0, 0, 0, 0, 0, 0);
+			this.draw_ptn_sub2(app, face_ptn, px, py, 100, 100, 0, 100, rgb_alpha, 0, 0, 0, 0, 0, 0);
 		}
 		if (mouth_type > 0)
 		{
-			num2 = base_ptn + gameSystem.face_ptn_ofs_tbl[KEY_DIR_4 + (mouth_type - 1)];
+			mouth_ptn = base_ptn + gameSystem.face_ptn_ofs_tbl[KEY_DIR_4 + (mouth_type - 1)];
 		}
-		if (num2 >= 0)
+		if (mouth_ptn >= 0)
 		{
-			num3 = x + gameSystem.face_pos_tbl[bup_chr][2];
-			num4 = y + gameSystem.face_pos_tbl[bup_chr][3];
+			px = x + gameSystem.face_pos_tbl[bup_chr][2];
+			py = y + gameSystem.face_pos_tbl[bup_chr][3];
 			if ((int)this.shared_data.sprite_hanten_flg == 1)
 			{
-				num3 = x + this.get_ptn_width(app, base_ptn) - gameSystem.face_pos_tbl[bup_chr][2] - this.get_ptn_width(app, num2);
+				px = x + this.get_ptn_width(app, base_ptn) - gameSystem.face_pos_tbl[bup_chr][2] - this.get_ptn_width(app, mouth_ptn);
 			}
-			this.draw_ptn_sub2(app, num2, num3, num4, 100, 100, 0, 100, rgb_alpha, 0, 0, 0, 0, 0, 0);
+			this.draw_ptn_sub2(app, mouth_ptn, px, py, 100, 100, 0, 100, rgb_alpha, 0, 0, 0, 0, 0, 0);
 		}
 		return;
 	}
@@ -1100,10 +1100,10 @@ public partial class gameSystem
 	{
 		// The array is never filled, so every map in range returns 0. scr_hensu[299] must be below
 		// KEY_DIR_27.
-		int[] array = new int[KEY_DIR_27];
-		int[] array2 = array;
-		short num = app.scr_hensu[299];
-		return array2[(int)num];
+		int[] tbl = new int[KEY_DIR_27];
+		int[] world_tbl = tbl;
+		short map_no = app.scr_hensu[299];
+		return world_tbl[(int)map_no];
 	}
 
 	private int world_flg_ride_map_get(gameSystem.GameLib app, int mode)
@@ -1201,23 +1201,23 @@ public partial class gameSystem
 
 	private int warp_list_make(gameSystem.GameLib app, short[] list, int mode)
 	{
-		int num,num2;
+		int i,j;
 		int result = 0;
 		int now_world = this.get_now_world(app);
-		for (num = 0; num < gameSystem.mini_map_town_point[now_world].Length; num++)
+		for (i = 0; i < gameSystem.mini_map_town_point[now_world].Length; i++)
 		{
 			// Each town lists up to 2 map ids. Only the first one whose bit (id + 1) is set is
 			// added, so list must hold one entry per town.
-			for (num2 = 0; num2 < 2; num2++)
+			for (j = 0; j < 2; j++)
 			{
-				if ((int)gameSystem.map_bit_tbl[(int)gameSystem.mini_map_town_point[now_world][num]][num2] >= 0)
+				if ((int)gameSystem.map_bit_tbl[(int)gameSystem.mini_map_town_point[now_world][i]][j] >= 0)
 				{
-					if (this.sint_bit_get(app, app.scr_hensu, 312, 3, (int)(gameSystem.map_bit_tbl[(int)gameSystem.mini_map_town_point[now_world][num]][num2] + 1)) != 0)
+					if (this.sint_bit_get(app, app.scr_hensu, 312, 3, (int)(gameSystem.map_bit_tbl[(int)gameSystem.mini_map_town_point[now_world][i]][j] + 1)) != 0)
 					{
-						list[result] = gameSystem.map_bit_tbl[(int)gameSystem.mini_map_town_point[now_world][num]][num2];
+						list[result] = gameSystem.map_bit_tbl[(int)gameSystem.mini_map_town_point[now_world][i]][j];
 						if (mode == 0)
 						{
-							app.menu_one_page_data[result] = gameSystem.map_str[gameSystem.map_bit_tbl[(int)gameSystem.mini_map_town_point[now_world][num]][num2] + 1];
+							app.menu_one_page_data[result] = gameSystem.map_str[gameSystem.map_bit_tbl[(int)gameSystem.mini_map_town_point[now_world][i]][j] + 1];
 						}
 						result++;
 						break;
