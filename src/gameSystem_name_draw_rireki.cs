@@ -5,10 +5,10 @@ using System;
 public partial class gameSystem {
 	private void name_input_draw(gameSystem.GameLib app, int input_mode)
 	{
-		int num = 10;
+		int name_max = 10;
 		if (input_mode != 0)
 		{
-			num = 18;
+			name_max = 18;
 		}
 		this.draw_menu_back(app);
 		if (app.selGrp == 0)
@@ -22,28 +22,28 @@ public partial class gameSystem {
 			// again below.
 			app.sys_key_req_hosei_flg = 1;
 			this.setFont(0, 48);
-			int num3 = 24;
-			int num4 = 240;
+			int side_x = 24;
+			int grid_x = 240;
 			if (app.selOptSta == 0)
 			{
 				this.window_draw(app, 6, 8, 948, 74, 4, 1, 100);
-				int num5 = app.itemIdxSta;
+				int btn_idx = app.itemIdxSta;
 				// A 5x5 grid. Columns 0 and 4 are side buttons and columns 1..3 are characters.
-				// Key ids are 14 + row*5 + column, and num5 advances only on character cells, so
+				// Key ids are 14 + row*5 + column, and btn_idx advances only on character cells, so
 				// one page shows 15 characters from itemIdxSta.
 				for (int i = 0; i < 5; i++)
 				{
 					for (int j = 0; j < 5; j++)
 					{
-						int num6 = 16;
-						int num7 = 0;
-						int num8 = 0;
+						int win_mode = 16;
+						int win_col = 0;
+						int lock_flg = 0;
 						// Highlighting (flag 16384, style 4, yellow text) appears only when
 						// sys_save[31] is set.
 						if (app.itemIdx == i * 5 + j && app.selGrp < 2 && app.sys_save[31] != 0)
 						{
-							num6 |= 16384;
-							num7 = 4;
+							win_mode |= 16384;
+							win_col = 4;
 						}
 						if (j == 0 || j == 4)
 						{
@@ -51,49 +51,49 @@ public partial class gameSystem {
 							{
 								if (i < this.name_input_str_tbl.Length)
 								{
-									if (num8 == 0)
+									if (lock_flg == 0)
 									{
-										this.window_draw(app, num3, 94 + i * 110, 167, 86, num6, num7, 100);
+										this.window_draw(app, side_x, 94 + i * 110, 167, 86, win_mode, win_col, 100);
 									}
 									else
 									{
-										this.window_draw(app, num3, 94 + i * 110, 167, 86, 16, 4, 100);
+										this.window_draw(app, side_x, 94 + i * 110, 167, 86, 16, 4, 100);
 									}
 									if (app.selGrp == 1)
 									{
-										this.sys_key_req(14 + i * 5 + j, num3, 94 + i * 110, 167, 86, 1, 2);
+										this.sys_key_req(14 + i * 5 + j, side_x, 94 + i * 110, 167, 86, 1, 2);
 									}
 									this.__setColor(app, 16777215);
-									if ((num6 & 16384) != 0)
+									if ((win_mode & 16384) != 0)
 									{
 										this.__setColor(app, 16776960);
 									}
 									if (this.name_input_str_tbl[i] == "ret")
 									{
-										this.drawString_sub(app, "削除", num3 + 83, 114 + i * 110, 9);
+										this.drawString_sub(app, "削除", side_x + 83, 114 + i * 110, 9);
 									}
 									else
 									{
-										this.drawString_sub(app, this.name_input_str_tbl[i], num3 + 83, 114 + i * 110, 9);
+										this.drawString_sub(app, this.name_input_str_tbl[i], side_x + 83, 114 + i * 110, 9);
 									}
 								}
 							}
 							else if (i < this.name_input_str2_tbl.Length && (gameSystem.japan || i == 3))
 							{
-								if (num8 == 0)
+								if (lock_flg == 0)
 								{
-									this.window_draw(app, num3 + 745, 94 + i * 110, 167, 86, num6, num7, 100);
+									this.window_draw(app, side_x + 745, 94 + i * 110, 167, 86, win_mode, win_col, 100);
 								}
 								else
 								{
-									this.window_draw(app, num3 + 745, 94 + i * 110, 167, 86, 16, 4, 100);
+									this.window_draw(app, side_x + 745, 94 + i * 110, 167, 86, 16, 4, 100);
 								}
 								if (app.selGrp == 1)
 								{
-									this.sys_key_req(14 + i * 5 + j, num3 + 745, 94 + i * 110, 167, 86, 1, 2);
+									this.sys_key_req(14 + i * 5 + j, side_x + 745, 94 + i * 110, 167, 86, 1, 2);
 								}
 								this.__setColor(app, 16777215);
-								if ((num6 & 16384) != 0)
+								if ((win_mode & 16384) != 0)
 								{
 									this.__setColor(app, 16776960);
 								}
@@ -101,39 +101,39 @@ public partial class gameSystem {
 								{
 									this.__setColor(app, 9737364);
 								}
-								this.drawString_sub(app, this.name_input_str2_tbl[i], num3 + 745 + 83, 114 + i * 110, 9);
+								this.drawString_sub(app, this.name_input_str2_tbl[i], side_x + 745 + 83, 114 + i * 110, 9);
 							}
 						}
 						else
 						{
-							if (num8 == 0)
+							if (lock_flg == 0)
 							{
-								this.window_draw(app, num4 + (j - 1) * 162, 94 + i * 110, 155, 86, num6, num7, 100);
+								this.window_draw(app, grid_x + (j - 1) * 162, 94 + i * 110, 155, 86, win_mode, win_col, 100);
 							}
 							else
 							{
-								this.window_draw(app, num4 + (j - 1) * 162, 94 + i * 110, 155, 86, 16, 4, 100);
+								this.window_draw(app, grid_x + (j - 1) * 162, 94 + i * 110, 155, 86, 16, 4, 100);
 							}
 							if (app.selGrp == 1)
 							{
-								this.sys_key_req(14 + i * 5 + j, num4 + (j - 1) * 162, 94 + i * 110, 155, 86, 1, 2);
+								this.sys_key_req(14 + i * 5 + j, grid_x + (j - 1) * 162, 94 + i * 110, 155, 86, 1, 2);
 							}
-							int num9 = (int)app.name_input_mode;
+							int mode = (int)app.name_input_mode;
 							// Mode 5 with no option panel open uses the mode 3 labels.
 							if (app.name_input_mode == 5 && app.selOptSta == 0)
 							{
-								num9 = 3;
+								mode = 3;
 							}
-							if (num5 < this.name_input_btn_str_tbl[num9].Length)
+							if (btn_idx < this.name_input_btn_str_tbl[mode].Length)
 							{
 								this.__setColor(app, 16777215);
-								if ((num6 & 16384) != 0)
+								if ((win_mode & 16384) != 0)
 								{
 									this.__setColor(app, 16776960);
 								}
-								this.drawString_sub(app, this.name_input_btn_str_tbl[num9][num5], num4 + 77 + (j - 1) * 162, 114 + i * 110, 9);
+								this.drawString_sub(app, this.name_input_btn_str_tbl[mode][btn_idx], grid_x + 77 + (j - 1) * 162, 114 + i * 110, 9);
 							}
-							num5++;
+							btn_idx++;
 						}
 					}
 				}
@@ -146,27 +146,27 @@ public partial class gameSystem {
 					{
 						if (l == 0 && k < 3)
 						{
-							this.window_draw(app, num3, 94 + k * 110, 167, 86, 16, 0, 100);
+							this.window_draw(app, side_x, 94 + k * 110, 167, 86, 16, 0, 100);
 							if (k < this.name_input_str_tbl.Length)
 							{
 								this.__setColor(app, 16777215);
 								if (this.name_input_str_tbl[k] == "ret")
 								{
-									this.drawString_sub(app, "削除", num3 + 30, 104 + k * 110, 8);
+									this.drawString_sub(app, "削除", side_x + 30, 104 + k * 110, 8);
 								}
 								else
 								{
-									this.drawString_sub(app, this.name_input_str_tbl[k], num3 + 83, 114 + k * 110, 1);
+									this.drawString_sub(app, this.name_input_str_tbl[k], side_x + 83, 114 + k * 110, 1);
 								}
 							}
 						}
 						else if (k == 0)
 						{
-							this.window_draw(app, num3 + 745, 94 + k * 110, 167, 86, 16, 0, 100);
+							this.window_draw(app, side_x + 745, 94 + k * 110, 167, 86, 16, 0, 100);
 							if (k < this.name_input_str2_tbl.Length)
 							{
 								this.__setColor(app, 16777215);
-								this.drawString_sub(app, this.name_input_str2_tbl[k], num3 + 745 + 83, 114 + k * 110, 1);
+								this.drawString_sub(app, this.name_input_str2_tbl[k], side_x + 745 + 83, 114 + k * 110, 1);
 							}
 						}
 					}
@@ -178,84 +178,84 @@ public partial class gameSystem {
 				this.window_draw(app, 6, 8, 948, 74, 4, 1, 100);
 				for (int m = 0; m < 4; m++)
 				{
-					int num10 = 16;
-					int num7 = 0;
-					int num8 = 0;
+					int win_mode = 16;
+					int win_col = 0;
+					int lock_flg = 0;
 					// genFlg set means focus is on the option buttons, and clear means it is on
 					// the grid below.
 					if (app.selUse == m && app.genFlg != 0 && app.sys_save[31] != 0)
 					{
-						num7 = 4;
-						num10 |= 16384;
+						win_col = 4;
+						win_mode |= 16384;
 					}
-					int num11;
+					int row;
 					int x;
 					// Options 0..2 fill rows 1..3 of the right column; option 3 sits in row 3 of
 					// the left column.
 					if (m < 3)
 					{
-						num11 = m + 1;
-						x = num3 + 745;
+						row = m + 1;
+						x = side_x + 745;
 					}
 					else
 					{
-						num11 = 3;
-						x = num3;
+						row = 3;
+						x = side_x;
 					}
-					if (num8 == 0)
+					if (lock_flg == 0)
 					{
-						this.window_draw(app, x, 94 + num11 * 110, 167, 86, num10, num7, 100);
+						this.window_draw(app, x, 94 + row * 110, 167, 86, win_mode, win_col, 100);
 					}
 					else
 					{
-						this.window_draw(app, x, 94 + num11 * 110, 167, 86, 16, 4, 100);
+						this.window_draw(app, x, 94 + row * 110, 167, 86, 16, 4, 100);
 					}
 					this.__setColor(app, 16777215);
-					if ((num10 & 16384) != 0)
+					if ((win_mode & 16384) != 0)
 					{
 						this.__setColor(app, 16776960);
 					}
-					this.drawString_sub(app, this.name_input_str3_tbl[m], x + 83, 114 + num11 * 110, 9);
+					this.drawString_sub(app, this.name_input_str3_tbl[m], x + 83, 114 + row * 110, 9);
 					if (app.selGrp == 1)
 					{
-						this.sys_key_req(14 + m, x, 94 + num11 * 110, 167, 86, 1, 2);
+						this.sys_key_req(14 + m, x, 94 + row * 110, 167, 86, 1, 2);
 					}
 				}
-				int num12 = (int)app.selSys;
+				int btn_idx = (int)app.selSys;
 				for (int n = 0; n < 5; n++)
 				{
-					for (int num13 = 0; num13 < 3; num13++)
+					for (int col = 0; col < 3; col++)
 					{
-						int num10 = 16;
-						int num7 = 0;
-						int num8 = 0;
-						if (app.itemIdx == n * 3 + num13 && app.selGrp < 2 && app.genFlg == 0 && app.sys_save[31] != 0)
+						int win_mode = 16;
+						int win_col = 0;
+						int lock_flg = 0;
+						if (app.itemIdx == n * 3 + col && app.selGrp < 2 && app.genFlg == 0 && app.sys_save[31] != 0)
 						{
-							num10 |= 16384;
-							num7 = 4;
+							win_mode |= 16384;
+							win_col = 4;
 						}
-						if (num8 == 0)
+						if (lock_flg == 0)
 						{
-							this.window_draw(app, num4 + num13 * 162, 94 + n * 110, 155, 86, num10, num7, 100);
+							this.window_draw(app, grid_x + col * 162, 94 + n * 110, 155, 86, win_mode, win_col, 100);
 						}
 						else
 						{
-							this.window_draw(app, num4 + num13 * 162, 94 + n * 110, 155, 86, 16, 4, 100);
+							this.window_draw(app, grid_x + col * 162, 94 + n * 110, 155, 86, 16, 4, 100);
 						}
 						if (app.selGrp == 1)
 						{
-							this.sys_key_req(18 + n * 3 + num13, num4 + num13 * 162, 94 + n * 110, 155, 86, 1, 2);
+							this.sys_key_req(18 + n * 3 + col, grid_x + col * 162, 94 + n * 110, 155, 86, 1, 2);
 						}
-						if (num12 < this.name_input_btn_str_tbl[(int)app.name_input_mode + (int)app.selOpt].Length)
+						if (btn_idx < this.name_input_btn_str_tbl[(int)app.name_input_mode + (int)app.selOpt].Length)
 						{
 							this.__setColor(app, 16777215);
-							if ((num10 & 16384) != 0)
+							if ((win_mode & 16384) != 0)
 							{
 								this.__setColor(app, 16776960);
 							}
-							this.drawString_sub(app, this.name_input_btn_str_tbl[(int)app.name_input_mode + (int)app.selOpt][num12], num4 + 77 + num13 * 162, 114 + n * 110, 9);
+							this.drawString_sub(app, this.name_input_btn_str_tbl[(int)app.name_input_mode + (int)app.selOpt][btn_idx], grid_x + 77 + col * 162, 114 + n * 110, 9);
 						}
-						num12++;
+						btn_idx++;
 					}
 				}
 			}
@@ -264,28 +264,28 @@ public partial class gameSystem {
 			this.setShadowColor(app, 0);
 			this.drawString_sub(app, "名前を決めてください", 480, 16, 9);
 			// The name row is centered from the slot count: 10 slots start at x=420.
-			int num14 = 480 - 24 * num / 4;
-			for (int num15 = 0; num15 < num; num15++)
+			int name_x = 480 - 24 * name_max / 4;
+			for (int slot = 0; slot < name_max; slot++)
 			{
 				this.__setColor(app, 16777215);
 				// The cursor blinks every 10 ticks. The block is drawn first, and the character
 				// over it is drawn in black.
-				if ((int)app.name_input_idx == num15 && (ulong)(app.sysTim / 10) % 2uL == 0uL)
+				if ((int)app.name_input_idx == slot && (ulong)(app.sysTim / 10) % 2uL == 0uL)
 				{
-					this.drawString_sub(app, "■", num14, 46, 8);
+					this.drawString_sub(app, "■", name_x, 46, 8);
 					this.__setColor(app, 0);
 				}
-				if (app.input_name[num15] != -1)
+				if (app.input_name[slot] != -1)
 				{
-					string text = this.name_str_tbl[(int)app.input_name[num15]].ToString();
-					this.drawString_sub(app, text, num14, 46, 8);
+					string text = this.name_str_tbl[(int)app.input_name[slot]].ToString();
+					this.drawString_sub(app, text, name_x, 46, 8);
 					// Character indexes 67 and above fill two name slots, so the next slot is
 					// skipped.
-					if ((int)app.input_name[num15] >= 67)
+					if ((int)app.input_name[slot] >= 67)
 					{
-						num15++;
+						slot++;
 					}
-					num14 += this.get_str_width(text);
+					name_x += this.get_str_width(text);
 				}
 			}
 			app.sys_key_req_hosei_flg = 0;
@@ -318,7 +318,7 @@ public partial class gameSystem {
 	private int get_input_info(gameSystem.GameLib app, int moji_idx, out int btn_pos)
 	{
 		int result = 0;
-		int[] array = new int[]
+		int[] grp_max = new int[]
 		{
 			26,
 			52,
@@ -327,38 +327,38 @@ public partial class gameSystem {
 			277,
 			9999
 		};
-		int num = array.Length;
-		int num2;
-		for (num2 = 0; num2 < num; num2++)
+		int cnt = grp_max.Length;
+		int lp;
+		for (lp = 0; lp < cnt; lp++)
 		{
 			// This finds the first threshold above moji_idx, so 40 gives group 1. Indexes 229..252
 			// are forced to group 0 and 253..276 to group 1, whatever their value. Groups 2 and 5
 			// have no button table, so btn_pos stays -1, as it does when no button lists the
 			// index.
-			if (((num2 == 0 && moji_idx >= 229 && moji_idx < 253) || (num2 == 1 && moji_idx >= 253 && moji_idx < 277) || moji_idx < array[num2]))
+			if (((lp == 0 && moji_idx >= 229 && moji_idx < 253) || (lp == 1 && moji_idx >= 253 && moji_idx < 277) || moji_idx < grp_max[lp]))
 			{
 				break;
 			}
 		}
-		result = num2;
+		result = lp;
 		btn_pos = -1;
 		if (result != 2 && result != 5)
 		{
-			num = (int)this.name_input_btn_tbl[result].Length;
-			num2 = 0;
-			while (num2 < num)
+			cnt = (int)this.name_input_btn_tbl[result].Length;
+			lp = 0;
+			while (lp < cnt)
 			{
-				int num3 = (int)this.name_input_btn_tbl[result][num2].Length;
-				for (int i = 0; i < num3; i++)
+				int len = (int)this.name_input_btn_tbl[result][lp].Length;
+				for (int i = 0; i < len; i++)
 				{
-					if ((int)this.name_input_btn_tbl[result][num2][i] == moji_idx)
+					if ((int)this.name_input_btn_tbl[result][lp][i] == moji_idx)
 					{
-						btn_pos = num2;
-						num2 = num;
+						btn_pos = lp;
+						lp = cnt;
 						break;
 					}
 				}
-				num2++;
+				lp++;
 			}
 		}
 		return result;
@@ -432,8 +432,8 @@ public partial class gameSystem {
 	}
 	private void rireki_draw(gameSystem.GameLib app)
 	{
-		int num = 92;
-		int num2 = 382;
+		int bar_y = 92;
+		int bar_ht = 382;
 		app.not_key_zero_cnt_time = 3;
 		app.key_zero_cnt_time = 0;
 		app.scr_msg_draw_cnt_old = (app.scr_msg_draw_cnt = 0);
@@ -455,28 +455,28 @@ public partial class gameSystem {
 			this.fillRectGradationRGB(-this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 0, 0, 80, 80, 0);
 			// The first visible line and the pixel offset into it. A partial offset makes one
 			// extra row show at the bottom edge.
-			int num3 = (int)((app.itemIdxSta + app.itemIdx) / 32);
-			int num4 = (int)((app.itemIdxSta + app.itemIdx) % 32);
-			int num5 = 17;
-			if (num4 != 0)
+			int top_line = (int)((app.itemIdxSta + app.itemIdx) / 32);
+			int ofs = (int)((app.itemIdxSta + app.itemIdx) % 32);
+			int line_cnt = 17;
+			if (ofs != 0)
 			{
-				num5++;
+				line_cnt++;
 			}
 			this.setClipPush();
 			this.setClip(120, 28, 800, 552);
 			int i = 0;
-			while (i < num5)
+			while (i < line_cnt)
 			{
 				if ((int)((short)i) >= app.scr_keep_msg_idx)
 				{
 					break;
 				}
 				this.__setColor(app, 16777215);
-				if (app.scr_keep_name_idx[(int)((ushort)((short)i + num3))] != -1)
+				if (app.scr_keep_name_idx[(int)((ushort)((short)i + top_line))] != -1)
 				{
 					this.__setColor(app, 16776960);
 				}
-				this._drawString(app.scr_keep_msg[(int)((ushort)((short)i + num3))], 124, 28 + i * 32 - num4);
+				this._drawString(app.scr_keep_msg[(int)((ushort)((short)i + top_line))], 124, 28 + i * 32 - ofs);
 				i++;
 			}
 			this.setClipPop();
@@ -484,7 +484,7 @@ public partial class gameSystem {
 			// view.
 			if (app.scr_keep_msg_idx >= 17)
 			{
-				this.draw_item_bar_analog(app, 892, num, num2, (int)app.scr_keep_msg_idx * 32, 544, app.itemIdxSta + app.itemIdx);
+				this.draw_item_bar_analog(app, 892, bar_y, bar_ht, (int)app.scr_keep_msg_idx * 32, 544, app.itemIdxSta + app.itemIdx);
 				this.drag_area_set(0, 0 - this.screen_ofx, 0 - this.screen_ofy, 860 + this.screen_ofx, this.screen_height, 0, 0, 0, 0, 0, 0, 0, 0);
 			}
 			app.sftKeyChg = 3;
@@ -502,9 +502,9 @@ public partial class gameSystem {
 			}
 			else
 			{
-				int num8;
-				int num6 = this.drag_ctrl(0, out num3, out num4, out num5, out i, out num8, true, 7, 6);
-				if (num4 != 0 || app.genCnt != 0)
+				int move_ofs_y;
+				int drag_stat = this.drag_ctrl(0, out top_line, out ofs, out line_cnt, out i, out move_ofs_y, true, 7, 6);
+				if (ofs != 0 || app.genCnt != 0)
 				{
 					if (app.genCnt != 0)
 					{
@@ -542,12 +542,12 @@ public partial class gameSystem {
 					}
 					else
 					{
-						num4 *= -1;
-						app.itemIdx = (short)num4;
+						ofs *= -1;
+						app.itemIdx = (short)ofs;
 						// On release (0) the drag offset is committed and clamped. While dragging
 						// (1) it stays in itemIdx and is clamped only when it overshoots either
 						// end.
-						if (num6 == 0)
+						if (drag_stat == 0)
 						{
 							app.itemIdxSta += (int)app.itemIdx;
 							app.itemIdx = 0;
@@ -560,7 +560,7 @@ public partial class gameSystem {
 								app.itemIdxSta = (int)app.scr_keep_msg_idx * 32 - 544;
 							}
 						}
-						else if (num6 == 1)
+						else if (drag_stat == 1)
 						{
 							if (app.itemIdxSta + app.itemIdx < 0)
 							{
@@ -575,19 +575,19 @@ public partial class gameSystem {
 								this.drag_ctrl_start_pos_set(0, 0, 0);
 							}
 						}
-						else if (num6 >= 6 && num6 <= 9)
+						else if (drag_stat >= 6 && drag_stat <= 9)
 						{
 							// Flick codes 6..9 give speeds 20, 30, 40 or 50 px per frame and
 							// scroll toward newer lines; codes 14..17 give the same speeds in the
 							// other direction. The drag offset is folded into itemIdxSta first, so
 							// the flick starts from where the finger left.
-							app.genCnt = -(20 + (num6 - 6) * 10) * 65535;
+							app.genCnt = -(20 + (drag_stat - 6) * 10) * 65535;
 							app.itemIdxSta += (int)app.itemIdx;
 							app.itemIdx = 0;
 						}
-						else if (num6 >= 14 && num6 <= 17)
+						else if (drag_stat >= 14 && drag_stat <= 17)
 						{
-							app.genCnt = (20 + (num6 - 14) * 10) * 65535;
+							app.genCnt = (20 + (drag_stat - 14) * 10) * 65535;
 							app.itemIdxSta += (int)app.itemIdx;
 							app.itemIdx = 0;
 						}
@@ -595,11 +595,11 @@ public partial class gameSystem {
 				}
 				else if ((app.joy & 4503599627370496L) != 0L)
 				{
-					num4 = this.get_analog_item_bar_cur_pos(app, num + 32, num2 - 65, 0, 2);
+					ofs = this.get_analog_item_bar_cur_pos(app, bar_y + 32, bar_ht - 65, 0, 2);
 					// The bar position is turned into a 0..65535 fraction of its travel, then
 					// scaled to the largest offset (count-17)*32.
-					int num7 = num4 * 65535 / (num2 - 65);
-					app.itemIdxSta = (app.scr_keep_msg_idx - 17) * 32 * num7 / 65535;
+					int per = ofs * 65535 / (bar_ht - 65);
+					app.itemIdxSta = (app.scr_keep_msg_idx - 17) * 32 * per / 65535;
 					if (app.itemIdxSta < 0)
 					{
 						app.itemIdxSta = 0;
