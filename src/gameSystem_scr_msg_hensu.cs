@@ -12,8 +12,8 @@ public partial class gameSystem {
 				if (this.shared_data.effect_req_cnt <= app.tefe_lock_cnt || app.gamPha == 56) {
 					this.name_window_draw(app, ax, ay, 0, 0);
 					this.setFont(0, 32);
-					int ax2 = ax + 20 + 4;
-					int ay2 = ay + 8 + 1;
+					int name_x = ax + 20 + 4;
+					int name_y = ay + 8 + 1;
 					// Name indexes of 10 and above share color slot 10.
 					if (app.name_win_idx < 10) {
 						this.__setColor(app, this.chr_name_col[(int)app.name_win_idx]);
@@ -22,7 +22,7 @@ public partial class gameSystem {
 						this.__setColor(app, this.chr_name_col[10]);
 					}
 					this.setShadowColor(app, 0);
-					this.drawString_sub(app, this.get_chr_name(app, app.name_win_idx), ax2, ay2, 8);
+					this.drawString_sub(app, this.get_chr_name(app, app.name_win_idx), name_x, name_y, 8);
 					app.now_scr_msg[0] = this.get_chr_name(app, app.name_win_idx);
 					// A name equal to keep_scr_name is blanked, so it does not go into history
 					// again.
@@ -37,9 +37,9 @@ public partial class gameSystem {
 	private void scr_msg_draw(gameSystem.GameLib app) {
 		int ax = 0;
 		int ay = 0;
-		int ay2 = 25;
-		int ay3 = 16;
-		int ay4 = 0;
+		int ofs_x = 25;
+		int ofs_y = 16;
+		int line_hosei = 0;
 		this.msg_show_flg = 4;
 		app.scr_msg_draw_cnt++;
 		for (int i = 0; i < 4; i++) {
@@ -61,55 +61,55 @@ public partial class gameSystem {
 		}
 		if (app.scr_msg_up_flg != 0) {
 			if (app.uin_cnt_max == 2) {
-				ay3 -= 10;
+				ofs_y -= 10;
 			}
 			else {
-				ay3 -= 20;
+				ofs_y -= 20;
 			}
 		}
-		int num = 0 + ay2;
-		int num3 = 480 + this.screen_ofy + ay3 + ay;
-		int num5;
-		int num4 = num5 = 480 + this.screen_ofy + ay3 + ay;
-		int num6 = 44;
-		int num7 = 44;
+		int msg_x = 0 + ofs_x;
+		int shop_y = 480 + this.screen_ofy + ofs_y + ay;
+		int bk_y;
+		int msg_y = bk_y = 480 + this.screen_ofy + ofs_y + ay;
+		int line_h = 44;
+		int bk_line_h = 44;
 		if (app.scr_msg_wait == 2) {
 			if (app.uin_cnt_copy / 2 == 2) {
-				num4 = 195;
+				msg_y = 195;
 			}
 			else {
-				num4 = 180;
+				msg_y = 180;
 			}
-			num6 = 80;
+			line_h = 80;
 		}
 		else if ((int)app.scr_msg_user_x >= 0) {
-			num = 0 + (int)app.scr_msg_user_x;
-			num4 = 480 + this.screen_ofy + (int)app.scr_msg_user_y;
+			msg_x = 0 + (int)app.scr_msg_user_x;
+			msg_y = 480 + this.screen_ofy + (int)app.scr_msg_user_y;
 		}
 		else if (app.scr_tbox_msg_flg != 0) {
 			if (app.scr_msg_line == 1) {
-				num4 = 248;
+				msg_y = 248;
 			}
 			else {
-				num4 = 226;
+				msg_y = 226;
 			}
 			this.setFont(0, 24);
 		}
 		app.scr_msg_up_flg = scr_msg_up_flg;
 		app.scr_msg_user_x = (short)scr_msg_user_x;
 		app.scr_keep_msg_idx2 = 9999;
-		int num11;
-		int num13;
-		int num12;
-		int num15;
-		int num14;
+		int sel_h;
+		int waku_x;
+		int end_cnt;
+		int waku_w;
+		int line_cnt;
 		if (app.scr_msg_wait == 2 && app.uin_posi[(int)app.sel_idx][2] != 0) {
-			int num8 = 157284;
-			int num9 = 28835;
-			int num10 = (num8 * 100 + 58982) / 65535;
-			num11 = (num9 * 100 + 58982) / 65535;
-			num12 = (num13 = this.getScrSelWakuX());
-			num14 = (num15 = this.getScrSelWakuW());
+			int sel_w_fx = 157284;
+			int sel_h_fx = 28835;
+			int sel_w = (sel_w_fx * 100 + 58982) / 65535;
+			sel_h = (sel_h_fx * 100 + 58982) / 65535;
+			end_cnt = (waku_x = this.getScrSelWakuX());
+			line_cnt = (waku_w = this.getScrSelWakuW());
 			if (app.scr_msg_shop_msg_flg != 0) {
 				this.setFont(0, 24);
 				if (app.scr_hensu[303] != 2) {
@@ -154,30 +154,30 @@ public partial class gameSystem {
 				this.setFont(0, 32);
 			}
 			for (int i = 0; i < (int)app.uin_cnt_copy / 2; i++) {
-				int num18 = 64;
+				int win_mode = 64;
 				// The selected choice gets one style while scr_msg_sel_wait runs and another after
 				// it.
 				if (i == (int)app.sel_idx) {
 					if (app.scr_msg_sel_wait > 0) {
-						num18 |= 1048576;
+						win_mode |= 1048576;
 					}
 					else {
-						num18 |= 16384;
+						win_mode |= 16384;
 					}
 				}
-				int num19 = (int)app.uin_cnt_max - 2;
-				this.window_draw(app, num13, num4 - 10 + i * num6, num15, 54, num18, 11, 100);
+				int uin_max = (int)app.uin_cnt_max - 2;
+				this.window_draw(app, waku_x, msg_y - 10 + i * line_h, waku_w, 54, win_mode, 11, 100);
 				if (app.rireki_disp_flg == 0) {
-					this.sys_key_req(14 + i, num13, num4 - 10 + i * num6 - 4, num15, 62, 1, 2);
+					this.sys_key_req(14 + i, waku_x, msg_y - 10 + i * line_h - 4, waku_w, 62, 1, 2);
 				}
 			}
 			if (app.scr_msg_shop_msg_flg == 0 && (app.yad_plate_flg == 0 || app.yad_plate_flg == 2) && app.scr_tbox_msg_flg == 0) {
 				for (int i = 0; i < 3; i++) {
 					if (app.bk_scr_msg[i] != null && app.bk_scr_msg[i].Length > 0) {
 						if (this.font_size != 32) {
-							ay4 = this.font_size - 32;
+							line_hosei = this.font_size - 32;
 						}
-						this._code_drawString(app, app.bk_scr_msg[i], 0, 65535, num, num5 + i * (num7 + ay4), 0, 65533);
+						this._code_drawString(app, app.bk_scr_msg[i], 0, 65535, msg_x, bk_y + i * (bk_line_h + line_hosei), 0, 65533);
 					}
 				}
 			}
@@ -196,9 +196,9 @@ public partial class gameSystem {
 						}
 						// Line spacing follows font size; 24 gives -8, so 44 becomes 36.
 						if (this.font_size != 32) {
-							ay4 = this.font_size - 32;
+							line_hosei = this.font_size - 32;
 						}
-						this._code_drawString(app, app.bk_scr_msg[i], 0, 65535, num, num4 + i * (num6 + ay4), 0, 65533);
+						this._code_drawString(app, app.bk_scr_msg[i], 0, 65535, msg_x, msg_y + i * (line_h + line_hosei), 0, 65533);
 					}
 				}
 				app.scr_voice_req_flg = (short)scr_voice_req_flg;
@@ -206,54 +206,54 @@ public partial class gameSystem {
 			}
 		}
 		// Reveal counter runs at 20 per character; 130 shows 6.
-		int num20 = (int)app.scr_msg_put_cnt / 20;
-		int num21 = 0;
+		int put_cnt = (int)app.scr_msg_put_cnt / 20;
+		int put_sum = 0;
 		app.scr_keep_msg_idx2 = 1;
-		num12 = 0;
-		num14 = 0;
-		int num22 = 0;
-		while (num22 < 3 && num22 <= (int)app.scr_msg_line) {
-			if (num22 == 0 || num20 > num21) {
-				num14++;
-				int num23 = num20 - num21;
-				if (num23 >= (int)app.scr_msg_cnt[num22]) {
-					num23 = (int)app.scr_msg_cnt[num22];
-					num12++;
+		end_cnt = 0;
+		line_cnt = 0;
+		int line = 0;
+		while (line < 3 && line <= (int)app.scr_msg_line) {
+			if (line == 0 || put_cnt > put_sum) {
+				line_cnt++;
+				int len = put_cnt - put_sum;
+				if (len >= (int)app.scr_msg_cnt[line]) {
+					len = (int)app.scr_msg_cnt[line];
+					end_cnt++;
 				}
-				if (num22 == 0 && (app.scr_msg_shop_msg_flg != 0 || app.yad_plate_flg == 1 || app.scr_hensu[277] == 5)) {
-					int num24;
+				if (line == 0 && (app.scr_msg_shop_msg_flg != 0 || app.yad_plate_flg == 1 || app.scr_hensu[277] == 5)) {
+					int shop_idx;
 					if (app.yad_plate_flg != 0) {
-						num24 = 0;
+						shop_idx = 0;
 					}
 					else if (app.scr_hensu[303] == 0) {
-						num24 = 1;
+						shop_idx = 1;
 					}
 					else if (app.scr_hensu[303] == 1) {
-						num24 = 2;
+						shop_idx = 2;
 					}
 					else {
-						num24 = 3;
+						shop_idx = 3;
 					}
-					this._code_drawString(app, this.shop_sel_msg_tbl[(int)app.scr_hensu[250], num24], 0, 65535, num, num3, 0, 65535);
+					this._code_drawString(app, this.shop_sel_msg_tbl[(int)app.scr_hensu[250], shop_idx], 0, 65535, msg_x, shop_y, 0, 65535);
 				}
-				app.cur_msg_len = (short)this.get_str_width(app.a_msg[num22].ToString());
-				if (app.scr_msg[num22].IndexOf("%C7") >= 0) {
+				app.cur_msg_len = (short)this.get_str_width(app.a_msg[line].ToString());
+				if (app.scr_msg[line].IndexOf("%C7") >= 0) {
 					app.cur_msg_len += (short)45;
 				}
 				if (this.font_size != 32 && (int)app.scr_msg_wait != 2) {
-					ay4 = this.font_size - 32;
+					line_hosei = this.font_size - 32;
 				}
-				this._code_drawString(app, app.scr_msg[num22], 0, 65535, num + ay, num4 + num22 * (num6 + ay4), 0, num23);
-				num21 += (int)app.scr_msg_cnt[num22];
-				num20 = (int)app.scr_msg_put_cnt / 20;
+				this._code_drawString(app, app.scr_msg[line], 0, 65535, msg_x + ay, msg_y + line * (line_h + line_hosei), 0, len);
+				put_sum += (int)app.scr_msg_cnt[line];
+				put_cnt = (int)app.scr_msg_put_cnt / 20;
 				app.scr_keep_msg_idx2 += 1;
 			}
 			// When fully revealed, a countdown above 4 drops to 4, so history is committed four
 			// calls later.
-			if ((int)app.scr_msg_put_cnt >= app.scr_msg_cnt_max && ((app.scr_msg_draw_chk >= 0 && app.scr_msg_draw_chk < 900) || num12 == num14) && app.scr_msg_draw_chk != 0 && app.scr_msg_draw_chk > 4) {
+			if ((int)app.scr_msg_put_cnt >= app.scr_msg_cnt_max && ((app.scr_msg_draw_chk >= 0 && app.scr_msg_draw_chk < 900) || end_cnt == line_cnt) && app.scr_msg_draw_chk != 0 && app.scr_msg_draw_chk > 4) {
 				app.scr_msg_draw_chk = 4;
 			}
-			num22++;
+			line++;
 		}
 		if (app.scr_msg_wait == 1 && app.scr_hensu[7] == 0 && (app.efe_draw_flg == 0 || ((app.msg_null_flg == 0 && (app.efe_draw_flg & 128) != 0) || ((app.efe_draw_flg & 128) != 0 && app.efe_draw_key_wait == 2))) && !app.mov_next_flg && (int)app.scr_msg_put_cnt == app.scr_msg_cnt_max) {
 			if (app.scr_tbox_msg_flg == 0) {
@@ -296,7 +296,7 @@ public partial class gameSystem {
 	private void scr_flg_set_analytics_achivement_chk(gameSystem.GameLib app, int idx, int fmem) {
 	}
 	private void scr_flg_set(gameSystem.GameLib app, int idx, int data) {
-		int num = -1;
+		int slot_val = -1;
 		// This runs before the write-range check, only when the flag is still zero.
 		if (idx >= 439 && app.scr_flg[idx] == 0) {
 			this.story_notify_req(app, "シナリオ進行", "クエスト情報が更新されました。");
@@ -306,7 +306,7 @@ public partial class gameSystem {
 		if ((idx >= 53 && idx <= 599) || idx == 27 || (int)app.scr_unprotect_flg == 1) {
 			// Old value taken as unsigned 0-255. The new value is stored as sbyte, so data above
 			// 127 wraps.
-			int num2 = (int)(app.scr_flg[idx] & 255);
+			int fmem = (int)(app.scr_flg[idx] & 255);
 			app.scr_flg[idx] = (sbyte)data;
 			switch (idx) {
 			case 54:
@@ -333,20 +333,20 @@ public partial class gameSystem {
 				}
 				break;
 			}
-			this.scr_flg_set_analytics_achivement_chk(app, idx, num2);
+			this.scr_flg_set_analytics_achivement_chk(app, idx, fmem);
 			// Writing 2 to a flag from 400 up completes quest idx-400. Its slot in 1251-1256 holds
 			// quest+1 (idx 405 looks for 6). That slot is removed, later slots shift left, and the
 			// last slot is zeroed.
 			if (idx >= 400 && idx <= 600 && data == 2) {
-				int num3 = idx - 400;
+				int quest_no = idx - 400;
 				int i;
 				for (i = 0; i < 6; i++) {
-					if ((int)app.scr_hensu[1251 + i] == num3 + 1) {
+					if ((int)app.scr_hensu[1251 + i] == quest_no + 1) {
 						break;
 					}
 				}
 				if (i < 6) {
-					num = (int)app.scr_hensu[1251 + i];
+					slot_val = (int)app.scr_hensu[1251 + i];
 					app.scr_hensu[1251 + i] = 0;
 					while (i < 5) {
 						app.scr_hensu[1251 + i] = app.scr_hensu[1251 + i + 1];
@@ -355,14 +355,14 @@ public partial class gameSystem {
 					app.scr_hensu[1251 + i] = 0;
 				}
 				for (i = 0; i < this.quest_narabi_tbl[1].Length; i++) {
-					if (num3 == (int)this.quest_narabi_tbl[1][i]) {
+					if (quest_no == (int)this.quest_narabi_tbl[1][i]) {
 						this.Update_Counter(app, 1057, 1);
 						break;
 					}
 				}
-				// num stays -1 when no slot matched, and that value is passed on as is.
-				if (num3 < 30) {
-					this.quest_housyu_window_req(app, num);
+				// slot_val stays -1 when no slot matched, and that value is passed on as is.
+				if (quest_no < 30) {
+					this.quest_housyu_window_req(app, slot_val);
 				}
 			}
 		}
@@ -382,7 +382,7 @@ public partial class gameSystem {
 				// Hensu 120-310 map to quest record idx-119 (120 gives 1). A 1 records state 1 on
 				// first sight and 2 after that.
 				if (idx >= 120 && idx < 311) {
-					int num = this.quest_record_chk(app, idx - 120 + 1);
+					int rec = this.quest_record_chk(app, idx - 120 + 1);
 					if (data == 1) {
 						// Below 135, flag 399 is set and 398 cleared. Higher entries set 398 only
 						// while 399 is still 0.
@@ -393,7 +393,7 @@ public partial class gameSystem {
 						else if (app.scr_flg[399] == 0) {
 							app.scr_flg[398] = 1;
 						}
-						if (num == 0) {
+						if (rec == 0) {
 							this.quest_record_set(app, idx - 120 + 1, 1);
 						}
 						else {
@@ -453,19 +453,19 @@ public partial class gameSystem {
 			// 9999 in hensu 50 stores a total of stat 2 over six entries, the first divided by 10.
 			// Example: 500, then 100 x5, gives 550. It is capped at 30000 to stay within short.
 			if (idx == 50 && data == 9999) {
-				int num2 = 0;
+				int total = 0;
 				for (int i = 0; i < 6; i++) {
 					if (i == 0) {
-						num2 += this.get_stat(app, 1, 0 + i, 2) / 10;
+						total += this.get_stat(app, 1, 0 + i, 2) / 10;
 					}
 					else {
-						num2 += this.get_stat(app, 1, 0 + i, 2);
+						total += this.get_stat(app, 1, 0 + i, 2);
 					}
 				}
-				if (num2 > 30000) {
-					num2 = 30000;
+				if (total > 30000) {
+					total = 30000;
 				}
-				app.scr_hensu[idx] = (short)num2;
+				app.scr_hensu[idx] = (short)total;
 				return;
 			}
 			int hmem = (int)app.scr_hensu[idx];
@@ -474,13 +474,13 @@ public partial class gameSystem {
 		}
 	}
 	private void scr_eve_move_para_set(gameSystem.GameLib app, string menustr, string cp_str, char cod, int pcnt, int idxcnt, int pmax) {
-		int num = 0;
+		int para_idx = 0;
 		char c = cod;
 		// For 'V' the code letter fills slot 0 and pmax grows by one, so parameters start at slot
-		// 1. Only slot 1 is then kept, because of num < 2.
+		// 1. Only slot 1 is then kept, because of para_idx < 2.
 		if (c == 'V') {
-			app.wk_move_cmd_para[pcnt][idxcnt][num] = (short)cod;
-			num++;
+			app.wk_move_cmd_para[pcnt][idxcnt][para_idx] = (short)cod;
+			para_idx++;
 			pmax++;
 		}
 		app.str_num_idx += 1;
@@ -488,54 +488,54 @@ public partial class gameSystem {
 		// Stops only once str_num_get leaves str_end_cod at ')'. Parameters past pmax are still
 		// read but dropped.
 		while (app.str_end_cod != ')') {
-			int num2 = this.str_num_get(app, menustr, (int)app.str_num_idx, ",)", 0);
-			if (num < pmax) {
+			int val = this.str_num_get(app, menustr, (int)app.str_num_idx, ",)", 0);
+			if (para_idx < pmax) {
 				switch (cod) {
 				case 'D':
 				case 'F':
 				case 'U':
-					app.wk_move_fset_para[pcnt][idxcnt][num] = (short)num2;
+					app.wk_move_fset_para[pcnt][idxcnt][para_idx] = (short)val;
 					break;
 				case 'E':
 					// For effect 17 the fourth value also yields bits 8-15 into slot 5 and bits
-					// 16-23 into slot 6. Slot num keeps the low byte. Example: 0x030201 gives 2, 3
+					// 16-23 into slot 6. Slot para_idx keeps the low byte. Example: 0x030201 gives 2, 3
 					// and 1.
-					if (num == 3 && app.wk_move_efe_para[pcnt][0] == 17) {
-						app.wk_move_efe_para[pcnt][5] = (sbyte)(num2 >> 8 & 255);
-						app.wk_move_efe_para[pcnt][6] = (sbyte)(num2 >> 16 & 255);
+					if (para_idx == 3 && app.wk_move_efe_para[pcnt][0] == 17) {
+						app.wk_move_efe_para[pcnt][5] = (sbyte)(val >> 8 & 255);
+						app.wk_move_efe_para[pcnt][6] = (sbyte)(val >> 16 & 255);
 					}
 					else if (app.wk_move_efe_para[pcnt][0] == 12 || (int)app.wk_move_efe_para[pcnt][0] == 11) {
-						if (num == 2) {
-							app.wk_move_efe_para[pcnt][5] = (sbyte)(num2 >> 8 & 255);
+						if (para_idx == 2) {
+							app.wk_move_efe_para[pcnt][5] = (sbyte)(val >> 8 & 255);
 						}
-						else if (num == 3) {
-							app.wk_move_efe_para[pcnt][6] = (sbyte)(num2 >> 8 & 255);
+						else if (para_idx == 3) {
+							app.wk_move_efe_para[pcnt][6] = (sbyte)(val >> 8 & 255);
 						}
 					}
-					app.wk_move_efe_para[pcnt][num] = (sbyte)num2;
+					app.wk_move_efe_para[pcnt][para_idx] = (sbyte)val;
 					break;
 				case 'H':
-					app.wk_move_hset_para[pcnt][idxcnt][num] = (short)num2;
+					app.wk_move_hset_para[pcnt][idxcnt][para_idx] = (short)val;
 					break;
 				case 'V':
-					if (num < 2) {
-						app.wk_move_cmd_para[pcnt][idxcnt][num] = (short)num2;
+					if (para_idx < 2) {
+						app.wk_move_cmd_para[pcnt][idxcnt][para_idx] = (short)val;
 					}
 					break;
 				}
 			}
-			num++;
+			para_idx++;
 		}
 		app.str_end_cod = cp_str[(int)app.str_num_idx];
 		app.str_num_idx += 1;
-		// num now counts every parameter read, so the 'D'/'U' end marker lands just after the last
+		// para_idx now counts every parameter read, so the 'D'/'U' end marker lands just after the last
 		// one.
 		switch (cod) {
 		case 'D':
-			app.wk_move_fset_para[pcnt][idxcnt][num] = 0;
+			app.wk_move_fset_para[pcnt][idxcnt][para_idx] = 0;
 			break;
 		case 'U':
-			app.wk_move_fset_para[pcnt][idxcnt][num] = 1;
+			app.wk_move_fset_para[pcnt][idxcnt][para_idx] = 1;
 			break;
 		}
 	}
@@ -544,8 +544,8 @@ public partial class gameSystem {
 	/// match the value is returned unchanged.
 	/// </summary>
 	private int hensu_min_max_chk(int hikisu, int hiki) {
-		int num = this.hensu_min_max_chk_tbl.Length / 3;
-		for (int i = 0; i < num; i++) {
+		int cnt = this.hensu_min_max_chk_tbl.Length / 3;
+		for (int i = 0; i < cnt; i++) {
 			if ((int)this.hensu_min_max_chk_tbl[i * 3] == hikisu) {
 				if ((int)this.hensu_min_max_chk_tbl[i * 3 + 1] > hiki) {
 					hiki = (int)this.hensu_min_max_chk_tbl[i * 3 + 1];
@@ -559,15 +559,15 @@ public partial class gameSystem {
 		return hiki;
 	}
 	private int _code_drawString2(gameSystem.GameLib app, string base_str, int x, int y, int col_num, int cen_flg, int bold_num) {
-		StringBuilder stringBuilder = new StringBuilder();
-		StringBuilder stringBuilder2 = new StringBuilder();
+		StringBuilder plain_msg = new StringBuilder();
+		StringBuilder cod_msg = new StringBuilder();
 		int now_col = (int)this.shared_data.now_col;
 		int huti_col = (int)app.huti_col;
 		if (col_num > 9) {
 			col_num = 9;
 		}
-		this.del_com_str(app, stringBuilder, stringBuilder2, base_str);
-		app.cur_msg_len = (short)this.get_str_width(stringBuilder.ToString());
+		this.del_com_str(app, plain_msg, cod_msg, base_str);
+		app.cur_msg_len = (short)this.get_str_width(plain_msg.ToString());
 		if (base_str.IndexOf("%C7") >= 0) {
 			app.cur_msg_len += (short)45;
 		}
@@ -580,7 +580,7 @@ public partial class gameSystem {
 		// Packs the draw options into one int: bold from bit 12 up, color in bits 8-11 (clamped to
 		// 9 above so it fits), and only bit 0 of cen_flg. Example: bold 1, color 3, cen 1 gives
 		// 0x1301.
-		int result = this._code_drawString(app, stringBuilder2.ToString(), 0, 65535, x, y, (bold_num << 12) | (col_num << 8) | (cen_flg & 1), 65535);
+		int result = this._code_drawString(app, cod_msg.ToString(), 0, 65535, x, y, (bold_num << 12) | (col_num << 8) | (cen_flg & 1), 65535);
 		// Puts back the color and edge color saved on entry, which the draw call may have changed.
 		this.__setColor(app, now_col);
 		this.setHutiColor(app, huti_col);
