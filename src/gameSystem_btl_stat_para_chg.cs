@@ -11,34 +11,34 @@ public partial class gameSystem
 	/// </summary>
 	private void btl_stat_ptn_draw(gameSystem.GameLib app, int idx, int x, int y, int stat)
 	{
-		int num = 0;
-		int num2;
-		int num3;
-		int num4;
-		int num5;
-		int num6;
-		int num7;
-		int num8;
+		int st_idx = 0;
+		int i;
+		int sign;
+		int icon_x;
+		int icon_y;
+		int ofs_y;
+		int ofs_x;
+		int tbl_max;
 		int k;
-		int l;
-		int num9;
-		int num10;
-		int num11;
-		int m;
+		int up_cnt;
+		int icon_w;
+		int up_ofs_x;
+		int col;
+		int st_cnt;
 		int n;
-		int num12;
-		int num13;
-		int num14;
+		int rest;
+		int top;
+		int scale;
 		int num15;
-		bool flag = false;
-		int[] array = new int[]
+		bool one_page = false;
+		int[] add_lv = new int[]
 		{
 			Math.Abs(app.btl_chr_add_agl[idx]) / 25,
 			Math.Abs(app.btl_chr_add_str[idx]) / 25,
 			Math.Abs(app.btl_chr_add_def[idx]) / 25,
 			Math.Abs(app.btl_chr_add_mnd[idx]) / 25
 		};
-		int[] array2 = new int[]
+		int[] flg_list = new int[]
 		{
 			-1,
 			-1,
@@ -46,390 +46,390 @@ public partial class gameSystem
 			-1
 		};
 		k = 0;
-		l = this.st_icon_draw_num_get(app, stat, 0);
-		m = this.st_icon_draw_num_get(app, stat, 1);
+		up_cnt = this.st_icon_draw_num_get(app, stat, 0);
+		st_cnt = this.st_icon_draw_num_get(app, stat, 1);
 		// flg bits 671088640 count as an extra raise entry, matching the forced agility slot
 		// below.
 		if ((app.btl_chr_flg[idx] & 671088640) != 0)
 		{
-			l++;
+			up_cnt++;
 		}
-		m += this.st_icon_draw_num_get_ex(app, idx);
+		st_cnt += this.st_icon_draw_num_get_ex(app, idx);
 		if ((app.btl_chr_flg[idx] & 67108864) != 0)
 		{
-			m += 2;
+			st_cnt += 2;
 		}
-		else if (l <= 2 && m <= 4)
+		else if (up_cnt <= 2 && st_cnt <= 4)
 		{
-			flag = true;
+			one_page = true;
 		}
-		num12 = m;
-		num7 = 1;
-		num9 = 25;
-		num13 = 0;
+		rest = st_cnt;
+		ofs_x = 1;
+		icon_w = 25;
+		top = 0;
 		// Status icons show four at a time. With 5 to 8 icons, two pages alternate every 30 ticks
 		// of sysTim. With more than 8, three pages cycle over 90 ticks. Only icons whose running
-		// index k lies in [num13, num13 + 4) are drawn.
-		if (m > 4)
+		// index k lies in [top, top + 4) are drawn.
+		if (st_cnt > 4)
 		{
-			if (m > 8)
+			if (st_cnt > 8)
 			{
-				int num17 = app.sysTim % 90;
-				if (num17 < 30)
+				int tim = app.sysTim % 90;
+				if (tim < 30)
 				{
-					num13 = 8;
+					top = 8;
 				}
-				else if (num17 < 60)
+				else if (tim < 60)
 				{
-					num13 = 4;
+					top = 4;
 				}
 			}
 			else if (app.sysTim % 60 < 30)
 			{
-				num13 = 4;
+				top = 4;
 			}
 		}
-		num8 = this.stat_darw_list.Length;
-		num2 = 0;
-		while (num2 < num8)
+		tbl_max = this.stat_darw_list.Length;
+		i = 0;
+		while (i < tbl_max)
 		{
-			if ((stat & this.stat_darw_list[num2]) != 0)
+			if ((stat & this.stat_darw_list[i]) != 0)
 			{
-				if (k < num13 + 4 && k >= num13)
+				if (k < top + 4 && k >= top)
 				{
 					// Icons on a page sit 25 px apart: x + (k % 4) * 25.
-					this.draw_ptn_sub(app, (int)this.stat_darw_icon_tbl[num2], x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, (int)this.stat_darw_icon_tbl[i], x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				k++;
 				if (k % 4 == 0)
 				{
-					num12 -= 4;
+					rest -= 4;
 				}
 			}
-			num2++;
+			i++;
 		}
-		num11 = 0;
+		col = 0;
 		if ((app.btl_chr_flg[idx] & 8192) != 0 || (app.btl_chr_flg2[idx] & 65536) != 0 || (app.btl_chr_flg3[idx] & 32768) != 0)
 		{
-			if (k < num13 + 4 && k >= num13)
+			if (k < top + 4 && k >= top)
 			{
-				if (num12 < 4 && idx >= app.btl_ply_max)
+				if (rest < 4 && idx >= app.btl_ply_max)
 				{
-					this.draw_ptn_sub(app, 356, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 356, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				else
 				{
-					this.draw_ptn_sub(app, 356, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 356, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 			}
 			k++;
 			if (k % 4 == 0)
 			{
-				num12 -= 4;
+				rest -= 4;
 			}
 		}
 		else if ((app.btl_chr_flg2[idx] & 16384) != 0)
 		{
-			if (k < num13 + 4 && k >= num13)
+			if (k < top + 4 && k >= top)
 			{
-				if (num12 < 4 && idx >= app.btl_ply_max)
+				if (rest < 4 && idx >= app.btl_ply_max)
 				{
-					this.draw_ptn_sub(app, 357, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 357, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				else
 				{
-					this.draw_ptn_sub(app, 357, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 357, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 			}
 			k++;
 			if (k % 4 == 0)
 			{
-				num12 -= 4;
+				rest -= 4;
 			}
 		}
 		if ((app.btl_chr_flg2[idx] & 128) != 0)
 		{
-			if (k < num13 + 4 && k >= num13)
+			if (k < top + 4 && k >= top)
 			{
-				if (num12 < 4 && idx >= app.btl_ply_max)
+				if (rest < 4 && idx >= app.btl_ply_max)
 				{
-					this.draw_ptn_sub(app, 114, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 114, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				else
 				{
-					this.draw_ptn_sub(app, 114, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 114, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 			}
 			k++;
 			if (k % 4 == 0)
 			{
-				num12 -= 4;
+				rest -= 4;
 			}
 		}
 		else if ((app.btl_chr_flg2[idx] & 32768) != 0)
 		{
-			if (k < num13 + 4 && k >= num13)
+			if (k < top + 4 && k >= top)
 			{
-				if (num12 < 4 && idx >= app.btl_ply_max)
+				if (rest < 4 && idx >= app.btl_ply_max)
 				{
-					this.draw_ptn_sub(app, 116, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 116, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				else
 				{
-					this.draw_ptn_sub(app, 116, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 116, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 			}
 			k++;
 			if (k % 4 == 0)
 			{
-				num12 -= 4;
+				rest -= 4;
 			}
 		}
 		if ((app.btl_chr_flg2[idx] & 8) != 0)
 		{
-			if (k < num13 + 4 && k >= num13)
+			if (k < top + 4 && k >= top)
 			{
-				if (num12 < 4 && idx >= app.btl_ply_max)
+				if (rest < 4 && idx >= app.btl_ply_max)
 				{
-					this.draw_ptn_sub(app, 115, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 115, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				else
 				{
-					this.draw_ptn_sub(app, 115, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 115, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 			}
 			k++;
 			if (k % 4 == 0)
 			{
-				num12 -= 4;
+				rest -= 4;
 			}
 		}
 		if ((app.btl_chr_flg2[idx] & 16) != 0)
 		{
-			if (k < num13 + 4 && k >= num13)
+			if (k < top + 4 && k >= top)
 			{
-				if (num12 < 4 && idx >= app.btl_ply_max)
+				if (rest < 4 && idx >= app.btl_ply_max)
 				{
-					this.draw_ptn_sub(app, 117, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 117, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				else
 				{
-					this.draw_ptn_sub(app, 117, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 117, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 			}
 			k++;
 			if (k % 4 == 0)
 			{
-				num12 -= 4;
+				rest -= 4;
 			}
 		}
 		if ((app.btl_chr_flg3[idx] & 67108864) != 0)
 		{
-			if (k < num13 + 4 && k >= num13)
+			if (k < top + 4 && k >= top)
 			{
-				if (num12 < 4 && idx >= app.btl_ply_max)
+				if (rest < 4 && idx >= app.btl_ply_max)
 				{
-					this.draw_ptn_sub(app, 114, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 114, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				else
 				{
-					this.draw_ptn_sub(app, 114, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 114, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 			}
 			k++;
 			if (k % 4 == 0)
 			{
-				num12 -= 4;
+				rest -= 4;
 			}
 		}
 		if ((app.btl_chr_flg3[idx] & 134217728) != 0)
 		{
-			if (k < num13 + 4 && k >= num13)
+			if (k < top + 4 && k >= top)
 			{
-				if (num12 < 4 && idx >= app.btl_ply_max)
+				if (rest < 4 && idx >= app.btl_ply_max)
 				{
-					this.draw_ptn_sub(app, 116, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 116, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				else
 				{
-					this.draw_ptn_sub(app, 116, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 116, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 			}
 			k++;
 			if (k % 4 == 0)
 			{
-				num12 -= 4;
+				rest -= 4;
 			}
 		}
 		if ((app.btl_chr_flg[idx] & 33554432) != 0 || (app.btl_chr_flg3[idx] & 20) != 0)
 		{
-			if (k < num13 + 4 && k >= num13)
+			if (k < top + 4 && k >= top)
 			{
-				if (num12 < 4 && idx >= app.btl_ply_max)
+				if (rest < 4 && idx >= app.btl_ply_max)
 				{
-					this.draw_ptn_sub(app, 113, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 113, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				else
 				{
-					this.draw_ptn_sub(app, 113, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 113, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 			}
 			k++;
 			if (k % 4 == 0)
 			{
-				num12 -= 4;
+				rest -= 4;
 			}
 		}
 		if ((app.btl_chr_flg3[idx] & 1024) != 0)
 		{
-			if (k < num13 + 4 && k >= num13)
+			if (k < top + 4 && k >= top)
 			{
-				if (num12 < 4 && idx >= app.btl_ply_max)
+				if (rest < 4 && idx >= app.btl_ply_max)
 				{
-					this.draw_ptn_sub(app, 98, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 98, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				else
 				{
-					this.draw_ptn_sub(app, 98, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 98, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 			}
 			k++;
 			if (k % 4 == 0)
 			{
-				num12 -= 3;
+				rest -= 3;
 			}
 		}
 		if ((app.btl_chr_flg3[idx] & 2048) != 0)
 		{
-			if (k < num13 + 4 && k >= num13)
+			if (k < top + 4 && k >= top)
 			{
-				if (num12 < 4 && idx >= app.btl_ply_max)
+				if (rest < 4 && idx >= app.btl_ply_max)
 				{
-					this.draw_ptn_sub(app, 99, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 99, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				else
 				{
-					this.draw_ptn_sub(app, 99, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 99, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 			}
 			k++;
 			if (k % 4 == 0)
 			{
-				num12 -= 4;
+				rest -= 4;
 			}
 		}
 		if ((app.btl_chr_flg3[idx] & 58720256) != 0)
 		{
-			if (k < num13 + 4 && k >= num13)
+			if (k < top + 4 && k >= top)
 			{
-				if (num12 < 4 && idx >= app.btl_ply_max)
+				if (rest < 4 && idx >= app.btl_ply_max)
 				{
-					this.draw_ptn_sub(app, 110, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 110, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 				else
 				{
-					this.draw_ptn_sub(app, 110, x + k % 4 * num9, y, 68, 68, 0);
+					this.draw_ptn_sub(app, 110, x + k % 4 * icon_w, y, 68, 68, 0);
 				}
 			}
 			k++;
 			if (k % 4 == 0)
 			{
-				num12 -= 4;
+				rest -= 4;
 			}
 		}
 		if ((app.btl_chr_flg[idx] & 67108864) != 0)
 		{
-			num6 = 0;
+			ofs_y = 0;
 			// If the row already holds three or more icons, this icon drops to the next row, 27 px
 			// lower.
 			if (k % 4 > 2)
 			{
-				num7 += (k % 4 - 2) * 25;
-				num6 += 27;
+				ofs_x += (k % 4 - 2) * 25;
+				ofs_y += 27;
 			}
 			if (idx < app.btl_ply_max)
 			{
-				this.draw_ptn_sub(app, 111, x + 6 + 100 - 25 - 27 - 4, y - 1 + k / 4 * 25 + num6, 68, 68, 0);
+				this.draw_ptn_sub(app, 111, x + 6 + 100 - 25 - 27 - 4, y - 1 + k / 4 * 25 + ofs_y, 68, 68, 0);
 				// Shows the turns left on counter 2 as max minus the current count.
-				this.draw_kazu_img_sub(app, (int)(app.btl_stat_chk_max_cnt[idx][2] - app.btl_chr_stat_counter[idx][2]), 1, x + 100 - 27 - 4, y - 1 + k / 4 * 25 + num6 + 3, 50, 50, 0, 1, 2);
+				this.draw_kazu_img_sub(app, (int)(app.btl_stat_chk_max_cnt[idx][2] - app.btl_chr_stat_counter[idx][2]), 1, x + 100 - 27 - 4, y - 1 + k / 4 * 25 + ofs_y + 3, 50, 50, 0, 1, 2);
 			}
-			else if (num12 < 4 && idx >= app.btl_ply_max && num6 == 0)
+			else if (rest < 4 && idx >= app.btl_ply_max && ofs_y == 0)
 			{
-				this.draw_ptn_sub(app, 111, x + 6 - num12 * 13 + k % 4 * num9 - 4, y - 1 + k / 3 * 25, 68, 68, 0);
-				this.draw_kazu_img_sub(app, (int)(app.btl_stat_chk_max_cnt[idx][2] - app.btl_chr_stat_counter[idx][2]), 1, x - num12 * 13 + k % 4 * num9 + 25 - 4, y - 1 + k / 4 * 25 + 3, 50, 50, 0, 1, 2);
+				this.draw_ptn_sub(app, 111, x + 6 - rest * 13 + k % 4 * icon_w - 4, y - 1 + k / 3 * 25, 68, 68, 0);
+				this.draw_kazu_img_sub(app, (int)(app.btl_stat_chk_max_cnt[idx][2] - app.btl_chr_stat_counter[idx][2]), 1, x - rest * 13 + k % 4 * icon_w + 25 - 4, y - 1 + k / 4 * 25 + 3, 50, 50, 0, 1, 2);
 			}
 			else
 			{
-				this.draw_ptn_sub(app, 111, x + 6 - num7 + k % 4 * num9 - 4, y - 1 + k / 4 * 25 + num6, 68, 68, 0);
-				this.draw_kazu_img_sub(app, (int)(app.btl_stat_chk_max_cnt[idx][2] - app.btl_chr_stat_counter[idx][2]), 1, x - num7 + k % 4 * num9 + 25 - 4, y - 1 + k / 4 * 25 + num6 + 3, 50, 50, 0, 1, 2);
+				this.draw_ptn_sub(app, 111, x + 6 - ofs_x + k % 4 * icon_w - 4, y - 1 + k / 4 * 25 + ofs_y, 68, 68, 0);
+				this.draw_kazu_img_sub(app, (int)(app.btl_stat_chk_max_cnt[idx][2] - app.btl_chr_stat_counter[idx][2]), 1, x - ofs_x + k % 4 * icon_w + 25 - 4, y - 1 + k / 4 * 25 + ofs_y + 3, 50, 50, 0, 1, 2);
 			}
 		}
-		num10 = 0;
-		num14 = 85;
+		up_ofs_x = 0;
+		scale = 85;
 		num15 = 50;
-		num6 = 0;
+		ofs_y = 0;
 		k = 0;
 		int maxN = 4; 
-		num2 = 0;
-		while (num2 < maxN)
+		i = 0;
+		while (i < maxN)
 		{
 			// Collects up to four raise/cut flags in stat order. When a stat has both, the cut is
 			// kept. Slot 0 is forced while flg bits 671088640 are set.
-			if ((stat & (this.stat_up_flg_list[num2] | this.stat_down_flg_list[num2])) != 0 || ((app.btl_chr_flg[idx] & 671088640) != 0 && num2 == 0))
+			if ((stat & (this.stat_up_flg_list[i] | this.stat_down_flg_list[i])) != 0 || ((app.btl_chr_flg[idx] & 671088640) != 0 && i == 0))
 			{
-				if ((stat & this.stat_down_flg_list[num2]) != 0)
+				if ((stat & this.stat_down_flg_list[i]) != 0)
 				{
-					array2[k] = this.stat_down_flg_list[num2];
+					flg_list[k] = this.stat_down_flg_list[i];
 				}
 				else
 				{
-					array2[k] = this.stat_up_flg_list[num2];
+					flg_list[k] = this.stat_up_flg_list[i];
 				}
 				k++;
 			}
-			num2++;
+			i++;
 		}
-		num13 = 0;
+		top = 0;
 		// The raise/cut icons show two at a time. With more than two, entries 2 and 3 show during
 		// the second half of each 60-tick cycle.
-		if (app.sysTim % 60 >= 30 && l > 2)
+		if (app.sysTim % 60 >= 30 && up_cnt > 2)
 		{
-			num13 = 2;
+			top = 2;
 		}
-		for (num2 = 0; num2 < 2; num2++)
+		for (i = 0; i < 2; i++)
 		{
-			if (array2[num13 + num2] == -1)
+			if (flg_list[top + i] == -1)
 			{
 				break;
 			}
-			num3 = 1;
+			sign = 1;
 			k = 205;
 			// Bits 240 are the cut flags, so they pick arrow 206 instead of 205.
-			if ((stat & array2[num13 + num2] & 240) != 0)
+			if ((stat & flg_list[top + i] & 240) != 0)
 			{
 				k = 206;
-				num3 = -1;
+				sign = -1;
 			}
-			num4 = x + 100 + num11 * 36;
-			num5 = y + 2;
+			icon_x = x + 100 + col * 36;
+			icon_y = y + 2;
 			// Finds the stat that owns this flag to choose its icon from stat_icon_list.
-			for (num = 0; num < maxN; num++)
+			for (st_idx = 0; st_idx < maxN; st_idx++)
 			{
-				if ((array2[num13 + num2] & (this.stat_up_flg_list[num] | this.stat_down_flg_list[num])) != 0)
+				if ((flg_list[top + i] & (this.stat_up_flg_list[st_idx] | this.stat_down_flg_list[st_idx])) != 0)
 				{
 					break;
 				}
 			}
-			this.draw_ptn_sub(app, this.stat_icon_list[num], num4 + num10 , num5 + num6, num14, num14, 0);
+			this.draw_ptn_sub(app, this.stat_icon_list[st_idx], icon_x + up_ofs_x , icon_y + ofs_y, scale, scale, 0);
 			if (idx < app.btl_ply_max)
 			{
-				this.draw_ptn_sub(app, k, num4 + num10 + 18, num5 + num6, num14, num14, 0);
+				this.draw_ptn_sub(app, k, icon_x + up_ofs_x + 18, icon_y + ofs_y, scale, scale, 0);
 			}
 			else
 			{
-				this.draw_ptn_sub(app, k, num4 + num10 + 18, num5 + num6, num14, num14, 0);
+				this.draw_ptn_sub(app, k, icon_x + up_ofs_x + 18, icon_y + ofs_y, scale, scale, 0);
 			}
-			num11++;
+			col++;
 		}
 	}
 
@@ -485,7 +485,7 @@ public partial class gameSystem
     private int stat_counter_reset(GameLib app, int idx, int cnt_flg, int stat_flg, int mode)
     {
         int result = 0;
-        int num = -1;
+        int stay_per = -1;
         // A max count of 99 freezes the counter, so a status with that limit only ends by other
         // means.
         if (app.btl_stat_chk_max_cnt[idx][cnt_flg] != 99)
@@ -497,18 +497,18 @@ public partial class gameSystem
             // Chance that the status stays, in percent. The step is 100 split evenly over the
             // turns from start to max, both included. Example: start 2, max 4 gives a step of
             // 100/3 = 33. At counter 2 it stays on 67, at 3 on 34, at 4 on 1.
-            num = 100 / (app.btl_stat_chk_max_cnt[idx][cnt_flg] - app.btl_stat_chk_start_cnt[idx][cnt_flg] + 1);
-            num = 100 - ((int)app.btl_chr_stat_counter[idx][cnt_flg] + 1 - app.btl_stat_chk_start_cnt[idx][cnt_flg]) * num;
+            stay_per = 100 / (app.btl_stat_chk_max_cnt[idx][cnt_flg] - app.btl_stat_chk_start_cnt[idx][cnt_flg] + 1);
+            stay_per = 100 - ((int)app.btl_chr_stat_counter[idx][cnt_flg] + 1 - app.btl_stat_chk_start_cnt[idx][cnt_flg]) * stay_per;
             // A stay chance of 95 or more is raised to 100. Since the roll is at most 100, the
             // status cannot drop on that turn.
-            if (num >= 95)
+            if (stay_per >= 95)
             {
-                num = 100;
+                stay_per = 100;
             }
         }
-        // num stays -1 until the counter reaches the start count, so nothing is removed early. The
+        // stay_per stays -1 until the counter reaches the start count, so nothing is removed early. The
         // roll is srnd % 100 + 1, and removal needs it to beat the stay chance.
-        if (num != -1 && this.srnd(app) % 100 + 1 > num)
+        if (stay_per != -1 && this.srnd(app) % 100 + 1 > stay_per)
         {
             // mode picks where stat_flg is cleared: 0 goes through btl_statu_reset, and 1 to 3
             // clear the bits in btl_chr_flg, flg2 or flg3.
@@ -549,22 +549,22 @@ public partial class gameSystem
     /// </summary>
     private int dam_draw_now_chk(gameSystem.GameLib app, int idx, int mode)
     {
-        int num = 0;
-        int num2;
+        int ret = 0;
+        int i;
 
         if (app.btl_chr_hp[idx] <= 0)
         {
             return 0;
         }
-        for (num2 = 0; num2 < app.dam_req_idx_max; num2++)
+        for (i = 0; i < app.dam_req_idx_max; i++)
         {
-            if ((app.req_dam_tbl[num2][0] == idx && app.req_dam_tbl[num2][3] != -1 && app.req_dam_tbl[num2][4] == 0 && app.req_dam_tbl_num[num2] < 0))
+            if ((app.req_dam_tbl[i][0] == idx && app.req_dam_tbl[i][3] != -1 && app.req_dam_tbl[i][4] == 0 && app.req_dam_tbl_num[i] < 0))
             {
-                num = 1;
+                ret = 1;
                 break;
             }
         }
-        return num;
+        return ret;
     }
 
     /// <summary>
@@ -679,24 +679,24 @@ public partial class gameSystem
 	/// </summary>
 	private void para_chg_dat_set(gameSystem.GameLib app, int idx, int chg_num, int wait, int mode, int s_tim, int e_tim, int d_flg, int max, int miss_flg)
 	{
-		int num = 1;
-		int num2 = chg_num;
+		int chg_ok = 1;
+		int chg_org = chg_num;
 		app.attack_hit_flg = false;
-		// num = 0 blocks the change. Equipment effect 55 blocks everything. Effect 60 or flg3 bit
+		// chg_ok = 0 blocks the change. Equipment effect 55 blocks everything. Effect 60 or flg3 bit
 		// 256 block only negative changes. Mode 4 is blocked while flg bits 671088640 are set.
 		if (this.soubi_kouka_chk(app, idx, 55) != 0)
 		{
-			num = 0;
+			chg_ok = 0;
 		}
 		else if ((this.soubi_kouka_chk(app, idx, 60) != 0 || (app.btl_chr_flg3[idx] & 256) != 0) && chg_num < 0)
 		{
-			num = 0;
+			chg_ok = 0;
 		}
 		else if (mode == 4 && (app.btl_chr_flg[idx] & 671088640) != 0)
 		{
-			num = 0;
+			chg_ok = 0;
 		}
-		if (app.btl_chr_def[idx] != -1 && num != 0)
+		if (app.btl_chr_def[idx] != -1 && chg_ok != 0)
 		{
 			switch (mode)
 			{
@@ -1040,16 +1040,16 @@ public partial class gameSystem
 	/// </summary>
 	private int target_set_chk(gameSystem.GameLib app, int idx)
 	{
-		int num = 0;
-		for (int num2 = 0; num2 < app.tag_set_idx_max; num2++)
+		int ret = 0;
+		for (int i = 0; i < app.tag_set_idx_max; i++)
 		{
-			if (app.btl_tag_set_tbl[num2] == idx)
+			if (app.btl_tag_set_tbl[i] == idx)
 			{
-				num = 1;
+				ret = 1;
 				break;
 			}
 		}
-		return num;
+		return ret;
 	}
 
 	private int pos_x_get(gameSystem.GameLib app, int idx, int x)
