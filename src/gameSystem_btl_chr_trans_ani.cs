@@ -12,32 +12,32 @@ public partial class gameSystem
 	/// </summary>
 	private void btl_chr_trans_req_chk(GameLib app)
 	{
-		int num = 0;
-		int num2 = 0;
-		float num3 = 0f;
-		float num4 = 0f;
-		Vector3 b = new Vector3(0f, 0f, 0f);
-		for (num = 0; num < KEY_DIR_16; num++)
+		int slot = 0;
+		int obj_idx = 0;
+		float rate = 0f;
+		float step = 0f;
+		Vector3 pos = new Vector3(0f, 0f, 0f);
+		for (slot = 0; slot < KEY_DIR_16; slot++)
 		{
-			if (app.btl_chr_trans_req[num, 0] != -1)
+			if (app.btl_chr_trans_req[slot, 0] != -1)
 			{
 				// A busy slot keeps chr_move_flg set even while it is still waiting.
 				app.chr_move_flg = true;
-				if (app.btl_chr_trans_req[num, 2] == 0)
+				if (app.btl_chr_trans_req[slot, 2] == 0)
 				{
-					int num5 = app.btl_chr_trans_req[num, 0];
-					if (num5 == KEY_DIR_8)
+					int chr = app.btl_chr_trans_req[slot, 0];
+					if (chr == KEY_DIR_8)
 					{
 						// The start is captured on the first active frame, not when the request is
 						// set, so the move starts from wherever the camera is after the wait.
-						if (app.btl_chr_trans_req[num, 3] == 0)
+						if (app.btl_chr_trans_req[slot, 3] == 0)
 						{
-							app.btl_chr_trans_reqf[num, 1] = app.kp_cam;
+							app.btl_chr_trans_reqf[slot, 1] = app.kp_cam;
 							// The FOV step is linear and truncated to a short. Example: target
 							// 6000, FOV 45, 10 frames gives (6000-4500)/10 = 150, so +1.5 per
 							// frame. The last frame snaps to the exact target, which covers the
 							// lost fractions.
-							app.btl_chr_trans_req[num, 5] = (short)((app.btl_chr_trans_req[num, 4] - field_of_view * 100f) / (float)app.btl_chr_trans_req[num, 1]);
+							app.btl_chr_trans_req[slot, 5] = (short)((app.btl_chr_trans_req[slot, 4] - field_of_view * 100f) / (float)app.btl_chr_trans_req[slot, 1]);
 						}
 					}
 					else
@@ -45,71 +45,71 @@ public partial class gameSystem
 						// Party members map to an object slot through scr_hensu[269+idx]; enemies
 						// map to 9 + (idx - btl_ply_max). With btl_ply_max 3, enemy 4 goes to
 						// object 10.
-						if (num5 < app.btl_ply_max)
+						if (chr < app.btl_ply_max)
 						{
-							num2 = 0 + app.scr_hensu[269 + num5];
+							obj_idx = 0 + app.scr_hensu[269 + chr];
 						}
 						else
 						{
-							num2 = 9 + num5 - app.btl_ply_max;
+							obj_idx = 9 + chr - app.btl_ply_max;
 						}
-						if (app.btl_chr_trans_req[num, 3] == 0 && GSYS.cobj_data_obj[num2] != null)
+						if (app.btl_chr_trans_req[slot, 3] == 0 && GSYS.cobj_data_obj[obj_idx] != null)
 						{
-							app.btl_chr_trans_reqf[num, 1] = GSYS.cobj_data_obj[num2].transform.position;
+							app.btl_chr_trans_reqf[slot, 1] = GSYS.cobj_data_obj[obj_idx].transform.position;
 						}
 					}
 					// This is an ease-out weight: each frame adds 1.5/n - i/n². With n=4 the
 					// weight runs 0.375, 0.6875, 0.9375, then 1.125. Lerp clamps that last value,
 					// and the final frame snaps to the goal anyway.
-					num4 = 1f / (float)app.btl_chr_trans_req[num, 1];
-					num3 = 0f;
-					for (int i = 0; i < app.btl_chr_trans_req[num, 3]; i++)
+					step = 1f / (float)app.btl_chr_trans_req[slot, 1];
+					rate = 0f;
+					for (int i = 0; i < app.btl_chr_trans_req[slot, 3]; i++)
 					{
-						num3 += num4 * 1.5f - num4 * (float)i / (float)app.btl_chr_trans_req[num, 1];
+						rate += step * 1.5f - step * (float)i / (float)app.btl_chr_trans_req[slot, 1];
 					}
-					b = Vector3.Lerp(app.btl_chr_trans_reqf[num, 1], app.btl_chr_trans_reqf[num, 0], num3);
-					if (num5 == KEY_DIR_8 && app.btl_chr_trans_req[num, 5] != 0)
+					pos = Vector3.Lerp(app.btl_chr_trans_reqf[slot, 1], app.btl_chr_trans_reqf[slot, 0], rate);
+					if (chr == KEY_DIR_8 && app.btl_chr_trans_req[slot, 5] != 0)
 					{
-						float num6 = (float)app.btl_chr_trans_req[num, 5] / 100f;
-						field_of_view += num6;
+						float fov_add = (float)app.btl_chr_trans_req[slot, 5] / 100f;
+						field_of_view += fov_add;
 					}
 					// Finishing frees the slot and clears its vectors, so a slot is reusable from
 					// the next frame.
-					if (app.btl_chr_trans_req[num, 3] >= app.btl_chr_trans_req[num, 1])
+					if (app.btl_chr_trans_req[slot, 3] >= app.btl_chr_trans_req[slot, 1])
 					{
-						b = app.btl_chr_trans_reqf[num, 0];
-						if (num5 == KEY_DIR_8)
+						pos = app.btl_chr_trans_reqf[slot, 0];
+						if (chr == KEY_DIR_8)
 						{
-							field_of_view = (float)app.btl_chr_trans_req[num, 4] / 100f;
+							field_of_view = (float)app.btl_chr_trans_req[slot, 4] / 100f;
 						}
-						app.btl_chr_trans_req[num, 0] = -1;
-						app.btl_chr_trans_req[num, 1] = -1;
-						app.btl_chr_trans_req[num, 2] = -1;
-						app.btl_chr_trans_req[num, 3] = -1;
-						app.btl_chr_trans_reqf[num, 0].x = 0f;
-						app.btl_chr_trans_reqf[num, 0].y = 0f;
-						app.btl_chr_trans_reqf[num, 0].z = 0f;
-						app.btl_chr_trans_reqf[num, 1].x = 0f;
-						app.btl_chr_trans_reqf[num, 1].y = 0f;
-						app.btl_chr_trans_reqf[num, 1].z = 0f;
+						app.btl_chr_trans_req[slot, 0] = -1;
+						app.btl_chr_trans_req[slot, 1] = -1;
+						app.btl_chr_trans_req[slot, 2] = -1;
+						app.btl_chr_trans_req[slot, 3] = -1;
+						app.btl_chr_trans_reqf[slot, 0].x = 0f;
+						app.btl_chr_trans_reqf[slot, 0].y = 0f;
+						app.btl_chr_trans_reqf[slot, 0].z = 0f;
+						app.btl_chr_trans_reqf[slot, 1].x = 0f;
+						app.btl_chr_trans_reqf[slot, 1].y = 0f;
+						app.btl_chr_trans_reqf[slot, 1].z = 0f;
 					}
 					else
 					{
-						app.btl_chr_trans_req[num, 3]++;
+						app.btl_chr_trans_req[slot, 3]++;
 					}
-					if (num5 == KEY_DIR_8)
+					if (chr == KEY_DIR_8)
 					{
-						_cam = b;
+						_cam = pos;
 					}
-					else if (GSYS.cobj_data_obj[num2] != null)
+					else if (GSYS.cobj_data_obj[obj_idx] != null)
 					{
-						GSYS.cobj_data_obj[num2].transform.position = b;
+						GSYS.cobj_data_obj[obj_idx].transform.position = pos;
 					}
 				}
 				else
 				{
 					// The wait counts down before the start is captured or anything moves.
-					app.btl_chr_trans_req[num, 2]--;
+					app.btl_chr_trans_req[slot, 2]--;
 				}
 			}
 		}
@@ -164,74 +164,74 @@ public partial class gameSystem
 	/// </summary>
 	private void btl_chr_rotate_req_chk(GameLib app)
 	{
-		int num = 0;
-		int num2 = 0;
-		float num3 = 0f;
-		float num4 = 0f;
+		int slot = 0;
+		int obj_idx = 0;
+		float rate = 0f;
+		float step = 0f;
 		Quaternion rotation = Quaternion.identity;
-		for (num = 0; num < KEY_DIR_16; num++)
+		for (slot = 0; slot < KEY_DIR_16; slot++)
 		{
-			if (app.btl_chr_rotate_req[num, 0] != -1)
+			if (app.btl_chr_rotate_req[slot, 0] != -1)
 			{
 				app.chr_move_flg = true;
-				if (app.btl_chr_rotate_req[num, 2] == 0)
+				if (app.btl_chr_rotate_req[slot, 2] == 0)
 				{
-					int num5 = app.btl_chr_rotate_req[num, 0];
-					if (num5 == KEY_DIR_8)
+					int chr = app.btl_chr_rotate_req[slot, 0];
+					if (chr == KEY_DIR_8)
 					{
-						if (app.btl_chr_rotate_req[num, 3] == 0)
+						if (app.btl_chr_rotate_req[slot, 3] == 0)
 						{
-							app.btl_chr_rotate_reqf[num, 1] = app.kp_qua;
+							app.btl_chr_rotate_reqf[slot, 1] = app.kp_qua;
 						}
 					}
 					else
 					{
-						if (num5 < app.btl_ply_max)
+						if (chr < app.btl_ply_max)
 						{
-							num2 = 0 + app.scr_hensu[269 + num5];
+							obj_idx = 0 + app.scr_hensu[269 + chr];
 						}
 						else
 						{
-							num2 = 9 + num5 - app.btl_ply_max;
+							obj_idx = 9 + chr - app.btl_ply_max;
 						}
-						if (app.btl_chr_rotate_req[num, 3] == 0 && GSYS.cobj_data_obj[num2] != null)
+						if (app.btl_chr_rotate_req[slot, 3] == 0 && GSYS.cobj_data_obj[obj_idx] != null)
 						{
-							app.btl_chr_rotate_reqf[num, 1] = GSYS.cobj_data_obj[num2].transform.rotation;
+							app.btl_chr_rotate_reqf[slot, 1] = GSYS.cobj_data_obj[obj_idx].transform.rotation;
 						}
 					}
-					num4 = 1f / (float)app.btl_chr_rotate_req[num, 1];
-					num3 = 0f;
-					for (int i = 0; i < app.btl_chr_rotate_req[num, 3]; i++)
+					step = 1f / (float)app.btl_chr_rotate_req[slot, 1];
+					rate = 0f;
+					for (int i = 0; i < app.btl_chr_rotate_req[slot, 3]; i++)
 					{
-						num3 += num4 * 1.5f - num4 * (float)i / (float)app.btl_chr_rotate_req[num, 1];
+						rate += step * 1.5f - step * (float)i / (float)app.btl_chr_rotate_req[slot, 1];
 					}
-					rotation = Quaternion.Lerp(app.btl_chr_rotate_reqf[num, 1], app.btl_chr_rotate_reqf[num, 0], num3);
-					if (app.btl_chr_rotate_req[num, 3] >= app.btl_chr_rotate_req[num, 1])
+					rotation = Quaternion.Lerp(app.btl_chr_rotate_reqf[slot, 1], app.btl_chr_rotate_reqf[slot, 0], rate);
+					if (app.btl_chr_rotate_req[slot, 3] >= app.btl_chr_rotate_req[slot, 1])
 					{
-						rotation = app.btl_chr_rotate_reqf[num, 0];
-						app.btl_chr_rotate_req[num, 0] = -1;
-						app.btl_chr_rotate_req[num, 1] = -1;
-						app.btl_chr_rotate_req[num, 2] = -1;
-						app.btl_chr_rotate_req[num, 3] = -1;
-						app.btl_chr_rotate_reqf[num, 0] = Quaternion.identity;
-						app.btl_chr_rotate_reqf[num, 1] = Quaternion.identity;
+						rotation = app.btl_chr_rotate_reqf[slot, 0];
+						app.btl_chr_rotate_req[slot, 0] = -1;
+						app.btl_chr_rotate_req[slot, 1] = -1;
+						app.btl_chr_rotate_req[slot, 2] = -1;
+						app.btl_chr_rotate_req[slot, 3] = -1;
+						app.btl_chr_rotate_reqf[slot, 0] = Quaternion.identity;
+						app.btl_chr_rotate_reqf[slot, 1] = Quaternion.identity;
 					}
 					else
 					{
-						app.btl_chr_rotate_req[num, 3]++;
+						app.btl_chr_rotate_req[slot, 3]++;
 					}
-					if (num5 == KEY_DIR_8)
+					if (chr == KEY_DIR_8)
 					{
 						_rot = rotation;
 					}
-					else if (GSYS.cobj_data_obj[num2] != null)
+					else if (GSYS.cobj_data_obj[obj_idx] != null)
 					{
-						GSYS.cobj_data_obj[num2].transform.rotation = rotation;
+						GSYS.cobj_data_obj[obj_idx].transform.rotation = rotation;
 					}
 				}
 				else
 				{
-					app.btl_chr_rotate_req[num, 2]--;
+					app.btl_chr_rotate_req[slot, 2]--;
 				}
 			}
 		}
@@ -264,53 +264,53 @@ public partial class gameSystem
 	/// </summary>
 	private void btl_chr_scale_req_chk(GameLib app)
 	{
-		int num = 0;
+		int slot = 0;
 		int up = 0;
-		for (num = 0; num < KEY_DIR_16; num++)
+		for (slot = 0; slot < KEY_DIR_16; slot++)
 		{
-			if (app.btl_chr_scale_req[num, 0] != -1)
+			if (app.btl_chr_scale_req[slot, 0] != -1)
 			{
 				app.chr_move_flg = true;
-				if (app.btl_chr_scale_req[num, 2] == 0)
+				if (app.btl_chr_scale_req[slot, 2] == 0)
 				{
-					int num2 = app.btl_chr_scale_req[num, 0];
-					if (num2 < app.btl_ply_max)
+					int chr = app.btl_chr_scale_req[slot, 0];
+					if (chr < app.btl_ply_max)
 					{
-						up = 0 + app.scr_hensu[269 + num2];
+						up = 0 + app.scr_hensu[269 + chr];
 					}
 					else
 					{
-						up = 9 + num2 - app.btl_ply_max;
+						up = 9 + chr - app.btl_ply_max;
 					}
 					// Per-frame delta. Example: start 100, target 150, time 10 gives 0.05, so
 					// frame 4 posts 1.2. btl_chr_scale itself only changes at the end; until then
 					// the offset is added when posting.
-					float num3 = (float)(app.btl_chr_scale_req[num, 4] - app.btl_chr_scale_req[num, 5]) / (float)app.btl_chr_scale_req[num, 1] / 100f;
-					float num4 = num3 * (float)app.btl_chr_scale_req[num, 3];
-					if (app.btl_chr_scale_req[num, 3] >= app.btl_chr_scale_req[num, 1])
+					float step = (float)(app.btl_chr_scale_req[slot, 4] - app.btl_chr_scale_req[slot, 5]) / (float)app.btl_chr_scale_req[slot, 1] / 100f;
+					float ofs = step * (float)app.btl_chr_scale_req[slot, 3];
+					if (app.btl_chr_scale_req[slot, 3] >= app.btl_chr_scale_req[slot, 1])
 					{
 						// Recomputed against the stored scale so the final value lands exactly on
 						// the target despite rounding in the ×100 start.
-						num4 = (float)app.btl_chr_scale_req[num, 4] / 100f - app.btl_chr_scale[num2, 0];
-						app.btl_chr_scale[num2, 0] += num4;
-						app.btl_chr_scale[num2, 1] += num4;
-						num4 = 0f;
-						app.btl_chr_scale_req[num, 0] = -1;
-						app.btl_chr_scale_req[num, 1] = -1;
-						app.btl_chr_scale_req[num, 2] = -1;
-						app.btl_chr_scale_req[num, 3] = -1;
-						app.btl_chr_scale_req[num, 4] = 0;
-						app.btl_chr_scale_req[num, 5] = 0;
+						ofs = (float)app.btl_chr_scale_req[slot, 4] / 100f - app.btl_chr_scale[chr, 0];
+						app.btl_chr_scale[chr, 0] += ofs;
+						app.btl_chr_scale[chr, 1] += ofs;
+						ofs = 0f;
+						app.btl_chr_scale_req[slot, 0] = -1;
+						app.btl_chr_scale_req[slot, 1] = -1;
+						app.btl_chr_scale_req[slot, 2] = -1;
+						app.btl_chr_scale_req[slot, 3] = -1;
+						app.btl_chr_scale_req[slot, 4] = 0;
+						app.btl_chr_scale_req[slot, 5] = 0;
 					}
 					else
 					{
-						app.btl_chr_scale_req[num, 3]++;
+						app.btl_chr_scale_req[slot, 3]++;
 					}
-					M_postScale(up, app.btl_chr_scale[num2, 0] + num4, app.btl_chr_scale[num2, 1] + num4, app.btl_chr_scale[num2, 2]);
+					M_postScale(up, app.btl_chr_scale[chr, 0] + ofs, app.btl_chr_scale[chr, 1] + ofs, app.btl_chr_scale[chr, 2]);
 				}
 				else
 				{
-					app.btl_chr_scale_req[num, 2]--;
+					app.btl_chr_scale_req[slot, 2]--;
 				}
 			}
 		}
@@ -351,57 +351,57 @@ public partial class gameSystem
 	/// </summary>
 	private void btl_chr_scale_req_chk2(GameLib app)
 	{
-		int num = 0;
+		int slot = 0;
 		int num2 = 0;
-		int num3 = 0;
+		int obj_idx = 0;
 		float num4 = 0f;
 		float num5 = 0f;
 		Vector3 vector;
-		for (num = 0; num < KEY_DIR_16; num++)
+		for (slot = 0; slot < KEY_DIR_16; slot++)
 		{
-			if (app.btl_chr_scale_req2[num, 0] != -1)
+			if (app.btl_chr_scale_req2[slot, 0] != -1)
 			{
 				app.chr_move_flg = true;
-				if (app.btl_chr_scale_req2[num, 2] == 0)
+				if (app.btl_chr_scale_req2[slot, 2] == 0)
 				{
-					int num6 = app.btl_chr_scale_req2[num, 0];
-					if (num6 < app.btl_ply_max)
+					int chr = app.btl_chr_scale_req2[slot, 0];
+					if (chr < app.btl_ply_max)
 					{
-						num3 = 0 + app.scr_hensu[269 + num6];
+						obj_idx = 0 + app.scr_hensu[269 + chr];
 					}
 					else
 					{
-						num3 = 9 + num6 - app.btl_ply_max;
+						obj_idx = 9 + chr - app.btl_ply_max;
 					}
-					float num7 = 1f / (float)app.btl_chr_scale_req2[num, 1];
-					float num8 = 0f;
-					for (int i = 0; i < app.btl_chr_scale_req2[num, 3]; i++)
+					float step = 1f / (float)app.btl_chr_scale_req2[slot, 1];
+					float rate = 0f;
+					for (int i = 0; i < app.btl_chr_scale_req2[slot, 3]; i++)
 					{
-						num8 += num7 * 1.5f - num7 * (float)i / (float)app.btl_chr_scale_req2[num, 1];
+						rate += step * 1.5f - step * (float)i / (float)app.btl_chr_scale_req2[slot, 1];
 					}
-					vector = Vector3.Lerp(app.btl_chr_scale_req2f[num, 1], app.btl_chr_scale_req2f[num, 0], num8);
-					if (app.btl_chr_scale_req2[num, 3] >= app.btl_chr_scale_req2[num, 1])
+					vector = Vector3.Lerp(app.btl_chr_scale_req2f[slot, 1], app.btl_chr_scale_req2f[slot, 0], rate);
+					if (app.btl_chr_scale_req2[slot, 3] >= app.btl_chr_scale_req2[slot, 1])
 					{
 						// The stored x is kept unsigned; the mirror sign lives in btl_chr_vector.
-						app.btl_chr_scale[num6, 0] = absf(app.btl_chr_scale_req2f[num, 0].x);
-						app.btl_chr_scale[num6, 1] = app.btl_chr_scale_req2f[num, 0].y;
-						num8 = 0f;
-						app.btl_chr_scale_req2[num, 0] = -1;
-						app.btl_chr_scale_req2[num, 1] = -1;
-						app.btl_chr_scale_req2[num, 2] = -1;
-						app.btl_chr_scale_req2[num, 3] = -1;
-						app.btl_chr_scale_req2f[num, 0] = Vector3.zero;
-						app.btl_chr_scale_req2f[num, 1] = Vector3.zero;
+						app.btl_chr_scale[chr, 0] = absf(app.btl_chr_scale_req2f[slot, 0].x);
+						app.btl_chr_scale[chr, 1] = app.btl_chr_scale_req2f[slot, 0].y;
+						rate = 0f;
+						app.btl_chr_scale_req2[slot, 0] = -1;
+						app.btl_chr_scale_req2[slot, 1] = -1;
+						app.btl_chr_scale_req2[slot, 2] = -1;
+						app.btl_chr_scale_req2[slot, 3] = -1;
+						app.btl_chr_scale_req2f[slot, 0] = Vector3.zero;
+						app.btl_chr_scale_req2f[slot, 1] = Vector3.zero;
 					}
 					else
 					{
-						app.btl_chr_scale_req2[num, 3]++;
+						app.btl_chr_scale_req2[slot, 3]++;
 					}
-					M_postScale(num3, vector.x, vector.y, app.btl_chr_scale[num6, 2]);
+					M_postScale(obj_idx, vector.x, vector.y, app.btl_chr_scale[chr, 2]);
 				}
 				else
 				{
-					app.btl_chr_scale_req2[num, 2]--;
+					app.btl_chr_scale_req2[slot, 2]--;
 				}
 			}
 		}
@@ -460,13 +460,13 @@ public partial class gameSystem
 	/// When soubi_kouka_chk returns 0 for effect 124, the flag and counter are set. Otherwise,
 	/// damage display type 14 is queued instead.
 	/// </summary>
-	private void dcount_dat_set(GameLib app, int idx, int num, int wait)
+	private void dcount_dat_set(GameLib app, int idx, int turn, int wait)
 	{
 		int count = soubi_kouka_chk(app, idx, 124);
 		if (count == 0)
 		{
 			btl_chr_flg_set(app, idx, 67108864);
-			stat_counter_set(app, idx, KEY_DIR_2, num, num);
+			stat_counter_set(app, idx, KEY_DIR_2, turn, turn);
 		}
 		else
 		{
@@ -608,51 +608,51 @@ public partial class gameSystem
 	/// </summary>
 	private int btl_map_num_set(GameLib app, int map_num)
 	{
-		int num = 0;
-		int num2 = 0;
-		int num3 = btl_btbg_tbl[map_num];
-		int num4 = 0;
-		int num5 = 9999;
+		int i = 0;
+		int hit = 0;
+		int bg_no = btl_btbg_tbl[map_num];
+		int grp_bg = 0;
+		int stop_idx = 9999;
 		if (btl_btbg_chg_tbl[map_num][0] >= 0)
 		{
-			num = 0;
-			while (num < app.scr_stop_cnt)
+			i = 0;
+			while (i < app.scr_stop_cnt)
 			{
 				// The rectangle test is half-open: the min edge is inside, the max edge is
 				// outside.
-				if (app.gchr_x[app.plyIdx] >= app.scr_stop[num][0] && app.gchr_x[app.plyIdx] < app.scr_stop[num][2] && app.gchr_y[app.plyIdx] >= app.scr_stop[num][1] && app.gchr_y[app.plyIdx] < app.scr_stop[num][3])
+				if (app.gchr_x[app.plyIdx] >= app.scr_stop[i][0] && app.gchr_x[app.plyIdx] < app.scr_stop[i][2] && app.gchr_y[app.plyIdx] >= app.scr_stop[i][1] && app.gchr_y[app.plyIdx] < app.scr_stop[i][3])
 				{
-					num5 = num;
+					stop_idx = i;
 					break;
 				}
-				num = checked(num + 1);
+				i = checked(i + 1);
 			}
-			if (num5 < app.scr_stop_cnt)
+			if (stop_idx < app.scr_stop_cnt)
 			{
-				num = 0;
-				num2 = 0;
+				i = 0;
+				hit = 0;
 				// Each group in the row is a background number followed by stop indices and ended
 				// by -1. With {7, 2, 5, -1, 9, 0, -1}, stop 5 gives 7 and stop 0 gives 9.
-				while (num < btl_btbg_chg_tbl[map_num].Length)
+				while (i < btl_btbg_chg_tbl[map_num].Length)
 				{
-					num4 = btl_btbg_chg_tbl[map_num][num++];
-					while (btl_btbg_chg_tbl[map_num][num++] != -1)
+					grp_bg = btl_btbg_chg_tbl[map_num][i++];
+					while (btl_btbg_chg_tbl[map_num][i++] != -1)
 					{
-						if (btl_btbg_chg_tbl[map_num][num - 1] == num5)
+						if (btl_btbg_chg_tbl[map_num][i - 1] == stop_idx)
 						{
-							num2 = -1;
+							hit = -1;
 							break;
 						}
 					}
-					if (num2 == -1)
+					if (hit == -1)
 					{
-						num3 = num4;
+						bg_no = grp_bg;
 						break;
 					}
 				}
 			}
 		}
-		return num3;
+		return bg_no;
 	}
 
 	/// <summary>
@@ -710,27 +710,27 @@ public partial class gameSystem
 	{
 		for (int i = 0; i < app.btl_ply_max; i++)
 		{
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
-			num = app.scr_hensu[269 + i];
-			if ((app.btl_chr_flg[i] & 4) == 0 && app.btl_chr_hp[i] > 0 && cobj_ani_type[0 + num] > 0)
+			int obj_no = 0;
+			int list_max = 0;
+			int j = 0;
+			obj_no = app.scr_hensu[269 + i];
+			if ((app.btl_chr_flg[i] & 4) == 0 && app.btl_chr_hp[i] > 0 && cobj_ani_type[0 + obj_no] > 0)
 			{
-				int num4 = 0;
-				num2 = chk_ani_name_tbl_idx_list.Length;
-				num3 = 0;
-				while (num3 < num2)
+				int stop_cnt = 0;
+				list_max = chk_ani_name_tbl_idx_list.Length;
+				j = 0;
+				while (j < list_max)
 				{
-					if (GSYS.cobj_data_obj[0 + num] != null && motion_chg_chk(app, i, chk_ani_name_tbl_idx_list[num3]) != cobj_ani_type[0 + num])
+					if (GSYS.cobj_data_obj[0 + obj_no] != null && motion_chg_chk(app, i, chk_ani_name_tbl_idx_list[j]) != cobj_ani_type[0 + obj_no])
 					{
-						GSYS.cobj_data_obj[0 + num].GetComponent<Animation>().Stop(anime_name_tbl[motion_chg_chk(app, i, chk_ani_name_tbl_idx_list[num3])]);
-						num4++;
+						GSYS.cobj_data_obj[0 + obj_no].GetComponent<Animation>().Stop(anime_name_tbl[motion_chg_chk(app, i, chk_ani_name_tbl_idx_list[j])]);
+						stop_cnt++;
 					}
-					num3 = checked(num3 + 1);
+					j = checked(j + 1);
 				}
-				if (num4 != 0 || (GSYS.cobj_data_obj[0 + num] != null && !GSYS.cobj_data_obj[0 + num].GetComponent<Animation>().IsPlaying(anime_name_tbl[(int)cobj_ani_type[0 + num]])))
+				if (stop_cnt != 0 || (GSYS.cobj_data_obj[0 + obj_no] != null && !GSYS.cobj_data_obj[0 + obj_no].GetComponent<Animation>().IsPlaying(anime_name_tbl[(int)cobj_ani_type[0 + obj_no]])))
 				{
-					btl_obj_animation_req(0 + num, anime_name_tbl[(int)cobj_ani_type[0 + num]], 0f, 0);
+					btl_obj_animation_req(0 + obj_no, anime_name_tbl[(int)cobj_ani_type[0 + obj_no]], 0f, 0);
 				}
 			}
 		}
@@ -867,17 +867,17 @@ public partial class gameSystem
 	/// </summary>
 	private int btl_chr_ani_name_idx_get(string ani_name)
 	{
-		int num2 = 0;
+		int i = 0;
 		int result = 0;
-		int num3 = anime_name_tbl.Length - 1;
-		num2 = 0;
-		while (num2 <= num3)
+		int last = anime_name_tbl.Length - 1;
+		i = 0;
+		while (i <= last)
 		{
-			if (string.Compare(ani_name, anime_name_tbl[num2]) == 0)
+			if (string.Compare(ani_name, anime_name_tbl[i]) == 0)
 			{
-				result = num2;
+				result = i;
 			}
-			num2 = checked(num2 + 1);
+			i = checked(i + 1);
 		}
 		return result;
 	}
