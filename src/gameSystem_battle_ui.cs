@@ -273,10 +273,10 @@ public partial class gameSystem
         // destroy it.
         if (skill_data_tbl[app.skillIdxSta][4] - 10 != 0)
         {
-            string text = string.Format("efe_wait{0}", work);
+            string obj_nam = string.Format("efe_wait{0}", work);
             efe_pos_set(app, (int)app.btl_act_que_tbl[0], 1);
-            efe_particle_set(5, (float)app.efe_pos[0] / 100f, (float)app.efe_pos[1] / 100f, (float)app.efe_pos[2] / 100f, 0f, 1f, 1f, 0f, new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), text);
-            app.btl_efe_obj_id[work] = GameObject.Find(text);
+            efe_particle_set(5, (float)app.efe_pos[0] / 100f, (float)app.efe_pos[1] / 100f, (float)app.efe_pos[2] / 100f, 0f, 1f, 1f, 0f, new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), obj_nam);
+            app.btl_efe_obj_id[work] = GameObject.Find(obj_nam);
         }
         else
         {
@@ -295,18 +295,18 @@ public partial class gameSystem
             if (app.scr_hensu[1303 + i] < no_max && item_dat_tbl[(int)app.scr_hensu[1303 + i]][2] >= efe_min && item_dat_tbl[(int)app.scr_hensu[1303 + i]][2] <= efe_max)
             {
                 short[] have_item_list = app.have_item_list;
-                short num;
-                app.have_item_list_max = (short)((num = app.have_item_list_max) + 1);
-                have_item_list[(int)num] = app.scr_hensu[1303 + i];
+                short list_idx;
+                app.have_item_list_max = (short)((list_idx = app.have_item_list_max) + 1);
+                have_item_list[(int)list_idx] = app.scr_hensu[1303 + i];
             }
         }
     }
 
     private void que_tbl_move_draw(GameLib app)
     {
-        int num;
-        int num3;
-        int num5;
+        int icon_x;
+        int ptn_w0;
+        int ptn_w1;
 
         int home_x_i;
         int enemy_x_i;
@@ -318,7 +318,7 @@ public partial class gameSystem
         int m;
         int n = 0;
         int tsu_tim_st_wk;
-        int num10;
+        int ptn_w2;
         int icon_siz;
         int[] wac_ptn = new int[]
         {
@@ -346,10 +346,10 @@ public partial class gameSystem
         fillRectGradationRGB(96, 117 - screen_ofy + 4, 237, 14, 0xff0000, 0xff0000, 100, 100, 1);
         fillRectGradationRGB(333, 117 - screen_ofy + 4, 237, 14, 0xff0000, 0xff0000, 100, 0, 1);
 
-        num3 = get_ptn_width(app, 0x190);
-        num5 = get_ptn_width(app, 0x191);
-        num10 = get_ptn_width(app, 0x192);
-        num = enemy_y_i - (num3 + num5);
+        ptn_w0 = get_ptn_width(app, 0x190);
+        ptn_w1 = get_ptn_width(app, 0x191);
+        ptn_w2 = get_ptn_width(app, 0x192);
+        icon_x = enemy_y_i - (ptn_w0 + ptn_w1);
 
         // The queue head is swapped for turn_through_chr or active_copy_chr only while drawing, so
         // that fighter shows at the front. The real head saved in n is put back after the loop.
@@ -377,22 +377,22 @@ public partial class gameSystem
                 // Icon x along the bar is the bar width times the countdown over icon_siz, capped
                 // at the width. With screen_ofx 0 the width is 375, so a countdown of half of
                 // icon_siz draws 187 pixels past home_x_i.
-                num = (419 + screen_ofx - 0x2c) * (int)app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[j]] / icon_siz;
-                if (num > 419 + screen_ofx - 0x2c)
+                icon_x = (419 + screen_ofx - 0x2c) * (int)app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[j]] / icon_siz;
+                if (icon_x > 419 + screen_ofx - 0x2c)
                 {
-                    num = 419 + screen_ofx - 0x2c;
+                    icon_x = 419 + screen_ofx - 0x2c;
                 }
 
                 if (app.btl_act_que_tbl[j] < app.btl_ply_max)
                 {
                     // wac_ptn has 5 entries, so scr_hensu[269 + fighter] must be 0 to 4 for
                     // heroes.
-                    draw_ptn(app, wac_ptn[(int)app.scr_hensu[269 + (int)app.btl_act_que_tbl[j]]], home_x_i + num + 11, enemy_x_i - 15);
+                    draw_ptn(app, wac_ptn[(int)app.scr_hensu[269 + (int)app.btl_act_que_tbl[j]]], home_x_i + icon_x + 11, enemy_x_i - 15);
                     // Bit 4 comes from btl_skill_use_dat_set. The marker is never drawn for the
                     // head of the queue.
                     if ((app.btl_chr_flg[(int)app.btl_act_que_tbl[j]] & 4) != 0 && j != 0)
                     {
-                        draw_ptn(app, 151, home_x_i + num + 11 - 1, enemy_x_i - 15 - 1 + 4);
+                        draw_ptn(app, 151, home_x_i + icon_x + 11 - 1, enemy_x_i - 15 - 1 + 4);
                     }
                 }
                 else
@@ -400,30 +400,30 @@ public partial class gameSystem
                     m = 100;
                     if ((int)app.btl_mst_zoku[(int)app.btl_act_que_tbl[j] - (int)app.btl_ply_max] != 0)
                     {
-                        draw_ptn(app, 0x93 + (int)app.btl_mst_zoku[(int)app.btl_act_que_tbl[j] - (int)app.btl_ply_max] - 1, home_x_i + num + 11, enemy_x_i + 1 + 4);
+                        draw_ptn(app, 0x93 + (int)app.btl_mst_zoku[(int)app.btl_act_que_tbl[j] - (int)app.btl_ply_max] - 1, home_x_i + icon_x + 11, enemy_x_i + 1 + 4);
                     }
                     else
                     {
-                        draw_ptn(app, 0x95, home_x_i + num + 11, enemy_x_i + 1 + 4);
+                        draw_ptn(app, 0x95, home_x_i + icon_x + 11, enemy_x_i + 1 + 4);
                     }
                     
                     // Enemy numbers 999 to 1004 with non-zero agility use the next icon in
                     // mon_icon_tbl's sheet.
                     if (app.btl_emy_no[(int)app.btl_act_que_tbl[j] - (int)app.btl_ply_max] >= 999 && app.btl_emy_no[(int)app.btl_act_que_tbl[j] - (int)app.btl_ply_max] < 1005 && (int)app.btl_chr_agl[(int)app.btl_act_que_tbl[j]] != 0)
                     {
-                        draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[(int)app.btl_act_que_tbl[j]]] + 1, home_x_i + num + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
+                        draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[(int)app.btl_act_que_tbl[j]]] + 1, home_x_i + icon_x + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
                     }
                     else if ((app.monster_dat_tbl[(int)app.btl_act_que_tbl[j] - (int)app.btl_ply_max][KEY_DIR_7] & 8) != 0)
                     {
-                        draw_ptn_sub(app, 168, home_x_i + num + 11 + 10, enemy_x_i + 1 + 2 + 4, m, m, 0);
+                        draw_ptn_sub(app, 168, home_x_i + icon_x + 11 + 10, enemy_x_i + 1 + 2 + 4, m, m, 0);
                     }
                     else
                     {
-                        draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[(int)app.btl_act_que_tbl[j]]], home_x_i + num + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
+                        draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[(int)app.btl_act_que_tbl[j]]], home_x_i + icon_x + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
                     }
                     if ((app.btl_chr_flg[(int)app.btl_act_que_tbl[j]] & 4) != 0 && j != 0)
                     {
-                        draw_ptn(app, 151, home_x_i + num + 11 - 1, enemy_x_i + 1 - 1 + 4);
+                        draw_ptn(app, 151, home_x_i + icon_x + 11 - 1, enemy_x_i + 1 - 1 + 4);
                     }
                 }
             }
@@ -440,33 +440,33 @@ public partial class gameSystem
         // skipped once the head fighter has chosen a skill.
         if (app.btl_pha == 2 && app.com_set_selUse != -1 && (app.btl_chr_flg[(int)app.btl_act_que_tbl[0]] & 4) == 0)
         {
-            num = (419 + screen_ofx - 44) * (int)app.btl_act_que_time_cnt[app.com_set_selUse + (int)app.btl_ply_max] / icon_siz;
-            if (num > 419 + screen_ofx - 44)
+            icon_x = (419 + screen_ofx - 44) * (int)app.btl_act_que_time_cnt[app.com_set_selUse + (int)app.btl_ply_max] / icon_siz;
+            if (icon_x > 419 + screen_ofx - 44)
             {
-                num = 419 + screen_ofx - 44;
+                icon_x = 419 + screen_ofx - 44;
             }
             m = 100;
             if ((int)app.btl_mst_zoku[app.com_set_selUse] != 0)
             {
-                draw_ptn(app, 147 + (int)app.btl_mst_zoku[app.com_set_selUse] - 1, home_x_i + num + 11, enemy_x_i + 1 + 4);
+                draw_ptn(app, 147 + (int)app.btl_mst_zoku[app.com_set_selUse] - 1, home_x_i + icon_x + 11, enemy_x_i + 1 + 4);
             }
             else
             {
-                draw_ptn(app, 149, home_x_i + num + 11, enemy_x_i + 1 + 4);
+                draw_ptn(app, 149, home_x_i + icon_x + 11, enemy_x_i + 1 + 4);
             }
             
             if (app.btl_emy_no[app.com_set_selUse] >= 999 && app.btl_emy_no[app.com_set_selUse] < 1005 && (int)app.btl_chr_agl[app.com_set_selUse + (int)app.btl_ply_max] != 0)
             {
-                draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[app.com_set_selUse + (int)app.btl_ply_max]] + 1, home_x_i + num + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
+                draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[app.com_set_selUse + (int)app.btl_ply_max]] + 1, home_x_i + icon_x + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
             }
             else
             {
-                draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[app.com_set_selUse + (int)app.btl_ply_max]], home_x_i + num + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
+                draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[app.com_set_selUse + (int)app.btl_ply_max]], home_x_i + icon_x + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
             }
             // Blink: shown for 6 frames of every 12.
             if (app.sysTim % 12 < 6)
             {
-                draw_ptn(app, 152, home_x_i + num + 11 - 1, enemy_x_i + 1 - 1 + 4);
+                draw_ptn(app, 152, home_x_i + icon_x + 11 - 1, enemy_x_i + 1 - 1 + 4);
             }
         }
         else if (app.btl_pha == 7 || app.btl_pha == 6 || app.btl_pha == 4)
@@ -501,18 +501,18 @@ public partial class gameSystem
                     }
                     if (k < 4000)
                     {
-                        num = (419 + screen_ofx - 0x2c) * (int)app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[j]] / icon_siz;
-                        if (num > 419 + screen_ofx - 0x2c)
+                        icon_x = (419 + screen_ofx - 0x2c) * (int)app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[j]] / icon_siz;
+                        if (icon_x > 419 + screen_ofx - 0x2c)
                         {
-                            num = 419 + screen_ofx - 0x2c;
+                            icon_x = 419 + screen_ofx - 0x2c;
                         }
                         
                         if (app.btl_act_que_tbl[j] < app.btl_ply_max)
                         {
-                            draw_ptn(app, wac_ptn[(int)app.scr_hensu[269 + (int)app.btl_act_que_tbl[j]]], home_x_i + num + 11, enemy_x_i - 15);
+                            draw_ptn(app, wac_ptn[(int)app.scr_hensu[269 + (int)app.btl_act_que_tbl[j]]], home_x_i + icon_x + 11, enemy_x_i - 15);
                             if (app.sysTim % 12 < 6)
                             {
-                                draw_ptn(app, 152, home_x_i + num + 11 - 1, enemy_x_i - 15 - 1);
+                                draw_ptn(app, 152, home_x_i + icon_x + 11 - 1, enemy_x_i - 15 - 1);
                             }
                         }
                         else
@@ -520,28 +520,28 @@ public partial class gameSystem
                             m = 100;
                             if ((int)app.btl_mst_zoku[(int)app.btl_act_que_tbl[j] - (int)app.btl_ply_max] != 0)
                             {
-                                draw_ptn(app, 147 + (int)app.btl_mst_zoku[(int)app.btl_act_que_tbl[j] - (int)app.btl_ply_max] - 1, home_x_i + num + 11, enemy_x_i + 1 + 4);
+                                draw_ptn(app, 147 + (int)app.btl_mst_zoku[(int)app.btl_act_que_tbl[j] - (int)app.btl_ply_max] - 1, home_x_i + icon_x + 11, enemy_x_i + 1 + 4);
                             }
                             else
                             {
-                                draw_ptn(app, 149, home_x_i + num + 11, enemy_x_i + 1 + 4);
+                                draw_ptn(app, 149, home_x_i + icon_x + 11, enemy_x_i + 1 + 4);
                             }
                             
                             if (app.btl_emy_no[(int)app.btl_act_que_tbl[j] - (int)app.btl_ply_max] >= 999 && app.btl_emy_no[(int)app.btl_act_que_tbl[j] - (int)app.btl_ply_max] < 1005 && (int)app.btl_chr_agl[(int)app.btl_act_que_tbl[j]] != 0)
                             {
-                                draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[(int)app.btl_act_que_tbl[j]]] + 1, home_x_i + num + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
+                                draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[(int)app.btl_act_que_tbl[j]]] + 1, home_x_i + icon_x + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
                             }
                             else if ((app.monster_dat_tbl[(int)app.btl_act_que_tbl[j] - (int)app.btl_ply_max][KEY_DIR_7] & 8) != 0)
                             {
-                                draw_ptn_sub(app, 168, home_x_i + num + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
+                                draw_ptn_sub(app, 168, home_x_i + icon_x + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
                             }
                             else
                             {
-                                draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[(int)app.btl_act_que_tbl[j]]], home_x_i + num + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
+                                draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[(int)app.btl_act_que_tbl[j]]], home_x_i + icon_x + 11 + 6, enemy_x_i + 1 + 3 + 4, m, m, 0);
                             }
                             if (app.sysTim % 12 < 6)
                             {
-                                draw_ptn(app, 152, home_x_i + num + 11 - 1, enemy_x_i + 1 - 1 + 4);
+                                draw_ptn(app, 152, home_x_i + icon_x + 11 - 1, enemy_x_i + 1 - 1 + 4);
                             }
                         }
                     }
@@ -564,16 +564,16 @@ public partial class gameSystem
         int i;
 
         int work;
-        int num3;
+        int loop_cnt;
 
-        bool flag = false;
+        bool zero_flg = false;
         if (!app.act_chr_flg && !app.kakure_end_flg)
         {
-            num3 = 0;
+            loop_cnt = 0;
             while (true)
             {
-                flag = act_que_time_cnt_zero_chk(app);
-                if (!flag)
+                zero_flg = act_que_time_cnt_zero_chk(app);
+                if (!zero_flg)
                 {
                     i = 0;
                     while (i < app.btl_chr_max)
@@ -623,14 +623,14 @@ public partial class gameSystem
                 que_tbl_reset(app);
                 // Outside auto battle, one tick is taken per call. In auto battle the loop keeps
                 // ticking until someone's countdown reaches zero.
-                if (app.act_chr_flg || flag || !app.btl_auto_flg)
+                if (app.act_chr_flg || zero_flg || !app.btl_auto_flg)
                 {
                     break;
                 }
-                num3++;
+                loop_cnt++;
                 // Cap of 201 passes. If no countdown can reach zero, for instance when every speed
                 // works out to 0, act_chr_flg is forced so the loop cannot run forever.
-                if (num3 > 200)
+                if (loop_cnt > 200)
                 {
                     app.act_chr_flg = true;
                     break;
@@ -710,18 +710,18 @@ public partial class gameSystem
     }
 
     /// <summary>
-    /// Staggers the starting countdowns. num starts at the larger side count minus one and changes
+    /// Staggers the starting countdowns. cnt starts at the larger side count minus one and changes
     /// by one per fighter in queue order.
     /// </summary>
     private void act_time_ini(GameLib app, int mode, int add_rnd = 0)
     {
         int i;
-        int num = (int)app.btl_ply_max;
+        int cnt = (int)app.btl_ply_max;
         if (app.btl_ply_max < app.btl_emy_max)
         {
-            num = (int)app.btl_emy_max;
+            cnt = (int)app.btl_emy_max;
         }
-        num--;
+        cnt--;
         
         if (mode == 0)
         {
@@ -729,12 +729,12 @@ public partial class gameSystem
             {
                 if (app.btl_act_que_tbl[i] < app.btl_ply_max)
                 {
-                    // Scales by a whole percent, (W - step*num)*100/W, with W = 419 + screen_ofx -
-                    // 44. For example, W 375, step 25 and num 2 give 32500/375 = 86, so a
+                    // Scales by a whole percent, (W - step*cnt)*100/W, with W = 419 + screen_ofx -
+                    // 44. For example, W 375, step 25 and cnt 2 give 32500/375 = 86, so a
                     // countdown of 1000 becomes 860. The first fighter in queue order gets the
                     // largest cut.
-                    app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] = (short)((int)app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] * ((419 + screen_ofx - 44 - KEY_DIR_SC_DN * num) * 100 / (419 + screen_ofx - 44)) / 100);
-                    num--;
+                    app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] = (short)((int)app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] * ((419 + screen_ofx - 44 - KEY_DIR_SC_DN * cnt) * 100 / (419 + screen_ofx - 44)) / 100);
+                    cnt--;
                     if (add_rnd != 0)
                     {
                         // Optional jitter of 0 to 8 times KEY_DIR_6.
@@ -749,59 +749,59 @@ public partial class gameSystem
             {
                 if (app.btl_act_que_tbl[i] >= app.btl_ply_max)
                 {
-                    app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] = (short)((int)app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] * ((419 + screen_ofx - 44 - KEY_DIR_SC_DN * num) * 100 / (419 + screen_ofx - 44)) / 100);
+                    app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] = (short)((int)app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] * ((419 + screen_ofx - 44 - KEY_DIR_SC_DN * cnt) * 100 / (419 + screen_ofx - 44)) / 100);
                     if (add_rnd != 0)
                     {
                         // Enemy jitter is 140 times 1 to KEY_DIR_4, so it is never zero when
                         // add_rnd is set.
                         app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] += (short)(140 * ((int)srnd(app) % KEY_DIR_4 + 1));
                     }
-                    num--;
+                    cnt--;
                 }
             }
         }
         else if (mode == 2)
         {
-            num = 0;
+            cnt = 0;
             for (i = 0; i < (int)app.btl_chr_max; i++)
             {
                 if (app.btl_act_que_tbl[i] < app.btl_ply_max)
                 {
                     // Places the n-th hero in queue order KEY_DIR_SC_DN*n pixels along the bar,
                     // because icon_siz*step*n/W maps back to step*n. The first hero gets 0.
-                    app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] = (short)(app.btl_act_stn_time * KEY_DIR_ANA_ALL * (KEY_DIR_SC_DN * num) / (419 + screen_ofx - 44));
-                    num++;
+                    app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] = (short)(app.btl_act_stn_time * KEY_DIR_ANA_ALL * (KEY_DIR_SC_DN * cnt) / (419 + screen_ofx - 44));
+                    cnt++;
                 }
             }
-            num = (int)app.btl_emy_max - 1;
+            cnt = (int)app.btl_emy_max - 1;
             for (i = 0; i < (int)app.btl_chr_max; i++)
             {
                 if (app.btl_act_que_tbl[i] >= app.btl_ply_max)
                 {
-                    app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] = (short)((int)app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] * ((419 + screen_ofx - 44 - KEY_DIR_SC_DN * num) * 100 / (419 + screen_ofx - 44)) / 100);
-                    num--;
+                    app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] = (short)((int)app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] * ((419 + screen_ofx - 44 - KEY_DIR_SC_DN * cnt) * 100 / (419 + screen_ofx - 44)) / 100);
+                    cnt--;
                 }
             }
         }
         else if (mode == 3)
         {
             // Mirror of mode 2 with the enemies placed first.
-            num = 0;
+            cnt = 0;
             for (i = 0; i < (int)app.btl_chr_max; i++)
             {
                 if (app.btl_act_que_tbl[i] >= app.btl_ply_max)
                 {
-                    app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] = (short)(app.btl_act_stn_time * KEY_DIR_ANA_ALL * (KEY_DIR_SC_DN * num) / (419 + screen_ofx - 44));
-                    num++;
+                    app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] = (short)(app.btl_act_stn_time * KEY_DIR_ANA_ALL * (KEY_DIR_SC_DN * cnt) / (419 + screen_ofx - 44));
+                    cnt++;
                 }
             }
-            num = (int)app.btl_ply_max - 1;
+            cnt = (int)app.btl_ply_max - 1;
             for (i = 0; i < (int)app.btl_chr_max; i++)
             {
                 if (app.btl_act_que_tbl[i] < app.btl_ply_max)
                 {
-                    app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] = (short)((int)app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] * ((419 + screen_ofx - 44 - KEY_DIR_SC_DN * num) * 100 / (419 + screen_ofx - 44)) / 100);
-                    num--;
+                    app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] = (short)((int)app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i]] * ((419 + screen_ofx - 44 - KEY_DIR_SC_DN * cnt) * 100 / (419 + screen_ofx - 44)) / 100);
+                    cnt--;
                 }
             }
         }
