@@ -48,16 +48,16 @@ public partial class gameSystem
     /// </summary>
     private int cha_skill_master_chk(gameSystem.GameLib app, int cha, int skill_no)
     {
-        int num = 0;
+        int result = 0;
         for (int i = 0; i < 151; i++)
         {
             if (this.sint_bit_get(app, app.scr_hensu, 602 + cha * 15, 15, i + 1) != 0)
             {
-                num = 1;
+                result = 1;
                 break;
             }
         }
-        return num;
+        return result;
     }
 
     /// <summary>
@@ -133,15 +133,15 @@ public partial class gameSystem
     /// </summary>
     private int btl_damage_get(gameSystem.GameLib app, int use_idx, int target_idx, int mode)
     {
-        int num = app.btl_chr_def[target_idx] + app.btl_chr_def2[target_idx] + this.hinshi_param_get(app, target_idx, app.btl_chr_vit[target_idx]);
-        int num2 = app.btl_chr_mnd[use_idx] + app.btl_chr_mnd2[use_idx] + this.hinshi_param_get(app, use_idx, app.btl_chr_mnd[use_idx]);
-        int num3 = app.btl_chr_mdef[target_idx] + app.btl_chr_mdef2[target_idx] + this.hinshi_param_get(app, target_idx, app.btl_chr_mdef[target_idx]);
-        int num4 = 0;
-        int num5 = app.btl_chr_str[use_idx] + app.btl_chr_atk2[use_idx] + this.hinshi_param_get(app, use_idx, app.btl_chr_str2[use_idx]);
+        int def = app.btl_chr_def[target_idx] + app.btl_chr_def2[target_idx] + this.hinshi_param_get(app, target_idx, app.btl_chr_vit[target_idx]);
+        int mnd = app.btl_chr_mnd[use_idx] + app.btl_chr_mnd2[use_idx] + this.hinshi_param_get(app, use_idx, app.btl_chr_mnd[use_idx]);
+        int mdef = app.btl_chr_mdef[target_idx] + app.btl_chr_mdef2[target_idx] + this.hinshi_param_get(app, target_idx, app.btl_chr_mdef[target_idx]);
+        int dam = 0;
+        int atk = app.btl_chr_str[use_idx] + app.btl_chr_atk2[use_idx] + this.hinshi_param_get(app, use_idx, app.btl_chr_str2[use_idx]);
         // Slot 11 attacks with taihou_str instead of its own strength.
         if (use_idx == 11)
         {
-            num5 = app.taihou_str;
+            atk = app.taihou_str;
         }
         if (app.btl_com_dat == 9 || app.btl_com_dat == 2)
         {
@@ -166,34 +166,34 @@ public partial class gameSystem
             {
                 if (app.btl_com_dat == 1)
                 {
-                    num4 = this.soubi_kouka_chk(app, use_idx, 48);
-                    if (num4 != 0)
+                    dam = this.soubi_kouka_chk(app, use_idx, 48);
+                    if (dam != 0)
                     {
-                        return num4;
+                        return dam;
                     }
                 }
                 if (this.skill_data_tbl[app.skillIdxSta][8] == 79)
                 {
-                    num4 = (int)this.skill_data_tbl[app.skillIdxSta][7];
-                    return num4;
+                    dam = (int)this.skill_data_tbl[app.skillIdxSta][7];
+                    return dam;
                 }
                 if ((app.other_flg & 256) == 0 && !app.renkei_atk_clr_flg[use_idx] && !app.nor_atk_cri_flg[target_idx] && !app.atk_critical_flg)
                 {
-                    int num6 = 1;
+                    int hit = 1;
                     if (this.srnd(app) % 100 < 70)
                     {
                         app.attack_hit_flg = false;
-                        num6 = 0;
+                        hit = 0;
                     }
                     if (app.btl_com_dat == 1 && this.soubi_kouka_chk(app, use_idx, 67) != 0)
                     {
-                        num6 = 1;
+                        hit = 1;
                     }
-                    return num6;
+                    return hit;
                 }
                 // A critical hit on a negative-defence target falls through to the normal formula.
                 // It uses 100 as the divisor instead of the negative defence.
-                num = 100;
+                def = 100;
             }
         }
         else
@@ -202,13 +202,13 @@ public partial class gameSystem
             // value.
             if (app.btl_chr_def[target_idx] == -1 && this.soubi_kouka_chk(app, use_idx, 112) == 0 && !app.atk_critical_flg)
             {
-                int num7 = 1;
+                int hit = 1;
                 if (this.srnd(app) % 100 < 70)
                 {
                     app.attack_hit_flg = false;
-                    num7 = 0;
+                    hit = 0;
                 }
-                return num7;
+                return hit;
             }
         }
         if (this.skill_data_tbl[app.skillIdxSta][8] == 38)
@@ -217,15 +217,15 @@ public partial class gameSystem
             // escaping or when the target is a party member; otherwise the normal formula is used.
             if (app.btl_esc_flg || target_idx < app.btl_ply_max)
             {
-                int num8 = (int)this.skill_data_tbl[app.skillIdxSta][11];
-                int num9 = app.btl_chr_hp_write[target_idx];
-                num8 = num9 * num8 / 100;
-                num8 = this.damage_counter_stop(app, num8, 0);
+                int hp_dam = (int)this.skill_data_tbl[app.skillIdxSta][11];
+                int hp = app.btl_chr_hp_write[target_idx];
+                hp_dam = hp * hp_dam / 100;
+                hp_dam = this.damage_counter_stop(app, hp_dam, 0);
                 if ((app.btl_chr_flg[target_idx] & 1) != 0 && target_idx < app.btl_ply_max)
                 {
-                    num8 /= 2;
+                    hp_dam /= 2;
                 }
-                return num8;
+                return hp_dam;
             }
         }
         if (this.skill_data_tbl[app.skillIdxSta][8] == 51)
@@ -258,102 +258,102 @@ public partial class gameSystem
         {
             // Magic damage is (2 × mnd)² / mdef, so mnd 50 against mdef 100 gives 10000 / 100 =
             // 100.
-            num4 = num2 * 2 * (num2 * 2) / num3;
-            num4 = this.add_para_hosei_dam_get(app, use_idx, target_idx, num4, mode);
+            dam = mnd * 2 * (mnd * 2) / mdef;
+            dam = this.add_para_hosei_dam_get(app, use_idx, target_idx, dam, mode);
         }
         else
         {
             // Physical damage is atk² / def, so 60 against 90 gives 3600 / 90 = 40.
-            num4 = num5 * num5 / num;
-            num4 = this.add_para_hosei_dam_get(app, use_idx, target_idx, num4, mode);
+            dam = atk * atk / def;
+            dam = this.add_para_hosei_dam_get(app, use_idx, target_idx, dam, mode);
             if (use_idx < app.btl_ply_max)
             {
-                int num11 = app.scr_hensu[269 + use_idx];
+                int chr = app.scr_hensu[269 + use_idx];
                 // The slot is tested for being negative before item_dat_tbl is indexed. Because ||
                 // short-circuits, an empty slot never indexes the table with a negative value. Row
                 // reductions are skipped for item types 1 and 2 or when flg2 bit 1073741824 is
                 // set.
-                if (app.scr_hensu[514 + num11] < 0 || ((app.btl_chr_flg2[use_idx] & 1073741824) == 0 && this.item_dat_tbl[(int)app.scr_hensu[514 + num11]][1] != 1 && this.item_dat_tbl[(int)app.scr_hensu[514 + num11]][1] != 2))
+                if (app.scr_hensu[514 + chr] < 0 || ((app.btl_chr_flg2[use_idx] & 1073741824) == 0 && this.item_dat_tbl[(int)app.scr_hensu[514 + chr]][1] != 1 && this.item_dat_tbl[(int)app.scr_hensu[514 + chr]][1] != 2))
                 {
                     // Row reductions stack. 120 from attacker row 1 becomes 90, and then 60
                     // against a target in row 2.
                     if (app.btl_chr_pos[use_idx] == 1)
                     {
-                        num4 -= num4 / 4;
+                        dam -= dam / 4;
                     }
                     else
                     {
                         if (app.btl_chr_pos[use_idx] == 2)
                         {
-                            num4 -= num4 / 3;
+                            dam -= dam / 3;
                         }
                     }
                     if ((app.btl_chr_flg2[use_idx] & 4) == 0 && (app.btl_chr_flg2[target_idx] & 4) != 0)
                     {
                         // For non-negative values >> 2 matches / 4, so this removes a quarter.
-                        num4 -= num4 >> 2;
+                        dam -= dam >> 2;
                     }
                     if (app.btl_chr_pos[target_idx] == 2)
                     {
-                        num4 -= num4 / 3;
+                        dam -= dam / 3;
                     }
                     else
                     {
                         if (app.btl_chr_pos[target_idx] == 1)
                         {
-                            num4 -= num4 / 4;
+                            dam -= dam / 4;
                         }
                     }
                 }
                 if (target_idx < app.btl_ply_max)
                 {
                     // A party member hitting a party member does a quarter of the damage.
-                    num4 /= 4;
+                    dam /= 4;
                 }
             }
             else
             {
                 if (app.btl_chr_pos[use_idx] == 2)
                 {
-                    num4 -= num4 / 3;
+                    dam -= dam / 3;
                 }
                 else
                 {
                     if (app.btl_chr_pos[use_idx] == 1)
                     {
-                        num4 -= num4 / 4;
+                        dam -= dam / 4;
                     }
                 }
                 if (app.btl_chr_pos[target_idx] == 2)
                 {
-                    num4 -= num4 / 3;
+                    dam -= dam / 3;
                 }
                 else
                 {
                     if (app.btl_chr_pos[target_idx] == 1)
                     {
-                        num4 -= num4 / 4;
+                        dam -= dam / 4;
                     }
                 }
                 if ((app.btl_chr_flg2[use_idx] & 4) == 0 && (app.btl_chr_flg2[target_idx] & 4) != 0)
                 {
-                    num4 -= num4 >> 2;
+                    dam -= dam >> 2;
                 }
             }
         }
         // Elemental adjustment applies only to commands 9 and 2 or the magic mode.
         if (app.btl_com_dat == 9 || app.btl_com_dat == 2 || mode != 0)
         {
-            num4 = this.zoku_hosei_chk(app, use_idx, target_idx, num4, (int)this.skill_data_tbl[app.skillIdxSta][1]);
+            dam = this.zoku_hosei_chk(app, use_idx, target_idx, dam, (int)this.skill_data_tbl[app.skillIdxSta][1]);
         }
-        int num12;
+        int rnd;
         if ((app.other_flg & 256) != 0 || app.renkei_atk_clr_flg[use_idx] || app.nor_atk_cri_flg[target_idx] || app.atk_critical_flg)
         {
             // A critical adds 50% and then ±10%. 200 becomes 300, and srnd % 61 - 30 spreads it to
             // 270–330 when srnd is non-negative.
-            num4 += num4 / 2;
-            num12 = this.srnd(app) % (num4 / 10 * 2 + 1) - num4 / 10;
-            num4 += num12;
+            dam += dam / 2;
+            rnd = this.srnd(app) % (dam / 10 * 2 + 1) - dam / 10;
+            dam += rnd;
             // The critical damage popup is skipped for the listed skill kinds in column 3 and
             // column 2.
             if (this.skill_data_tbl[app.skillIdxSta][3] != 13 && this.skill_data_tbl[app.skillIdxSta][3] != 15 && this.skill_data_tbl[app.skillIdxSta][3] != 11 && this.skill_data_tbl[app.skillIdxSta][3] != 8 && this.skill_data_tbl[app.skillIdxSta][3] != 6 && this.skill_data_tbl[app.skillIdxSta][2] != 2 && this.skill_data_tbl[app.skillIdxSta][2] != 1)
@@ -364,16 +364,16 @@ public partial class gameSystem
         else
         {
             // Variance is ±10%: 100 gives srnd % 21 - 10, so 90–110.
-            num12 = this.srnd(app) % (num4 / 10 * 2 + 1) - num4 / 10;
-            num4 += num12;
+            rnd = this.srnd(app) % (dam / 10 * 2 + 1) - dam / 10;
+            dam += rnd;
         }
         // Same halving rule as the percent-of-HP skill: party targets with flg bit 1 take half.
         if ((app.btl_chr_flg[target_idx] & 1) != 0 && target_idx < app.btl_ply_max)
         {
-            num4 >>= 1;
+            dam >>= 1;
         }
-        num4 = this.damage_counter_stop(app, num4, 0);
-        return num4;
+        dam = this.damage_counter_stop(app, dam, 0);
+        return dam;
     }
 
     private int zoku_hosei_chk(gameSystem.GameLib app, int use_idx, int target_idx, int damage, int zoku)
@@ -387,12 +387,12 @@ public partial class gameSystem
     /// </summary>
     private int renkei_set(gameSystem.GameLib app, int tag)
     {
-        int num = 0;
-        int num2 = 0;
+        int cnt = 0;
+        int draw_cnt = 0;
         short other_flg = app.other_flg;
         sbyte atk_btl_wait = app.atk_btl_wait;
         // Each joiner starts 6 frames after the previous one: 6, 12, 18.
-        int num3 = 6;
+        int wait = 6;
         app.atk_btl_wait = 5;
         for (int i = 0; i < app.btl_ply_max; i++)
         {
@@ -414,26 +414,26 @@ public partial class gameSystem
                     app.renkei_atk_chr_idx[i] = (sbyte)tag;
                     if (app.attack_hit_flg && !app.btl_auto_flg_chg_chk_flg && app.sys_save[22] == 1 && !app.btl_auto_flg)
                     {
-                        Vector3 vector2 = GSYS.cobj_data_obj[9 + tag - app.btl_ply_max].transform.position;
+                        Vector3 tag_pos = GSYS.cobj_data_obj[9 + tag - app.btl_ply_max].transform.position;
                         Vector3 position = GSYS.cobj_data_obj[0 + app.scr_hensu[269 + i]].transform.position;
                         // Each visible joiner stands 0.7 further along z so sprites do not
                         // overlap.
-                        vector2.z += 0.7f * (float)(num2 + 1);
-                        vector2.x -= 1f + app.btl_chr_width[tag] * 105 / 100 / 200f;
+                        tag_pos.z += 0.7f * (float)(draw_cnt + 1);
+                        tag_pos.x -= 1f + app.btl_chr_width[tag] * 105 / 100 / 200f;
                         if (app.scr_hensu[317] == 999)
                         {
-                            vector2.y += 2f;
+                            tag_pos.y += 2f;
                         }
-                        this.btl_chr_trans_req_set(app, i, vector2, 10f, app.atk_btl_wait, 0 + num3);
-                        this.btl_chr_trans_req_set(app, i, position, 10f, app.atk_btl_wait, 30 + num3);
-                        num2++;
-                        app.battle_efe_idx = (short)this.btl_nor_atk_efe_set(app, i, tag + 1, num3);
+                        this.btl_chr_trans_req_set(app, i, tag_pos, 10f, app.atk_btl_wait, 0 + wait);
+                        this.btl_chr_trans_req_set(app, i, position, 10f, app.atk_btl_wait, 30 + wait);
+                        draw_cnt++;
+                        app.battle_efe_idx = (short)this.btl_nor_atk_efe_set(app, i, tag + 1, wait);
                     }
-                    this.btl_animation_req2(app, app.scr_hensu[269 + i], 11, 0f, 0, num3);
-                    this.btl_animation_req2(app, app.scr_hensu[269 + i], 12, 0f, 0, num3 + 3);
-                    this.btl_animation_req2(app, app.scr_hensu[269 + i], 0, 0f, 0, num3 + 10);
-                    num++;
-                    num3 += 6;
+                    this.btl_animation_req2(app, app.scr_hensu[269 + i], 11, 0f, 0, wait);
+                    this.btl_animation_req2(app, app.scr_hensu[269 + i], 12, 0f, 0, wait + 3);
+                    this.btl_animation_req2(app, app.scr_hensu[269 + i], 0, 0f, 0, wait + 10);
+                    cnt++;
+                    wait += 6;
                 }
             }
         }
@@ -442,7 +442,7 @@ public partial class gameSystem
         // here on a hit.
         app.other_flg = other_flg;
         app.attack_hit_flg = true;
-        if (num != 0)
+        if (cnt != 0)
         {
             // When anyone joined, the leading actor is also marked as part of the combo and keeps
             // its own critical state.
@@ -462,7 +462,7 @@ public partial class gameSystem
             app.other_flg &= -257;
         }
         app.atk_btl_wait = atk_btl_wait;
-        return num;
+        return cnt;
     }
 
     /// <summary>
@@ -471,24 +471,24 @@ public partial class gameSystem
     /// </summary>
     private void skl_critical_chk(gameSystem.GameLib app, int idx, int tag)
     {
-        int num = 3;
+        int cri = 3;
         app.atk_critical_flg = false;
         if (tag >= app.btl_ply_max)
         {
             if (idx < app.btl_ply_max)
             {
-                int num2 = this.get_wep_param_chk(app, app.scr_hensu[1694 + app.scr_hensu[269 + idx]], 24);
-                if (num2 != -1)
+                int wep = this.get_wep_param_chk(app, app.scr_hensu[1694 + app.scr_hensu[269 + idx]], 24);
+                if (wep != -1)
                 {
-                    num += num2;
+                    cri += wep;
                 }
-                int num3 = this.soubi_kouka_chk(app, idx, 152);
-                if (num3 != 0)
+                int kouka = this.soubi_kouka_chk(app, idx, 152);
+                if (kouka != 0)
                 {
-                    num += num3;
+                    cri += kouka;
                 }
             }
-            if (this.srnd(app) % 100 < num)
+            if (this.srnd(app) % 100 < cri)
             {
                 app.atk_critical_flg = true;
                 this.vib_time_set(app, 3);
@@ -502,33 +502,33 @@ public partial class gameSystem
     /// </summary>
     private void atk_hit_chk(gameSystem.GameLib app, int idx, int target, int mode)
     {
-        int num = 3;
-        int num2 = 2;
+        int cri = 3;
+        int miss = 2;
         if ((app.btl_chr_flg2[idx] & 536870912) != 0)
         {
             // flg2 bit 536870912 makes the critical roll certain.
-            num = 100;
+            cri = 100;
         }
         if (idx < app.btl_ply_max)
         {
-            int num3 = this.get_wep_param_chk(app, app.scr_hensu[1694 + app.scr_hensu[269 + idx]], 24);
-            if (num3 != -1)
+            int wep = this.get_wep_param_chk(app, app.scr_hensu[1694 + app.scr_hensu[269 + idx]], 24);
+            if (wep != -1)
             {
-                num += num3;
+                cri += wep;
             }
-            int num4 = this.soubi_kouka_chk(app, idx, 152);
-            if (num4 != 0)
+            int kouka = this.soubi_kouka_chk(app, idx, 152);
+            if (kouka != 0)
             {
-                num += num4;
+                cri += kouka;
             }
         }
         if ((app.btl_chr_flg2[target] & 134217728) != 0)
         {
-            num += this.soubi_kouka_chk(app, idx, 86);
+            cri += this.soubi_kouka_chk(app, idx, 86);
         }
         if (this.soubi_kouka_chk(app, idx, 67) != 0 || (app.btl_chr_flg3[idx] & 4194304) != 0)
         {
-            num2 = 0;
+            miss = 0;
         }
         app.other_flg &= -257;
         app.nor_atk_hit_flg[target] = false;
@@ -540,15 +540,15 @@ public partial class gameSystem
         {
             return;
         }
-        // Miss is rolled first, and critical is rolled only on a non-miss. With num2 2 and num 3,
+        // Miss is rolled first, and critical is rolled only on a non-miss. With miss 2 and cri 3,
         // the critical chance is 98% of 3%.
-        if (this.srnd(app) % 100 < num2)
+        if (this.srnd(app) % 100 < miss)
         {
             app.attack_hit_flg = false;
         }
         else
         {
-            if (this.srnd(app) % 100 < num)
+            if (this.srnd(app) % 100 < cri)
             {
                 app.other_flg |= 256;
             }
@@ -584,86 +584,86 @@ public partial class gameSystem
     /// </summary>
     private short target_reset(gameSystem.GameLib app, int idx, int mode)
     {
-        int num = 0;
-        int num2 = 0;
-        int num3 = 0;
-        int num4 = 5;
-        int num5 = num4 + 9;
+        int i = 0;
+        int max = 0;
+        int wk = 0;
+        int area = 5;
+        int area_max = area + 9;
         if (app.btl_chr_hp[idx] <= 0 || (app.btl_chr_flg[idx] & 16777216) != 0)
         {
-            num = app.btl_ply_max;
-            num2 = app.btl_chr_max;
+            i = app.btl_ply_max;
+            max = app.btl_chr_max;
             if (idx < app.btl_ply_max)
             {
-                num = 0;
-                num2 = app.btl_ply_max;
+                i = 0;
+                max = app.btl_ply_max;
             }
-            int num6 = num;
+            int sta_idx = i;
             // Mode 3 takes the first living fighter outside rows 1 and 2. If there is none, the
             // random pick below is used.
             if (mode == 3)
             {
-                while (num < num2)
+                while (i < max)
                 {
-                    if (app.btl_chr_hp[num] > 0 && (app.btl_chr_flg[num] & 16777216) == 0 && app.btl_chr_pos[num] != 2 && app.btl_chr_pos[num] != 1)
+                    if (app.btl_chr_hp[i] > 0 && (app.btl_chr_flg[i] & 16777216) == 0 && app.btl_chr_pos[i] != 2 && app.btl_chr_pos[i] != 1)
                     {
                         break;
                     }
-                    num++;
+                    i++;
                 }
-                if (num != num2)
+                if (i != max)
                 {
-                    return (short)num;
+                    return (short)i;
                 }
-                num = num6;
+                i = sta_idx;
             }
             if (mode == 0)
             {
                 idx = 0;
-                while (num < num2)
+                while (i < max)
                 {
-                    num3 = num;
-                    if (num6 == app.btl_ply_max)
+                    wk = i;
+                    if (sta_idx == app.btl_ply_max)
                     {
                         // On the enemy side the search goes through areas 5 to 13 and takes a
                         // fighter from the lowest area that has a living one.
                         while (true)
                         {
-                            num3 = num6;
-                            while (num3 < num2)
+                            wk = sta_idx;
+                            while (wk < max)
                             {
-                                if (num4 == app.btl_chr_area[num3] && app.btl_chr_hp[num3] > 0 && (app.btl_chr_flg[num3] & 16777216) == 0)
+                                if (area == app.btl_chr_area[wk] && app.btl_chr_hp[wk] > 0 && (app.btl_chr_flg[wk] & 16777216) == 0)
                                 {
                                     break;
                                 }
-                                num3++;
+                                wk++;
                             }
-                            if (num3 != num2)
+                            if (wk != max)
                             {
                                 break;
                             }
-                            num4++;
-                            if (num4 >= num5)
+                            area++;
+                            if (area >= area_max)
                             {
-                                if (num6 == app.btl_ply_max)
+                                if (sta_idx == app.btl_ply_max)
                                 {
-                                    num4 = 5;
+                                    area = 5;
                                 }
                                 else
                                 {
-                                    num4 = 0;
+                                    area = 0;
                                 }
-                                num3 = num6;
+                                wk = sta_idx;
                                 break;
                             }
                         }
                     }
-                    if (app.btl_chr_hp[num3] > 0 && (app.btl_chr_flg[num3] & 16777216) == 0)
+                    if (app.btl_chr_hp[wk] > 0 && (app.btl_chr_flg[wk] & 16777216) == 0)
                     {
-                        idx = num3;
+                        idx = wk;
                         break;
                     }
-                    num++;
+                    i++;
                 }
             }
             else
@@ -673,28 +673,28 @@ public partial class gameSystem
                 while (true)
                 {
                     idx = -1;
-                    num = num6;
-                    num3 = 0;
-                    while (num < num2)
+                    i = sta_idx;
+                    wk = 0;
+                    while (i < max)
                     {
-                        if (app.btl_chr_hp[num] > 0 && (app.btl_chr_flg[num] & 16777216) == 0)
+                        if (app.btl_chr_hp[i] > 0 && (app.btl_chr_flg[i] & 16777216) == 0)
                         {
-                            num3++;
+                            wk++;
                             if (this.srnd(app) % 100 < 50)
                             {
-                                idx = num;
+                                idx = i;
                                 break;
                             }
                         }
-                        num++;
+                        i++;
                     }
                     if (idx != -1)
                     {
                         break;
                     }
-                    if (num3 == 0)
+                    if (wk == 0)
                     {
-                        idx = num6;
+                        idx = sta_idx;
                         break;
                     }
                 }
@@ -709,7 +709,7 @@ public partial class gameSystem
     /// </summary>
     private void btl_que_tbl_set(gameSystem.GameLib app, int mode)
     {
-        int num = 0;
+        int i = 0;
         app.moji_time = 6;
         if (mode == 1)
         {
@@ -721,12 +721,12 @@ public partial class gameSystem
             this.act_time_ini(app, 2, 0);
             if (app.scr_hensu[317] != 999 && app.scr_hensu[317] != 999)
             {
-                for (num = (int)app.btl_ply_max; num < (int)app.btl_chr_max; num++)
+                for (i = (int)app.btl_ply_max; i < (int)app.btl_chr_max; i++)
                 {
-                    if (app.btl_emy_no[num - app.btl_ply_max] != 999)
+                    if (app.btl_emy_no[i - app.btl_ply_max] != 999)
                     {
-                        app.btl_chr_vector[num] = 1;
-                        this.M_postScale(9 + num - app.btl_ply_max, app.btl_chr_scale[num, 0] * -1f, app.btl_chr_scale[num, 1], app.btl_chr_scale[num, 2]);
+                        app.btl_chr_vector[i] = 1;
+                        this.M_postScale(9 + i - app.btl_ply_max, app.btl_chr_scale[i, 0] * -1f, app.btl_chr_scale[i, 1], app.btl_chr_scale[i, 2]);
                     }
                 }
                 return;
@@ -741,23 +741,23 @@ public partial class gameSystem
                 this.que_tbl_fset(app, 0, (int)app.btl_ply_max, (int)app.btl_emy_max);
                 app.btl_act_que_tbl[(int)app.btl_emy_max] = 0;
                 this.que_tbl_fset(app, (int)app.btl_emy_max, 0, (int)app.btl_ply_max);
-                num = 0;
-                while (num < (int)app.btl_ply_max)
+                i = 0;
+                while (i < (int)app.btl_ply_max)
                 {
-                    app.btl_chr_vector[num] = 1;
+                    app.btl_chr_vector[i] = 1;
                     // The party faces the other way and swaps rows: row 0 becomes 1, and any other
                     // row becomes 0.
-                    if (app.btl_chr_pos[num] == 0)
+                    if (app.btl_chr_pos[i] == 0)
                     {
-                        app.btl_chr_pos[num] = 1;
+                        app.btl_chr_pos[i] = 1;
                     }
                     else
                     {
-                        app.btl_chr_pos[num] = 0;
+                        app.btl_chr_pos[i] = 0;
                     }
-                    this.btl_chr_pos_reset(app, num, 0, (float)app.btl_chr_pos[num] * -0.35f, 1.495f, 1.495f, 1.495f);
-                    this.M_postScale(0 + app.scr_hensu[269 + num], app.btl_chr_scale[num, 0] * -1f, app.btl_chr_scale[num, 1], app.btl_chr_scale[num, 2]);
-                    num++;
+                    this.btl_chr_pos_reset(app, i, 0, (float)app.btl_chr_pos[i] * -0.35f, 1.495f, 1.495f, 1.495f);
+                    this.M_postScale(0 + app.scr_hensu[269 + i], app.btl_chr_scale[i, 0] * -1f, app.btl_chr_scale[i, 1], app.btl_chr_scale[i, 2]);
+                    i++;
                 }
                 this.act_time_ini(app, 3, 0);
                 return;
@@ -784,9 +784,9 @@ public partial class gameSystem
             int j;
             for (j = i - 1; j >= 0; j--)
             {
-                int num = app.btl_chr_agl[(int)app.btl_act_que_tbl[j + str_idx]];
-                int num2 = app.btl_chr_agl[i + min_idx];
-                if (num < num2)
+                int tbl_agl = app.btl_chr_agl[(int)app.btl_act_que_tbl[j + str_idx]];
+                int agl = app.btl_chr_agl[i + min_idx];
+                if (tbl_agl < agl)
                 {
                     // i - (i - (j + 1)) equals j + 1, so this shifts the slower entry one place
                     // right.
@@ -808,10 +808,10 @@ public partial class gameSystem
     private int dam_draw_req(gameSystem.GameLib app, int idx, int damage, int flg, int time, int wait)
     {
         // The damage source is the current actor, or Attack_Target when other_flg bit 8 is set.
-        int num = (int)app.btl_act_que_tbl[0];
+        int use_idx = (int)app.btl_act_que_tbl[0];
         if ((app.other_flg & 8) != 0)
         {
-            num = (int)app.Attack_Target;
+            use_idx = (int)app.Attack_Target;
         }
         if (damage < 0)
         {
@@ -831,15 +831,15 @@ public partial class gameSystem
                         // Reflect sends the damage back to the source through dam_draw_req_sub
                         // (kind 30 for flg 6, else 24), and the target takes 0. Flg 24, 7 and 30
                         // and source 11 are excluded.
-                        if ((app.btl_chr_flg2[idx] & 65536) != 0 && flg != 24 && flg != 7 && flg != 30 && num != 11)
+                        if ((app.btl_chr_flg2[idx] & 65536) != 0 && flg != 24 && flg != 7 && flg != 30 && use_idx != 11)
                         {
                             if (flg == 6)
                             {
-                                this.dam_draw_req_sub(app, num, damage, wait, 30);
+                                this.dam_draw_req_sub(app, use_idx, damage, wait, 30);
                             }
                             else
                             {
-                                this.dam_draw_req_sub(app, num, damage, wait, 24);
+                                this.dam_draw_req_sub(app, use_idx, damage, wait, 24);
                             }
                             damage = 0;
                         }
@@ -881,7 +881,7 @@ public partial class gameSystem
                                             {
                                                 if ((app.btl_chr_flg3[idx] & 32768) != 0)
                                                 {
-                                                    this.dam_draw_req_sub(app, num, damage, wait, 24);
+                                                    this.dam_draw_req_sub(app, use_idx, damage, wait, 24);
                                                     damage = 0;
                                                 }
                                                 if ((app.btl_chr_flg[idx] & 1048576) != 0)
@@ -925,11 +925,11 @@ public partial class gameSystem
                                     {
                                         if (flg == 6)
                                         {
-                                            this.dam_draw_req_sub(app, num, damage, wait, 30);
+                                            this.dam_draw_req_sub(app, use_idx, damage, wait, 30);
                                         }
                                         else
                                         {
-                                            this.dam_draw_req_sub(app, num, damage, wait, 24);
+                                            this.dam_draw_req_sub(app, use_idx, damage, wait, 24);
                                         }
                                         damage = 0;
                                     }
@@ -971,10 +971,10 @@ public partial class gameSystem
                             // Half the damage is queued as a separate heal on the same target, 6
                             // frames later. Damage -80 queues +40. The nested call has positive
                             // damage, so it takes the healing branch.
-                            int num2 = damage * -1 / 2;
-                            if (num2 > 0)
+                            int heal = damage * -1 / 2;
+                            if (heal > 0)
                             {
-                                this.dam_draw_req(app, idx, num2, 7, time, wait + 6);
+                                this.dam_draw_req(app, idx, heal, 7, time, wait + 6);
                             }
                         }
                     }
@@ -984,7 +984,7 @@ public partial class gameSystem
             {
                 if (flg == 0 || flg == 2 || flg == 6 || flg == 22)
                 {
-                    if ((app.btl_chr_flg3[num] & -2147483648) != 0)
+                    if ((app.btl_chr_flg3[use_idx] & -2147483648) != 0)
                     {
                         if (app.btl_com_dat == 1 || app.btl_com_dat == 9)
                         {
@@ -1012,12 +1012,12 @@ public partial class gameSystem
         {
             if (damage > 0)
             {
-                int num3 = this.soubi_kouka_chk(app, num, 128);
-                if (num3 != 0)
+                int heal_per = this.soubi_kouka_chk(app, use_idx, 128);
+                if (heal_per != 0)
                 {
                     // The source's effect 128 adds a percentage to healing, so 200 with 25 becomes
                     // 250.
-                    damage += damage * num3 / 100;
+                    damage += damage * heal_per / 100;
                 }
                 damage = this.damage_counter_stop(app, damage, 1);
                 if (flg != 8 && flg != 25 && flg != 27 && flg != 28 && flg != 29 && flg != 20 && flg != 1 && (app.btl_chr_flg2[idx] & 1048576) != 0)
@@ -1039,7 +1039,7 @@ public partial class gameSystem
                 app.req_dam_tbl[i][6] = app.req_dam_tbl[i][3];
                 app.req_dam_tbl[i][4] = (short)(wait + (int)app.btl_req_wait_time[idx]);
                 app.req_dam_tbl[i][5] = app.dam_draw_position;
-                app.req_dam_tbl[i][1] = (short)num;
+                app.req_dam_tbl[i][1] = (short)use_idx;
                 app.req_dam_tbl[i][7] = 0;
                 // In auto battle a non-negative wait becomes 0, and a negative one becomes half
                 // its magnitude, so -12 gives 6. Otherwise a negative wait just loses its sign.
@@ -1060,12 +1060,12 @@ public partial class gameSystem
                     {
                         app.req_dam_tbl[i][4] = (short)((int)app.req_dam_tbl[i][4] * -1);
                     }
-                    int num4 = this.damage_bunkai_set(app, i, damage);
+                    int keta = this.damage_bunkai_set(app, i, damage);
                     // Long results stretch display time by the returned value minus 2. A return of
                     // 5 adds 3 frames, and column 6 copies the new time.
-                    if (num4 >= 4)
+                    if (keta >= 4)
                     {
-                        app.req_dam_tbl[i][3] += (short)(num4 - 2);
+                        app.req_dam_tbl[i][3] += (short)(keta - 2);
                         app.req_dam_tbl[i][6] = app.req_dam_tbl[i][3];
                     }
                 }
