@@ -19,7 +19,7 @@ public partial class gameSystem
 		}
 		// The old slot must be read before btl_que_chr_del runs, because the walk below stops
 		// there at the latest.
-		int num = this.que_tbl_pos_get(app, idx);
+		int old_pos = this.que_tbl_pos_get(app, idx);
 		this.btl_que_chr_del(app, idx);
 		// Walks back from the last live slot (btl_chr_max minus btl_chr_death entries), shifting
 		// entries back one place. idx lands after every entry whose counter is not smaller than
@@ -27,7 +27,7 @@ public partial class gameSystem
 		// gives [B, C, A].
 		for (int i = app.btl_chr_max - app.btl_chr_death - 1; i >= 0; i--)
 		{
-			if (i == 0 || app.btl_act_que_time_cnt[idx] <= app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i - 1]] || i == num)
+			if (i == 0 || app.btl_act_que_time_cnt[idx] <= app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[i - 1]] || i == old_pos)
 			{
 				app.btl_act_que_tbl[i] = (short)idx;
 				break;
@@ -42,94 +42,94 @@ public partial class gameSystem
 	/// </summary>
 	private void rand_ijyou_set(gameSystem.GameLib app, int idx, int mode, int wait)
 	{
-		bool[] array = new bool[5];
-		for (int i = 0; i < array.Length; i++)
+		bool[] used_tbl = new bool[5];
+		for (int i = 0; i < used_tbl.Length; i++)
 		{
-			array[i] = false;
+			used_tbl[i] = false;
 		}
-		int num = 6;
-		int num2 = 1;
+		int rnd_max = 6;
+		int set_cnt = 1;
 		if (mode == 1)
 		{
-			num = 3;
+			rnd_max = 3;
 		}
 		else
 		{
 			if (mode == 2)
 			{
-				num = 4;
+				rnd_max = 4;
 			}
 			else
 			{
 				if (mode == 3)
 				{
-					num = 5;
-					num2 = 2;
+					rnd_max = 5;
+					set_cnt = 2;
 				}
 			}
 		}
-		int num3 = 0;
-		int num4 = idx;
+		int kind = 0;
+		int chr_idx = idx;
 		// Sets efe_pos once for all picks; every effect_request2 below reads it.
 		this.efe_pos_set(app, idx, 0);
-		for (int j = 0; j < num2; j++)
+		for (int j = 0; j < set_cnt; j++)
 		{
 			// Rerolls results already drawn, so mode 3 always gets two different outcomes.
 			do
 			{
-				num3 = this.srnd(app) % num;
+				kind = this.srnd(app) % rnd_max;
 			}
-			while (array[num3]);
+			while (used_tbl[kind]);
 			// Cleared first because btl_status_set raises it only when the status lands; the
 			// counter and effect follow only on a hit.
 			app.attack_hit_flg = false;
-			if (num3 == 0)
+			if (kind == 0)
 			{
-				this.btl_status_set(app, num4, 10, 100);
+				this.btl_status_set(app, chr_idx, 10, 100);
 				if (app.attack_hit_flg)
 				{
-					this.stat_counter_set(app, num4, 2, 5, 5);
-					this.effect_request2(gameSystem.KEY_DIR_SC_UP, (int)app.efe_pos[0], (int)app.efe_pos[1], (int)app.efe_pos[2], num4 + 1, wait, this.btl_efe_size_get(app, num4), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
+					this.stat_counter_set(app, chr_idx, 2, 5, 5);
+					this.effect_request2(gameSystem.KEY_DIR_SC_UP, (int)app.efe_pos[0], (int)app.efe_pos[1], (int)app.efe_pos[2], chr_idx + 1, wait, this.btl_efe_size_get(app, chr_idx), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
 				}
 			}
 			else
 			{
-				if (num3 == 1)
+				if (kind == 1)
 				{
-					this.btl_status_set(app, num4, 11, 100);
+					this.btl_status_set(app, chr_idx, 11, 100);
 					if (app.attack_hit_flg)
 					{
-						this.stat_counter_set(app, num4, 4, 5, 5);
-						app.btl_chr_flg[num4] |= 262144;
-						this.effect_request2(gameSystem.KEY_DIR_SC_DN, (int)app.efe_pos[0], (int)app.efe_pos[1], (int)app.efe_pos[2], num4 + 1, wait, this.btl_efe_size_get(app, num4), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
+						this.stat_counter_set(app, chr_idx, 4, 5, 5);
+						app.btl_chr_flg[chr_idx] |= 262144;
+						this.effect_request2(gameSystem.KEY_DIR_SC_DN, (int)app.efe_pos[0], (int)app.efe_pos[1], (int)app.efe_pos[2], chr_idx + 1, wait, this.btl_efe_size_get(app, chr_idx), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
 					}
 				}
 				else
 				{
-					if (num3 == 2)
+					if (kind == 2)
 					{
-						this.btl_status_set(app, num4, 9, 100);
+						this.btl_status_set(app, chr_idx, 9, 100);
 						if (app.attack_hit_flg)
 						{
-							this.stat_counter_set(app, num4, 1, 5, 5);
-							this.effect_request2(11, (int)app.efe_pos[0], (int)app.efe_pos[1], (int)app.efe_pos[2], num4 + 1, wait, this.btl_efe_size_get(app, num4), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
+							this.stat_counter_set(app, chr_idx, 1, 5, 5);
+							this.effect_request2(11, (int)app.efe_pos[0], (int)app.efe_pos[1], (int)app.efe_pos[2], chr_idx + 1, wait, this.btl_efe_size_get(app, chr_idx), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
 						}
 					}
 					else
 					{
-						if (num3 == 3)
+						if (kind == 3)
 						{
-							this.btl_status_set(app, num4, gameSystem.KEY_DIR_1, 100);
+							this.btl_status_set(app, chr_idx, gameSystem.KEY_DIR_1, 100);
 							if (app.attack_hit_flg)
 							{
-								this.stat_counter_set(app, num4, gameSystem.KEY_DIR_24, 5, 5);
-								this.effect_request2(gameSystem.KEY_DIR_1, (int)app.efe_pos[0], (int)app.efe_pos[1], (int)app.efe_pos[2], num4 + 1, wait, this.btl_efe_size_get(app, num4), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
+								this.stat_counter_set(app, chr_idx, gameSystem.KEY_DIR_24, 5, 5);
+								this.effect_request2(gameSystem.KEY_DIR_1, (int)app.efe_pos[0], (int)app.efe_pos[1], (int)app.efe_pos[2], chr_idx + 1, wait, this.btl_efe_size_get(app, chr_idx), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
 							}
 						}
 					}
 				}
 			}
-			array[num3] = true;
+			used_tbl[kind] = true;
 		}
 	}
 	/// <summary>
@@ -198,26 +198,26 @@ public partial class gameSystem
 	private void btl_msg_log_draw(gameSystem.GameLib app)
 	{
 		int moji = 0;
-		int num2 = 80;
+		int x = 80;
 		if (app.btl_msg_log_time != 0 || app.btl_msg_log_time2 != 0)
 		{
 			// The band is one KEY_DIR_12 tall per visible line.
-			int num4 = 0;
+			int height = 0;
 			if (app.btl_msg_log_time != 0)
 			{
-				num4 += gameSystem.KEY_DIR_12;
+				height += gameSystem.KEY_DIR_12;
 			}
 			if (app.btl_msg_log_time2 != 0)
 			{
-				num4 += gameSystem.KEY_DIR_12;
+				height += gameSystem.KEY_DIR_12;
 			}
 			// req_col2 is saved and put back around the fills so their colour does not carry into
 			// later drawing.
 			Color color = this.req_col2;
 			// Three strips 80, 620 and 80 wide, covering x 80 to 860.
-			this.fillRectGradationRGB(num2, 158 - this.screen_ofy, 80, num4, 0, 0, 0, 75, 1);
-			this.fillRectGradationRGB(num2 + 80, 158 - this.screen_ofy, 620, num4, 0, 0, 75, 75, 1);
-			this.fillRectGradationRGB(num2 + 80 + 620, 158 - this.screen_ofy, 80, num4, 0, 0, 75, 0, 1);
+			this.fillRectGradationRGB(x, 158 - this.screen_ofy, 80, height, 0, 0, 0, 75, 1);
+			this.fillRectGradationRGB(x + 80, 158 - this.screen_ofy, 620, height, 0, 0, 75, 75, 1);
+			this.fillRectGradationRGB(x + 80 + 620, 158 - this.screen_ofy, 80, height, 0, 0, 75, 0, 1);
 			this.req_col2 = color;
 		}
 		this.setFont(0, gameSystem.KEY_DIR_9);
@@ -228,20 +228,20 @@ public partial class gameSystem
 			{
 				moji = 6;
 			}
-			int num5 = 0;
-			this._code_drawString2(app, app.btl_msg_log_tbl, 480, 158 - this.screen_ofy + 1 + num5, moji, 1, 0);
+			int add_y = 0;
+			this._code_drawString2(app, app.btl_msg_log_tbl, 480, 158 - this.screen_ofy + 1 + add_y, moji, 1, 0);
 		}
 		if (app.btl_msg_log_time2 != 0)
 		{
-			int num5 = 0;
+			int add_y = 0;
 			// The second line moves down by KEY_DIR_8 only when the first is shown; otherwise it
 			// takes the first line's place.
 			if (app.btl_msg_log_time != 0)
 			{
-				num5 = gameSystem.KEY_DIR_8;
+				add_y = gameSystem.KEY_DIR_8;
 			}
 			moji = 0;
-			this._code_drawString2(app, app.btl_msg_log_tbl2, 480, 158 - this.screen_ofy + 1 + num5, 0, 1, 0);
+			this._code_drawString2(app, app.btl_msg_log_tbl2, 480, 158 - this.screen_ofy + 1 + add_y, 0, 1, 0);
 		}
 		this.setFont(0, gameSystem.KEY_DIR_10);
 	}
@@ -271,14 +271,14 @@ public partial class gameSystem
 		result = app.btl_ply_max;
 		for (int i = 5; i < gameSystem.KEY_DIR_4; i++)
 		{
-			int num = this.area_emy_idx_get(app, i);
-			if (num != -1 && (app.btl_chr_flg[num] & 131072) == 0)
+			int emy_idx = this.area_emy_idx_get(app, i);
+			if (emy_idx != -1 && (app.btl_chr_flg[emy_idx] & 131072) == 0)
 			{
-				if ((hp_chk_mode == 0 && app.btl_chr_hp[num] > 0) || (hp_chk_mode == 1 && app.btl_chr_hp[num] <= 0))
+				if ((hp_chk_mode == 0 && app.btl_chr_hp[emy_idx] > 0) || (hp_chk_mode == 1 && app.btl_chr_hp[emy_idx] <= 0))
 				{
-					if (forward_chk_flg == 0 || app.btl_chr_pos[num] == 0)
+					if (forward_chk_flg == 0 || app.btl_chr_pos[emy_idx] == 0)
 					{
-						result = num;
+						result = emy_idx;
 						break;
 					}
 				}
@@ -296,7 +296,7 @@ public partial class gameSystem
 	/// </summary>
 	private void fast_tag_set_sub(gameSystem.GameLib app, int mode, int sel_mode, int target)
 	{
-		int num = 0;
+		int chr = 0;
 		this.btl_target_reset(app);
 		app.area_check = 0;
 		if (mode == 0)
@@ -312,13 +312,13 @@ public partial class gameSystem
 						app.selUse = (sbyte)app.btl_act_que_tbl[0];
 						break;
 					}
-					if (num >= 0 && (app.btl_chr_flg[num] & 17301504) == 0)
+					if (chr >= 0 && (app.btl_chr_flg[chr] & 17301504) == 0)
 					{
 						if (app.btl_com_dat == 3)
 						{
 							if (this.item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == gameSystem.KEY_DIR_31 || this.item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == 79)
 							{
-								app.selUse = num;
+								app.selUse = chr;
 								break;
 							}
 						}
@@ -327,44 +327,44 @@ public partial class gameSystem
 						// same as the ones at the marking step below.
 						if ((app.btl_com_dat == 3 && (this.item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == gameSystem.KEY_DIR_19 || this.item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == gameSystem.KEY_DIR_20)) || ((app.btl_com_dat == 2 || app.btl_com_dat == 10) && this.skill_data_tbl[app.skillIdxSta][8] == gameSystem.KEY_DIR_8))
 						{
-							if (app.btl_chr_hp[num] <= 0 && (app.btl_chr_flg[num] & 524288) == 0)
+							if (app.btl_chr_hp[chr] <= 0 && (app.btl_chr_flg[chr] & 524288) == 0)
 							{
-								app.selUse = num;
+								app.selUse = chr;
 								break;
 							}
 						}
-						else if (app.btl_chr_hp[num] > 0)
+						else if (app.btl_chr_hp[chr] > 0)
 						{
 							// Kinds 4, 5 and 6 accept only members at pos 0.
 							if (target == 4 || target == 6 || target == 5)
 							{
-								if (app.btl_chr_pos[num] == 0)
+								if (app.btl_chr_pos[chr] == 0)
 								{
-									app.selUse = num;
+									app.selUse = chr;
 									break;
 								}
 							}
 							else
 							{
-								app.selUse = num;
+								app.selUse = chr;
 								break;
 							}
 						}
 					}
-					num++;
+					chr++;
 					// If the walk finds nothing, a second pass takes the first living, unflagged
 					// member. If that also fails, selUse keeps its earlier value.
-					if (num >= app.btl_ply_max)
+					if (chr >= app.btl_ply_max)
 					{
-						num = 0;
-						while (num < app.btl_ply_max)
+						chr = 0;
+						while (chr < app.btl_ply_max)
 						{
-							if (app.btl_chr_hp[num] > 0 && (app.btl_chr_flg[num] & 17301504) == 0)
+							if (app.btl_chr_hp[chr] > 0 && (app.btl_chr_flg[chr] & 17301504) == 0)
 							{
-								app.selUse = num;
+								app.selUse = chr;
 								break;
 							}
-							num++;
+							chr++;
 						}
 						break;
 					}
@@ -532,8 +532,8 @@ public partial class gameSystem
 		}
 		if (app.btl_pha == 7 || app.btl_pha == 23 || app.btl_pha == 2 || (app.btl_pha == 6 && this.skill_data_tbl[app.skillIdxSta][11] != -2 && this.skill_data_tbl[app.skillIdxSta][3] != 2) || (app.btl_pha == 4 && (app.btl_moji_flg & 2048) != 0))
 		{
-			int num = this.pos_x_get(app, idx, (int)app.btl_chr_down_x[idx]);
-			int num2 = this.pos_y_get(app, idx, (int)app.btl_chr_down_y[idx]);
+			int x = this.pos_x_get(app, idx, (int)app.btl_chr_down_x[idx]);
+			int y = this.pos_y_get(app, idx, (int)app.btl_chr_down_y[idx]);
 			app.Attack_Target = (sbyte)idx;
 			if (app.btl_pha == 7 || app.btl_pha == 23 || app.btl_pha == 6 || app.btl_pha == 2)
 			{
@@ -544,50 +544,50 @@ public partial class gameSystem
 				}
 				if (idx < app.btl_ply_max)
 				{
-					num2 = num2 - (int)app.btl_chr_height[idx] - 90;
+					y = y - (int)app.btl_chr_height[idx] - 90;
 				}
 				else
 				{
 					// This box math matches emy_hp_bar_draw. Example: scale 2.0, width 100, table
 					// offset 20 gives width 100 + 20 + 0.5 × 120 = 180, with x pulled left by 25.
-					num = (int)(app.btl_chr_down_x[idx] - (int)(app.btl_chr_width[idx] >> 1) * this.emy_draw_rate_get(app, idx) / 100 + (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][0]);
-					num2 = (int)(app.btl_chr_down_y[idx] - (int)app.btl_chr_height[idx] * this.emy_draw_rate_get(app, idx) / 100 + (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][1] + 20);
-					int num3 = (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][2];
-					int num4;
+					x = (int)(app.btl_chr_down_x[idx] - (int)(app.btl_chr_width[idx] >> 1) * this.emy_draw_rate_get(app, idx) / 100 + (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][0]);
+					y = (int)(app.btl_chr_down_y[idx] - (int)app.btl_chr_height[idx] * this.emy_draw_rate_get(app, idx) / 100 + (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][1] + 20);
+					int add_w = (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][2];
+					int w;
 					if (app.btl_chr_scale[idx, 0] <= 1.5f)
 					{
-						num2 -= (int)(app.btl_chr_pos_ofsz[idx] * 90f);
-						num4 = (int)app.btl_chr_width[idx] + num3;
+						y -= (int)(app.btl_chr_pos_ofsz[idx] * 90f);
+						w = (int)app.btl_chr_width[idx] + add_w;
 					}
 					else
 					{
 						if ((app.btl_chr_flg2[idx] & 4194304) != 0)
 						{
-							num2 += (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][4];
+							y += (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][4];
 						}
 						if (app.big_emy_flg && (app.monster_dat_tbl[idx - app.btl_ply_max][gameSystem.KEY_DIR_7] & 4096) != 0)
 						{
-							num2 -= gameSystem.KEY_DIR_26;
+							y -= gameSystem.KEY_DIR_26;
 						}
-						num -= (int)((app.btl_chr_scale[idx, 0] - 1.5f) * (float)app.btl_chr_width[idx]) / 2;
-						num2 -= (int)((app.btl_chr_scale[idx, 1] - 1.5f) * (float)app.btl_chr_height[idx]) / 2 - (int)(app.btl_chr_pos_ofsz[idx] * 90f);
-						num4 = (int)app.btl_chr_width[idx] + num3 + (int)((app.btl_chr_scale[idx, 0] - 1.5f) * (float)(app.btl_chr_width[idx] + num3));
+						x -= (int)((app.btl_chr_scale[idx, 0] - 1.5f) * (float)app.btl_chr_width[idx]) / 2;
+						y -= (int)((app.btl_chr_scale[idx, 1] - 1.5f) * (float)app.btl_chr_height[idx]) / 2 - (int)(app.btl_chr_pos_ofsz[idx] * 90f);
+						w = (int)app.btl_chr_width[idx] + add_w + (int)((app.btl_chr_scale[idx, 0] - 1.5f) * (float)(app.btl_chr_width[idx] + add_w));
 					}
-					num += num4 / 2;
-					if (num2 < 146)
+					x += w / 2;
+					if (y < 146)
 					{
-						num2 = 146;
+						y = 146;
 					}
-					num2 -= 90;
+					y -= 90;
 				}
-				if (num2 < 69)
+				if (y < 69)
 				{
-					num2 = 69;
+					y = 69;
 				}
-				this.draw_ptn_sub(app, 243, num - gameSystem.KEY_DIR_3, num2 + gameSystem.KEY_DIR_16 + (int)app.curTim2, 100, 100, 0);
+				this.draw_ptn_sub(app, 243, x - gameSystem.KEY_DIR_3, y + gameSystem.KEY_DIR_16 + (int)app.curTim2, 100, 100, 0);
 			}
-			float num5 = 1f;
-			this.g3d_col_set_chr(app, idx, app.btl_chr_col[idx, 0] * num5, app.btl_chr_col[idx, 1] * num5, app.btl_chr_col[idx, 2] * num5, app.btl_chr_alpha_now[idx], 0);
+			float rate = 1f;
+			this.g3d_col_set_chr(app, idx, app.btl_chr_col[idx, 0] * rate, app.btl_chr_col[idx, 1] * rate, app.btl_chr_col[idx, 2] * rate, app.btl_chr_alpha_now[idx], 0);
 		}
 		if (idx < app.btl_ply_max)
 		{
@@ -624,45 +624,45 @@ public partial class gameSystem
 	/// </summary>
 	private void emy_hp_bar_draw(gameSystem.GameLib app, int idx)
 	{
-		int num2 = app.btl_chr_down_x[idx] - (int)(app.btl_chr_width[idx] >> 1) * this.emy_draw_rate_get(app, idx) / 100 + this.shared_data.btl_scr_ofs_x + (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][0];
-		int num3 = app.btl_chr_down_y[idx] - (int)app.btl_chr_height[idx] * this.emy_draw_rate_get(app, idx) / 100 + (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][1] + 20;
-		int num4 = (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][2];
-		int num5;
+		int x = app.btl_chr_down_x[idx] - (int)(app.btl_chr_width[idx] >> 1) * this.emy_draw_rate_get(app, idx) / 100 + this.shared_data.btl_scr_ofs_x + (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][0];
+		int y = app.btl_chr_down_y[idx] - (int)app.btl_chr_height[idx] * this.emy_draw_rate_get(app, idx) / 100 + (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][1] + 20;
+		int add_w = (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][2];
+		int w;
 		if (app.btl_chr_scale[idx, 0] <= 1.5f)
 		{
-			num3 -= (int)(app.btl_chr_pos_ofsz[idx] * 90f);
-			num5 = (int)app.btl_chr_width[idx] + num4;
+			y -= (int)(app.btl_chr_pos_ofsz[idx] * 90f);
+			w = (int)app.btl_chr_width[idx] + add_w;
 		}
 		else
 		{
 			if ((app.btl_chr_flg2[idx] & 4194304) != 0)
 			{
-				num3 += (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][4];
+				y += (int)this.btl_mon_tap_aera_ofs_tbl[(int)app.btl_chr_img_no[idx]][4];
 			}
 			if (app.big_emy_flg && (app.monster_dat_tbl[idx - app.btl_ply_max][gameSystem.KEY_DIR_7] & 4096) != 0)
 			{
-				num3 -= gameSystem.KEY_DIR_26;
+				y -= gameSystem.KEY_DIR_26;
 			}
-			num2 -= (int)((app.btl_chr_scale[idx, 0] - 1.5f) * (float)app.btl_chr_width[idx]) / 2;
-			num3 -= (int)((app.btl_chr_scale[idx, 1] - 1.5f) * (float)app.btl_chr_height[idx]) / 2 - (int)(app.btl_chr_pos_ofsz[idx] * 90f);
-			num5 = (int)app.btl_chr_width[idx] + num4 + (int)((app.btl_chr_scale[idx, 0] - 1.5f) * (float)(app.btl_chr_width[idx] + num4));
+			x -= (int)((app.btl_chr_scale[idx, 0] - 1.5f) * (float)app.btl_chr_width[idx]) / 2;
+			y -= (int)((app.btl_chr_scale[idx, 1] - 1.5f) * (float)app.btl_chr_height[idx]) / 2 - (int)(app.btl_chr_pos_ofsz[idx] * 90f);
+			w = (int)app.btl_chr_width[idx] + add_w + (int)((app.btl_chr_scale[idx, 0] - 1.5f) * (float)(app.btl_chr_width[idx] + add_w));
 		}
-		num2 += num5 / 2 - gameSystem.KEY_DIR_ANA_ALL4;
-		if (num3 < 146)
+		x += w / 2 - gameSystem.KEY_DIR_ANA_ALL4;
+		if (y < 146)
 		{
-			num3 = 146;
+			y = 146;
 		}
 		// With either flag set and no bcombo_ply_flg, the bar is drawn at 0 instead of
 		// btl_chr_hp_write.
 		if (((app.btl_chr_flg2[idx] & 2097152) != 0 || (app.btl_chr_flg[idx] & 131072) != 0) && !app.bcombo_ply_flg)
 		{
-			this.stat_emy_hp_draw(app, 0, (int)app.btl_chr_hp_max[idx], (int)app.btl_mst_zoku[idx - app.btl_ply_max], num2, num3, idx);
+			this.stat_emy_hp_draw(app, 0, (int)app.btl_chr_hp_max[idx], (int)app.btl_mst_zoku[idx - app.btl_ply_max], x, y, idx);
 		}
 		else
 		{
-			this.stat_emy_hp_draw(app, (int)app.btl_chr_hp_write[idx], (int)app.btl_chr_hp_max[idx], (int)app.btl_mst_zoku[idx - app.btl_ply_max], num2, num3, idx);
+			this.stat_emy_hp_draw(app, (int)app.btl_chr_hp_write[idx], (int)app.btl_chr_hp_max[idx], (int)app.btl_mst_zoku[idx - app.btl_ply_max], x, y, idx);
 		}
-		this.btl_stat_ptn_draw(app, idx, num2 + 65, num3 + gameSystem.KEY_DIR_SC_DN, app.btl_chr_stat[idx]);
+		this.btl_stat_ptn_draw(app, idx, x + 65, y + gameSystem.KEY_DIR_SC_DN, app.btl_chr_stat[idx]);
 	}
 	private void btl_skl_motion_reset(gameSystem.GameLib app)
 	{
@@ -732,7 +732,7 @@ public partial class gameSystem
 		int result = -1;
 		// emy_skill_chg_model holds (skill, model) pairs. The first match wins, -1 means none, and
 		// an odd trailing entry is ignored.
-		for (int num = this.emy_skill_chg_model.Length / 2, i = 0; i < num; i++)
+		for (int cnt = this.emy_skill_chg_model.Length / 2, i = 0; i < cnt; i++)
 		{
 			if ((int)this.emy_skill_chg_model[i * 2] == skl_no)
 			{
