@@ -10,15 +10,15 @@ public partial class gameSystem
 	/// </summary>
 	private void btl_monster_map_chk(gameSystem.GameLib app, int chk_map_no = -1)
 	{
-		int num2;
-		int num3 = 0;
-		int[] array2 = new int[100];
-		int[] array3 = new int[100];
-		int[] array4 = new int[100];
-		int num5 = 0;
-		bool flag = false;
+		int idx;
+		int other_cnt = 0;
+		int[] other_mon = new int[100];
+		int[] other_grp = new int[100];
+		int[] other_home = new int[100];
+		int set_mode = 0;
+		bool life_flg = false;
 		this.map_to_scr_init();
-		bool flag2 = true;
+		bool btl_no_set = true;
 		if (chk_map_no == -2)
 		{
 			if (this.monster_life_tbl != null)
@@ -26,7 +26,7 @@ public partial class gameSystem
 				return;
 			}
 			chk_map_no = -1;
-			flag = true;
+			life_flg = true;
 			this.monster_life_tbl = null;
 			this.monster_life_tbl = new short[this.monster_dat_tbl2.GetLength(0)];
 			this.monster_life_cnt_tbl = new short[this.monster_dat_tbl2.GetLength(0)];
@@ -39,92 +39,92 @@ public partial class gameSystem
 		}
 		else if (chk_map_no != -1 && chk_map_no < 0)
 		{
-			flag2 = false;
+			btl_no_set = false;
 			chk_map_no *= -1;
 		}
 		this.map_set_monster_tbl_cnt = 0;
-		int num7;
-		int num8;
+		int map_st;
+		int map_ed;
 		if (chk_map_no == -1)
 		{
 			// A full scan starts at map 2, so maps 0 and 1 are never scanned.
-			num7 = 2;
-			num8 = gameSystem.map_ptn_file_tbl.GetLength(0);
-			num5 = 0;
+			map_st = 2;
+			map_ed = gameSystem.map_ptn_file_tbl.GetLength(0);
+			set_mode = 0;
 		}
 		else
 		{
-			num7 = chk_map_no;
-			num8 = chk_map_no + 1;
-			num5 = 1;
+			map_st = chk_map_no;
+			map_ed = chk_map_no + 1;
+			set_mode = 1;
 		}
-		for (int j = num7; j < num8; j++)
+		for (int j = map_st; j < map_ed; j++)
 		{
-			int num9 = this.map_idx_get(app, j, 0);
-			if (flag2)
+			int map_no = this.map_idx_get(app, j, 0);
+			if (btl_no_set)
 			{
-				this.get_btl_no_setting_monster(app, -num9);
+				this.get_btl_no_setting_monster(app, -map_no);
 			}
-			num3 = 0;
-			int num10 = 0;
-			int num11 = 0;
-			int num12 = 0;
-			int num13 = 0;
-			int num14 = this.map_data_read(app, 5, num9, app.any_buff);
+			other_cnt = 0;
+			int ofs_x = 0;
+			int map_w = 0;
+			int map_h = 0;
+			int ofs_y = 0;
+			int len = this.map_data_read(app, 5, map_no, app.any_buff);
 			// A map with 4 bytes or fewer of data is skipped.
-			if (num14 > 4)
+			if (len > 4)
 			{
-				if (num14 > 0)
+				if (len > 0)
 				{
 					// Column count from bytes 0-1 and row count from bytes 2-3, each a low byte
 					// plus a high byte times SYS_KEY_BUTTON_ON.
-					num11 = (short)((app.any_buff[0] & 255) + (app.any_buff[1] & 255) * SYS_KEY_BUTTON_ON);
-					num12 = (short)((app.any_buff[2] & 255) + (app.any_buff[3] & 255) * SYS_KEY_BUTTON_ON);
+					map_w = (short)((app.any_buff[0] & 255) + (app.any_buff[1] & 255) * SYS_KEY_BUTTON_ON);
+					map_h = (short)((app.any_buff[2] & 255) + (app.any_buff[3] & 255) * SYS_KEY_BUTTON_ON);
 				}
 				int k = 4;
 				// Both loops also stop at the end of the read data, so a short buffer ends the
 				// scan early.
-				for (int num15 = num13; k < num14 && num15 < num12 + num13; num15++)
+				for (int y = ofs_y; k < len && y < map_h + ofs_y; y++)
 				{
-					for (int num16 = num10; k < num14 && num16 < num11 + num10; num16++)
+					for (int x = ofs_x; k < len && x < map_w + ofs_x; x++)
 					{
-						int num17 = (int)(app.any_buff[k++] & 255) & 255;
+						int map_grp = (int)(app.any_buff[k++] & 255) & 255;
 						// 255 marks a cell with no group; group ids beyond the table are skipped.
-						if (num17 != 255)
+						if (map_grp != 255)
 						{
-							if (num17 >= this.map_monster_group_tbl.Length)
+							if (map_grp >= this.map_monster_group_tbl.Length)
 							{
 								continue;
 							}
-							for (int l = 0; l < this.map_monster_group_tbl[num17].Length; l++)
+							for (int l = 0; l < this.map_monster_group_tbl[map_grp].Length; l++)
 							{
-								int num18 = this.map_monster_group_tbl[num17][l];
-								if (num18 != -1)
+								int grp = this.map_monster_group_tbl[map_grp][l];
+								if (grp != -1)
 								{
 									// A group has at most four members; -1 is an empty member.
 									for (int m = 0; m < 4; m++)
 									{
-										if (m >= this.monster_group_tbl[num18].Length)
+										if (m >= this.monster_group_tbl[grp].Length)
 										{
 											break;
 										}
-										int num19 = this.monster_group_tbl[num18][m];
-										if (num19 != -1)
+										int mon = this.monster_group_tbl[grp][m];
+										if (mon != -1)
 										{
-											if (flag)
+											if (life_flg)
 											{
-												if (num19 < this.monster_dat_tbl2.GetLength(0))
+												if (mon < this.monster_dat_tbl2.GetLength(0))
 												{
 													this.monster_life_all_cnt++;
-													this.monster_life_cnt_tbl[num19]++;
-													if (this.monster_life_tbl[num19] == -1)
+													this.monster_life_cnt_tbl[mon]++;
+													if (this.monster_life_tbl[mon] == -1)
 													{
 														// A monster whose home value (column 5) is in this
 														// list gets 1000 plus its home map index instead of
 														// a screen number. Values of 1000 or more mark the
 														// entry so the check at 155 leaves it alone, and the
 														// loop at 250 subtracts the 1000 again.
-														int[] array5 = new int[]
+														int[] home_tbl = new int[]
 														{
 															2,
 															5,
@@ -142,93 +142,93 @@ public partial class gameSystem
 															KEY_DIR_30,
 															KEY_DIR_29
 														};
-														if (this.monster_dat_tbl2[num19][5] == -1)
+														if (this.monster_dat_tbl2[mon][5] == -1)
 														{
-															this.monster_life_tbl[num19] = (short)this.map_to_scr(num9);
+															this.monster_life_tbl[mon] = (short)this.map_to_scr(map_no);
 														}
 														else
 														{
-															int num20 = 0;
-															while (num20 < array5.Length)
+															int home_idx = 0;
+															while (home_idx < home_tbl.Length)
 															{
-																if (this.monster_dat_tbl2[num19][5] == array5[num20])
+																if (this.monster_dat_tbl2[mon][5] == home_tbl[home_idx])
 																{
 																	// 10000 ends the search and flags a match; after ++
 																	// it is still at least 10000.
-																	num20 = 10000;
+																	home_idx = 10000;
 																}
-																num20++;
+																home_idx++;
 															}
-															if (num20 >= 10000)
+															if (home_idx >= 10000)
 															{
-																this.monster_life_tbl[num19] = (short)(1000 + (short)this.map_idx_get(app, this.monster_dat_tbl2[num19][5], 0));
+																this.monster_life_tbl[mon] = (short)(1000 + (short)this.map_idx_get(app, this.monster_dat_tbl2[mon][5], 0));
 															}
 															else
 															{
-																this.monster_life_tbl[num19] = (short)this.map_to_scr(num9);
+																this.monster_life_tbl[mon] = (short)this.map_to_scr(map_no);
 															}
 														}
 													}
-													else if (this.scr_map_chg_tbl[this.map_idx_get(app, this.monster_dat_tbl2[num19][5], 0)] == num9 && this.monster_life_tbl[num19] < 1000)
+													else if (this.scr_map_chg_tbl[this.map_idx_get(app, this.monster_dat_tbl2[mon][5], 0)] == map_no && this.monster_life_tbl[mon] < 1000)
 													{
-														this.monster_life_tbl[num19] = (short)this.map_to_scr(num9);
+														this.monster_life_tbl[mon] = (short)this.map_to_scr(map_no);
 													}
 												}
 											}
-											else if (num5 != 0)
+											else if (set_mode != 0)
 											{
 												// Keeps each monster id once, in first-seen order.
-												for (num2 = 0; num2 < this.map_set_monster_tbl_cnt; num2++)
+												for (idx = 0; idx < this.map_set_monster_tbl_cnt; idx++)
 												{
-													if (this.map_set_monster_tbl[num2] == num19)
+													if (this.map_set_monster_tbl[idx] == mon)
 													{
 														break;
 													}
 												}
-												if (num2 >= this.map_set_monster_tbl_cnt)
+												if (idx >= this.map_set_monster_tbl_cnt)
 												{
-													this.map_set_monster_tbl[this.map_set_monster_tbl_cnt] = num19;
+													this.map_set_monster_tbl[this.map_set_monster_tbl_cnt] = mon;
 													this.map_set_monster_tbl_cnt++;
 												}
 											}
-											else if (this.map_idx_get(app, this.monster_dat_tbl2[num19][5], 0) != num9)
+											else if (this.map_idx_get(app, this.monster_dat_tbl2[mon][5], 0) != map_no)
 											{
-												for (num2 = 0; num2 < num3; num2++)
+												for (idx = 0; idx < other_cnt; idx++)
 												{
-													if (array2[num2] == num19)
+													if (other_mon[idx] == mon)
 													{
 														break;
 													}
 												}
-												if (num2 >= num3)
+												if (idx >= other_cnt)
 												{
-													if (this.map_atr_file_table.Length < this.map_idx_get(app, this.monster_dat_tbl2[num19][5], 0))
+													if (this.map_atr_file_table.Length < this.map_idx_get(app, this.monster_dat_tbl2[mon][5], 0))
 													{
 														continue;
 													}
-													if (this.monster_dat_tbl2[num19][5] == -1)
+													if (this.monster_dat_tbl2[mon][5] == -1)
 													{
-														array2[num3] = num19;
-														array3[num3] = num17;
-														array4[num3] = this.monster_dat_tbl2[num19][5];
-														num3++;
+														other_mon[other_cnt] = mon;
+														other_grp[other_cnt] = map_grp;
+														other_home[other_cnt] = this.monster_dat_tbl2[mon][5];
+														other_cnt++;
 													}
-													else if (this.map_atr_file_table[num9][0] != this.map_atr_file_table[this.map_idx_get(app, this.monster_dat_tbl2[num19][5], 0)][0])
+													else if (this.map_atr_file_table[map_no][0] != this.map_atr_file_table[this.map_idx_get(app, this.monster_dat_tbl2[mon][5], 0)][0])
 													{
-														int num21 = 0;
-														for (int n = 0; num21 == 0 && n < this.map_not_set_monster_tbl_cnt; n++)
+														int found = 0;
+														for (int n = 0; found == 0 && n < this.map_not_set_monster_tbl_cnt; n++)
 														{
-															if (this.map_not_set_monster_tbl[n] == num19)
+															if (this.map_not_set_monster_tbl[n] == mon)
 															{
-																num21 = 1;
+																found = 1;
 															}
 														}
-														if (num21 == 0)
+														if (found == 0)
 														{
-															array2[num3] = num19;
-															array3[num3] = num17;
-															array4[num3] = this.monster_dat_tbl2[num19][5];
-															num3++;
+															other_mon[other_cnt] = mon;
+															other_grp[other_cnt] = map_grp;
+															other_home[other_cnt] = this.monster_dat_tbl2[mon][5];
+															other_cnt++;
 														}
 													}
 												}
@@ -241,64 +241,64 @@ public partial class gameSystem
 					}
 				}
 			}
-				if (flag && j == num8 - 1)
+				if (life_flg && j == map_ed - 1)
 				{
-					int num22 = this.monster_dat_tbl2.GetLength(0);
+					int mon_max = this.monster_dat_tbl2.GetLength(0);
 					if (this.monster_life_all_cnt > 0)
 					{
-						for (num9 = 0; num9 < num22; num9++)
+						for (map_no = 0; map_no < mon_max; map_no++)
 						{
 							// The count is masked to 16 bits, so a value that wrapped negative
 							// still counts as positive. It is then rounded up to hundreds, e.g.
 							// 250 becomes 3 and then rises to 10 by the band rule below.
-							this.monster_life_cnt_tbl[num9] = (short)(((int)(this.monster_life_cnt_tbl[num9] & ushort.MaxValue) + 99) / 100);
-							if (this.monster_life_cnt_tbl[num9] > 0 && this.monster_life_cnt_tbl[num9] < 10)
+							this.monster_life_cnt_tbl[map_no] = (short)(((int)(this.monster_life_cnt_tbl[map_no] & ushort.MaxValue) + 99) / 100);
+							if (this.monster_life_cnt_tbl[map_no] > 0 && this.monster_life_cnt_tbl[map_no] < 10)
 							{
-								this.monster_life_cnt_tbl[num9] = 10;
+								this.monster_life_cnt_tbl[map_no] = 10;
 							}
-							else if (this.monster_life_cnt_tbl[num9] > 0 && this.monster_life_cnt_tbl[num9] < KEY_DIR_16)
+							else if (this.monster_life_cnt_tbl[map_no] > 0 && this.monster_life_cnt_tbl[map_no] < KEY_DIR_16)
 							{
-								this.monster_life_cnt_tbl[num9] = (short)KEY_DIR_6;
+								this.monster_life_cnt_tbl[map_no] = (short)KEY_DIR_6;
 							}
 							else
 							{
-								this.monster_life_cnt_tbl[num9] = (short)KEY_DIR_16;
+								this.monster_life_cnt_tbl[map_no] = (short)KEY_DIR_16;
 							}
 						}
 					}
 				}
-				if (flag && j == num8 - 1)
+				if (life_flg && j == map_ed - 1)
 				{
-					for (num9 = 0; num9 < this.monster_life_tbl.GetLength(0); num9++)
+					for (map_no = 0; map_no < this.monster_life_tbl.GetLength(0); map_no++)
 					{
-						if (this.monster_life_tbl[num9] >= 1000)
+						if (this.monster_life_tbl[map_no] >= 1000)
 						{
-							this.monster_life_tbl[num9] = (short)((int)this.monster_life_tbl[num9] - 1000);
+							this.monster_life_tbl[map_no] = (short)((int)this.monster_life_tbl[map_no] - 1000);
 						}
 					}
 				}
 		}
 	}
 
-	private gameSystem.SetumeiWinTbl getSetumeiWinTbl(int num)
+	private gameSystem.SetumeiWinTbl getSetumeiWinTbl(int tbl_no)
 	{
 		gameSystem.SetumeiWinTbl result = null;
 		gameSystem.SetumeiWinTbl[] jpnSetumeiWinTbl = this.JpnSetumeiWinTbl;
 		// Out-of-range numbers give null instead of throwing.
-		if (num >= 0 && num < jpnSetumeiWinTbl.Length)
+		if (tbl_no >= 0 && tbl_no < jpnSetumeiWinTbl.Length)
 		{
-			result = jpnSetumeiWinTbl[num];
+			result = jpnSetumeiWinTbl[tbl_no];
 		}
 		return result;
 	}
 
-	private gameSystem.SetumeiWinTbl cloneSetumeiTbl(int num)
+	private gameSystem.SetumeiWinTbl cloneSetumeiTbl(int tbl_no)
 	{
 		gameSystem.SetumeiWinTbl result = null;
 		gameSystem.SetumeiWinTbl[] jpnSetumeiWinTbl = this.JpnSetumeiWinTbl;
-		if (num >= 0 && num < jpnSetumeiWinTbl.Length)
+		if (tbl_no >= 0 && tbl_no < jpnSetumeiWinTbl.Length)
 		{
-			result = jpnSetumeiWinTbl[num].CloneWinTbl();
+			result = jpnSetumeiWinTbl[tbl_no].CloneWinTbl();
 		}
 		return result;
 	}
@@ -318,31 +318,31 @@ public partial class gameSystem
 		}
 	}
 
-	private gameSystem.SetumeiWinCtrl getClassSetumeiWinCtrl(gameSystem.GameLib app, int num, bool make)
+	private gameSystem.SetumeiWinCtrl getClassSetumeiWinCtrl(gameSystem.GameLib app, int tbl_no, bool make)
 	{
-		int num2 = -1;
+		int slot = -1;
 		for (int i = 0; i < 2; i++)
 		{
 			gameSystem.SetumeiWinCtrl setumeiWinCtrl = this.workSetumeiWinCtrl[i];
 			if (setumeiWinCtrl != null)
 			{
 				// With make, the first free slot (num -1) is remembered, but a slot already
-				// holding num wins. Without make only an exact match is returned, or null.
-				if (make && num2 == -1 && setumeiWinCtrl.num == -1)
+				// holding tbl_no wins. Without make only an exact match is returned, or null.
+				if (make && slot == -1 && setumeiWinCtrl.num == -1)
 				{
-					num2 = i;
+					slot = i;
 				}
-				else if (setumeiWinCtrl.num == num)
+				else if (setumeiWinCtrl.num == tbl_no)
 				{
-					num2 = i;
+					slot = i;
 					break;
 				}
 			}
 		}
 		gameSystem.SetumeiWinCtrl result = null;
-		if (num2 != -1)
+		if (slot != -1)
 		{
-			result = this.workSetumeiWinCtrl[num2];
+			result = this.workSetumeiWinCtrl[slot];
 		}
 		return result;
 	}
@@ -361,9 +361,9 @@ public partial class gameSystem
 		}
 	}
 
-	private void clearSetumeiWinCtrl(gameSystem.GameLib app, int num)
+	private void clearSetumeiWinCtrl(gameSystem.GameLib app, int tbl_no)
 	{
-		gameSystem.SetumeiWinCtrl classSetumeiWinCtrl = this.getClassSetumeiWinCtrl(app, num, false);
+		gameSystem.SetumeiWinCtrl classSetumeiWinCtrl = this.getClassSetumeiWinCtrl(app, tbl_no, false);
 		if (classSetumeiWinCtrl != null)
 		{
 			classSetumeiWinCtrl.clear();
@@ -377,14 +377,14 @@ public partial class gameSystem
 			gameSystem.SetumeiWinCtrl setumeiWinCtrl = this.workSetumeiWinCtrl[i];
 			if (setumeiWinCtrl != null)
 			{
-				bool flag = false;
+				bool clr = false;
 				int type = setumeiWinCtrl.type;
 				// Only type 0 windows are cleared here.
 				if (type == 0)
 				{
-					flag = true;
+					clr = true;
 				}
-				if (flag)
+				if (clr)
 				{
 					setumeiWinCtrl.clear();
 				}
@@ -411,24 +411,24 @@ public partial class gameSystem
 		this.battle_get_item = this.cloneSetumeiTbl(item_tbl_no);
 		this.result_battle_get_item = null;
 		this.result_battle_get_item = new gameSystem.SetumeiWinTbl();
-		int num = 0;
+		int cnt = 0;
 		// Each of the 8 entries wins when srnd % 100 is below its odds, so odds of 30 win for 30
 		// of the 100 remainders. Winners are packed at the front with odds 100; the remaining
 		// slots get odds 0.
 		for (int i = 0; i < 8; i++)
 		{
-			int num2 = this.battle_get_item.rnd[i];
-			if (num2 > 0 && this.srnd(app) % 100 < num2)
+			int odds = this.battle_get_item.rnd[i];
+			if (odds > 0 && this.srnd(app) % 100 < odds)
 			{
-				this.result_battle_get_item.rnd[num] = 100;
-				this.result_battle_get_item.item[num] = this.battle_get_item.item[i];
-				num++;
+				this.result_battle_get_item.rnd[cnt] = 100;
+				this.result_battle_get_item.item[cnt] = this.battle_get_item.item[i];
+				cnt++;
 			}
 		}
-		while (num < 8)
+		while (cnt < 8)
 		{
-			this.result_battle_get_item.rnd[num] = 0;
-			num++;
+			this.result_battle_get_item.rnd[cnt] = 0;
+			cnt++;
 		}
 	}
 
@@ -439,8 +439,8 @@ public partial class gameSystem
 	{
 		for (int i = 0; i < 8; i++)
 		{
-			int num = this.result_battle_get_item.rnd[i];
-			if (num > 0)
+			int odds = this.result_battle_get_item.rnd[i];
+			if (odds > 0)
 			{
 				this.item_chk(app, this.result_battle_get_item.item[i], 1);
 			}
@@ -452,8 +452,8 @@ public partial class gameSystem
 		gameSystem.SetumeiWinTbl setumeiWinTbl = this.getSetumeiWinTbl(wCtrl.num);
 		if (setumeiWinTbl != null)
 		{
-			int num = this.font_size;
-			string[] array = this.item_nam_tbl;
+			int old_font = this.font_size;
+			string[] nam_tbl = this.item_nam_tbl;
 			int x = wCtrl.x;
 			int y = wCtrl.y;
 			int width = wCtrl.w;
@@ -461,63 +461,63 @@ public partial class gameSystem
 			this.window_draw(app, x, y, width, height, 1, 5, 100);
 			this.setFont(0, wCtrl.fsize - 4);
 			this.__setColor(app, wCtrl.tcol);
-			int num2 = wCtrl.tofy;
-			int num3 = wCtrl.tady;
+			int ofy = wCtrl.tofy;
+			int ady = wCtrl.tady;
 			for (int i = 0; i < setumeiWinTbl.title.Length; i++)
 			{
-				this.drawString_sub(app, setumeiWinTbl.title[i], x + width / 2, y + num2, 1);
-				num2 += num3;
+				this.drawString_sub(app, setumeiWinTbl.title[i], x + width / 2, y + ofy, 1);
+				ofy += ady;
 			}
 			this.setFont(0, wCtrl.fsize - 8);
 			this.__setColor(app, wCtrl.fcol);
-			num2 = wCtrl.iofy;
-			num3 = wCtrl.iady;
+			ofy = wCtrl.iofy;
+			ady = wCtrl.iady;
 			for (int j = 0; j < setumeiWinTbl.item.Length; j++)
 			{
-				int num5 = setumeiWinTbl.item[j];
+				int item_no = setumeiWinTbl.item[j];
 				// Only ids 0..699 with positive odds are listed, so skipped entries leave no gap.
 				// Odds print right-aligned in three places, e.g. "  5%".
-				if (num5 >= 0 && num5 < 700 && setumeiWinTbl.rnd[j] > 0)
+				if (item_no >= 0 && item_no < 700 && setumeiWinTbl.rnd[j] > 0)
 				{
 					string str = string.Format("{0,3}%", setumeiWinTbl.rnd[j]);
 					int str_width = this.get_str_width(str);
-					this.drawString_sub(app, array[num5], x + KEY_DIR_12, y + num2, 0);
-					this.drawString_sub(app, str, x + width - (str_width + KEY_DIR_12), y + num2, 0);
-					num2 += num3;
+					this.drawString_sub(app, nam_tbl[item_no], x + KEY_DIR_12, y + ofy, 0);
+					this.drawString_sub(app, str, x + width - (str_width + KEY_DIR_12), y + ofy, 0);
+					ofy += ady;
 				}
 			}
 			// The caller's font size is restored.
-			this.setFont(0, num);
+			this.setFont(0, old_font);
 		}
 	}
 
 	private int getScrSelWakuX()
 	{
-		int num = -this.screen_ofx;
+		int waku_x = -this.screen_ofx;
 		if (this.workSetumeiWinCtrl != null && this.workSetumeiWinCtrl.Length >= 2)
 		{
 			gameSystem.SetumeiWinCtrl setumeiWinCtrl = this.workSetumeiWinCtrl[0];
-			if (setumeiWinCtrl != null && setumeiWinCtrl.num != -1 && num < setumeiWinCtrl.x + setumeiWinCtrl.w)
+			if (setumeiWinCtrl != null && setumeiWinCtrl.num != -1 && waku_x < setumeiWinCtrl.x + setumeiWinCtrl.w)
 			{
-				num = setumeiWinCtrl.x + setumeiWinCtrl.w;
+				waku_x = setumeiWinCtrl.x + setumeiWinCtrl.w;
 			}
 		}
-		return num;
+		return waku_x;
 	}
 
 	private int getScrSelWakuW()
 	{
-		int num = this.screen_width;
+		int waku_w = this.screen_width;
 		if (this.workSetumeiWinCtrl != null && this.workSetumeiWinCtrl.Length >= 2)
 		{
 			gameSystem.SetumeiWinCtrl setumeiWinCtrl = this.workSetumeiWinCtrl[1];
 			if (setumeiWinCtrl != null && setumeiWinCtrl.num != -1)
 			{
 				int scrSelWakuX = this.getScrSelWakuX();
-				num = setumeiWinCtrl.x - scrSelWakuX;
+				waku_w = setumeiWinCtrl.x - scrSelWakuX;
 			}
 		}
-		return num;
+		return waku_w;
 	}
 
 	private void initBustupPosition(gameSystem.GameLib app)
@@ -546,26 +546,26 @@ public partial class gameSystem
 		{
 			// Remembers the other side for the next newcomer: pos 1 gives 2, pos 2 gives 1, pos 3
 			// gives 2. Only positive positions change it.
-			int num = 1 + (pos - 1 + 1) % 2;
-			this.updateBustupPosion = num;
+			int next_pos = 1 + (pos - 1 + 1) % 2;
+			this.updateBustupPosion = next_pos;
 		}
 	}
 
 	private int getUpdateBustupPosition(gameSystem.GameLib app, int chrNum)
 	{
-		int num;
+		int pos;
 		if (this.charBusupPosion[chrNum] != -1)
 		{
-			num = this.charBusupPosion[chrNum];
+			pos = this.charBusupPosion[chrNum];
 		}
 		else
 		{
 			// Without a remembered position, a character takes the pending alternate or 2 and
 			// keeps it.
-			num = ((this.updateBustupPosion <= 0) ? 2 : this.updateBustupPosion);
-			this.setUpdateBustupPosition(app, chrNum, num);
+			pos = ((this.updateBustupPosion <= 0) ? 2 : this.updateBustupPosion);
+			this.setUpdateBustupPosition(app, chrNum, pos);
 		}
-		return num;
+		return pos;
 	}
 
 	/// <summary>
@@ -573,86 +573,86 @@ public partial class gameSystem
 	/// </summary>
 	private bool isUseCharBustupPosition(int chrNum, int pos)
 	{
-		bool flag = false;
+		bool can_use = false;
 		if (this.charBusupPosion[chrNum] == pos)
 		{
-			flag = true;
+			can_use = true;
 		}
 		else
 		{
-			flag = true;
+			can_use = true;
 			for (int i = 0; i < this.charBusupPosion.Length; i++)
 			{
 				if (this.charBusupPosion[i] == pos)
 				{
-					flag = false;
+					can_use = false;
 					break;
 				}
 			}
 		}
-		return flag;
+		return can_use;
 	}
 
 	private int getBustupPosition(gameSystem.GameLib app, int chrNum, bool make)
 	{
-		int num = -1;
-		int num3;
-		int num4;
-		num3 = (num4 = -1);
-		// The scan runs from the highest slot down to 1, so slot 0 is never used. num4 is the
-		// highest empty slot and num3 the highest empty slot no other character has claimed. A
+		int pos = -1;
+		int free_pos;
+		int empty_pos;
+		free_pos = (empty_pos = -1);
+		// The scan runs from the highest slot down to 1, so slot 0 is never used. empty_pos is the
+		// highest empty slot and free_pos the highest empty slot no other character has claimed. A
 		// slot already showing chrNum is returned at once.
 		for (int i = app.bupImg.Length - 1; i >= 1; i--)
 		{
-			if (num4 == -1 && app.bupImg[i] == 0)
+			if (empty_pos == -1 && app.bupImg[i] == 0)
 			{
-				num4 = i;
+				empty_pos = i;
 			}
-			if (num3 == -1 && app.bupImg[i] == 0)
+			if (free_pos == -1 && app.bupImg[i] == 0)
 			{
 				if (this.isUseCharBustupPosition(chrNum, i))
 				{
-					num3 = i;
+					free_pos = i;
 				}
 			}
 			else if ((int)app.bupImg[i] == chrNum)
 			{
-				num = i;
+				pos = i;
 				break;
 			}
 		}
 		// Fallback order: the character's remembered position while an unclaimed empty slot
 		// exists, then that unclaimed slot, then any empty slot, then the alternating default.
-		if (make && num == -1)
+		if (make && pos == -1)
 		{
-			if (num3 != -1)
+			if (free_pos != -1)
 			{
 				if (this.charBusupPosion[chrNum] != -1)
 				{
-					num = this.charBusupPosion[chrNum];
+					pos = this.charBusupPosion[chrNum];
 				}
 				else
 				{
-					num = num3;
-					this.setUpdateBustupPosition(app, chrNum, num);
+					pos = free_pos;
+					this.setUpdateBustupPosition(app, chrNum, pos);
 				}
 			}
-			else if (num4 != -1)
+			else if (empty_pos != -1)
 			{
-				num = num4;
-				this.setUpdateBustupPosition(app, chrNum, num);
+				pos = empty_pos;
+				this.setUpdateBustupPosition(app, chrNum, pos);
 			}
 			else
 			{
-				num = this.getUpdateBustupPosition(app, chrNum);
+				pos = this.getUpdateBustupPosition(app, chrNum);
 			}
 		}
-		return num;
+		return pos;
 	}
 
 	private void changeBustupPosition(gameSystem.GameLib app, string str, int idx, ref int pos, ref int chr)
 	{
-		int[] array = new int[]
+		int[] ofs_tbl = new int[]
 		{
 			0,
 			4,
@@ -686,11 +686,11 @@ public partial class gameSystem
 		}
 		else
 		{
-			// Letters other than 'w' add an offset that wraps modulo the three array entries to
+			// Letters other than 'w' add an offset that wraps modulo the three ofs_tbl entries to
 			// the allocated position.
-			int num = (int)(c - KEY_ALL_WORK_IDX) % array.Length;
+			int ofs = (int)(c - KEY_ALL_WORK_IDX) % ofs_tbl.Length;
 			pos = this.getBustupPosition(app, chr, true);
-			pos += num;
+			pos += ofs;
 		}
 	}
 
@@ -767,31 +767,31 @@ public partial class gameSystem
 
 	private void makeItemNumTbxTbl(gameSystem.GameLib app)
 	{
-		int num = 0;
-		int num2 = (int)app.scr_hensu[KEY_DIR_1] & 65535;
+		int cnt = 0;
+		int code_idx = (int)app.scr_hensu[KEY_DIR_1] & 65535;
 		while (true)
 		{
 			// Walks the script from the 16-bit start in scr_hensu, stopping at the 254 terminator.
 			// Entries past USER_KEY_BUTTON_MAX are dropped but the scan goes on.
-			num2 = this.getIdxScrCode(app, num2, 255);
-			if (num2 == -1)
+			code_idx = this.getIdxScrCode(app, code_idx, 255);
+			if (code_idx == -1)
 			{
 				break;
 			}
-			int byte_code = this.get_byte_code(app, num2);
+			int byte_code = this.get_byte_code(app, code_idx);
 			if (byte_code == KEY_DIR_SC_DN)
 			{
-				num2 = this.getIdxScrCode(app, num2, 236);
-				if (num2 == -1)
+				code_idx = this.getIdxScrCode(app, code_idx, 236);
+				if (code_idx == -1)
 				{
 					break;
 				}
-				if (num < USER_KEY_BUTTON_MAX)
+				if (cnt < USER_KEY_BUTTON_MAX)
 				{
-					int itemNumScrData = this.getItemNumScrData(app, num2);
-					this.itemNumTbxTbl[num] = itemNumScrData;
-					num++;
-					this.itemNumTbxTblMax = num;
+					int itemNumScrData = this.getItemNumScrData(app, code_idx);
+					this.itemNumTbxTbl[cnt] = itemNumScrData;
+					cnt++;
+					this.itemNumTbxTblMax = cnt;
 				}
 			}
 		}
@@ -799,50 +799,50 @@ public partial class gameSystem
 
 	private int getItemNumScrData(gameSystem.GameLib app, int scrIdx)
 	{
-		int num = this.get_byte_code(app, scrIdx);
-		int num2 = this.get_byte_code(app, scrIdx + 1);
+		int kind = this.get_byte_code(app, scrIdx);
+		int item_no = this.get_byte_code(app, scrIdx + 1);
 		this.get_byte_code(app, scrIdx + 2);
-		int num3;
-		if (num == 5)
+		int item_num;
+		if (kind == 5)
 		{
 			// Kind 5 maps to the fixed number 10000. Any other kind is an offset into
 			// item_base_tbl.
-			num3 = 10000;
+			item_num = 10000;
 		}
 		else
 		{
-			num3 = this.item_base_tbl[num] + num2;
+			item_num = this.item_base_tbl[kind] + item_no;
 		}
-		return num3;
+		return item_num;
 	}
 
-	private gameSystem.ItemTbxPicChangeTbl getClassItemTbxPicChangeTbl(gameSystem.GameLib app, int num, int mode = 0)
+	private gameSystem.ItemTbxPicChangeTbl getClassItemTbxPicChangeTbl(gameSystem.GameLib app, int tbx_idx, int mode = 0)
 	{
 		gameSystem.ItemTbxPicChangeTbl result = null;
 		if (mode == 0)
 		{
-			// In mode 0 num is a box index and is made relative to app.tboxIdx first.
-			num -= app.tboxIdx;
+			// In mode 0 tbx_idx is a box index and is made relative to app.tboxIdx first.
+			tbx_idx -= app.tboxIdx;
 		}
-		int num2 = this.itemNumTbxTbl[num];
+		int item_num = this.itemNumTbxTbl[tbx_idx];
 		for (int i = 0; i < this.itemTbxPicChangeTbl.Length; i++)
 		{
-			bool flag = false;
+			bool hit = false;
 			gameSystem.ItemTbxPicChangeTbl itemTbxPicChangeTbl = this.itemTbxPicChangeTbl[i];
 			// itemEd 0 means an exact match on itemSt; otherwise the range is itemSt inclusive to
 			// itemEd exclusive. The first matching entry wins, and null means no match.
 			if (itemTbxPicChangeTbl.itemEd == 0)
 			{
-				if (num2 == itemTbxPicChangeTbl.itemSt)
+				if (item_num == itemTbxPicChangeTbl.itemSt)
 				{
-					flag = true;
+					hit = true;
 				}
 			}
-			else if (num2 >= itemTbxPicChangeTbl.itemSt && num2 < itemTbxPicChangeTbl.itemEd)
+			else if (item_num >= itemTbxPicChangeTbl.itemSt && item_num < itemTbxPicChangeTbl.itemEd)
 			{
-				flag = true;
+				hit = true;
 			}
-			if (flag)
+			if (hit)
 			{
 				result = itemTbxPicChangeTbl;
 				break;
@@ -883,13 +883,13 @@ public partial class gameSystem
 	{
 		while (true)
 		{
-			int num = this.get_byte_code(app, scrIdx);
+			int byte_code = this.get_byte_code(app, scrIdx);
 			scrIdx++;
-			if (num == code)
+			if (byte_code == code)
 			{
 				break;
 			}
-			if (num == 254)
+			if (byte_code == 254)
 			{
 				scrIdx = -1;
 				break;
@@ -917,9 +917,9 @@ public partial class gameSystem
 		if (cmd == "FON" || cmd == "FOF" || cmd == "FEQ" || cmd == "FDE" || cmd == "FSE" || cmd == "HEQ" || cmd == "HNE" || cmd == "HDE" || cmd == "HSE")
 		{
 			// At most two conditions, one per slot made in initMessageGameWait.
-			int num = this.messageGameWaitParaCnt;
-			this.messageGameWaitPara[num].cmd = cmd;
-			this.messageGameWaitPara[num].idx = dat;
+			int slot = this.messageGameWaitParaCnt;
+			this.messageGameWaitPara[slot].cmd = cmd;
+			this.messageGameWaitPara[slot].idx = dat;
 			this.messageGameWaitParaCnt++;
 		}
 		else if (cmd == "WIN")
@@ -930,15 +930,15 @@ public partial class gameSystem
 		{
 			// Any other command sets dat on the latest condition, so it must follow a condition
 			// command.
-			int num2 = this.messageGameWaitParaCnt - 1;
-			this.messageGameWaitPara[num2].dat = dat;
+			int last = this.messageGameWaitParaCnt - 1;
+			this.messageGameWaitPara[last].dat = dat;
 		}
 	}
 
 	private void procMessageGameWait(gameSystem.GameLib app)
 	{
 		this.actMessageGameWait = true;
-		bool flag = true;
+		bool all_ok = true;
 		for (int i = 0; i < this.messageGameWaitParaCnt; i++)
 		{
 			string cmd = this.messageGameWaitPara[i].cmd;
@@ -946,12 +946,12 @@ public partial class gameSystem
 			int dat = this.messageGameWaitPara[i].dat;
 			if (!this.checkScrFlgScrHensu(app, cmd, idx, dat))
 			{
-				flag = false;
+				all_ok = false;
 			}
 		}
 		// Every condition must hold. A failure sets scr_hensu[276] to 1, and nothing here sets it
 		// back to 0.
-		if (!flag)
+		if (!all_ok)
 		{
 			app.scr_hensu[276] = 1;
 		}
@@ -1052,16 +1052,16 @@ public partial class gameSystem
 
 	private int getStringsWidth(string[] str)
 	{
-		int num = 0;
+		int max_w = 0;
 		for (int i = 0; i < str.Length; i++)
 		{
 			int str_width = this.get_str_width(str[i]);
-			if (num < str_width)
+			if (max_w < str_width)
 			{
-				num = str_width;
+				max_w = str_width;
 			}
 		}
-		return num;
+		return max_w;
 	}
 
 	public int fix_div(int x, int y)
@@ -1079,113 +1079,113 @@ public partial class gameSystem
 
 	public int _atan(int x)
 	{
-		int num = 12867;
-		int num2 = 4096;
-		int num3;
+		int pi = 12867;
+		int one = 4096;
+		int sgn;
 		// For |x| above 4096 the argument is inverted and the result is offset by fix_div(12867,
 		// 8192), taking the sign of x.
-		if (x > num2)
+		if (x > one)
 		{
-			num3 = 1;
-			x = this.fix_div(num2, x);
+			sgn = 1;
+			x = this.fix_div(one, x);
 		}
-		else if (x < -num2)
+		else if (x < -one)
 		{
-			num3 = -1;
-			x = this.fix_div(num2, x);
+			sgn = -1;
+			x = this.fix_div(one, x);
 		}
 		else
 		{
-			num3 = 0;
+			sgn = 0;
 		}
-		int num4 = 0;
+		int frac = 0;
 		// The fraction is built innermost-first, i = 3 down to 1, each level dividing by the
 		// deeper level's result.
 		for (int i = 3; i >= 1; i--)
 		{
-			int num5 = this.fix_mul(i << KEY_DIR_SC_UP, i << KEY_DIR_SC_UP);
-			num5 = this.fix_mul(num5, x);
-			num5 = this.fix_mul(num5, x);
-			int y = this.fix_mul(8192, i << KEY_DIR_SC_UP) + 4096 + num4;
-			num4 = this.fix_div(num5, y);
+			int top = this.fix_mul(i << KEY_DIR_SC_UP, i << KEY_DIR_SC_UP);
+			top = this.fix_mul(top, x);
+			top = this.fix_mul(top, x);
+			int y = this.fix_mul(8192, i << KEY_DIR_SC_UP) + 4096 + frac;
+			frac = this.fix_div(top, y);
 		}
 		int result;
-		if (num3 > 0)
+		if (sgn > 0)
 		{
-			result = this.fix_div(num, 8192) - this.fix_div(x, num2 + num4);
+			result = this.fix_div(pi, 8192) - this.fix_div(x, one + frac);
 		}
-		else if (num3 < 0)
+		else if (sgn < 0)
 		{
-			result = -this.fix_div(num, 8192) - this.fix_div(x, num2 + num4);
+			result = -this.fix_div(pi, 8192) - this.fix_div(x, one + frac);
 		}
 		else
 		{
-			result = this.fix_div(x, num2 + num4);
+			result = this.fix_div(x, one + frac);
 		}
 		return result;
 	}
 
 	public int _atan2(int y, int x)
 	{
-		int num = 0;
-		int num2 = 12867;
+		int ang = 0;
+		int pi = 12867;
 		// Axis cases are handled before dividing, so fix_div never gets x = 0. y = 0 with x > 0
 		// falls through to the general case.
 		if (x == 0 && y == 0)
 		{
-			num = 0;
+			ang = 0;
 		}
 		else if (x == 0)
 		{
 			if (y > 0)
 			{
-				num = num2 / 2;
+				ang = pi / 2;
 			}
 			else
 			{
-				num = -num2 / 2;
+				ang = -pi / 2;
 			}
 		}
 		else if (y == 0 && x < 0)
 		{
-			num = num2;
+			ang = pi;
 		}
 		else
 		{
-			int y2 = this.fix_div(y, x);
+			int ratio = this.fix_div(y, x);
 			if (y > 0 && x > 0)
 			{
-				num = this._atan(y2);
+				ang = this._atan(ratio);
 			}
 			else if (y > 0 && x < 0)
 			{
-				num = this._atan(y2) + num2;
+				ang = this._atan(ratio) + pi;
 			}
 			else if (y < 0 && x < 0)
 			{
-				num = -(this._atan(-y2) + num2);
+				ang = -(this._atan(-ratio) + pi);
 			}
 			else
 			{
-				num = -this._atan(-y2);
+				ang = -this._atan(-ratio);
 			}
 		}
-		return num;
+		return ang;
 	}
 
 	public int search_deg4096(int x1, int y1, int x2, int y2)
 	{
 		int i;
-		int num = 100;
-		int num2 = this.search_fixpi * num / 128 / KEY_DIR_2;
-		int num3 = this._atan2((y2 - y1) * 10, (x2 - x1) * 10);
+		int scale = 100;
+		int div = this.search_fixpi * scale / 128 / KEY_DIR_2;
+		int ang = this._atan2((y2 - y1) * 10, (x2 - x1) * 10);
 		// Negative angles are shifted up by 2 * search_fixpi. Adding half the divisor rounds to
 		// nearest, and the clamp keeps the result in 0..4095.
-		if (num3 < 0)
+		if (ang < 0)
 		{
-			num3 = this.search_fixpi * 2 + num3;
+			ang = this.search_fixpi * 2 + ang;
 		}
-		i = (num3 * num + num2 / 2) / num2;
+		i = (ang * scale + div / 2) / div;
 		if (i >= 4096)
 		{
 			i = 4095;
@@ -1203,19 +1203,19 @@ public partial class gameSystem
 
 	public int get_sqrt(long r)
 	{
-		long num = r - 1L;
-		if (num > 0L)
+		long val = r - 1L;
+		if (val > 0L)
 		{
-			long num2;
-			long num4;
+			long prev;
+			long next;
 			do
 			{
-				long num3 = r;
-				num2 = num3;
-				num4 = (num / r + r) / 2L;
-				r = num4;
+				long tmp = r;
+				prev = tmp;
+				next = (val / r + r) / 2L;
+				r = next;
 			}
-			while (num2 > num4);
+			while (prev > next);
 		}
 		return (int)r;
 	}
