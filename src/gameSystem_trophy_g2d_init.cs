@@ -46,9 +46,9 @@ public partial class gameSystem
 		int result = 0;
 		if (num < len)
 		{
-			int num2 = num / 8;
-			int num3 = 1 << (num & 7);
-			if ((bdat[num2] & num3) != 0)
+			int idx = num / 8;
+			int mask = 1 << (num & 7);
+			if ((bdat[idx] & mask) != 0)
 			{
 				result = 1;
 			}
@@ -59,42 +59,42 @@ public partial class gameSystem
 	{
 		if (num < len)
 		{
-			int num2 = num / 8;
-			int num3 = 1 << (num & 7);
+			int idx = num / 8;
+			int mask = 1 << (num & 7);
 			if (setDat != 0)
 			{
 				// The & 255 keeps the mask in byte range before the cast; bit 7 becomes -128 as
 				// sbyte.
-				bdat[num2] |= (sbyte)(num3 & 255);
+				bdat[idx] |= (sbyte)(mask & 255);
 			}
 			else
 			{
 				// Clears only the target bit: bit 2 gives mask 0xFB.
-				bdat[num2] &= (sbyte)(~num3 & 255);
+				bdat[idx] &= (sbyte)(~mask & 255);
 			}
 		}
 	}
 	private int bit_data_cnt_get(sbyte[] bdat, int chk, int len)
 	{
 		int i;
-		int num = 0;
+		int cnt = 0;
 		for (i = 0; i < len; i++)
 		{
-			int num2 = i / 8;
-			int num3 = 1 << (i & 7);
+			int idx = i / 8;
+			int mask = 1 << (i & 7);
 			if (chk != 0)
 			{
-				if ((bdat[num2] & num3) != 0)
+				if ((bdat[idx] & mask) != 0)
 				{
-					num++;
+					cnt++;
 				}
 			}
-			else if ((bdat[num2] & num3) == 0)
+			else if ((bdat[idx] & mask) == 0)
 			{
-				num++;
+				cnt++;
 			}
 		}
-		return num;
+		return cnt;
 	}
 	private void scr_trophy_set(gameSystem.GameLib app, int mode, int num)
 	{
@@ -109,8 +109,8 @@ public partial class gameSystem
 		bool result = false;
 		for (i = 0; i < 30; i++)
 		{
-			int num = this.bit_data_get(this.game_center_save, i, 30);
-			if (num == 1 && this.bit_data_get(this.game_center_save_trans, i, 30) == 0)
+			int bit = this.bit_data_get(this.game_center_save, i, 30);
+			if (bit == 1 && this.bit_data_get(this.game_center_save_trans, i, 30) == 0)
 			{
 				result = true;
 				break;
@@ -135,51 +135,51 @@ public partial class gameSystem
 	/// </summary>
 	private int trophy_set_sub(gameSystem.GameLib app, int mode, int num, int reset)
 	{
-		int num2;
-		int num3;
-		int num4;
-		num3 = (num4 = -1);
-		num2 = 0;
+		int ret;
+		int wmode;
+		int wnum;
+		wmode = (wnum = -1);
+		ret = 0;
 		if (mode >= 0 && mode < 1)
 		{
-			num3 = mode;
-			num4 = num;
+			wmode = mode;
+			wnum = num;
 		}
-		if (num3 != -1)
+		if (wmode != -1)
 		{
-			if (this.trophy_id_chk_trans(this.game_center_save, null, mode, num4, 3) == null)
+			if (this.trophy_id_chk_trans(this.game_center_save, null, mode, wnum, 3) == null)
 			{
-				return num2;
+				return ret;
 			}
-			int num5 = this.bit_data_get(this.game_center_save, num4, 30);
+			int bit = this.bit_data_get(this.game_center_save, wnum, 30);
 			if (reset != 0)
 			{
-				if (num5 != 0)
+				if (bit != 0)
 				{
-					num2 = 1;
-					num5 = 0;
+					ret = 1;
+					bit = 0;
 				}
 			}
 			else
 			{
-				num2 = 1;
+				ret = 1;
 				// Notifies only on first earning, while the bit is still 0.
-				if (this.trophy_id_chk_trans(this.game_center_save, null, mode, num4, 0) != null && num5 == 0)
+				if (this.trophy_id_chk_trans(this.game_center_save, null, mode, wnum, 0) != null && bit == 0)
 				{
-					string[] array = new string[1];
-					string[] array2 = new string[1];
-					this.notify_achievement_msg_get(mode, num4, array, array2);
-					this.gc_notifyAchievement(array[0], array2[0]);
+					string[] tit = new string[1];
+					string[] mes = new string[1];
+					this.notify_achievement_msg_get(mode, wnum, tit, mes);
+					this.gc_notifyAchievement(tit[0], mes[0]);
 				}
-				num5 = 1;
+				bit = 1;
 			}
-			this.bit_data_set(this.game_center_save, num4, 30, num5);
-			if (num2 != 0)
+			this.bit_data_set(this.game_center_save, wnum, 30, bit);
+			if (ret != 0)
 			{
 				this.game_center_data_save();
 			}
 		}
-		return num2;
+		return ret;
 	}
 	private int trophy_tbl_idx_get(int id, int num)
 	{
@@ -197,16 +197,16 @@ public partial class gameSystem
 	}
 	private void notify_achievement_msg_get(int id, int num, string[] title, string[] message)
 	{
-		int num2 = this.trophy_tbl_idx_get(id, num);
-		if (num2 < 0)
+		int idx = this.trophy_tbl_idx_get(id, num);
+		if (idx < 0)
 		{
 			title[0] = this.ns_msg_null;
 			message[0] = this.ns_msg_null;
 		}
 		else
 		{
-			title[0] = this.notify_achievement_tbl[num2][0];
-			message[0] = this.notify_achievement_tbl[num2][1];
+			title[0] = this.notify_achievement_tbl[idx][0];
+			message[0] = this.notify_achievement_tbl[idx][1];
 		}
 	}
 	/// <summary>
@@ -218,23 +218,23 @@ public partial class gameSystem
 	private string trophy_id_chk_trans(sbyte[] buff, sbyte[] buff_trans, int id, int num, int mode)
 	{
 		int i;
-		int num2;
-		int num3;
+		int bit;
+		int trans;
 		gameSystem.GameLib gameLib = this.gameLibWork;
 		i = 0;
 		this.all_trophy_cnt = 0;
-		num2 = this.bit_data_get(buff, num, 30);
+		bit = this.bit_data_get(buff, num, 30);
 		while (this.trophy_tbl[i][0] != -1)
 		{
 			this.all_trophy_cnt++;
 			if (mode != 1 && this.trophy_tbl[i][0] == id && this.trophy_tbl[i][1] == num)
 			{
-				if (mode == 3 || mode == 0 || num2 != 0)
+				if (mode == 3 || mode == 0 || bit != 0)
 				{
 					// Looking up with a trans buffer also marks that achievement as transmitted.
 					if (buff_trans != null)
 					{
-						num3 = this.bit_data_get(buff_trans, num, 30);
+						trans = this.bit_data_get(buff_trans, num, 30);
 						this.bit_data_set(buff_trans, num, 30, 1);
 					}
 					return this.achievement_id_tbl[i];
@@ -292,17 +292,17 @@ public partial class gameSystem
 					this.notify_draw_idx = 0;
 				}
 				this.setFont(0, 28);
-				int num4 = this.get_str_width(this.notify_draw_tit);
+				int tit_w = this.get_str_width(this.notify_draw_tit);
 				this.setFont(0, 24);
-				int num5 = this.get_str_width(this.notify_draw_mes);
+				int mes_w = this.get_str_width(this.notify_draw_mes);
 				this.setFont(0, 32);
 				// Width comes from the wider of title (font 28) and message (font 24), plus 16 px
 				// per side. The font returns to 32 afterwards.
-				if (num5 < num4)
+				if (mes_w < tit_w)
 				{
-					num5 = num4;
+					mes_w = tit_w;
 				}
-				this.notify_w = num5 + 32;
+				this.notify_w = mes_w + 32;
 				this.notify_th = 46;
 				this.notify_mh = 34;
 				this.notify_h = this.notify_th + this.notify_mh;
@@ -350,20 +350,20 @@ public partial class gameSystem
 		}
 		if (this.notify_pha != 0)
 		{
-			int num = this.notify_x;
-			int num2 = this.notify_y;
-			int num3 = num - this.n_icon_w;
+			int x = this.notify_x;
+			int y = this.notify_y;
+			int icon_x = x - this.n_icon_w;
 			this.__setColor(gameLib, 12632256);
-			this._fillRect(num, num2, this.notify_w, this.notify_th);
+			this._fillRect(x, y, this.notify_w, this.notify_th);
 			this.__setColor(gameLib, 15790320);
-			this._fillRect(num, num2 + this.notify_th, this.notify_w, this.notify_mh);
+			this._fillRect(x, y + this.notify_th, this.notify_w, this.notify_mh);
 			this.__setColor(gameLib, 6316128);
-			this._drawRect(num3, num2, this.n_icon_w + this.notify_w, this.notify_h);
+			this._drawRect(icon_x, y, this.n_icon_w + this.notify_w, this.notify_h);
 			this.__setColor(gameLib, 0);
 			this.setFont(0, 28);
-			this.drawStringCenter(this.notify_draw_tit, num + this.notify_w / 2, num2 + (this.notify_th - 32) / 2);
+			this.drawStringCenter(this.notify_draw_tit, x + this.notify_w / 2, y + (this.notify_th - 32) / 2);
 			this.setFont(0, 24);
-			this.drawStringCenter(this.notify_draw_mes, num + this.notify_w / 2, num2 + this.notify_th + (this.notify_mh - 24) / 2);
+			this.drawStringCenter(this.notify_draw_mes, x + this.notify_w / 2, y + this.notify_th + (this.notify_mh - 24) / 2);
 			this.setFont(0, 32);
 		}
 	}
@@ -405,25 +405,25 @@ public partial class gameSystem
 	private int game_center_data_save()
 	{
 		FileStream fileStream = null;
-		byte[] array = new byte[16];
-		int num;
-		int i;
-		int num2;
-		string text = "gc_save";
-		num2 = 16;
-		Buffer.BlockCopy(this.game_center_save, 0, array, 0, 8);
-		Buffer.BlockCopy(this.game_center_save_trans, 0, array, 8, 8);
-		for (num = 0; num < 5; num++)
+		byte[] buff = new byte[16];
+		int lp;
+		int err;
+		int len;
+		string fname = "gc_save";
+		len = 16;
+		Buffer.BlockCopy(this.game_center_save, 0, buff, 0, 8);
+		Buffer.BlockCopy(this.game_center_save_trans, 0, buff, 8, 8);
+		for (lp = 0; lp < 5; lp++)
 		{
-			i = 0;
+			err = 0;
 			try
 			{
-				fileStream = new FileStream(this.mem_path + text, FileMode.OpenOrCreate, FileAccess.Write);
-				fileStream.Write(array, 0, num2);
+				fileStream = new FileStream(this.mem_path + fname, FileMode.OpenOrCreate, FileAccess.Write);
+				fileStream.Write(buff, 0, len);
 			}
 			catch (Exception)
 			{
-				i = 1;
+				err = 1;
 			}
 			finally
 			{
@@ -438,19 +438,19 @@ public partial class gameSystem
 				catch (Exception)
 				{
 					// A failed close also counts as a failed attempt and repeats the whole write.
-					i = 1;
+					err = 1;
 				}
 			}
-			if (i == 0)
+			if (err == 0)
 			{
 				break;
 			}
 		}
-		if (num >= 5)
+		if (lp >= 5)
 		{
 			return -1;
 		}
-		return num2;
+		return len;
 	}
 	/// <summary>
 	/// Returns bytes used, or -1 after 5 failed opens, such as when no file exists yet. A shorter
@@ -459,39 +459,39 @@ public partial class gameSystem
 	private int game_center_data_load()
 	{
 		FileStream fileStream = null;
-		byte[] array = null;
-		int num;
-		int i;
-		int num2;
-		int num3;
+		byte[] buff = null;
+		int lp;
+		int err;
+		int len;
+		int ofs;
 		int read;
 		int result;
-		string text = "gc_save";
+		string fname = "gc_save";
 		result = 16;
-		num = 0;
-		while (num < 5)
+		lp = 0;
+		while (lp < 5)
 		{
-			i = 0;
+			err = 0;
 			try
 			{
-				fileStream = new FileStream(this.mem_path + text, FileMode.Open, FileAccess.Read);
-				num2 = (int)fileStream.Length;
-				if (array != null)
+				fileStream = new FileStream(this.mem_path + fname, FileMode.Open, FileAccess.Read);
+				len = (int)fileStream.Length;
+				if (buff != null)
 				{
-					array = null;
+					buff = null;
 				}
-				array = new byte[num2];
+				buff = new byte[len];
 				// Read may return fewer bytes than asked, so it loops until the length is
 				// consumed.
-				for (num3 = 0; num2 > 0; num3 += read)
+				for (ofs = 0; len > 0; ofs += read)
 				{
-					read = fileStream.Read(array, num3, num2);
-					num2 -= read;
+					read = fileStream.Read(buff, ofs, len);
+					len -= read;
 				}
 			}
 			catch (Exception)
 			{
-				i = 1;
+				err = 1;
 			}
 			finally
 			{
@@ -501,25 +501,25 @@ public partial class gameSystem
 					fileStream.Dispose();
 				}
 			}
-			if (i == 0)
+			if (err == 0)
 			{
 				break;
 			}
-			num++;
+			lp++;
 		}
-		if (num >= 5)
+		if (lp >= 5)
 		{
 			return -1;
 		}
 		// Bytes past 16 are ignored.
-		if (result > array.Length)
+		if (result > buff.Length)
 		{
-			result = array.Length;
+			result = buff.Length;
 		}
-		Buffer.BlockCopy(array, 0, this.game_center_save, 0, Math.Min(8, result));
+		Buffer.BlockCopy(buff, 0, this.game_center_save, 0, Math.Min(8, result));
 		if (result > 8)
 		{
-			Buffer.BlockCopy(array, 8, this.game_center_save_trans, 0, result - 8);
+			Buffer.BlockCopy(buff, 8, this.game_center_save_trans, 0, result - 8);
 		}
 		return result;
 	}
@@ -547,31 +547,31 @@ public partial class gameSystem
 	/// </summary>
 	private void gms_sign_in_btn_ctrl(gameSystem.GameLib app, int mode)
 	{
-		int num = 30;
-		int num2;
-		int num3;
-		int num4 = 246;
-		int num5 = 84;
-		num2 = 960 - num4 - 23;
-		num3 = 5;
-		long num6 = 1L << num;
+		int key_dir = 30;
+		int x;
+		int y;
+		int w = 246;
+		int h = 84;
+		x = 960 - w - 23;
+		y = 5;
+		long key_bit = 1L << key_dir;
 		if ((mode & 1) != 0)
 		{
-			this.sys_key_req(num, num2, num3, num4, num5, 1, 1);
+			this.sys_key_req(key_dir, x, y, w, h, 1, 1);
 		}
 		if ((mode & 2) != 0)
 		{
 			if (!this.gc_isGameCenterAvailable())
 			{
-				int num7 = 8;
-				int num8 = 10;
-				this.SprReq(this.shared_data.sys_tex_font[11], num2 + num7, num3 + num8, -1, -1, -1, -1, 0, 0, 100, 100, 0, -1, 0);
+				int ofs_x = 8;
+				int ofs_y = 10;
+				this.SprReq(this.shared_data.sys_tex_font[11], x + ofs_x, y + ofs_y, -1, -1, -1, -1, 0, 0, 100, 100, 0, -1, 0);
 			}
 			else
 			{
-				int num9 = 8;
-				int num10 = 8;
-				this.window_draw3(app, num2 + num9, num3 + num10, num4 - num9 * 2, num5 - num10 * 2, 32);
+				int ofs_x = 8;
+				int ofs_y = 8;
+				this.window_draw3(app, x + ofs_x, y + ofs_y, w - ofs_x * 2, h - ofs_y * 2, 32);
 				this.__setColor(app, 16777215);
 				this.setHutiColor(app, 0);
 				string str;
@@ -583,14 +583,14 @@ public partial class gameSystem
 				{
 					str = "Sign Out";
 				}
-				this.drawString_sub(app, str, num2 + num4 / 2, num3 + (num5 - this.font_size) / 2, 5);
+				this.drawString_sub(app, str, x + w / 2, y + (h - this.font_size) / 2, 5);
 			}
 		}
 		if ((mode & 1) != 0)
 		{
 			if (this.gms_sign_in_btn_ctrl_wait == 0)
 			{
-				if ((app.joyTrg & num6) != 0L)
+				if ((app.joyTrg & key_bit) != 0L)
 				{
 					this.snd_req_sub(app, 23, 1);
 					if (!this.gc_isGameCenterAvailable())
@@ -618,20 +618,20 @@ public partial class gameSystem
 	}
 	private void gc_achivement_ctrl(gameSystem.GameLib app, int mode)
 	{
-		int num = 43;
-		int num2;
-		int num3;
-		int num4 = 110;
-		int num5 = 84;
-		num2 = (960 - num4) / 2;
-		num3 = 545;
-		long num6 = 1L << num;
+		int key_dir = 43;
+		int x;
+		int y;
+		int w = 110;
+		int h = 84;
+		x = (960 - w) / 2;
+		y = 545;
+		long key_bit = 1L << key_dir;
 		// Accepted only while signed in and after the sign-in cooldown ends; mode 2 requests the
 		// achievement view.
 		if ((mode & 1) != 0 && this.gc_isGameCenterAvailable() && this.gms_sign_in_btn_ctrl_wait == 0)
 		{
-			this.sys_key_req(num, num2, num3, num4, num5, 1, 1);
-			if ((app.joyTrg & num6) != 0L)
+			this.sys_key_req(key_dir, x, y, w, h, 1, 1);
+			if ((app.joyTrg & key_bit) != 0L)
 			{
 				this.snd_req_sub(app, 23, 1);
 				this.game_center_access_mode = 2;
@@ -641,7 +641,7 @@ public partial class gameSystem
 		if ((mode & 2) != 0 && this.gc_isGameCenterAvailable())
 		{
 			// The 90x64 icon is centred in the 110x84 button: offsets 10,10.
-			this.SprReq(this.shared_data.sys_tex_font[12], num2 + (num4 - 90) / 2, num3 + (num5 - 64) / 2, -1, -1, -1, -1, 0, 0, 100, 100, 0, -1, 0);
+			this.SprReq(this.shared_data.sys_tex_font[12], x + (w - 90) / 2, y + (h - 64) / 2, -1, -1, -1, -1, 0, 0, 100, 100, 0, -1, 0);
 		}
 	}
 	private void gpg_key_init(gameSystem.GameLib app)
@@ -689,14 +689,14 @@ public partial class gameSystem
 		{
 			gameSystem.log_file_init();
 		}
-		int num = gameSystem.log_file_cnt;
+		int file_no = gameSystem.log_file_cnt;
 		int count = gameSystem.logfile.Count;
 		if (count >= 1000)
 		{
 			gameSystem.log_file_init_sub(1);
 			gameSystem.log_file_init();
 			// Re-init zeroes the counter, so the next file number is restored here.
-			gameSystem.log_file_cnt = num + 1;
+			gameSystem.log_file_cnt = file_no + 1;
 		}
 		string value = dat;
 		gameSystem.logfile.Add(value);
@@ -707,13 +707,13 @@ public partial class gameSystem
 		{
 			gameSystem.log_file_init();
 		}
-		int num = gameSystem.log_file_cnt;
+		int file_no = gameSystem.log_file_cnt;
 		int count = gameSystem.logfile.Count;
 		if (count >= 1000)
 		{
 			gameSystem.log_file_init_sub(1);
 			gameSystem.log_file_init();
-			gameSystem.log_file_cnt = num + 1;
+			gameSystem.log_file_cnt = file_no + 1;
 		}
 		string value = dat;
 		gameSystem.logfile.Add(value);
@@ -724,16 +724,16 @@ public partial class gameSystem
 		{
 			return;
 		}
-		int num2;
+		int i;
 		int count = gameSystem.logfile.Count;
-		string[] array = new string[count];
-		for (num2 = 0; num2 < count; num2++)
+		string[] lines = new string[count];
+		for (i = 0; i < count; i++)
 		{
-			array[num2] = (string)gameSystem.logfile[num2];
+			lines[i] = (string)gameSystem.logfile[i];
 		}
 		if (count > 0)
 		{
-			gameSystem.file_save_string(fname, array, count);
+			gameSystem.file_save_string(fname, lines, count);
 		}
 		// The buffer is dropped even when empty; the next LogFile call restarts the counter at 0.
 		gameSystem.logfile = null;
@@ -748,15 +748,15 @@ public partial class gameSystem
 		int i = 0;
 		while (i < 5)
 		{
-			int num;
-			int num2 = 0;
+			int j;
+			int err = 0;
 			try
 			{
-				string text = "../savefolder/hunter/";
-				fileStream = new FileStream(text + name, FileMode.Create, FileAccess.Write);
-				for (num = 0; num < len; num++)
+				string dir = "../savefolder/hunter/";
+				fileStream = new FileStream(dir + name, FileMode.Create, FileAccess.Write);
+				for (j = 0; j < len; j++)
 				{
-					byte[] bytes = Encoding.GetEncoding("utf-8").GetBytes(str[num] + "\r\n");
+					byte[] bytes = Encoding.GetEncoding("utf-8").GetBytes(str[j] + "\r\n");
 					int count = bytes.Length;
 					fileStream.Write(bytes, 0, count);
 				}
@@ -764,7 +764,7 @@ public partial class gameSystem
 			catch (Exception ex)
 			{
 				Debug.LogError(string.Empty + ex);
-				num2 = 1;
+				err = 1;
 			}
 			finally
 			{
@@ -774,7 +774,7 @@ public partial class gameSystem
 					fileStream.Dispose();
 				}
 			}
-			if (num2 == 0)
+			if (err == 0)
 			{
 				break;
 			}
@@ -831,11 +831,11 @@ public partial class gameSystem
 			this.gobj2d_tbl[i].name = "mesh " + i;
 			this.gobj2d_tbl[i].AddComponent<MeshFilter>();
 			this.gobj2d_tbl[i].AddComponent<MeshRenderer>();
-			MeshRenderer component = this.gobj2d_tbl[i].GetComponent<MeshRenderer>();
-			component.receiveShadows = false;
-			component.castShadows = false;
-			MeshFilter component2 = this.gobj2d_tbl[i].GetComponent<MeshFilter>();
-			component2.mesh = new Mesh();
+			MeshRenderer mesh_renderer = this.gobj2d_tbl[i].GetComponent<MeshRenderer>();
+			mesh_renderer.receiveShadows = false;
+			mesh_renderer.castShadows = false;
+			MeshFilter mesh_filter = this.gobj2d_tbl[i].GetComponent<MeshFilter>();
+			mesh_filter.mesh = new Mesh();
 			this.layer_zoom[i] = 1f;
 		}
 		this.mtl_dict = new Dictionary<long, int>();
@@ -865,37 +865,37 @@ public partial class gameSystem
 		// Uniform scale is the smaller ratio, so the whole display fits with bars. For example,
 		// 1920x1200 over 960x640 gives 2.0 and 1.875, so scale 1.875, viewport 1800x1200, x offset
 		// 60.
-		float num = (float)this.camera.pixelWidth / (float)this.disp_width;
-		float num2 = (float)this.camera.pixelHeight / (float)this.disp_height;
-		float num3;
-		float num4;
-		float num5;
-		float num6;
-		bool flag = true;
+		float scale_x = (float)this.camera.pixelWidth / (float)this.disp_width;
+		float scale_y = (float)this.camera.pixelHeight / (float)this.disp_height;
+		float ofs_x;
+		float ofs_y;
+		float w;
+		float h;
+		bool rect_set = true;
 		// Depth and culling mask both follow the layer, so higher layers draw later and each
 		// camera sees only its own mesh.
 		this.gcam.GetComponent<Camera>().depth = (float)this.cam_layer;
 		this.gcam.GetComponent<Camera>().cullingMask = 1 << this.cam_layer;
-		if (num < num2)
+		if (scale_x < scale_y)
 		{
-			this.view_scale = num;
+			this.view_scale = scale_x;
 		}
 		else
 		{
-			this.view_scale = num2;
+			this.view_scale = scale_y;
 		}
-		num5 = (float)this.disp_width * this.view_scale;
-		num6 = (float)this.disp_height * this.view_scale;
-		num3 = ((float)this.camera.pixelWidth - num5) / 2f;
-		num4 = ((float)this.camera.pixelHeight - num6) / 2f;
-		if (flag)
+		w = (float)this.disp_width * this.view_scale;
+		h = (float)this.disp_height * this.view_scale;
+		ofs_x = ((float)this.camera.pixelWidth - w) / 2f;
+		ofs_y = ((float)this.camera.pixelHeight - h) / 2f;
+		if (rect_set)
 		{
-			this.gcam.GetComponent<Camera>().rect = new Rect(num3 / (float)this.camera.pixelWidth, num4 / (float)this.camera.pixelHeight, num5 / (float)this.camera.pixelWidth, num6 / (float)this.camera.pixelHeight);
+			this.gcam.GetComponent<Camera>().rect = new Rect(ofs_x / (float)this.camera.pixelWidth, ofs_y / (float)this.camera.pixelHeight, w / (float)this.camera.pixelWidth, h / (float)this.camera.pixelHeight);
 			// Half height over zoom: zoom 2 shows half the height.
 			this.gcam.GetComponent<Camera>().orthographicSize = (float)(this.disp_height / 2) / zoom;
 		}
-		this.view_x = num3;
-		this.view_y = num4;
+		this.view_x = ofs_x;
+		this.view_y = ofs_y;
 		this.gcam.GetComponent<Camera>().orthographic = true;
 		this.gcam.GetComponent<Camera>().nearClipPlane = 0.3f;
 		this.gcam.GetComponent<Camera>().farClipPlane = 5001f;
@@ -913,10 +913,10 @@ public partial class gameSystem
 	}
 	private void g2d_camera_init(float zoom, float x, float y, float w, float h, float w2, float h2, float cx, float cy)
 	{
-		bool flag = true;
+		bool rect_set = true;
 		this.gcam.GetComponent<Camera>().depth = (float)this.cam_layer;
 		this.gcam.GetComponent<Camera>().cullingMask = 1 << this.cam_layer;
-		if (flag)
+		if (rect_set)
 		{
 			this.gcam.GetComponent<Camera>().rect = new Rect(x / (float)this.camera.pixelWidth, y / (float)this.camera.pixelHeight, w / (float)this.camera.pixelWidth, h / (float)this.camera.pixelHeight);
 			this.gcam.GetComponent<Camera>().orthographicSize = h2 / 2f / zoom;
@@ -969,17 +969,17 @@ public partial class gameSystem
 	/// </summary>
 	public int KasanMaterialChk(string mat_name)
 	{
-		int num;
+		int len;
 		int i;
 		int result = 0;
-		string[] array = new string[]
+		string[] name_tbl = new string[]
 		{
 			"mon08_2 (Instance)",
 			"mon08_g_2 (Instance)"
 		};
-		for (num = array.Length, i = 0; i < num; i++)
+		for (len = name_tbl.Length, i = 0; i < len; i++)
 		{
-			if (array[i] == mat_name)
+			if (name_tbl[i] == mat_name)
 			{
 				result = 1;
 			}
@@ -993,23 +993,23 @@ public partial class gameSystem
 	/// </summary>
 	public Material loadMaterial(int properties_idx, int zwrite_idx, int dblend_idx, int cull_idx, int bind_idx, int combine_idx, int light_idx)
 	{
-		string text = string.Empty;
+		string shader_name = string.Empty;
 		Material result = null;
 		if (zwrite_idx == 0)
 		{
-			text = text + "zw" + zwrite_idx;
+			shader_name = shader_name + "zw" + zwrite_idx;
 		}
-		text = text + "db" + dblend_idx;
-		text = text + "bi" + bind_idx;
+		shader_name = shader_name + "db" + dblend_idx;
+		shader_name = shader_name + "bi" + bind_idx;
 		if (bind_idx == 1)
 		{
-			text = text + "co" + combine_idx;
+			shader_name = shader_name + "co" + combine_idx;
 		}
 		try
 		{
 			if (cull_idx == 1 && light_idx == 0)
 			{
-				result = new Material(Shader.Find(text));
+				result = new Material(Shader.Find(shader_name));
 			}
 		}
 		catch (Exception)
@@ -1020,26 +1020,26 @@ public partial class gameSystem
 	public Material makeMaterial(int properties_idx, int zwrite_idx, int dblend_idx, int cull_idx, int bind_idx, int combine_idx, int light_idx, int tno, int reset_mode)
 	{
 		Material material;
-		int num;
+		int old_idx;
 		// Each index takes its own decimal digit and the texture number the last three. For
 		// example, properties 1, zwrite 1, dblend 2, rest 0 and tno 5 give (1+10+200)*1000+5 =
 		// 211005. Keys stay distinct only while every index is below 10 and tno below 1000.
 		long key = ((long)properties_idx + (long)(zwrite_idx * 10) + dblend_idx * 100 + cull_idx * 1000 + bind_idx * 10000 + combine_idx * 100000 + light_idx * 1000000) * 1000L + tno;
-		num = -1;
+		old_idx = -1;
 		// A reset reuses the old slot number, so reloading never grows mtl_idx. Only brand-new
 		// keys take a fresh slot.
 		if (reset_mode != 0 && this.mtl_dict.ContainsKey(key))
 		{
-			num = this.mtl_dict[key];
-			this.mtl_tbl[num] = null;
+			old_idx = this.mtl_dict[key];
+			this.mtl_tbl[old_idx] = null;
 			this.mtl_dict.Remove(key);
 		}
 		if (this.mtl_dict.ContainsKey(key))
 		{
-			int num2 = this.mtl_dict[key];
-			material = this.mtl_tbl[num2];
+			int idx = this.mtl_dict[key];
+			material = this.mtl_tbl[idx];
 		}
-		else if (num == -1)
+		else if (old_idx == -1)
 		{
 			this.mtl_dict.Add(key, this.mtl_idx);
 			material = (this.mtl_tbl[this.mtl_idx] = this.loadMaterial(properties_idx, zwrite_idx, dblend_idx, cull_idx, bind_idx, combine_idx, light_idx));
@@ -1047,8 +1047,8 @@ public partial class gameSystem
 		}
 		else
 		{
-			this.mtl_dict.Add(key, num);
-			material = (this.mtl_tbl[num] = this.loadMaterial(properties_idx, zwrite_idx, dblend_idx, cull_idx, bind_idx, combine_idx, light_idx));
+			this.mtl_dict.Add(key, old_idx);
+			material = (this.mtl_tbl[old_idx] = this.loadMaterial(properties_idx, zwrite_idx, dblend_idx, cull_idx, bind_idx, combine_idx, light_idx));
 		}
 		// The texture is reassigned on every call, including cache hits.
 		if (bind_idx == 1)
