@@ -6,8 +6,8 @@ public partial class gameSystem
 		// which holds four entries per pattern.
 		if (app.img_type_tbl[(int)app.all_idx[ptn]] == 1)
 		{
-			int num = ptn * 4;
-			IdrawImageNumCut((short)app.all_idx[ptn], x, y, (int)app.all_ptn[num], (int)app.all_ptn[num + 1], (int)app.all_ptn[num + 2], (int)app.all_ptn[num + 3]);
+			int ofs = ptn * 4;
+			IdrawImageNumCut((short)app.all_idx[ptn], x, y, (int)app.all_ptn[ofs], (int)app.all_ptn[ofs + 1], (int)app.all_ptn[ofs + 2], (int)app.all_ptn[ofs + 3]);
 		}
 		else if (app.img_type_tbl[(int)app.all_idx[ptn]] == 2)
 		{
@@ -50,8 +50,8 @@ public partial class gameSystem
 	{
 		if (app.img_type_tbl[img] == 1)
 		{
-			int num = ptn * 4;
-			IdrawImageNumCut((short)img, x, y, (int)app.all_ptn[num], (int)app.all_ptn[num + 1], (int)app.all_ptn[num + 2], (int)app.all_ptn[num + 3]);
+			int ofs = ptn * 4;
+			IdrawImageNumCut((short)img, x, y, (int)app.all_ptn[ofs], (int)app.all_ptn[ofs + 1], (int)app.all_ptn[ofs + 2], (int)app.all_ptn[ofs + 3]);
 			return;
 		}
 		if (app.img_type_tbl[img] == 2)
@@ -63,47 +63,47 @@ public partial class gameSystem
 	{
 		if (app.img_type_tbl[img] == 1)
 		{
-			int num = ptn * 4;
-			int num2 = 0;
+			int ofs = ptn * 4;
+			int turn = 0;
 			// trans_mode values 1/2/3 rotate by 90/180/270 degrees. Values 5/6/7 do the same and
 			// also set sprite_hanten_flg, and 4 sets only the flag.
 			switch (app.trans_mode)
 			{
 			case 5:
 				this.shared_data.sprite_hanten_flg = 1;
-				num2 = 90;
+				turn = 90;
 				break;
 			case 1:
-				num2 = 90;
+				turn = 90;
 				break;
 			case 6:
 				this.shared_data.sprite_hanten_flg = 1;
-				num2 = 180;
+				turn = 180;
 				break;
 			case 2:
-				num2 = 180;
+				turn = 180;
 				break;
 			case 7:
 				this.shared_data.sprite_hanten_flg = 1;
-				num2 = 270;
+				turn = 270;
 				break;
 			case 3:
-				num2 = 270;
+				turn = 270;
 				break;
 			case 4:
 				this.shared_data.sprite_hanten_flg = 1;
 				break;
 			}
-			int num3 = 0;
+			int spr_flg = 0;
 			if (flg == 2)
 			{
-				num3 = 4096;
+				spr_flg = 4096;
 			}
 			else if (flg == 4)
 			{
-				num3 = 8192;
+				spr_flg = 8192;
 			}
-			SprReqSub(this.shared_data.all_img[img], x, y, (int)app.all_ptn[num], (int)app.all_ptn[num + 1], (int)app.all_ptn[num + 2], (int)app.all_ptn[num + 3], 0, 0, scale, scale, num2, -1, num3, 100, 100);
+			SprReqSub(this.shared_data.all_img[img], x, y, (int)app.all_ptn[ofs], (int)app.all_ptn[ofs + 1], (int)app.all_ptn[ofs + 2], (int)app.all_ptn[ofs + 3], 0, 0, scale, scale, turn, -1, spr_flg, 100, 100);
 			// The flag is cleared right after the request so it affects only this sprite.
 			this.shared_data.sprite_hanten_flg = 0;
 		}
@@ -118,15 +118,15 @@ public partial class gameSystem
 	}
 	private void draw_kazu_img_sub(gameSystem.GameLib app, long data, int zketa, int psX, int psY, int scalex, int scaley, int col, int img_no, int w_size)
 	{
-		int num = 0;
-		int num3 = 0;
+		int alpha_flg = 0;
+		int minus = 0;
 		if (app.draw_req_alpha != 100)
 		{
-			num = 5;
+			alpha_flg = 5;
 		}
 		if (data < 0L)
 		{
-			num3 = 1;
+			minus = 1;
 			data *= -1L;
 		}
 		// Digits are drawn right to left from psX, least significant first. zketa is a minimum
@@ -134,18 +134,18 @@ public partial class gameSystem
 		// one "0".
 		do
 		{
-			int num4 = (int)(data % 10L);
+			int dig = (int)(data % 10L);
 			data /= 10L;
 			// When w_size is 0, the digit scale and step come from num_size_tbl for img_no.
 			// Otherwise the given scale and w_size are used.
 			if (w_size == 0)
 			{
-				this.draw_ptn_sub(app, this.ptn_top_tbl[col] + num4, psX, psY, this.num_size_tbl[img_no, 0], this.num_size_tbl[img_no, 0], num);
+				this.draw_ptn_sub(app, this.ptn_top_tbl[col] + dig, psX, psY, this.num_size_tbl[img_no, 0], this.num_size_tbl[img_no, 0], alpha_flg);
 				psX -= this.num_size_tbl[img_no, 1];
 			}
 			else
 			{
-				this.draw_ptn_sub(app, this.ptn_top_tbl[col] + num4, psX, psY, scalex, scaley, 0);
+				this.draw_ptn_sub(app, this.ptn_top_tbl[col] + dig, psX, psY, scalex, scaley, 0);
 				psX -= w_size;
 			}
 			if (zketa != 0)
@@ -161,18 +161,18 @@ public partial class gameSystem
 	}
 	private void draw_kazu_str(gameSystem.GameLib app, int data, int zketa, int psX, int psY)
 	{
-		int num = 0;
+		int minus = 0;
 		if (data < 0)
 		{
-			num = 1;
+			minus = 1;
 			data *= -1;
 		}
 		int str_width = this.get_str_width("1");
 		do
 		{
-			int num2 = data % 10;
+			int dig = data % 10;
 			data /= 10;
-			this._drawString(string.Empty + num2, psX, psY);
+			this._drawString(string.Empty + dig, psX, psY);
 			psX -= str_width;
 			if (zketa != 0)
 			{
@@ -181,7 +181,7 @@ public partial class gameSystem
 		}
 		while (data != 0 || zketa != 0);
 		// The minus sign goes one digit width left of the last digit drawn.
-		if (num != 0)
+		if (minus != 0)
 		{
 			this._drawString("-", psX, psY);
 		}
@@ -193,23 +193,23 @@ public partial class gameSystem
 	/// </summary>
 	private int kazu_str_width_get(long data, int zketa, int mode, int ofs)
 	{
-		int num = 0;
-		int num2 = this.get_str_width("1");
+		int width = 0;
+		int one_w = this.get_str_width("1");
 		do
 		{
-			int num3 = (int)(data % 10L);
+			int dig = (int)(data % 10L);
 			data /= 10L;
 			if (ofs >= 0)
 			{
-				num += ofs;
+				width += ofs;
 			}
 			else if (mode == 0)
 			{
-				num += num2;
+				width += one_w;
 			}
 			else
 			{
-				num += this.get_str_width(this.num_str_large[num3]);
+				width += this.get_str_width(this.num_str_large[dig]);
 			}
 			if (zketa != 0)
 			{
@@ -217,20 +217,20 @@ public partial class gameSystem
 			}
 		}
 		while (data != 0L || zketa != 0);
-		return num;
+		return width;
 	}
 	private void draw_kazu_str_sub(gameSystem.GameLib app, long data, int zketa, int psX, int psY, int mode, int type, int ofs)
 	{
-		string[] array = new string[]
+		string[] minus_str = new string[]
 		{
 			"-",
 			"－"
 		};
-		int num = 0;
-		int num2 = this.get_str_width("1");
+		int minus = 0;
+		int one_w = this.get_str_width("1");
 		if (data < 0L)
 		{
-			num = 1;
+			minus = 1;
 			data *= -1L;
 		}
 		// Type bit 1 centres the number. psX moves right by half the total width, then back one
@@ -245,7 +245,7 @@ public partial class gameSystem
 			}
 			else if (mode == 0)
 			{
-				psX -= num2;
+				psX -= one_w;
 			}
 			else
 			{
@@ -255,15 +255,15 @@ public partial class gameSystem
 		}
 		do
 		{
-			int num3 = (int)(data % 10L);
+			int dig = (int)(data % 10L);
 			data /= 10L;
 			if (mode == 0)
 			{
-				this.drawString_sub(app, string.Empty + num3, psX, psY, type);
+				this.drawString_sub(app, string.Empty + dig, psX, psY, type);
 			}
 			else
 			{
-				this.drawString_sub(app, string.Empty + this.num_str_large[num3], psX, psY, type);
+				this.drawString_sub(app, string.Empty + this.num_str_large[dig], psX, psY, type);
 			}
 			if (ofs >= 0)
 			{
@@ -271,11 +271,11 @@ public partial class gameSystem
 			}
 			else if (mode == 0)
 			{
-				psX -= num2;
+				psX -= one_w;
 			}
 			else
 			{
-				psX -= this.get_str_width(this.num_str_large[num3]);
+				psX -= this.get_str_width(this.num_str_large[dig]);
 			}
 			if (zketa != 0)
 			{
@@ -283,82 +283,82 @@ public partial class gameSystem
 			}
 		}
 		while (data != 0L || zketa != 0);
-		if (num != 0)
+		if (minus != 0)
 		{
 			// mode picks the ASCII or the full-width minus, so mode must be 0 or 1 when data is
 			// negative.
-			this.drawString_sub(app, array[mode], psX, psY, type);
+			this.drawString_sub(app, minus_str[mode], psX, psY, type);
 		}
 	}
 	private long get_game_time(gameSystem.GameLib app)
 	{
-		short[] array = new short[4];
+		short[] word = new short[4];
 		for (int i = 0; i < 4; i++)
 		{
-			array[i] = app.scr_hensu[280 + i];
+			word[i] = app.scr_hensu[280 + i];
 		}
 		long result;
 		// Each saved word is masked to 16 bits before shifting, so a negative short cannot
 		// sign-extend into the higher words. The words are read from scr_hensu[280..283], lowest
 		// first.
-		long num = (long)array[0] & 65535L;
-		result = (num & 65535L);
-		num = (long)array[1];
-		result |= (num & 65535L) << 16;
-		num = (long)array[2];
-		result |= (num & 65535L) << KEY_DIR_18;
-		num = (long)array[3];
-		result |= (num & 65535L) << KEY_DIR_SHARP;
+		long wk = (long)word[0] & 65535L;
+		result = (wk & 65535L);
+		wk = (long)word[1];
+		result |= (wk & 65535L) << 16;
+		wk = (long)word[2];
+		result |= (wk & 65535L) << KEY_DIR_18;
+		wk = (long)word[3];
+		result |= (wk & 65535L) << KEY_DIR_SHARP;
 		return result;
 	}
 	private long now_get_game_time(gameSystem.GameLib app)
 	{
-		long num = this.get_game_time(app);
+		long tim = this.get_game_time(app);
 		// Time played this session, measured from startGameTime, is added to the saved total.
-		num += currentTimeMillis() - app.startGameTime;
-		long num2 = 3599999L;
-		num2 *= 1000L;
+		tim += currentTimeMillis() - app.startGameTime;
+		long tim_max = 3599999L;
+		tim_max *= 1000L;
 		// The mask leaves the cap unchanged, because 3,599,999,000 is below 2^32. Any elapsed time
 		// at or above it is reported as exactly that value.
-		num2 &= 4294967295L;
-		if (num >= num2)
+		tim_max &= 4294967295L;
+		if (tim >= tim_max)
 		{
-			num = num2;
+			tim = tim_max;
 		}
-		return num;
+		return tim;
 	}
 	private void byte_bit_set(gameSystem.GameLib app, sbyte[] sdat, int idx, int len, int bit, int set)
 	{
-		int num = 0;
+		int ofs = 0;
 		len--;
 		// Bit numbers are 0-based. Bit 10 is byte 1, bit 2. A bit beyond the first len bytes is
 		// ignored.
-		num = bit / 8;
+		ofs = bit / 8;
 		bit %= 8;
-		if (len < num)
+		if (len < ofs)
 		{
 			return;
 		}
 		if (set == 0)
 		{
-			sdat[idx + num] &= (sbyte)(~(1 << bit));
+			sdat[idx + ofs] &= (sbyte)(~(1 << bit));
 		}
 		else
 		{
-			sdat[idx + num] |= (sbyte)(1 << bit);
+			sdat[idx + ofs] |= (sbyte)(1 << bit);
 		}
 	}
 	private int byte_bit_get(gameSystem.GameLib app, sbyte[] sdat, int idx, int len, int bit)
 	{
-		int num = 0;
+		int ofs = 0;
 		len--;
-		num = bit / 8;
+		ofs = bit / 8;
 		bit %= 8;
-		if (len < num)
+		if (len < ofs)
 		{
 			return 0;
 		}
-		if ((int)(sdat[idx + num] & (sbyte)(1 << bit)) != 0)
+		if ((int)(sdat[idx + ofs] & (sbyte)(1 << bit)) != 0)
 		{
 			return 1;
 		}
@@ -366,38 +366,38 @@ public partial class gameSystem
 	}
 	private void sint_bit_set(gameSystem.GameLib app, short[] sdat, int idx, int len, int bit, int set)
 	{
-		int num = 0;
+		int ofs = 0;
 		// Bit numbers are 1-based here, unlike byte_bit_set. For example, bit 17 becomes word 1,
 		// bit 0.
 		bit--;
 		len--;
-		num = bit / 16;
+		ofs = bit / 16;
 		bit %= 16;
-		if (len < num)
+		if (len < ofs)
 		{
 			return;
 		}
 		if (set == 0)
 		{
-			sdat[idx + num] &= (short)(~(1 << bit));
+			sdat[idx + ofs] &= (short)(~(1 << bit));
 		}
 		else
 		{
-			sdat[idx + num] |= (short)(1 << bit);
+			sdat[idx + ofs] |= (short)(1 << bit);
 		}
 	}
 	private int sint_bit_get(gameSystem.GameLib app, short[] sdat, int idx, int len, int bit)
 	{
-		int num = 0;
+		int ofs = 0;
 		bit--;
 		len--;
-		num = bit / 16;
+		ofs = bit / 16;
 		bit %= 16;
-		if (len < num)
+		if (len < ofs)
 		{
 			return 0;
 		}
-		if ((int)(sdat[idx + num] & (short)(1 << bit)) != 0)
+		if ((int)(sdat[idx + ofs] & (short)(1 << bit)) != 0)
 		{
 			return 1;
 		}
@@ -405,40 +405,40 @@ public partial class gameSystem
 	}
 	private void sint_bit_set2(gameSystem.GameLib app, short[] sdat, short[] para, int bit, int set)
 	{
-		int num = 0;
+		int ofs = 0;
 		// para lists the sdat word index for each group of 16 flags, so the valid range comes from
 		// para.Length and not from a len argument.
-		int num2 = para.Length;
+		int para_max = para.Length;
 		bit--;
-		num2--;
-		num = bit / 16;
+		para_max--;
+		ofs = bit / 16;
 		bit %= 16;
-		if (num2 < num)
+		if (para_max < ofs)
 		{
 			return;
 		}
 		if (set == 0)
 		{
-			sdat[(int)para[num]] &= (short)(~(1 << bit));
+			sdat[(int)para[ofs]] &= (short)(~(1 << bit));
 		}
 		else
 		{
-			sdat[(int)para[num]] |= (short)(1 << bit);
+			sdat[(int)para[ofs]] |= (short)(1 << bit);
 		}
 	}
 	private int sint_bit_get2(gameSystem.GameLib app, short[] sdat, short[] para, int bit)
 	{
-		int num = 0;
-		int num2 = para.Length;
+		int ofs = 0;
+		int para_max = para.Length;
 		bit--;
-		num2--;
-		num = bit / 16;
+		para_max--;
+		ofs = bit / 16;
 		bit %= 16;
-		if (num2 < num)
+		if (para_max < ofs)
 		{
 			return 0;
 		}
-		if ((int)(sdat[(int)para[num]] & (short)(1 << bit)) != 0)
+		if ((int)(sdat[(int)para[ofs]] & (short)(1 << bit)) != 0)
 		{
 			return 1;
 		}
@@ -458,40 +458,40 @@ public partial class gameSystem
 	}
 	private void sint_add(gameSystem.GameLib app, short[] sdat, int idx, int add)
 	{
-		int num = (int)(sdat[idx] & 65535) + (int)sdat[idx + 1] * 65536;
-		num += add;
-		sdat[idx] = (short)(num & 65535);
-		sdat[idx + 1] = (short)(num >> 16 & 65535);
+		int val = (int)(sdat[idx] & 65535) + (int)sdat[idx + 1] * 65536;
+		val += add;
+		sdat[idx] = (short)(val & 65535);
+		sdat[idx + 1] = (short)(val >> 16 & 65535);
 	}
 	private int sint_cmp(gameSystem.GameLib app, short[] sdat, int idx, int chk)
 	{
-		int num = (int)(sdat[idx] & 65535) + (int)sdat[idx + 1] * 65536;
-		return num - chk;
+		int val = (int)(sdat[idx] & 65535) + (int)sdat[idx + 1] * 65536;
+		return val - chk;
 	}
 	private long sint_get2(gameSystem.GameLib app, short[] sdat, int idx, int idx2, int idx3, int idx4)
 	{
-		long num = (long)sdat[idx];
-		long num2 = (long)sdat[idx2];
-		long num3 = (long)sdat[idx3];
-		long num4 = (long)sdat[idx4];
-		long result = (num & 65535L) | ((num2 & 65535L) << 16) | ((num3 & 65535L) << KEY_DIR_18) | ((num4 & 65535L) << KEY_DIR_SHARP);
+		long w0 = (long)sdat[idx];
+		long w1 = (long)sdat[idx2];
+		long w2 = (long)sdat[idx3];
+		long w3 = (long)sdat[idx4];
+		long result = (w0 & 65535L) | ((w1 & 65535L) << 16) | ((w2 & 65535L) << KEY_DIR_18) | ((w3 & 65535L) << KEY_DIR_SHARP);
 		return result;
 	}
 	private long sint_get2(gameSystem.GameLib app, short[] sdat, int idx, int idx2, int idx3)
 	{
-		long num = (long)sdat[idx];
-		long num2 = (long)sdat[idx2];
-		long num3 = (long)sdat[idx3];
-		long result = (num & 65535L) | ((num2 & 65535L) << 16) | ((num3 & 65535L) << KEY_DIR_18);
+		long w0 = (long)sdat[idx];
+		long w1 = (long)sdat[idx2];
+		long w2 = (long)sdat[idx3];
+		long result = (w0 & 65535L) | ((w1 & 65535L) << 16) | ((w2 & 65535L) << KEY_DIR_18);
 		return result;
 	}
 	private int sint_get2(gameSystem.GameLib app, short[] sdat, int idx, int idx2)
 	{
 		// Both words are masked here, so this two-index form gives the same result as sint_get for
 		// the same pair of words.
-		long num = (long)((int)sdat[idx] & 65535);
-		long num2 = (long)((int)sdat[idx2] & 65535);
-		int result = (int)((num & 65535L) | ((num2 & 65535L) << 16));
+		long w0 = (long)((int)sdat[idx] & 65535);
+		long w1 = (long)((int)sdat[idx2] & 65535);
+		int result = (int)((w0 & 65535L) | ((w1 & 65535L) << 16));
 		return result;
 	}
 	private void sint_set2(gameSystem.GameLib app, short[] sdat, int idx, int idx2, int idx3, int idx4, long dat)
@@ -514,68 +514,68 @@ public partial class gameSystem
 	}
 	private void sint_add2(gameSystem.GameLib app, short[] sdat, int idx, int idx2, int idx3, int idx4, int add)
 	{
-		long num = (long)sdat[idx];
-		long num2 = (long)sdat[idx2];
-		long num3 = (long)sdat[idx3];
-		long num4 = (long)sdat[idx4];
-		long num5 = (num & 65535L) | ((num2 & 65535L) << 16) | ((num3 & 65535L) << KEY_DIR_18) | ((num4 & 65535L) << KEY_DIR_SHARP);
-		num5 += (long)add;
-		sdat[idx] = (short)(num5 & 65535L);
-		sdat[idx2] = (short)(num5 >> 16 & 65535L);
-		sdat[idx3] = (short)(num5 >> KEY_DIR_18 & 65535L);
-		sdat[idx4] = (short)(num5 >> KEY_DIR_SHARP & 65535L);
+		long w0 = (long)sdat[idx];
+		long w1 = (long)sdat[idx2];
+		long w2 = (long)sdat[idx3];
+		long w3 = (long)sdat[idx4];
+		long val = (w0 & 65535L) | ((w1 & 65535L) << 16) | ((w2 & 65535L) << KEY_DIR_18) | ((w3 & 65535L) << KEY_DIR_SHARP);
+		val += (long)add;
+		sdat[idx] = (short)(val & 65535L);
+		sdat[idx2] = (short)(val >> 16 & 65535L);
+		sdat[idx3] = (short)(val >> KEY_DIR_18 & 65535L);
+		sdat[idx4] = (short)(val >> KEY_DIR_SHARP & 65535L);
 	}
 	private void sint_add2(gameSystem.GameLib app, short[] sdat, int idx, int idx2, int idx3, int add)
 	{
-		long num = (long)sdat[idx];
-		long num2 = (long)sdat[idx2];
-		long num3 = (long)sdat[idx3];
-		long num4 = (num & 65535L) | ((num2 & 65535L) << 16) | ((num3 & 65535L) << KEY_DIR_18);
-		num4 += (long)add;
-		sdat[idx] = (short)(num4 & 65535L);
-		sdat[idx2] = (short)(num4 >> 16 & 65535L);
-		sdat[idx3] = (short)(num4 >> KEY_DIR_18 & 65535L);
+		long w0 = (long)sdat[idx];
+		long w1 = (long)sdat[idx2];
+		long w2 = (long)sdat[idx3];
+		long val = (w0 & 65535L) | ((w1 & 65535L) << 16) | ((w2 & 65535L) << KEY_DIR_18);
+		val += (long)add;
+		sdat[idx] = (short)(val & 65535L);
+		sdat[idx2] = (short)(val >> 16 & 65535L);
+		sdat[idx3] = (short)(val >> KEY_DIR_18 & 65535L);
 	}
 	private void sint_add2(gameSystem.GameLib app, short[] sdat, int idx, int idx2, int add)
 	{
-		long num = (long)((int)(sdat[idx] & 65535) | ((int)sdat[idx2] & 65535) << 16);
-		num += (long)add;
-		sdat[idx] = (short)(num & 65535L);
-		sdat[idx2] = (short)(num >> 16 & 65535L);
+		long val = (long)((int)(sdat[idx] & 65535) | ((int)sdat[idx2] & 65535) << 16);
+		val += (long)add;
+		sdat[idx] = (short)(val & 65535L);
+		sdat[idx2] = (short)(val >> 16 & 65535L);
 	}
 	private long sint_cmp2(gameSystem.GameLib app, short[] sdat, int idx, int idx2, int idx3, int idx4, long chk)
 	{
-		long num = (long)sdat[idx];
-		long num2 = (long)sdat[idx2];
-		long num3 = (long)sdat[idx3];
-		long num4 = (long)sdat[idx4];
-		long num5 = (num & 65535L) | ((num2 & 65535L) << 16) | ((num3 & 65535L) << KEY_DIR_18) | ((num4 & 65535L) << KEY_DIR_SHARP);
-		return num5 - chk;
+		long w0 = (long)sdat[idx];
+		long w1 = (long)sdat[idx2];
+		long w2 = (long)sdat[idx3];
+		long w3 = (long)sdat[idx4];
+		long val = (w0 & 65535L) | ((w1 & 65535L) << 16) | ((w2 & 65535L) << KEY_DIR_18) | ((w3 & 65535L) << KEY_DIR_SHARP);
+		return val - chk;
 	}
 	private long sint_cmp2(gameSystem.GameLib app, short[] sdat, int idx, int idx2, int idx3, long chk)
 	{
-		long num = (long)sdat[idx];
-		long num2 = (long)sdat[idx2];
-		long num3 = (long)sdat[idx3];
-		long num4 = (num & 65535L) | ((num2 & 65535L) << 16) | ((num3 & 65535L) << KEY_DIR_18);
-		return num4 - chk;
+		long w0 = (long)sdat[idx];
+		long w1 = (long)sdat[idx2];
+		long w2 = (long)sdat[idx3];
+		long val = (w0 & 65535L) | ((w1 & 65535L) << 16) | ((w2 & 65535L) << KEY_DIR_18);
+		return val - chk;
 	}
 	private int sint_cmp2(gameSystem.GameLib app, short[] sdat, int idx, int idx2, int chk)
 	{
-		int num = (int)(sdat[idx] & 65535) | ((int)sdat[idx2] & 65535) << 16;
-		return num - chk;
+		int val = (int)(sdat[idx] & 65535) | ((int)sdat[idx2] & 65535) << 16;
+		return val - chk;
 	}
 	private int bdat_get(gameSystem.GameLib app, sbyte[] bdat, int idx, int siz)
 	{
-		int num = 0;
+		int ret = 0;
 		// The bytes are little-endian. {0x34, 0x12} with siz 2 gives 0x1234. When siz is 0 the
 		// result is 0, and with siz 4 a top byte of 0x80 or more gives a negative int.
 		for (int i = siz - 1; i >= 0; i--)
 		{
-			num <<= 8;
-			num |= (int)(bdat[idx + i] & 255);
+			ret <<= 8;
+			ret |= (int)(bdat[idx + i] & 255);
 		}
-		return num;
+		return ret;
 	}
 	private void bdat_set(gameSystem.GameLib app, sbyte[] bdat, int idx, int dat, int siz)
 	{
@@ -590,20 +590,20 @@ public partial class gameSystem
 	private void bflg_set(gameSystem.GameLib app, int idx, int num, int bit)
 	{
 		// Unlike byte_bit_set, no range check is made, so idx + num/8 must lie inside scr_flg.
-		int num2 = num / 8;
+		int ofs = num / 8;
 		num %= 8;
 		if (bit != 0)
 		{
-			app.scr_flg[idx + num2] |= (sbyte)(1 << num);
+			app.scr_flg[idx + ofs] |= (sbyte)(1 << num);
 			return;
 		}
-		app.scr_flg[idx + num2] &= (sbyte)(~(1 << num));
+		app.scr_flg[idx + ofs] &= (sbyte)(~(1 << num));
 	}
 	private int bflg_chk(gameSystem.GameLib app, int idx, int num)
 	{
-		int num2 = num / 8;
+		int ofs = num / 8;
 		num %= 8;
-		if ((int)(app.scr_flg[idx + num2] & (sbyte)(1 << num)) != 0)
+		if ((int)(app.scr_flg[idx + ofs] & (sbyte)(1 << num)) != 0)
 		{
 			return 1;
 		}
@@ -611,11 +611,11 @@ public partial class gameSystem
 	}
 	private long slong_get(gameSystem.GameLib app, short[] sdat, int idx)
 	{
-		long num = (long)sdat[idx];
-		long num2 = (long)sdat[idx + 1];
-		long num3 = (long)sdat[idx + 2];
+		long w0 = (long)sdat[idx];
+		long w1 = (long)sdat[idx + 1];
+		long w2 = (long)sdat[idx + 2];
 		// The high word is masked too, so the stored value is never read back as negative.
-		long result = (num & 65535L) + ((num2 & 65535L) << 16) + ((num3 & 65535L) << KEY_DIR_18);
+		long result = (w0 & 65535L) + ((w1 & 65535L) << 16) + ((w2 & 65535L) << KEY_DIR_18);
 		return result;
 	}
 	private void slong_set(gameSystem.GameLib app, short[] sdat, int idx, long dat)
@@ -626,14 +626,14 @@ public partial class gameSystem
 	}
 	private void slong_add(gameSystem.GameLib app, short[] sdat, int idx, int add)
 	{
-		long num = (long)sdat[idx];
-		long num2 = (long)sdat[idx + 1];
-		long num3 = (long)sdat[idx + 2];
-		long num4 = (num & 65535L) + ((num2 & 65535L) << 16) + ((num3 & 65535L) << KEY_DIR_18);
-		num4 += (long)add;
-		sdat[idx] = (short)(num4 & 65535L);
-		sdat[idx + 1] = (short)(num4 >> 16 & 65535L);
-		sdat[idx + 2] = (short)(num4 >> KEY_DIR_18 & 65535L);
+		long w0 = (long)sdat[idx];
+		long w1 = (long)sdat[idx + 1];
+		long w2 = (long)sdat[idx + 2];
+		long val = (w0 & 65535L) + ((w1 & 65535L) << 16) + ((w2 & 65535L) << KEY_DIR_18);
+		val += (long)add;
+		sdat[idx] = (short)(val & 65535L);
+		sdat[idx + 1] = (short)(val >> 16 & 65535L);
+		sdat[idx + 2] = (short)(val >> KEY_DIR_18 & 65535L);
 	}
 	private void vib_time_set(gameSystem.GameLib app, int time)
 	{
