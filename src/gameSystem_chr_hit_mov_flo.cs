@@ -934,38 +934,38 @@ public partial class gameSystem {
 	/// </summary>
 	private void kotei_flo_req(GameLib app, int num) {
 		int i;
-		int num1 = -1;
+		int idx = -1;
 		
 		for (i = 0; i < 16; ++i) {
-			if (app.kotei_flo_num[i] == -1 && num1 == -1) {
-				num1 = i;
+			if (app.kotei_flo_num[i] == -1 && idx == -1) {
+				idx = i;
 			} else if (app.kotei_flo_num[i] == num) {
-				num1 = i;
+				idx = i;
 				break;
 			}
 		}
-		if (i == 16 && num1 != -1) {
-			app.kotei_flo_num[num1] = (short)num;
-			app.kotei_flo_x[num1] = (short)(app.gchr_x[num] / 60);
-			app.kotei_flo_y[num1] = (short)(app.gchr_y[num] / 60);
-			app.kotei_flo_sx[num1] = (short)(app.gchr_atr_size_x[num] / 60);
-			app.kotei_flo_sy[num1] = (short)(app.gchr_atr_size_y[num] / 60);
+		if (i == 16 && idx != -1) {
+			app.kotei_flo_num[idx] = (short)num;
+			app.kotei_flo_x[idx] = (short)(app.gchr_x[num] / 60);
+			app.kotei_flo_y[idx] = (short)(app.gchr_y[num] / 60);
+			app.kotei_flo_sx[idx] = (short)(app.gchr_atr_size_x[num] / 60);
+			app.kotei_flo_sy[idx] = (short)(app.gchr_atr_size_y[num] / 60);
 			app.kotei_flo_cnt += 1; 
 		}
 	}
 	
 	private void kotei_flo_free(GameLib app, int num) {
 		int i;
-		int num1 = -1;
+		int idx = -1;
 		
 		for (i = 0; i < 16; i += 1) {
 			if (app.kotei_flo_num[i] == num) {
-				num1 = i;
+				idx = i;
 				break;
 			}
 		}
-		if (num1 != -1) {
-			app.kotei_flo_num[num1] = -1;
+		if (idx != -1) {
+			app.kotei_flo_num[idx] = -1;
 			app.kotei_flo_cnt -= 1;
 			// A negative count means the table no longer matches its slots, so it is cleared
 			// entirely.
@@ -977,7 +977,7 @@ public partial class gameSystem {
 	
 	private int kotei_flo_chk(GameLib app, int mx, int my) {
 		int i, i2;
-		int num = 0;
+		int ret = 0;
 		
 		i2 = 0;
 		i = 0;
@@ -987,13 +987,13 @@ public partial class gameSystem {
 			if (app.kotei_flo_num[i] != -1) {
 				if (mx >= app.kotei_flo_x[i] && mx < app.kotei_flo_x[i] + app.kotei_flo_sx[i] &&
 					my >= app.kotei_flo_y[i] && my < app.kotei_flo_y[i] + app.kotei_flo_sy[i]) {
-						 num = 1;
+						 ret = 1;
 						break;
 				}
 				i2 += 1;
 			}
 		}
-		return(num);
+		return(ret);
 	}
 
 	// 移動床初期設定

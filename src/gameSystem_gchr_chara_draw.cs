@@ -387,7 +387,7 @@ public partial class gameSystem
 		                                                     ,(sbyte) 0x41}
 		                                         ,new sbyte[]{(sbyte) -1
 		                                                     ,(sbyte) 0}};
-		int num2 = 0;
+		int i = 0;
 		sbyte imagenum = 0;
 		ItemTbxPicChangeTbl tp = getClassItemTbxPicChangeTbl(app, num, 0);
 		if(tp != null)
@@ -396,14 +396,14 @@ public partial class gameSystem
 		}
 		else
 		{
-			while(imagechange_tbl[num2][0] != (sbyte) -1)
+			while(imagechange_tbl[i][0] != (sbyte) -1)
 			{
-				if(app.gchr_image_num[num] == imagechange_tbl[num2][0])
+				if(app.gchr_image_num[num] == imagechange_tbl[i][0])
 				{
-					imagenum = imagechange_tbl[num2][1];
+					imagenum = imagechange_tbl[i][1];
 					break;
 				}
-				num2++;
+				i++;
 			}
 		}
 		app.gchr_image_num[num] = imagenum;

@@ -147,10 +147,10 @@ public partial class gameSystem {
 			int mnum = ptn_num - 58;
 			// 9999 marks an empty monster slot.
 			if( app.map_mon_put_dat[mnum][0] != 9999 ) {
-				int num2;
+				int img;
 				int pal = 0;
 				int mono = 0;
-				num2	= app.map_mon_put_dat[mnum][0];
+				img	= app.map_mon_put_dat[mnum][0];
 				// Low byte selects the palette and high byte selects mono; palette 0 draws
 				// untinted.
 				pal 	= app.map_mon_put_dat[mnum][1] & 0x00ff;
@@ -159,17 +159,17 @@ public partial class gameSystem {
 				if( flg < 0 ) {
 					short[] chr_tbl;
 					//通常
-					chr_tbl = app.map_mon_pat_tbl[num2 - 14];
+					chr_tbl = app.map_mon_pat_tbl[img - 14];
 					if( pal == 0 ) {
-						draw_chr_tbl( app, num2, x, y, chr_tbl );
+						draw_chr_tbl( app, img, x, y, chr_tbl );
 					} else if( mono == 0 ) {
-						draw_chr_trans( app, num2, x, y, chr_tbl, 8, 0 );
+						draw_chr_trans( app, img, x, y, chr_tbl, 8, 0 );
 					} else {
-						draw_chr_trans( app, num2, x, y, chr_tbl, 8, 1 );
+						draw_chr_trans( app, img, x, y, chr_tbl, 8, 1 );
 					}
 				} else {								//炎
 					flg = chr_pat_get( app, app.image_ptn[58] + flg, app.gchr_muki[num], app.gchr_ptn_cnt[num] );
-					gchr_draw_chr( app, num2, x, y, (short)flg, alpha, 100, 0, 0 );
+					gchr_draw_chr( app, img, x, y, (short)flg, alpha, 100, 0, 0 );
 				}
 			}
 		} else {	//NPC
