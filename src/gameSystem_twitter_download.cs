@@ -817,7 +817,7 @@ public partial class gameSystem
 	//############################################################################
 	public IEnumerator coroutine_data_download(GameLib app)
 	{
-		var url = Environment.GetEnvironmentVariable("GAME_DOWNLOAD_URL") ?? "http://download.example/apk_files/AD01200010/";
+		var url = Environment.GetEnvironmentVariable("GAME_DOWNLOAD_URL") ?? "https://download.example/apk_files/AD01200010/";
 		bool time_out_flg = false;
 		//保存パスの設定
 		string path;
@@ -934,7 +934,7 @@ public partial class gameSystem
 	//############################################################################
 	public IEnumerator coroutine_data_chk(GameLib app)
 	{
-		var url = Environment.GetEnvironmentVariable("GAME_DOWNLOAD_URL") ?? "http://download.example/apk_files/AD01200010/";
+		var url = Environment.GetEnvironmentVariable("GAME_DOWNLOAD_URL") ?? "https://download.example/apk_files/AD01200010/";
 		//接続先と保存ファイル名作成
 		var fname = string.Format ("{0}{1,2:d2}_hs.bin",dl_fname,data_download_idx);
 		var local_fname = string.Format ("{0}{1,2:d2}_hs.bin","data",data_download_idx);
