@@ -1728,7 +1728,7 @@ public partial class gameSystem
 			case 42:
 				
 				app.gamPha = KEY_DIR_29;
-				app.proPha = 1;
+				app.proPha = 0;
 				goto case 43;
 			case 43:
 				// draw_pos_bai_flg is cleared for the prologue and restored below. Every branch of
