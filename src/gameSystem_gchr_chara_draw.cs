@@ -780,8 +780,8 @@ public partial class gameSystem
 			}
 			if (cw > 0 && ch > 0) {
 				drawTex_cut (app, idx, x - apy, y - ofy, alpha, 0, 1, tbl2);
-				app.trans_mode = 0;
 			}
+			app.trans_mode = 0;
 		}
 		shared_data.sprite_hanten_flg = 0;
 	}
