@@ -1269,6 +1269,7 @@ public partial class gameSystem
                     {
                       if (app.scr_hensu[800 + chr] > 0)
                       {
+                        app.scr_hensu[800 + chr] = 0;	// no amount is given: lowered to 0, as a fallen member's is
                         app.cptDrw |= 2;
                         snd_req_sub(app, KEY_DIR_17, 1);
                         played = 1;

@@ -54,6 +54,23 @@ public class MenuBattleTests
 	}
 
 	[Fact]
+	public void TheGaugeLoweringItemEmptiesTheGaugeAndIsUsedUpButAnEmptyGaugeRefusesIt()
+	{
+		Driver d = Driver.OnMap3();
+		int gauge = 800 + d.app.scr_hensu[269];
+		d.app.scr_flg[727] = 2;		// item 7, kind 71
+		d.app.scr_hensu[gauge] = 50;
+		d.OpenEntry(0);
+		d.Press(KeyCode.Return);
+		d.Press(KeyCode.Return);
+		Assert.Equal(0, d.app.scr_hensu[gauge]);
+		Assert.Equal(1, d.app.scr_flg[727]);
+		d.Press(KeyCode.Return);
+		Assert.NotEqual(0, d.app.dialogFlg);
+		Assert.Equal(1, d.app.scr_flg[727]);
+	}
+
+	[Fact]
 	public void TheMenuOpensEachEntryAndBackLeavesItButThePaidShopStaysRefused()
 	{
 		Driver d = Driver.OnMap3();
