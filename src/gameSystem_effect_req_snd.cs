@@ -290,11 +290,11 @@ public partial class gameSystem {
 			}
 
 			// Any pair already registered as one-shot is skipped. Its first use registers it and
-			// clears btl_req_wait_time[mode - 1], which requires mode of 1 or more.
+			// clears btl_req_wait_time[mode - 1] when mode names a target (1 or more).
 			if(one_draw_efe_chk(efe_no , anime_link_tbl[ani_no][0 + i * 2 + 1]) == 0) {
 				if(anime_link_tbl[ani_no][0 + i * 2] < 0) { //-0は使用しないだろう
 					one_draw_efe_no_set(efe_no , anime_link_tbl[ani_no][0 + i * 2 + 1]);
-					gameLibWork.btl_req_wait_time[mode - 1] = 0;		//モーションのタイミングと調整
+					if(mode > 0) gameLibWork.btl_req_wait_time[mode - 1] = 0;		//モーションのタイミングと調整
 				}
 		
 				mode = org_mode;											//各エフェクトによって異なる可能性あり
@@ -352,7 +352,7 @@ public partial class gameSystem {
 			if(one_draw_efe_chk(efe_no , anime_link_tbl2[ani_no][0 + i * 2 + 1]) == 0) {
 				if(anime_link_tbl2[ani_no][0 + i * 2 + 2] < 0) { //-0は使用しないだろう
 					one_draw_efe_no_set(efe_no , anime_link_tbl2[ani_no][0 + i * 2 + 1]);
-					gameLibWork.btl_req_wait_time[mode - 1] = 0;		//モーションのタイミングと調整
+					if(mode > 0) gameLibWork.btl_req_wait_time[mode - 1] = 0;		//モーションのタイミングと調整
 				}
 		
 				mode = org_mode;											//各エフェクトによって異なる可能性あり
